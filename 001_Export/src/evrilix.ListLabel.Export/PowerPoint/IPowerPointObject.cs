@@ -1,0 +1,9 @@
+using DocumentFormat.OpenXml;
+
+namespace evrilix.ListLabel.Export.PowerPoint
+{
+    public interface IPowerPointObject
+    {
+        OpenXmlElement Serialize ();
+    }
+}

@@ -1,0 +1,9 @@
+namespace evrilix.ListLabel.Export.PowerPoint.Properties
+{
+	public struct PowerPointCompareItem
+	{
+		public int nRow;
+		public int nLeft;
+		public int nRight;
+	}
+}

@@ -1,0 +1,9 @@
+using DocumentFormat.OpenXml;
+
+namespace evrilix.ListLabel.Export.Word
+{
+	public interface IWordObject
+	{
+		OpenXmlElement Serialize();
+	}
+}

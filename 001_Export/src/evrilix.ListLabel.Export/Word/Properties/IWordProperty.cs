@@ -1,0 +1,9 @@
+namespace evrilix.ListLabel.Export.Word.Properties
+{
+	using DocumentFormat.OpenXml;
+
+	public interface IWordProperty
+	{
+		OpenXmlElement Serialize();
+	}
+}

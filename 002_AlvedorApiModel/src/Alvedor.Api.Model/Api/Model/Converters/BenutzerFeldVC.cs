@@ -1,0 +1,25 @@
+using Alvedor.Api.Model.Values.Aktivitaet;
+using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
+
+namespace Alvedor.Api.Model.Converters
+{
+    public class BenutzerFeldValueConverter : ValueConverter<BenutzerFeldFormat?, short>
+    {
+        public BenutzerFeldValueConverter()
+            : base(a => ConvertFromBenutzerFeldFormat(a),
+                s => ConvertToAktiveRueckmeldungArt(s))
+        {
+        }
+
+        private static short ConvertFromBenutzerFeldFormat(BenutzerFeldFormat? benutzerFeldFormat)
+        {
+            return benutzerFeldFormat == null ? (short)-1 : (short)benutzerFeldFormat;
+        }
+
+        private static BenutzerFeldFormat? ConvertToAktiveRueckmeldungArt(short value)
+        {
+            return value == -1 ? null : (BenutzerFeldFormat)value;
+        }
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Model.Entities.Adressen
+{
+    public class AdressVerknueft
+    {
+        public AdrAdressen? Adresse { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Alvedor.Api.Model.Configuration.Wartungswesen
+{
+    using Microsoft.EntityFrameworkCore;
+    using Microsoft.EntityFrameworkCore.Metadata.Builders;
+    using Alvedor.Api.Model.Entities.Wartungswesen;
+
+    internal class WartungSonderpreiseWartungsanlageEntityTypeConfiguration : IEntityTypeConfiguration<WartungSonderpreiseWartungAnlage>
+    {
+        public void Configure(EntityTypeBuilder<WartungSonderpreiseWartungAnlage> builder)
+        {
+            builder.HasOne(d => d.Anlage).WithMany(p => p.Sonderpreise).HasForeignKey(d => d.AnlagenNr);
+        }
+    }
+}

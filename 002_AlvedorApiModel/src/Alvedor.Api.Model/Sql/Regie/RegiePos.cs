@@ -1,0 +1,11 @@
+using Alvedor.Api.Model.Entities.Position;
+using Alvedor.Api.Model.Values.Auftrag;
+
+namespace Alvedor.Api.Model.Entities.Regie
+{
+    public partial class RegiePos : PositionBase
+    {
+        public RegieBase Regieauftrag { get;  set; }
+        public int? FkVertragId { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Alvedor.Api.Model.Entities.Termindaten
+{
+    public partial class MontStrgTerminSchule : MontStrgTermine
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
+
+public interface IZuAktivitaetGehoerend
+{
+    WflowAktivitaeten Aktivitaet { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace Alvedor.Api.Model;
+
+internal interface IWartungServiceV2
+{
+    bool WartungV2 { get; set; }
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Model.Entities.Wartungswesen
+{
+    public class WartungIntervalleAnlage : WartungIntervalle
+    {
+        public WartungAnlage Anlage { get; set; }
+    }
+}

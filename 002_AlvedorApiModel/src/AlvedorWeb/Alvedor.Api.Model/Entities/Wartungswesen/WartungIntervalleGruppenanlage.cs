@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Model.Entities.Wartungswesen
+{
+    public class WartungIntervalleGruppenanlage : WartungIntervalle
+    {
+        public WartungGruppenanlage Anlage { get; set; }
+    }
+}

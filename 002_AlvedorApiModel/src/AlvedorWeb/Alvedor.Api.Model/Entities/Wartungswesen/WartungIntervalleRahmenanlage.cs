@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Model.Entities.Wartungswesen
+{
+    public class WartungIntervalleRahmenanlage : WartungIntervalle
+    {
+        public WartungRahmenanlage Anlage { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Model.Values.Adresse;
+
+public enum Adressart : short
+{
+    Kunde = 0,
+    Lieferant = 1,
+    Intressent = 2, //da stand im VB Interessent falsch geschrieben ^^
+    Sonstiges = 3
+}

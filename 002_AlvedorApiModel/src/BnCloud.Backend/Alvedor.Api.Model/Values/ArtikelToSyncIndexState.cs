@@ -1,0 +1,8 @@
+namespace Alvedor.Api.Model.Values;
+
+public enum ArtikelToSyncIndexState : byte
+{
+    Loading = 1,
+    Stable = 2,
+    Failed  = 3
+}

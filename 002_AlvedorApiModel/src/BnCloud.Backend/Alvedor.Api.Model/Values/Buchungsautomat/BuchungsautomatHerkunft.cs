@@ -1,0 +1,6 @@
+namespace Alvedor.Api.Model.Values.Buchungsautomat;
+
+public enum BuchungsautomatHerkunft
+{
+    ArtikelScanner = 10
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Model.Values;
+
+public enum GeraetStatus
+{
+    Lagernd =0,
+    Ausgegeben =1,
+}

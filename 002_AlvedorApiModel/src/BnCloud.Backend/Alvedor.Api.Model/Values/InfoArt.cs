@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Model.Values;
+
+public enum InfoArt
+{
+    Benutzer = 0, 
+    System = 1,
+}

@@ -1,0 +1,12 @@
+namespace Alvedor.Api.Model.Values.Journal;
+
+//ZahlungStatus
+public enum ZahlungStatus
+{
+    Offen = 0,
+    Teilzahlung = 1,
+    Bezahlt = 2,
+    TeilVerrechnet = 7,
+    Verrechnet = 8,
+    Storno = 9
+}

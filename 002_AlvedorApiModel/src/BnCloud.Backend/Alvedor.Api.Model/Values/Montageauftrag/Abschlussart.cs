@@ -1,0 +1,15 @@
+namespace Alvedor.Api.Model.Values.Montageauftrag;
+
+public enum Abschlussart: short
+{
+    //Keine Angabe
+    KeinAngabe = -1,
+    NichtErledigt = 0,
+    Erledigt = 1,
+
+    /***********************************************************************
+     * Falls dieser Wertebereich erweitert wird
+     * in Extensions ergänzen!!!
+     * TerminaktiivtätStatusExtension
+     ********************************************************************* */
+}

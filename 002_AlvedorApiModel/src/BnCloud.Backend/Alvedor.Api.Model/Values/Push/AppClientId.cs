@@ -1,0 +1,8 @@
+namespace Alvedor.Api.Model.Values.Push;
+
+public enum AppClientId
+{
+    BnApp = 0,
+    MobilerMonteur = 1,
+    BnAppV2 = 2
+}

@@ -1,0 +1,15 @@
+namespace Alvedor.Api.Model.Values;
+
+// ReSharper disable InconsistentNaming
+
+public enum TerminStatus
+{
+    Geplant = 0,
+    Offen = 1,
+    InArbeit = 2,
+    Unterbrochen = 3,
+    Erledigt = 4,
+    Abgesagt = 5,
+    Benutzerdefiniert = 9,
+    NichtDefiniert = 10
+}

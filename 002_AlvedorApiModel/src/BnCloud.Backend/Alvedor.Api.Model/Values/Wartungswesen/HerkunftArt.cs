@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Model.Values.Wartungswesen;
+
+public enum HerkunftArt
+{
+    Manuell = 0,
+    AutomatischeDrucke = 1
+}

@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Model.Values.Zeiterfassung;
+
+public enum ZeitAppHerkunft
+{
+    NichtDefiniert = 0,
+    SelbstErfasst = 1,
+    Huckepack = 3,
+    MobMonteurV2=4
+}

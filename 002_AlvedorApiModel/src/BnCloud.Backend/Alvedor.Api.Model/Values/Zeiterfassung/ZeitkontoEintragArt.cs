@@ -1,0 +1,17 @@
+namespace Alvedor.Api.Model.Values.Zeiterfassung;
+
+public enum ZeitkontoEintragArt
+{
+    //Vorgangsart
+    Projekt = 0,
+    Regie = 1,
+    Wartungsanlage = 2,
+    Wartungsauftrag = 3,
+    Sonstiges = 9,
+
+    //Abwesenheistgründe
+    Urlaub = 100,
+    Krank = 101,
+    Schule = 102,
+    Gleitzeit = 103
+}

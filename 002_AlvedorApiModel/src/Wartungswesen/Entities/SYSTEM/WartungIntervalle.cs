@@ -1,0 +1,71 @@
+using Alvedor.Api.Model.Entities.Termindaten;
+using Alvedor.Api.Model.Values.Wartungswesen;
+
+namespace Alvedor.Api.Model.Entities.Wartungswesen;
+
+public class WartungIntervalle
+{
+    public WartungIntervalle()
+    {
+        Blockartikel = new HashSet<WartungBlockartikel>();
+        IntervalleGeraete = new HashSet<WartungIntervalleGeraete>();
+        IntervalleInfotexte = new HashSet<WartungIntervalleInfotexte>();
+        IntervalleVertragsPostionen = new HashSet<WartungIntervallVertragsPositionen>();
+    }
+
+    public int Id { get; set; }
+    public string? AnlagenNummer { get; set; }
+    public int? VertragsId { get; set; }
+    public string? Infotext { get; set; }
+    public int? MonatKw { get; set; }
+    public int? WartungsJahr { get; set; }
+    public int? Interval { get; set; }
+    public IntervallArt? IntervallArt { get; set; }
+    public string? Selekt { get; set; }
+    public int? EbeneId { get; set; }
+    public int? GruppeId { get; set; }
+    public string? Benutzerfeld1 { get; set; }
+    public string? Benutzerfeld2 { get; set; }
+    public string? Benutzerfeld3 { get; set; }
+    public string? Benutzerfeld4 { get; set; }
+    public string? Benutzerfeld5 { get; set; }
+    public string? Benutzerfeld6 { get; set; }
+    public string? Benutzerfeld7 { get; set; }
+    public string? Benutzerfeld8 { get; set; }
+    public string? Benutzerfeld9 { get; set; }
+    public string? Benutzerfeld10 { get; set; }
+    public string? Benutzerfeld11 { get; set; }
+    public string? Benutzerfeld12 { get; set; }
+    public string? Benutzerfeld13 { get; set; }
+    public string? Benutzerfeld14 { get; set; }
+    public string? Benutzerfeld15 { get; set; }
+    public string? Benutzerfeld16 { get; set; }
+    public string? Benutzerfeld17 { get; set; }
+    public string? Benutzerfeld18 { get; set; }
+    public string? Benutzerfeld19 { get; set; }
+    public string? Benutzerfeld20 { get; set; }
+    public DateTime ErfasstDatum { get; set; }
+    public string? ErfasstUser { get; set; }
+    public DateTime? GeaendertDatum { get; set; }
+    public string? GeaendertUser { get; set; }
+    public string? Kategorie { get; set; }
+    public int? MontStrgTermine { get; set; }
+    public MontStrgTermine? Termin { get; set; }
+    public ICollection<WartungBlockartikel> Blockartikel { get; set; }
+    public ICollection<WartungIntervalleGeraete> IntervalleGeraete { get; set; }
+    public ICollection<WartungIntervalleInfotexte> IntervalleInfotexte { get; set; }
+    public ICollection<WartungIntervallVertragsPositionen> IntervalleVertragsPostionen { get; set; }
+    public WartungGeraeteEbenen? Ebene { get; set; }
+    public WartungGeraeteGruppen? Gruppe { get; set; }
+    public int? LinkId { get; set; }
+    public string? HauptMonteur { get; set; }
+    public decimal Planstunden { get; set; }
+    public string? Qualifikation { get; set; }
+    public string? NachunternehmerAdrKuerzel { get; set; }
+    public string? NachUnternehmerLeistungstext { get; set; }
+    public string? NachUnternehmerKonditionstext { get; set; }
+    public DateTime? NaechsteWartungFaelligAm { get; set; }
+    public string? InfoFuerMonteur { get; set; }
+    public string? Detailbeschreibung { get; set; }
+    public WartungAnlage WartungAnlage { get; set; } = null!;
+}

@@ -1,0 +1,23 @@
+using Alvedor.Api.Model.Values.Wartungswesen;
+
+namespace Alvedor.Api.Model.Entities.Wartungswesen;
+
+public class WartungSonderpreise
+{
+    public int Id { get; set; }
+    public string? AnlagenNr { get; set; }
+    public Anlagenart Anlagenart { get; set; }
+    public string? Artikelnummer { get; set; }
+    public string? Katalog { get; set; }
+    public string? Kurztext1 { get; set; }
+    public string? Kurztext2 { get; set; }
+    public string? Mengeneinheit { get; set; }
+    public decimal? Bruttopreis { get; set; }
+    public decimal? Sonderpreis { get; set; }
+    public DateTime? GueltigBis { get; set; }
+}
+
+public class WartungSonderpreiseWartungAnlage : WartungSonderpreise
+{
+    public WartungAnlage Anlage { get; set; } = null!;
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Data;
+using System.IO.Compression;
+using System.Linq;
+using System.Threading.Tasks;
+using Azure.Storage.Blobs;
+using Azure.Storage.Blobs.Models;
+using Alvedor.Api.Model;
+using Alvedor.Api.Model.Entities.Archivdaten;
+using Alvedor.Api.Model.Entities.Systemdaten;
+using Alvedor.Api.Model.Entities.Vorgangsdaten;
+using Alvedor.Api.Model.Values.Archiv;
+using Alvedor.Api.Service.Configuration;
+using Alvedor.Api.Service.Dto;
+using Alvedor.Api.Service.Dto.Archiv;
+using Alvedor.Api.Service.Dto.Artikel;
+using Alvedor.Api.Service.Dto.Elastic;
+using Alvedor.Api.Service.Dto.FirmendatenTable;
+using Alvedor.Api.Service.Dto.GenericTable;
+using Alvedor.Api.Service.Dto.MailingTable;
+using Alvedor.Api.Service.Dto.Rechnungsausgang;
+using Alvedor.Api.Service.Dto.Rechnungseingang;
+using Alvedor.Api.Service.Dto.Systemdialoge;
+using Alvedor.Api.Service.Dto.Vorgang;
+using Alvedor.Api.Service.Dto.Watchdog;
+using Alvedor.Api.Service.LibreOffice;
+using Alvedor.Api.Service.MailKit;
+using Alvedor.Api.Service.OrtIO;
+using Alvedor.Api.Service.Services.Archiv.Contracts;
+using Alvedor.Api.Service.Services.Artikelstamm.Contracts;
+using Alvedor.Api.Service.ServicesArchiv;
+using Alvedor.Api.Service.TransactionHandling;
+using Alvedor.Api.Shared.Exceptions.GeneratedPDF;
+using Alvedor.Api.Web.Archiv;
+using Alvedor.Api.Web.Mailing;
+using Alvedor.ElasticSearch.Library;
+using Alvedor.Identity.Storage.Contracts.Infrastructure;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Memory;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
+using Nito.AsyncEx;
+using MsgReader.Outlook;
+using ICSharpCode.SharpZipLib.Zip;
+using PdfSharpCore.Pdf;
+using Microsoft.AspNetCore.StaticFiles;
+using Alvedor.Api.Model.Entities.Systemdaten.Druck;
+using Alvedor.Api.Service.MailKit.Contracts;
+using Alvedor.Api.Service.Services.Sammellager.Contracts;
+
+namespace Alvedor.Api.Service.Services.Archiv
+{
+    internal partial class ArchivService : IArchivService
+    {
+        async Task<ValueTuple<string, DateTime?, long?>> LoadDateinameLetzeAenderungForFileAsync(int archivefileId)
+        {
+            _logger.LogTrace("{Method} ({archivefileId})", nameof(LoadDateinameLetzeAenderungForFileAsync), archivefileId);
+
+            var q = _ctx.ArchivFilesRevision
+                .Where(a => a.ArchivFileId == archivefileId)
+                .OrderByDescending(r => r.Revision)
+                .Select(ir => new
+                {
+                    dateiname = ir.Dateiname,
+                    letzteAenderung = ir.ErstelltAm,
+                    SizeInByte = ir.SizeInByte
+                });
+            var entity = await q.FirstAsync();
+
+            return (entity.dateiname, entity.letzteAenderung, entity.SizeInByte);
+
+        }
+
+
+    }
+}

@@ -1,0 +1,3 @@
+namespace Alvedor.Api.Service.Services
+{
+}

@@ -1,0 +1,14 @@
+using Alvedor.Api.Service.Dto.Vorgangsanzeige.Positionen;
+
+namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
+{
+    #region FEATURE-26927 - Vorgangsanzeige - Columns
+
+    public abstract class DtoColumnDefinitionPositionBase<TEntity, TTarget> :
+        DtoColumDefinitionBase<TEntity, TTarget>
+        where TTarget : DtoVorgangPositionBase
+    {
+
+    }
+    #endregion
+}

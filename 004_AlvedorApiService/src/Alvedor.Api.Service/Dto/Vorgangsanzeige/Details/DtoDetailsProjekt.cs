@@ -1,0 +1,23 @@
+using Alvedor.Api.Model.Values;
+using System;
+
+namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Details
+{
+    #region FEATURE-26927 ALVEDOR-3 Anzeige Vorgang - Neuer Service 
+
+    public class DtoDetailsProjekt : DtoDetailsBase
+    {
+        public ProjektHauptstatus Status { get; set; }
+
+        public string Vertrieb { get; set; }
+
+        public decimal? AuftragSumme { get; set; }
+
+        public DateTime? AuftragDatum { get; set; }
+
+        public DateTime? SubmissionDatum { get; set; }
+
+        public override DtoKalkulationUebersicht KalkulationUebersicht { get; set; } = new DtoKalkulationUebersichtProjekt();
+    }
+    #endregion
+}

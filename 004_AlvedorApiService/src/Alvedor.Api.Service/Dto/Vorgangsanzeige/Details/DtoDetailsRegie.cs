@@ -1,0 +1,18 @@
+using Alvedor.Api.Model.Values;
+
+namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Details
+{
+    #region FEATURE-26927 ALVEDOR-3 Anzeige Vorgang - Neuer Service 
+
+    public class DtoDetailsRegie : DtoDetailsBase
+    {
+        public RegieHauptStatus Status { get; set; }
+
+        public string Sachbearbeiter { get; set; }
+
+        public string ZuProjekt { get; set; }
+
+        public override DtoKalkulationUebersicht KalkulationUebersicht { get; set; } = new DtoKalkulationUebersichtRegie();
+    }
+    #endregion
+}

@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Filter
+{
+    #region FEATURE-26927 ALVEDOR-3 Anzeige Vorgang - Neuer Service 
+
+    public class DtoVorgangFilter : DtoVorgangFilterBase
+    {
+    }
+    #endregion
+}

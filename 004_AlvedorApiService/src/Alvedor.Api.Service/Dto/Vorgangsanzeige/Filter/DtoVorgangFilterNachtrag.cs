@@ -1,0 +1,20 @@
+using Alvedor.Api.Service.Dto.Vorgangsanzeige;
+using Alvedor.Api.Service.Enums.Vorgangsanzeige;
+using System.ComponentModel.DataAnnotations;
+
+namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Filter
+{
+    #region FEATURE-26927 ALVEDOR-3 Anzeige Vorgang - Neuer Service 
+
+    public class DtoVorgangFilterNachtrag
+    {
+        public string VorgangNr { get; set; }
+
+        public int Count { get; set; }
+
+        public int Offset { get; set; }
+
+        public DtoVorgangSortierung Sortierung { get; set; }
+    }
+    #endregion
+}

@@ -1,0 +1,13 @@
+using Alvedor.Api.Service.Attributes;
+
+namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Positionen
+{
+    #region FEATURE-26927 - Vorgangsanzeige - Positionen
+
+    public class DtoVorgangPositionProjekt : DtoVorgangPosition
+    {
+        [AlvedorFormatType(DefaultEntityType.Number, DefaultFormat.N3)]
+        public double? Aufmassmenge { get; set; }
+    }
+    #endregion
+}

@@ -1,0 +1,8 @@
+namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Positionen
+{
+    #region FEATURE-26927 - Vorgangsanzeige - Positionen
+    public class DtoVorgangPositionRegie : DtoVorgangPosition
+    {
+    }
+    #endregion
+}

@@ -1,0 +1,6 @@
+namespace Alvedor.Api.Service.Dto.Vorgangssuche
+{
+    public class DtoVorgangSucheAnzahl : DtoVorgangSucheBase
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using Alvedor.Api.Service.Enums.Vorgangssuche;
+
+namespace Alvedor.Api.Service.Dto.Vorgangssuche
+{
+    public class DtoVorgangSucheBase : DtoSucheBase
+    {
+        public SucheType SucheType { get; set; }
+        public LookupType LookupType { get; set; }
+        public Bezugsziel Bezugsziel { get; set; }
+    }
+}

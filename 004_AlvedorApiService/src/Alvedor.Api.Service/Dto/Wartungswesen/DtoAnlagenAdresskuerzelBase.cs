@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Service.Dto.Wartungswesen
+{
+    public class DtoAnlagenAdresskuerzelBase
+    {
+        public string AdresseAnlageKuerzel { get; set; }
+
+        public string AdresseRechnungKuerzel { get; set; }
+    }
+}

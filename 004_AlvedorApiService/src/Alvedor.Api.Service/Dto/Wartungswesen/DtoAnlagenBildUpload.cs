@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Dto.Wartungswesen
+{
+    public class DtoAnlagenBildUpload : DtoAnlagenBildBase
+    {
+        public byte[] Bild { get; set; }
+    }
+}

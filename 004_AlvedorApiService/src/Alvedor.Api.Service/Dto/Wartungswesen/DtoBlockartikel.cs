@@ -1,0 +1,31 @@
+namespace Alvedor.Api.Service.Dto.Wartungswesen
+{
+    using System;
+
+    public class DtoBlockartikel
+    {
+        public int? Id { get; set; }
+               
+        public int IntervallId { get; set; }
+
+        public string Schluessel { get; set; }
+
+        public decimal Menge { get; set; }
+
+        public string Kurztext1 { get; set; }
+
+        public string Kurztext2 { get; set; }
+
+        public string Mengeneinheit { get; set; }
+
+        public short Kostenart { get; set; }
+
+        public DateTime? ErfasstDatum { get; set; }
+
+        public string ErfasstUser { get; set; }
+
+        public DateTime? GeaendertDatum { get; set; }
+
+        public string GeaendertUser { get; set; }
+    }
+}

@@ -1,0 +1,229 @@
+namespace Alvedor.Api.Service.Dto.Wartungswesen
+{
+    public class DtoMessdaten
+    {
+        public int Id { get; set; }
+
+        public string AnlagenNummer { get; set; }
+
+        public DateTime? Datum { get; set; }
+
+        public string Art { get; set; }
+
+        public string Benutzer { get; set; }
+
+        public string Beschreibung { get; set; }
+
+        public string Herkunft { get; set; }
+
+        public string HerkunftId { get; set; }
+
+        public string MesswertTyp01 { get; set; }
+
+        public string Messwert01 { get; set; }
+
+        public string MesswertTyp02 { get; set; }
+
+        public string Messwert02 { get; set; }
+
+        public string MesswertTyp03 { get; set; }
+
+        public string Messwert03 { get; set; }
+
+        public string MesswertTyp04 { get; set; }
+
+        public string Messwert04 { get; set; }
+
+        public string MesswertTyp05 { get; set; }
+
+        public string Messwert05 { get; set; }
+
+        public string MesswertTyp06 { get; set; }
+
+        public string Messwert06 { get; set; }
+
+        public string MesswertTyp07 { get; set; }
+
+        public string Messwert07 { get; set; }
+
+        public string MesswertTyp08 { get; set; }
+
+        public string Messwert08 { get; set; }
+
+        public string MesswertTyp09 { get; set; }
+
+        public string Messwert09 { get; set; }
+
+        public string MesswertTyp10 { get; set; }
+
+        public string Messwert10 { get; set; }
+
+        public string MesswertTyp11 { get; set; }
+
+        public string Messwert11 { get; set; }
+
+        public string MesswertTyp12 { get; set; }
+
+        public string Messwert12 { get; set; }
+
+        public string MesswertTyp13 { get; set; }
+
+        public string Messwert13 { get; set; }
+
+        public string MesswertTyp14 { get; set; }
+
+        public string Messwert14 { get; set; }
+
+        public string MesswertTyp15 { get; set; }
+
+        public string Messwert15 { get; set; }
+
+        public string MesswertTyp16 { get; set; }
+
+        public string Messwert16 { get; set; }
+
+        public string MesswertTyp17 { get; set; }
+
+        public string Messwert17 { get; set; }
+
+        public string MesswertTyp18 { get; set; }
+
+        public string Messwert18 { get; set; }
+
+        public string MesswertTyp19 { get; set; }
+
+        public string Messwert19 { get; set; }
+
+        public string MesswertTyp20 { get; set; }
+
+        public string Messwert20 { get; set; }
+
+        public string MesswertTyp21 { get; set; }
+
+        public string Messwert21 { get; set; }
+
+        public string MesswertTyp22 { get; set; }
+
+        public string Messwert22 { get; set; }
+
+        public string MesswertTyp23 { get; set; }
+
+        public string Messwert23 { get; set; }
+
+        public string MesswertTyp24 { get; set; }
+
+        public string Messwert24 { get; set; }
+
+        public string MesswertTyp25 { get; set; }
+
+        public string Messwert25 { get; set; }
+
+        public string MesswertTyp26 { get; set; }
+
+        public string Messwert26 { get; set; }
+
+        public string MesswertTyp27 { get; set; }
+
+        public string Messwert27 { get; set; }
+
+        public string MesswertTyp28 { get; set; }
+
+        public string Messwert28 { get; set; }
+
+        public string MesswertTyp29 { get; set; }
+
+        public string Messwert29 { get; set; }
+
+        public string MesswertTyp30 { get; set; }
+
+        public string Messwert30 { get; set; }
+
+        public string MesswertTyp31 { get; set; }
+
+        public string Messwert31 { get; set; }
+
+        public string MesswertTyp32 { get; set; }
+
+        public string Messwert32 { get; set; }
+
+        public string MesswertTyp33 { get; set; }
+
+        public string Messwert33 { get; set; }
+
+        public string MesswertTyp34 { get; set; }
+
+        public string Messwert34 { get; set; }
+
+        public string MesswertTyp35 { get; set; }
+
+        public string Messwert35 { get; set; }
+
+        public string MesswertTyp36 { get; set; }
+
+        public string Messwert36 { get; set; }
+
+        public string MesswertTyp37 { get; set; }
+
+        public string Messwert37 { get; set; }
+
+        public string MesswertTyp38 { get; set; }
+
+        public string Messwert38 { get; set; }
+
+        public string MesswertTyp39 { get; set; }
+
+        public string Messwert39 { get; set; }
+
+        public string MesswertTyp40 { get; set; }
+
+        public string Messwert40 { get; set; }
+
+        public string MesswertTyp41 { get; set; }
+
+        public string Messwert41 { get; set; }
+
+        public string MesswertTyp42 { get; set; }
+
+        public string Messwert42 { get; set; }
+
+        public string MesswertTyp43 { get; set; }
+
+        public string Messwert43 { get; set; }
+
+        public string MesswertTyp44 { get; set; }
+
+        public string Messwert44 { get; set; }
+
+        public string MesswertTyp45 { get; set; }
+
+        public string Messwert45 { get; set; }
+
+        public string MesswertTyp46 { get; set; }
+
+        public string Messwert46 { get; set; }
+
+        public string MesswertTyp47 { get; set; }
+
+        public string Messwert47 { get; set; }
+
+        public string MesswertTyp48 { get; set; }
+
+        public string Messwert48 { get; set; }
+
+        public string MesswertTyp49 { get; set; }
+
+        public string Messwert49 { get; set; }
+
+        public string MesswertTyp50 { get; set; }
+
+        public string Messwert50 { get; set; }
+
+        public DateTime ErfasstDatum { get; set; }
+
+        public string ErfasstUser { get; set; }
+
+        public DateTime? GeaendertDatum { get; set; }
+
+        public string GeaendertUser { get; set; }
+    }
+}

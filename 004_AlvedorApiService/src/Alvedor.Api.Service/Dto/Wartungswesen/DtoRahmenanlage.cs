@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Dto.Wartungswesen
+{
+    public class DtoRahmenanlage : DtoAnlageBase
+    {
+        public bool AktiverVertragVorhanden { get; set; }
+    }
+}

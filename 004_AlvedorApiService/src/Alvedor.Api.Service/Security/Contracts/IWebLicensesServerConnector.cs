@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Security.Contracts
+{
+    public interface IWebLicensesServerConnector
+    {
+        Task<bool> IsExternalProgramModuleValidAsync(string licenseKey, string programModuleName);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Security.LicenseConnect.Broadcast.Contracts
+{
+    public interface ICommunicationFactory
+    {
+        Task<Uri> FindServerInLocalSubnet();
+    }
+}

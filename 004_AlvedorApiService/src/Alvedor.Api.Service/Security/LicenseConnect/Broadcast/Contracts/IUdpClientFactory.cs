@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Security.LicenseConnect.Broadcast.Contracts
+{
+    public interface IUdpClientFactory
+    {
+        IUdpClient Create(int serverPort);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Serialization
+{
+    internal interface IMinusOneToNull
+    {
+        long Id { get; set; }
+    }
+}

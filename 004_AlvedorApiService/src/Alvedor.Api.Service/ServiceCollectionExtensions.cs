@@ -1,0 +1,143 @@
+using System;
+using Alvedor.Api.Service.AutoMapper;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Security;
+using Alvedor.Api.Service.Security.Contracts;
+using Alvedor.Api.Service.Security.LicenseConnect;
+using Alvedor.Api.Service.Security.LicenseConnect.Broadcast;
+using Alvedor.Api.Service.Security.LicenseConnect.Broadcast.Contracts;
+using Alvedor.Api.Service.Security.LicenseConnect.Contracts;
+using Alvedor.Api.Service.Services;
+using Alvedor.Api.Service.Services.Aktivitaet;
+using Alvedor.Api.Service.Services.Aktivitaet.Contracts;
+using Alvedor.Api.Service.Services.Aktivitaetenverwaltung;
+using Alvedor.Api.Service.Services.Aktivitaetenverwaltung.Contracts;
+using Alvedor.Api.Service.Services.Adresse;
+using Alvedor.Api.Service.Services.Adresse.Contracts;
+using Alvedor.Api.Service.Services.Archiv;
+using Alvedor.Api.Service.Services.Archiv.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Alvedor.Api.Service.Services.Core;
+using Alvedor.Api.Service.Services.Core.Contracts;
+using Alvedor.Api.Service.Services.GeoLocation;
+using Alvedor.Api.Service.Services.GeoLocation.Contracts;
+using Alvedor.Api.Service.Services.MfrConnect;
+using Alvedor.Api.Service.Services.MfrConnect.Contracts;
+using Alvedor.Api.Service.Services.Projektampel;
+using Alvedor.Api.Service.Services.Projektampel.Contracts;
+using Alvedor.Api.Service.Services.Vorgangssuche;
+using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
+using Alvedor.Api.Service.Services.Wartungswesen;
+using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
+using Alvedor.Api.Service.Services.Zeiterfassung;
+using Alvedor.Api.Service.Services.Zeiterfassung.Contracts;
+using Alvedor.Api.Shared;
+using Microsoft.AspNetCore.StaticFiles;
+using Microsoft.Extensions.DependencyInjection;
+using IdentityServer4.Services;
+using IdentityServer4.Validation;
+
+namespace Alvedor.Api.Service
+{
+    public static class ServiceCollectionExtensions
+    {
+        public static IServiceCollection AddAlvedorServices(this IServiceCollection services, Action<LicenseSettings> securityArgs)
+        {
+            return services
+				.AddSingleton<IMapperConfigurationFactory, MapperConfigurationFactory>()
+                .AddScoped<IProjektService, ProjektService>()
+                .AddScoped<IRegieService, RegieService>()
+				.AddScoped<IWartAuftragService, WartAuftragService>()
+                .AddScoped<IMontAuftragService, MontAuftragService>()
+                .AddScoped<IAktivitaetenService, AktivitaetenService>()
+                .AddScoped<IAktivitaetenInfoeintraegeService, AktivitaetenInfoEintraegeService>()
+                .AddScoped<IAktivitaetenArtService, AktivitaetenArtService>()
+                .AddScoped<IAktivitaetenPrioService, AktivitaetenPrioService>()
+                .AddScoped<IAktivitaetenRueckmeldeArtService, AktivitaetenRueckmeldeArtService>()
+                .AddScoped<IGrunddatenService, GrunddatenService>()
+                .AddScoped<IBenutzerService, BenutzerService>()
+                .AddScoped<IProjektampelEinstellungService, ProjektampelEinstellungService>()
+                .AddScoped<IProjektampelService, ProjektampelService>()
+                .AddScoped<IAbteilungService, AbteilungService>()
+                .AddScoped<IProfileService, ProfileService>()
+                .AddScoped<IResourceOwnerPasswordValidator, ResourceOwnerPasswordValidator>()
+                .AddScoped<IMandantService, MandantService>()
+                .AddScoped<IRechtService, RechtService>()
+                .AddScoped<IAccountService, AccountService>()
+                .AddScoped<IAktivitatenRechtService, AktivitatenRechtService>()
+                .AddScoped<ITerminService, TerminService>()
+                .AddScoped<ICoreService, CoreService>()
+                .AddScoped<IPersonalService, PersonalService>()
+                .AddScoped<IBenutzerContext, BenutzerContext>()
+                .AddSingleton<ILicenseSettings>(x => new LicenseSettings(securityArgs))
+                .AddScoped<ILicenseAdapter, LicenseAdapter>()
+                .AddScoped<ILicenseParser, LicenseParser>()
+                .AddScoped<ILicenseConnector, LicenseConnector>()
+                .AddScoped<ILicenseValidator, LicenseValidator>()
+                .AddScoped<ILicenseService, LicenseService>()
+                .AddScoped<IClientLicensemodulMapper, ClientLicensemodulMapper>()
+                .AddScoped<ICommunicationFactory, CommunicationFactory>()
+                .AddScoped<IUdpClientFactory, UdpClientFactory>()
+                .AddSingleton<IMandantHelper, MandantHelper>()
+                .AddScoped<IZeiterfassungService, ZeiterfassungService>()
+                .AddScoped<ILohnartService, LohnartService>()
+                .AddScoped<IPasswordServiceFactory, PasswordServiceFactory>()
+                .AddScoped<IPasswordValidator, PasswordValidator>()
+                .AddScoped<IPasswordServiceSha1Managed, PasswordServiceSha1Managed>()
+                .AddScoped<IPasswordServiceRfc2898DeriveBytes, PasswordServiceRfc2898DeriveBytes>()
+                .AddSingleton<ICryptoConfiguration, CryptoConfiguration>()
+                .AddScoped<IPasswordSaltService, PasswordSaltService>()
+                .AddScoped<IPasswordSecurityLevelService, PasswordSecurityLevelService>()
+                .AddScoped<IAuthenticationService, AuthenticationService>()
+                .AddScoped<IZeiterfassungEinstellungService, ZeiterfassungEinstellungService>()
+                .AddScoped<IZeiterfassungFavoritenService, ZeiterfassungFavoritenService>()
+                .AddScoped<IAdresseService, AdresseService>()
+				.AddScoped<IMfrConnectService, MfrConnectService>()
+				.AddScoped<IWartungService, WartungService>()
+				.AddScoped<IWartungEinstellungService, WartungEinstellungService>()
+				.AddScoped<IWartungRechtService, WartungRechtService>()
+				.AddScoped<IWartungAdressService, WartungAdressService>()
+                .AddScoped<IWartungLockService, WartungLockService>()
+                .AddScoped<IWartungIntervallService, WartungIntervallService>()
+                .AddScoped<IWartungGeraeteService, WartungGeraeteService>()
+                .AddScoped<IWartungMessdatenService, WartungMessdatenService>()
+                .AddScoped<IWartungVertragService, WartungVertragService>()
+                .AddTransient<IClaimsService, AlvedorClaimService>()
+                .AddScoped<IPersonalHelper, PersonalHelper>()
+                .AddSingleton<IRtfHelper, RtfHelper>()
+                .AddScoped<ITextRechercheService, TextRechercheService>()
+                .AddScoped<IOrtService, OrtService>()
+                .AddScoped<IBankService, BankService>()
+                .AddScoped<IDebitKreditNummerService, DebitKreditNummerService>()
+                .AddScoped<INumberIncrementService, NumberIncrementService>()
+                .AddScoped<INummernkreisService, NummernkreisService>()
+                .AddScoped<IArchivService, ArchivService>()
+                .AddScoped<IArchivServiceContextSql, ArchivServiceContextSql>()
+                .AddScoped<IAktivitaetenverwaltungServiceContextSql, AktivitaetenverwaltungServiceContextSql>()
+                .AddScoped<IRevisionService, RevisionService>()
+                .AddScoped<IThumbnailService, ThumbnailService>()
+                .AddScoped<INummernkreisService, NummernkreisService>()
+                .AddScoped<INummernkreisPatternService, NummernkreisPatternService>()
+                .AddScoped<IPositionHelper, PositionHelper>()
+                .AddScoped<IWartungLogbuchService, WartungLogbuchService>()
+                .AddScoped<IWartungRaumbuchService, WartungRaumbuchService>()
+                .AddScoped<IWartungInfosAnzahlService, WartungsInfosAnzahlService>()
+                .AddScoped<IWartungAktuelleEintraegeService, WartungAktuelleEintraegeService>()
+                .AddScoped<IZipHelper, ZipHelper>()
+                .AddScoped<IArchivRechtService, ArchivRechtService>()
+                .AddScoped<IArchivEinstellungService, ArchivEinstellungService>()
+                .AddScoped<IContentTypeProvider, FileExtensionContentTypeProvider>()
+				.AddScoped<IUpdateService, UpdateService>()
+                .AddScoped<IGeoCodingService, GoogleGeoCodingService>()
+                .AddScoped<IAktivitaetenverwaltungService, AktivitaetenverwaltungService>()
+                .AddScoped<IMailService, MailService>()
+                .AddSingleton<IVersionService, VersionService>()
+                .AddScoped<ICultureService, CultureService>()
+                .AddSingleton<IArchivConstants, ArchivConstants>()
+                .AddScoped<IGeoCodingService, GoogleGeoCodingService>()
+                .AddEnumerable<IVorgangSucheService>(ServiceLifetime.Scoped)
+				.AddScoped<IVorgangSucheLocatorService, VorgangSucheLocatorService>()
+                .AddScoped<IMontAuftragService, MontAuftragService>();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
+using Alvedor.Api.Service.Dto.Aktivitaetenverwaltung;
+using System.Linq.Expressions;
+
+namespace Alvedor.Api.Service.Services.Aktivitaet.Suche.Contracts
+{
+    public interface IAktivitaetenSucheHelperService
+    {
+        Task<(int allCount, int filterdCount)> CountAktivitaetenAsync(
+                Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes,
+                DtoAktivitaetenverwaltungSuche suche);
+
+        Task<(IEnumerable<int> aktivitaetenIds, Dictionary<int, double> hilfreichDopplungAnzahl)> GetAktivitaetenIdsForSearchAsync(
+                Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes,
+                DtoAktivitaetenverwaltungSuche suche);
+    }
+}

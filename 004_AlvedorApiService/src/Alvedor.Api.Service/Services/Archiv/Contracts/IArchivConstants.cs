@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Services.Archiv.Contracts
+{
+    internal interface IArchivConstants
+    {
+        string ZipPassword { get; }
+    }
+}

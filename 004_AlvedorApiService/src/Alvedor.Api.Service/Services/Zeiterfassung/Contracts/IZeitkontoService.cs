@@ -1,0 +1,9 @@
+using Alvedor.Api.Service.Dto.Zeiterfassung.Zeitkonto;
+
+namespace Alvedor.Api.Service.Services.Zeiterfassung.Contracts
+{
+    public interface IZeitkontoService
+    {
+        Task<DtoZeitkonto> LoadZeitKontoAsync(DateTime datum);
+    }
+}

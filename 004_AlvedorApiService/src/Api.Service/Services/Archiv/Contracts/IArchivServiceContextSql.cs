@@ -1,0 +1,12 @@
+using Alvedor.Api.Service.Dto.Archiv;
+
+namespace Alvedor.Api.Service.Services.Archiv.Contracts
+{
+    public interface IArchivServiceContextSql
+    {
+        Task<IEnumerable<(int?, int?)>> GetArchivVerzeichnisInhalteAsync(Model.Values.Archiv.Bezugsart? bezugsart, string bezugsnummer, string dokumenttyp);
+        Task<DtoLizenzInfo> GetAktivesArchivLizenzInfoAsync();
+        Task<string> GetEanCodeAsync(DtoLizenzInfo lizenzInfo);
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Services.AzureConnect.Contracts
+{
+    public interface IAzureConnectionStringService
+    {
+        Task<Uri> GetConnectionStringAsync();
+    }
+}

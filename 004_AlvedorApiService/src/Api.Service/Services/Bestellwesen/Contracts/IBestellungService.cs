@@ -1,0 +1,12 @@
+using Alvedor.Api.Service.Dto.LieferscheinApp;
+using Alvedor.Api.Model.Entities.Bestellwesen;
+
+namespace Alvedor.Api.Service.Services.Bestellwesen.Contracts
+{
+    public interface IBestellungService
+    {
+        Task<IEnumerable<DtoBestellung>> LoadBestellungenAsync(DtoFilterBestellung filter);
+        Task<DtoBestellung> AddVorgangBestellung(DtoBestellungAnlegen bestellDaten);
+        Task<IEnumerable<DtoBestellPosition>> LoadBestellPostionenAsync(string bestellnummer);
+    }
+}

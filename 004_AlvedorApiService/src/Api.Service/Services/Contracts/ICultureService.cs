@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace Alvedor.Api.Service.Services.Contracts
+{
+    public interface ICultureService
+    {
+        CultureInfo CurrentCulture { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Services.Contracts
+{
+    internal interface ICustomConfigurationService
+    {
+		Task<bool> GetCustomAdressDarstellungAsync();
+	}
+}

@@ -1,0 +1,9 @@
+using Alvedor.Api.Service.Dto.Personal;
+
+namespace Alvedor.Api.Service.Services.Contracts
+{
+    public interface IFeiertagService
+    {
+        Task<IEnumerable<DtoFeiertag>> LoadFeiertageAsync(DateTime von, DateTime bis);
+    }
+}

@@ -1,0 +1,267 @@
+using AutoMapper;
+using AutoMapper.QueryableExtensions;
+using Alvedor.Api.Model.Entities.Adressen;
+using Alvedor.Api.Model.Entities.Ansprechpartner;
+using Alvedor.Api.Model.Entities.Basisartikel;
+using Alvedor.Api.Model.Entities.Hersteller;
+using Alvedor.Api.Model.Entities.Kategorie;
+using Alvedor.Api.Model.Entities.Kopftext;
+using Alvedor.Api.Model.Entities.MassenImport;
+using Alvedor.Api.Model.Entities.Montageauftragsjournal;
+using Alvedor.Api.Model.Entities.Montageauftragsposition;
+using Alvedor.Api.Model.Entities.Montageauftragspositionbilder;
+using Alvedor.Api.Model.Entities.Montageauftragspositionhistorie;
+using Alvedor.Api.Model.Entities.Montageauftragspositionmemo;
+using Alvedor.Api.Model.Entities.Montageauftragspositionselect;
+using Alvedor.Api.Model.Entities.Montagemelder;
+using Alvedor.Api.Model.Entities.OrgBaum;
+using Alvedor.Api.Model.Entities.Projekt;
+using Alvedor.Api.Model.Entities.Regie;
+using Alvedor.Api.Model.Factories.ValueList;
+using Alvedor.Api.Model.Values;
+using Alvedor.Api.Model.Values.Adressen;
+using Alvedor.Api.Model.Values.Montageauftrag;
+using Alvedor.Api.Service.Dto;
+using Alvedor.Api.Service.Dto.Adressen;
+using Alvedor.Api.Service.Dto.Montageauftrag;
+using Alvedor.Api.Service.Dto.Montageauftragsmaterial;
+using Alvedor.Api.Service.Dto.MontageauftragsPosition.MontageauftragsPositionBilder;
+using Alvedor.Api.Service.Dto.MontageauftragsPosition.MontageauftragsPositionMemo;
+using Alvedor.Api.Service.Dto.MontageauftragsPosition.MontageauftragsPositionSelect;
+using Alvedor.Api.Service.Dto.OrgBaum.Abteilung;
+using Alvedor.Api.Service.Dto.Projekt;
+using Alvedor.Api.Service.Dto.Wartungsanlagen;
+using Alvedor.Api.Service.Enums.Kopftext;
+using Alvedor.Api.Service.Enums.MontageauftragsStatus;
+using Alvedor.Api.Service.Enums.Nummernkreis;
+using Alvedor.Api.Service.Helper.Reports;
+using Alvedor.Api.Service.Kopftext;
+using Alvedor.Api.Service.Mailing.Templating;
+using Alvedor.Api.Service.Services.Adressen.Contracts;
+using Alvedor.Api.Service.Services.AusAenderungen.Contracts;
+using Alvedor.Api.Service.Services.Benutzer.Contracts;
+using Alvedor.Api.Service.Services.ChangeLogging.Contracts;
+using Alvedor.Api.Service.Services.Checkliste.Contracts;
+using Alvedor.Api.Service.Services.Einstellungen;
+using Alvedor.Api.Service.Services.HostConfiguration.Contracts;
+using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
+using Alvedor.Api.Service.Services.Montageauftragsjournal;
+using Alvedor.Api.Service.Services.Nummernkreise.Contracts;
+using Alvedor.Api.Service.Services.Positionierung;
+using Alvedor.Api.Service.Services.Positionsstruktur.Contracts;
+using Alvedor.Api.Service.Services.Recht.Contracts;
+using Alvedor.Api.Service.Services.Regie.Contracts;
+using Alvedor.Api.Service.Services.Stempeln.Contracts;
+using Alvedor.Api.Service.Services.Stempeln.Dto;
+using Alvedor.Api.Service.Services.Universalbilder;
+using Alvedor.Api.Service.Services.Universalbilder.Contracts;
+using Alvedor.Api.Service.Services.Urlaub.Contracts;
+using Alvedor.Api.Service.Services.Validation.Validators.Montageauftrag;
+using Alvedor.Api.Service.Services.Vertrag.Contracts;
+using Alvedor.Api.Service.Services.Wartungsauftrag.Contracts;
+using Alvedor.Api.Service.Services.WartungsMeldung.Contracts;
+using Alvedor.Api.Service.SignalR;
+using Alvedor.Api.Service.SignalR.Entities;
+using Alvedor.Api.Service.Wrappers.Contracts;
+using Alvedor.Api.Shared.Dto.Recht;
+using Alvedor.Api.Shared.Exceptions;
+using Alvedor.Api.Shared.Extensions;
+using Alvedor.ElasticSearch.Limit;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.Logging;
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace Alvedor.Api.Service.Services.Montageauftrag
+{
+    internal partial class MontageAuftragService : IMontageAuftragService
+    {
+        public async Task<TResult> LoadMontageauftragAsync<TResult>(int montageauftragId, params Action<IMapperConfigurationExpression>[] zusaetzlicheMappings)
+            where TResult : DtoMontageauftrag
+        {
+            _logger.LogTrace("{Method}<{TResult}> ({montageauftragId})", nameof(LoadMontageauftragAsync), typeof(TResult), montageauftragId);
+
+            await _rechtService.EnsureZugriffAsync(Alvedor.Api.Shared.Dto.Recht.Recht.MontagejournalNEU, RechtLevel.Einsehen);
+
+            var mapper = _mapperconfigurationFactory.Create(x =>
+            {
+                foreach (var action in zusaetzlicheMappings)
+                    action(x);
+
+                x.CreateMap<MontJourn, TResult>()
+                    .ForMember(m => m.PersonalNrBearb, b => b.MapFrom(m => m.Bearbeiter.PersonalNummerMontage))
+                    .ForMember(m => m.DokumentationVollstaendigkeitGeprueft, b => b.Ignore());
+            });
+
+            var result = await _ctx.MontJourn
+                .Where(m => m.MontJournId == montageauftragId)
+                .ProjectTo<TResult>(mapper)
+                .FirstOrDefaultAsync();
+
+            if (result is null)
+            {
+                throw new AlvedorArgumentException($"Der gesuchte Montageauftrag mit der ID: {montageauftragId} konnte nicht gefunden werden!");
+            }
+
+            return result;
+        }
+
+        public async Task<int> SaveMontageauftragAsync(DtoMontageauftrag montageauftrag)
+        {
+            _logger.LogTrace("{Method} ({montageauftrag})", nameof(SaveMontageauftragAsync), montageauftrag);
+
+            await _rechtService.EnsureZugriffAsync(Alvedor.Api.Shared.Dto.Recht.Recht.MontagejournalNEU, RechtLevel.Bearbeiten);
+
+            if (_iniHelper.GetIniValue(_configuration.BnContrlIniFilePath, IniSectionMontageauftragjournal, IniValueNeuanlageSperre) == "1")
+            {
+                if (montageauftrag.Vorgangsnr is not null)
+                {
+                    var isError = await CheckAuftragBereitsAbgeschlossenAsync(montageauftrag.Vorgangsart, montageauftrag.Vorgangsnr);
+                    if (isError)
+                    {
+                        throw new AlvedorArgumentException("Der gewählte Vorgang mit der Vorgangsnummer: " + montageauftrag.Vorgangsnr + " ist bereit abgeschlossen!");
+                    }
+                }
+            }
+
+            if (string.IsNullOrEmpty(montageauftrag.Auftragsnr))
+            {
+                montageauftrag.Auftragsnr = await _nummernkreisService.GetNextVorgangsNummerAsync(VorgangsArt.Montageauftrag);
+            }
+
+            if (montageauftrag.Auftragsnr == null)
+            {
+                throw new AlvedorArgumentException("Die nächste Montageauftragsnummer konnte nicht ermittelt werden! Bitte Überprüfen Sie Ihren Nummernkreis.");
+            }
+
+            //Laden des Auftrags aus DB oder Neuanlage
+            var id = await _ctx.MontJourn.Where(a => a.Montageauftragsnummer == montageauftrag.Auftragsnr)
+                .Select(a => a.MontJournId).FirstOrDefaultAsync();
+
+        using var transaction = _ctx.OpenSerializableTransaction();
+
+        MontJourn montJourn;
+        if (montageauftrag.Vorgangsart == Vorgangsart.Angebot)
+        {
+            montJourn = new MontJournRegie();
+        }
+        else
+        {
+            montJourn = new MontJourn();
+        }
+
+        if (id == 0)
+        {
+            montJourn.Montageauftragsnummer = montageauftrag.Auftragsnr;
+            montJourn.CreateDate = DateTime.Now;
+            montJourn.CreateUser = _benutzerContext.Anmeldekuerzel;
+            montJourn.AuftrErledigt = Abschlussart.Offen;
+            montJourn.Folgeauftrag = 0;
+            montJourn.MobBedarfsmeldung = 0;
+            montJourn.Hauptmonteur = -1;
+            montJourn.AnLevatisUebertragen = false;
+            _ctx.MontJourn.Add(montJourn);
+        }
+        else
+        {
+            montJourn.MontJournId = id;
+            montJourn.Montageauftragsnummer = montageauftrag.Auftragsnr;
+            montJourn.EditDate = DateTime.Now;
+            montJourn.EditUser = _benutzerContext.Anmeldekuerzel;
+            _ctx.MontJourn.Attach(montJourn);
+        }
+
+            montJourn.Montageauftragsnummer = montageauftrag.Auftragsnr;
+            montJourn.AbtNr = montageauftrag.Abteilungsnummer;
+            montJourn.CreateUser = _benutzerContext.Anmeldekuerzel;
+            montJourn.CreateDate = DateTime.Now;
+            montJourn.KategorieId = montageauftrag.KategorieId;
+            montJourn.MontageauftragsArt = montageauftrag.Art;
+            montJourn.PlanStunden = montageauftrag.Planstunden;
+            montJourn.Qualifikation = montageauftrag.Qualifikation;
+            montJourn.Vorgangsart = montageauftrag.Vorgangsart;
+            montJourn.RechAdrNrGes = montageauftrag.RechnungAdressKuerzel;
+            montJourn.AdrNrGes = montageauftrag.LieferAdressKuerzel;
+            montJourn.Status = montageauftrag.Status;
+            montJourn.TerminId = montageauftrag.TerminId;
+            montJourn.Betreff = montageauftrag.Betreff;
+            montJourn.Bemerkung = montageauftrag.Bemerkung;
+            montJourn.RegiezuProjekt = montageauftrag.RegieZuProjekt;
+            montJourn.LieferAdresseAnsprechpartnerId = montageauftrag.LieferAdressAnsprechpartnerId;
+            montJourn.RechnungAdresseAnsprechpartnerId = montageauftrag.RechnungAdressAnsprechpartnerId;
+            montJourn.NachUnternehmerKonditionstext = montageauftrag.NachUnternehmerKonditionstext;
+            montJourn.NachUnternehmerLeistungstext = montageauftrag.NachUnternehmerLeistungstext;
+            montJourn.NachunternehmerAdrKuerzel = montageauftrag.NachunternehmerAdrKuerzel;
+            montJourn.Anlagenart = montageauftrag.Anlagenart;
+            montJourn.AuftrGeber = montageauftrag.AuftrGeber;
+            montJourn.Hauptmonteur = montageauftrag.Hauptmonteur ?? -1;
+            montJourn.Name = montageauftrag.Name;
+            montJourn.Vorname = montageauftrag.Vorname;
+            montJourn.Zusatz = montageauftrag.Zusatz;
+            montJourn.Strasse = montageauftrag.Strasse;
+            montJourn.PLZ = montageauftrag.PLZ;
+            montJourn.Ort = montageauftrag.Ort;
+            montJourn.Kontakt1 = montageauftrag.Kontakt1;
+            montJourn.Kontakt2 = montageauftrag.Kontakt2;
+            montJourn.Kontakt3 = montageauftrag.Kontakt3;
+            montJourn.RechName = montageauftrag.RechName;
+            montJourn.RechVorname = montageauftrag.RechVorname;
+            montJourn.RechZusatz = montageauftrag.RechZusatz;
+            montJourn.RechStrasse = montageauftrag.RechStrasse;
+            montJourn.RechPLZ = montageauftrag.RechPLZ;
+            montJourn.RechOrt = montageauftrag.RechOrt;
+            montJourn.InfoFuerMonteur = montageauftrag.InfoFuerMonteur;
+
+            if (montageauftrag.Vorgangsart == Vorgangsart.Rahmenauftrag)
+            {
+                montJourn.VorgangsNr = montageauftrag.Vorgangsnr;
+                montJourn.WAnlagenNr = montageauftrag.WartungsanlagenNr;
+            }
+            else
+            {
+                montJourn.VorgangsNr = montageauftrag.Vorgangsnr;
+            }
+
+            await _ctx.SaveChangesAsync();
+
+            if (montageauftrag.Druckumfang != 0)
+            {
+                //alle angeforderten Vorgangspositionen laden und in den Montageauftrag schreiben
+                await WriteVorgangPositionenToMontageauftragAsync(montJourn.MontJournId, montJourn.VorgangsNr, montageauftrag.Vorgangsart, montJourn.Montageauftragsnummer,
+                    montageauftrag.DruckumfangPosKeys);
+            }
+
+            transaction.Commit();
+
+            return montJourn.MontJournId;
+        }
+
+        public async Task<bool> CheckAuftragBereitsAbgeschlossenAsync(Vorgangsart vorgangsart, string montageauftragVorgangsnummer)
+        {
+
+            _logger.LogTrace("{Method} ({vorgangsart}, {montageauftragVorgangsnummer})", nameof(CheckAuftragBereitsAbgeschlossenAsync), vorgangsart, montageauftragVorgangsnummer);
+
+            bool result;
+
+            if (vorgangsart != Vorgangsart.Rahmenauftrag && vorgangsart != Vorgangsart.Angebot && vorgangsart != Vorgangsart.Serviceauftrag)
+            {
+                result = false;
+            }
+            else if (vorgangsart is Vorgangsart.Rahmenauftrag or Vorgangsart.Angebot)
+            {
+                result = await _ctx.Regie.Where(r => r.ProjNr == montageauftragVorgangsnummer)
+                    .AnyAsync(r => r.AuftragStatus == ((int)RegieHauptStatus.Geschlossen));
+            }
+            else
+            {
+                result = await _ctx.Projekt.Where(r => r.ProjNr == montageauftragVorgangsnummer)
+                    .AnyAsync(r => r.AuftragStatus == ((int)ProjektHauptstatus.Ausgearbeitet));
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Alvedor.Api.Service.Dto.Projektampel
+{
+    public enum ProjektSortierung
+    {
+        Beginn,
+        ProjNr
+    }
+}

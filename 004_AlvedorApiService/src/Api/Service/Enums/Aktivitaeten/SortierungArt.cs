@@ -1,0 +1,8 @@
+namespace Alvedor.Api.Service.Enums
+{
+    public enum SortierungArt
+    {
+        Aufsteigend,
+        Absteigend
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Service.Enums
+{
+    public enum Hotlinepflegestatus
+    {
+        Ohne,
+        OhneHotline,
+        MitHotline
+    }
+}

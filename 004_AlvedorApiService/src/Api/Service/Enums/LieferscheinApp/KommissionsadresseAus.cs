@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Enums.LieferscheinApp;
+
+public enum KommissionsadresseAus
+{
+    Kommissionsadresse,
+    Lieferadresse
+}

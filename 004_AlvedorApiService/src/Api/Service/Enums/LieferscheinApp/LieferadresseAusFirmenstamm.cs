@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Service.Enums.LieferscheinApp
+{
+    public enum LieferadresseAusFirmenstamm
+    {
+        Nie,
+        Immer,
+        NichtWennUeberVorgangVorhanden
+    }
+}

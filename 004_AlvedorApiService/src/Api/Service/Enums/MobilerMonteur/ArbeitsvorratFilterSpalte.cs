@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Enums.MobilerMonteur;
+public enum ArbeitsvorratFilterSpalte
+{
+    MontageauftragNr,
+    Plz,
+    Termin
+}

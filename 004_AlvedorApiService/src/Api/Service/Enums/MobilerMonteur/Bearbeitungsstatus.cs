@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Service.Enums.MobilerMonteur
+{
+    public enum Bearbeitungsstatus
+    {
+        Offen,
+        InBearbeitung,
+        Abgeschlossen,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Alvedor.Api.Service.Enums.Push
+{
+    public enum MessageType
+    {
+        NeueAktivitaet,
+        NeuerTermin,
+        NeuerAuftrag,
+        AuftragEntzogen
+    }
+}

@@ -1,0 +1,10 @@
+namespace Alvedor.Api.Service.Enums.Security
+{
+    public enum PasswordSecurityLevel
+    {
+        TooShort = 0,
+        Weak,
+        Ok,
+        Strong,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Alvedor.Api.Service.Enums.Vorgangsanzeige
+{
+    public enum RechnungArt
+    {
+        Rechnung,
+        Abschlag,
+        Gutschrift,
+        Schlussrechnung
+    }
+}

@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Service.Enums.Vorgangssuche
+{
+    public enum SucheType
+    {
+        Unbekannt,
+        Aktive,
+        Kreditorenauswahl
+    }
+}

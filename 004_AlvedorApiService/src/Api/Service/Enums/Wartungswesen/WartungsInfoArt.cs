@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Service.Enums.Wartungswesen
+{
+    public enum WartungsInfoArt
+    {
+        Ueberfaellige,
+        Vereinbarte,
+        Stoerungen
+    }
+}

@@ -1,0 +1,11 @@
+namespace Alvedor.Api.Service.Enums.Zeiterfassung
+{
+    /// <summary>
+    /// Archiv.Quelle
+    /// </summary>
+    public enum Zeitbuchungsart
+    {
+        Stundenerfassung,
+        Montageauftragsjournal
+    }
+}

@@ -1,0 +1,9 @@
+using evrilix.Reporting;
+
+namespace Alvedor.Api.Service.Services.Druck.Contracts
+{
+    public interface IListLabelFactory
+    {
+        ListLabel CreateListLabel();
+    }
+}

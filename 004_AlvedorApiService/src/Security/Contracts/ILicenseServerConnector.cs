@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace Alvedor.Api.Service.Security.Contracts
+{
+    public interface ILicenseServerConnector
+    {
+        Task<bool> IsOnlineVertragValidAsync(string licenseKey);
+    }
+}

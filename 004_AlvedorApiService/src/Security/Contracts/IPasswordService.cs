@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Security.Contracts
+{
+    public interface IPasswordService
+    {
+        string ConvertPassword(string plainPassword, string salt = "");
+    }
+}

@@ -1,0 +1,10 @@
+namespace Alvedor.Api.Service.Dto.Projektampel
+{
+    public enum AdressAnzeige
+    {
+        ProjAdr,
+        RechAdr,
+        BauHrAdr,
+        ArchAdr
+    }
+}

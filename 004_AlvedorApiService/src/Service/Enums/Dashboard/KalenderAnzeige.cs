@@ -1,0 +1,9 @@
+namespace Alvedor.Api.Service.Enums.Dashboard
+{
+    public enum KalenderAnzeige
+    {
+        Ohne,
+        Klein,
+        Gross
+    }
+}

@@ -1,0 +1,15 @@
+namespace Alvedor.Api.Service.Enums.Wartungswesen
+{
+    public enum ZusatzInfoAnzahlArt
+    {
+        Sonderpreise,
+        Projekte,
+        Adressen,
+        Auftraege,
+        Wartungen,
+        RaumInfos,
+        Geraetedaten,
+        Vertraege,
+        Messdaten
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Service.Services.Contracts
+{
+    public interface IRohstoffService
+    {
+        Task<string> LoadDefaultDelNotizAsync();
+    }
+}

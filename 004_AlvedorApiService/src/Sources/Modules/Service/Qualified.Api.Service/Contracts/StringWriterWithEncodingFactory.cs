@@ -1,0 +1,9 @@
+using System.Text;
+
+namespace Alvedor.Api.Service.Services.Contracts
+{
+    public interface IStringWriterWithEncodingFactory
+    {
+        StringWriter GetStringWriter(Encoding encoding = null);
+    }
+}

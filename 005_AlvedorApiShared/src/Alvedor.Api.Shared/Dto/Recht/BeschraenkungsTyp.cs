@@ -1,0 +1,18 @@
+namespace Alvedor.Api.Shared.Dto.Recht;
+
+/// <summary>
+/// Typ der Beschränkung.
+/// Rechte besitzen nur eine Adressbeschränkung oder eine Projektbeschränkung - nie kann/soll beides angegeben reden.
+/// </summary>
+public enum BeschraenkungsTyp
+{
+    /// <summary>
+    /// Projektbeschränkung
+    /// </summary>
+    Projekt,
+
+    /// <summary>
+    /// Adressbeschränkung
+    /// </summary>
+    Adresse = 2
+}

@@ -1,0 +1,9 @@
+using Alvedor.Api.Shared;
+
+namespace Alvedor.Api.Shared
+{
+    public interface IIniHelper
+    {
+        string GetIniValue(string path, string section, string valueName);
+    }
+}

@@ -1,0 +1,30 @@
+using Alvedor.Api.Host;
+
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Hosting;
+
+
+using Topshelf;
+
+namespace Alvedor.Api.Svc
+{
+    public class Service : ServiceControl
+    {
+        private IHost _webHost;
+
+        public ServiceCollection Collection { get; set; }
+
+        public bool Start(HostControl hostControl)
+        {
+            _webHost = Alvedor.Api.Host.Program.CreateWebHostBuilder([], Collection).Build();
+            _webHost.RunAsync().ConfigureAwait(true);
+            return true;
+        }
+
+        public bool Stop(HostControl hostControl)
+        {
+            _webHost?.Dispose();
+            return true;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Svc
+{
+    internal class Settings
+    {
+        public string Servicename { get; set; }
+    }
+}

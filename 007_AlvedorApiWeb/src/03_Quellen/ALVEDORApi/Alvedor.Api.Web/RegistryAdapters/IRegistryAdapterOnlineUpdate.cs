@@ -1,0 +1,7 @@
+namespace Alvedor.Api.Web.Registry
+{
+    public interface IRegistryAdapterOnlineUpdate
+    {
+        string Get(string key);
+    }
+}

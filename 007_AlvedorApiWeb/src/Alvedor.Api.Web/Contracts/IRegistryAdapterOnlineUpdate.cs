@@ -1,0 +1,6 @@
+namespace Alvedor.Api.Web.Contracts;
+
+public interface IRegistryAdapterOnlineUpdate
+{
+    string Get(string key);
+}

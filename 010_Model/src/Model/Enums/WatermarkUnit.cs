@@ -1,0 +1,9 @@
+namespace Alvedor.ElasticSearch.Library.Model.Enums
+{
+    public enum WatermarkUnit
+    {
+        Percent,
+        Megabyte,
+        Gigabyte
+    }
+}
