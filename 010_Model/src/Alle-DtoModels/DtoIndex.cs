@@ -1,5 +1,6 @@
 using System;
 using Alvedor.ElasticSearch.Library.Model.Enums;
+using Index = Alvedor.ElasticSearch.Library.Model.Enums.Index;
 
 namespace Alvedor.ElasticSearch.Library.Model.Dto;
 

@@ -1,3 +1,4 @@
+using Elastic.Clients.Elasticsearch;
 using Elastic.Clients.Elasticsearch.QueryDsl;
 using Alvedor.ElasticSearch.Library.Factories.Contracts;
 using Alvedor.ElasticSearch.Library.Helper;
@@ -118,7 +119,7 @@ namespace Alvedor.ElasticSearch.Library.Services
                                                                      if (searchParameter.Feld.HasValue)
                                                                      {
                                                                          var fieldName = _fieldMapperFactory.GetMapper<TFeld>().Name(searchParameter.Feld.Value);
-                                                                         musts.AddRange(BuildShouldSingleQuery(searchParameter.Suchbegriff, fieldName));
+                                                                         musts.AddRange(BuildShouldSingleQuery<TResult>(searchParameter.Suchbegriff, fieldName));
                                                                      }
                                                                      else
                                                                      {

@@ -79,7 +79,7 @@ namespace Alvedor.ElasticSearch.Library.Services
                                      if (searchParameter.Feld.HasValue)
                                      {
                                          var fieldName = _fieldMapperFactory.GetMapper<TFeld>().Name(searchParameter.Feld.Value);
-                                         musts.AddRange(BuildShouldSingleQuery(searchParameter.Suchbegriff, fieldName));
+                                         musts.AddRange(BuildShouldSingleQuery<TResult>(searchParameter.Suchbegriff, fieldName));
                                      }
                                      else
                                      {

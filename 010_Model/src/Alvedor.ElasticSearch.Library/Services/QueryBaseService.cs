@@ -3,6 +3,7 @@ using Elastic.Clients.Elasticsearch.QueryDsl;
 using Alvedor.ElasticSearch.Library.Model.Dto.Documents;
 using Alvedor.ElasticSearch.Library.Model.Dto.SearchParameter;
 using Alvedor.ElasticSearch.Library.Model.Enums;
+using Index = Alvedor.ElasticSearch.Library.Model.Enums.Index;
 using Alvedor.ElasticSearch.Library.Services.Contracts;
 using System;
 using System.Collections.Generic;
@@ -292,18 +293,18 @@ namespace Alvedor.ElasticSearch.Library.Services
             // MUSS: kein MinimumShouldMatch ("one-of-them"), da nur eine Single-Query vorhanden.
             s => s.MultiMatch(mm => mm
                 .Query(suchbegriff)
-                .Fields(Fields.FromStrings(feld + "*")) // Suchen auch in _analysed, this is "all-field-without-wildcards"
+                .Fields(Fields.FromString(feld + "*")) // Suchen auch in _analysed, this is "all-field-without-wildcards"
                 .Type(TextQueryType.Phrase) // Same as MatchQuery with type phrase and slop of 0. 
             ),
             s => s.MultiMatch(mm => mm
                 .Query(suchbegriff)
-                .Fields(Fields.FromStrings(feld + "*")) // Suchen auch in _analysed
+                .Fields(Fields.FromString(feld + "*")) // Suchen auch in _analysed
                 .Type(TextQueryType.MostFields) // Score aus allen passenden Feldern
             ),
             s => s.MultiMatch(mm => mm
                 .Operator(Operator.And) // STRICT
                 .Query(suchbegriff)
-                .Fields(Fields.FromStrings(feld + "*")) // Suchen auch in _analysed
+                .Fields(Fields.FromString(feld + "*")) // Suchen auch in _analysed
                 .Type(TextQueryType.MostFields)
             )
         ];
@@ -324,7 +325,7 @@ namespace Alvedor.ElasticSearch.Library.Services
         protected static Action<QueryDescriptor<T>> BuildLimitationsQuery<T>(string feld, IEnumerable<string> values) where T : DtoDocument => m => m
                     .Terms(t => t
                         .Field(feld)
-                        .Term(new TermsQueryField(values.Select(v => (FieldValue)v).ToArray())
+                        .Terms(new TermsQueryField(values.Select(v => (FieldValue)v).ToArray())
         ));
 
         /// <summary>

@@ -6,6 +6,7 @@ using Alvedor.ElasticSearch.Library.Model.Dto.Documents;
 using Alvedor.ElasticSearch.Library.Model.Dto.SearchParameter;
 using Alvedor.ElasticSearch.Library.Model.Dto.Suchergebnis;
 using Alvedor.ElasticSearch.Library.Model.Enums;
+using Index = Alvedor.ElasticSearch.Library.Model.Enums.Index;
 using Alvedor.ElasticSearch.Library.Services.Contracts;
 using System;
 using System.Linq;

@@ -44,5 +44,114 @@ public enum Recht : int
     MobMonteurV2_AuftraegeAblehnen = 414,
     MobMonteurV2_Arbeitsvorrat = 415,
     Vorgangsanzeige_AnzeigeBestellwert = 420,
-    MobMonteurV2_AuftragAenderungAblehnen = 422
+    MobMonteurV2_AuftragAenderungAblehnen = 422,
+
+    // Gleiche IDs wie oben: aus dem Code abgeleitet
+    ReadNetPrice = MobMonteurV2_AnzeigeNettopreis, // #13688: "Recht 411"
+    AktivitaetAktion = Aktivitaetenmanagement_NichtEigene, // andere Fassung von EnsureAktivitaetenNichtEigeneSchreibenAsync
+    AktivitaetWeg = Aktivitaetenmanagement_WegDelegieren, // andere Fassung von EnsureAktivitaetenWegDelegierenAsync
+    AuftragswesenAbsatz310 = Wartung_Allgemein,
+    _19000Archiv = 19000,
+
+    // Weitere von Aufrufern verwendete Rechte, fortlaufend ab 423
+    // Projekt
+    Projekt_Vorgangsanzeige = 423,
+    Projekt_Vorgangsanzeige_Tab_Adressen = 424,
+    Projekt_Vorgangsanzeige_Tab_Preise_Anzeigen = 425,
+    Projektverwaltung = 426,
+    ProduktionsUebersicht = 427,
+    // Regie
+    Regie = 428,
+    RegieAlle = 429,
+    RegiewesenPosEinzelpreis = 430,
+    RegiewesenRegieauftragAdressen = 431,
+    PreiseEinkauf = 432,
+    // Adressen
+    Adressen = 433,
+    Adressverwaltung = 434,
+    // Artikel und Preise
+    ArtikelAnsichtBrutto = 435,
+    ArtikelAnsichtNetto = 436,
+    EKPreisAnzeigen = 437,
+    VKPreisAnzeigen = 438,
+    ShowArtSatzABruttoPreis = 439,
+    ShowArtSatzANettoPreis = 440,
+    Recht_Warenpositionen = 441,
+    VorgangAnzeigeArtikelpruefung = 442,
+    // Bestellung und Rechnung
+    Bestellungen = 443,
+    IstTrag = 444,
+    Rechnung_Abfragen = 445,
+    Monteurbestellungen_Einkaufspreise = 446,
+    // Hauptlager
+    HauptlagerArtikelScanner = 447,
+    HauptlagerInventurScanner = 448,
+    // Personal
+    Fremddienstleister = 449,
+    // Wartungswesen
+    GLOOB__TAB39_Wartungsverwaltung = 450,
+    GruppenAnlagenwesenKategorieModul = 451,
+    Vertr_Menue_Vertrag = 452,
+    Vertrag_Geraete = 453,
+    Vertrag_Messdaten = 454,
+    WARTUNGSGERAETE = 455,
+    WARTUNGSHISTORIE = 456,
+    Wartung = 457,
+    WartungHauptmenue = 458,
+    WartungIntervall = 459,
+    WartungIntervallWartungsintervalle = 460,
+    WartungSpezialSucheAnlagen = 461,
+    WartungSpezialSucheAuftraege = 462,
+    Wartung_Aktivitaeten = 463,
+    Wartung_AktivitaetenListeMitFremdenAnsehen = 464,
+    Wartung_Menu_Anzeigen = 465,
+    Wartung_Stammdaten_Anzeigen = 466,
+    Wartung_Termine = 467,
+    Wartung___Spezialsuche_anzeigen = 468,
+    WartungsauftragAnzeige = 469,
+    Wartungsauftrag_Druck = 470,
+    WartungsavisationAnzeige = 471,
+    WartungsplanungAnlagen = 472,
+    WartungsplanungWartungsauftrag = 473,
+    WartungsvertraegeEingabeMessdaten = 474,
+    WartungsvertraegeZugriffObjektdaten = 475,
+    Wartungswesen = 476,
+    wartung_vorschau = 477,
+    // Termine
+    AufrufBenutzerterminkalenderHauptmenue = 478,
+    AufrufPersonalterminkalenderHauptmenue = 479,
+    TerminBenutzerZugriffsrecht = 480,
+    TerminMitarbeiterZugriffsrecht = 481,
+    TerminNurSelbstErstellteDatenAenderbarZugriffsrecht = 482,
+    TerminenTerminAendernAllerNutzer = 483,
+    Terminverwaltung = 484,
+    // Archiv
+    AllgemeinerDokumentenarchiv = 485,
+    Archiv = 486,
+    ArchivInhalt = 487,
+    ArchivOrdnerDatei = 488,
+    // Textbausteine
+    Textbausteinverwaltung = 489,
+    // Aktivitäten und Workflow
+    Aktivitaeten = 490,
+    AktivitaetenSuche = 491,
+    Aktivitaetenverwaltung = 492,
+    AktivitaetenverwaltungAndereBenutzer = 493,
+    AktivitaetenverwaltungAnzeigen = 494,
+    SETUP_WORKFLOWMANAGEMENT = 495,
+    Workflow = 496,
+    // Montageauftrag
+    MontageauftragOeffnenAusSuche = 497,
+    MontagejournalNEU = 498,
+    // Mobiler Monteur
+    Arbeitsvorrat = 499,
+    MobileMonteur = 500,
+    MobileMonteurWartung = 501,
+    MobileMonteurWartung_GeraetedatenEbenenGruppen = 502,
+    MobileMonteurWartung_Messdaten = 503,
+    MobilerMonteurMaDatenUndProtokollView = 504,
+    MobilerMonteurMontageauftragAblehnen = 505,
+    MobilerMonteurV2_UpdateMontageauftraege = 506,
+    NettopreiseAnzeigenMobileMonteure = 507,
+    RueckmeldungVonAuftragsAenderungenMobMont = 508
 }

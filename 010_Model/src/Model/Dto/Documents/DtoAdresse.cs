@@ -1,6 +1,7 @@
 using System;
 using System.Text.Json.Serialization;
 using Alvedor.ElasticSearch.Library.Model.Enums;
+using Index = Alvedor.ElasticSearch.Library.Model.Enums.Index;
 
 namespace Alvedor.ElasticSearch.Library.Model.Dto.Documents;
 

@@ -12,6 +12,7 @@ using Alvedor.ElasticSearch.Library.Model;
 using Alvedor.ElasticSearch.Library.Model.Dto;
 using Alvedor.ElasticSearch.Library.Model.Dto.Documents;
 using Alvedor.ElasticSearch.Library.Model.Enums;
+using Index = Alvedor.ElasticSearch.Library.Model.Enums.Index;
 using Alvedor.ElasticSearch.Library.Services.Contracts;
 using System;
 using System.Collections.Generic;
@@ -190,16 +191,15 @@ namespace Alvedor.ElasticSearch.Library.Services
 				return false;
 			}
 
-			settings.Values.TryGetValue(latestIndexName, out var indexSettings);
-			if (indexSettings?.Settings?.CreationDate == null)
+			settings.Settings.TryGetValue(latestIndexName, out var indexSettings);
+			if (indexSettings?.Settings?.Index?.CreationDate == null)
 			{
 				return false;
 			}
 
 			try
 			{
-				var creationDate = DateTimeOffset.FromUnixTimeMilliseconds(
-					indexSettings.Settings.CreationDate.Value).LocalDateTime;
+				var creationDate = indexSettings.Settings.Index.CreationDate.Value.LocalDateTime;
 				return (countLatestIndex >= minDocumentCount) && (creationDate < DateTime.Now - olderThan);
 			}
 			catch (Exception)
@@ -481,7 +481,7 @@ namespace Alvedor.ElasticSearch.Library.Services
 
 			// Prüfung ob der Alias schon exisitert.
 			var aliasExistsResponse = await elasticClient.Indices.ExistsAliasAsync(Names.Parse(aliasString)).ConfigureAwait(false);
-			if (!aliasExistsResponse.IsSuccess())
+			if (!aliasExistsResponse.IsValidResponse)
 			{
 				// Fehlerfall
 				throw new Exception($"Fehler bei der Abfrage des Aliases: {aliasString}",
@@ -559,7 +559,7 @@ namespace Alvedor.ElasticSearch.Library.Services
 				throw new Exception("Fehler beim Setzen des Refresh-Intervalls. Aktuelle Einstellungen konnten nicht ermittelt werden:");
 			}
 
-			settingsResponse.Values.TryGetValue(aliasName.ToString().ToLower(), out var indexState);
+			var indexState = settingsResponse.Settings.Values.FirstOrDefault();
 			if (indexState?.Settings == null)
 			{
 				// Fehlerfall
@@ -567,7 +567,7 @@ namespace Alvedor.ElasticSearch.Library.Services
 			}
 
 			// Setzen und Aktualisieren.
-			var response = await elasticClient.Indices.PutSettingsAsync(indexState.Settings, i => i.Indices(aliasString)
+			var response = await elasticClient.Indices.PutSettingsAsync(aliasString, i => i
 				.Settings(s => s.RefreshInterval(refreshIntervall))).ConfigureAwait(false);
 			if (!response.IsSuccess())
 			{
