@@ -6,7 +6,7 @@ using DocumentFormat.OpenXml.Wordprocessing;
 
 namespace evrilix.ListLabel.Export.PowerPoint.Properties
 {
-    public class PowerPointPropertyFont : PropertyFont
+    public class PowerPointPropertyFont : Word.Properties.WordPropertyFont
     {
 
 

@@ -54,7 +54,7 @@ namespace evrilix.ListLabel.Export.PowerPoint.Properties
             }
 
 
-            ParagraphProperties p = new ParagraphProperties() { Alignment = talign };
+            DocumentFormat.OpenXml.Drawing.ParagraphProperties p = new DocumentFormat.OpenXml.Drawing.ParagraphProperties() { Alignment = talign };
             LineSpacing l = new LineSpacing();
             SpacingPoints s = new SpacingPoints()
             {

@@ -6,6 +6,7 @@ using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
+using System.Security;
 using System.Security.AccessControl;
 using System.Security.Policy;
 using System.Text;
@@ -17,6 +18,7 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
 using HeightRuleValues = DocumentFormat.OpenXml.Wordprocessing.HeightRuleValues;
 using Path = System.IO.Path;
+using Font = System.Drawing.Font;
 
 namespace evrilix.ListLabel.Export.Word
 {
@@ -174,8 +176,9 @@ namespace evrilix.ListLabel.Export.Word
                 ev.RemoveType(typeof(Url));
                 ev.RemoveType(typeof(Zone));
 
-                ev.AddHostEvidence(new Url(assembly.Location));
-                ev.AddHostEvidence(new Zone(SecurityZone.MyComputer));
+                // AddHost statt AddHostEvidence<T>: Mono kennt nur die nicht generische Form
+                ev.AddHost(new Url(assembly.Location));
+                ev.AddHost(new Zone(SecurityZone.MyComputer));
 
                 AppDomain current = Thread.GetDomain();
                 current.GetType().GetField("_SecurityIdentity", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(current, ev);

@@ -133,7 +133,11 @@ namespace evrilix.ListLabel.Export.Word.Properties
             return _tableCellBorders;
         }
     }
+}
 
+// Border liegt im Stammnamensraum, damit auch PowerPoint- und Tabellen-Dateien ihn sehen.
+namespace evrilix.ListLabel.Export
+{
     /// <summary>
     /// Represents a border (outline) of a WordTable Cell
     /// </summary>

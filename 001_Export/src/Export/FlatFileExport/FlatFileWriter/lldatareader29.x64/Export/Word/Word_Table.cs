@@ -1,4 +1,3 @@
-using evrilix.Reporting;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Office2010.Word.DrawingShape;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -157,8 +156,8 @@ namespace evrilix.ListLabel.Export.Word
                     #region Default_for_Table
                     if (this._properties.ChildElements.Count == 0)
                     {
-                        this._properties.Append(new TableLayout() { Type = TableLayoutValues.Fixed });
                         this._properties.Append(new TableIndentation() { Width = 0, Type = TableWidthUnitValues.Dxa });
+                        this._properties.Append(new TableLayout() { Type = TableLayoutValues.Fixed });
 
                         TableCellMarginDefault tableCellMarginDefault4 = new TableCellMarginDefault();
                         TableCellLeftMargin tableCellLeftMargin6 = new TableCellLeftMargin() { Width = (short)0, Type = TableWidthValues.Dxa };

@@ -162,7 +162,7 @@ namespace evrilix.ListLabel.Export.Word
                     }
                     _cellProperties.Append(vm);
                 }
-                if (_cellVerticalAlignment.AlignmentValue != VerticalAlignmentValues.Top)
+                if (_cellVerticalAlignment.AlignmentValue != WordPropertyCellVerticalAlignment.AlignmentValues.Top)
                 {
                     this._cellProperties.Append(this._cellVerticalAlignment.Serialize());
                 }

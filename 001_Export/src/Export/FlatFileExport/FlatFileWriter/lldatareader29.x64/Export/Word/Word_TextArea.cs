@@ -1,5 +1,4 @@
 using System;
-using evrilix.Reporting;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Drawing;
 using DocumentFormat.OpenXml.Office2010.Word.DrawingShape;
