@@ -11,6 +11,7 @@ public static class ServiceCollectionExtensions
     {
         services.TryAddSingleton<IServiceSettings, ServiceSettings>();
         services.AddSingleton<IAlvedorServiceProviderFactory, AlvedorServiceProviderFactory>();
+        services.TryAddTransient<IIniHelper, IniHelper>(); // 002, 004 und 006 lassen sich IIniHelper geben; transient, da IniHelper je Aufruf Zustand hält
 
         return services;
     }

@@ -1,7 +1,7 @@
 namespace Alvedor.Backend.Installer
 {
-    using Alvedor.Backend.Installer.LicenseConnect.Contracts;
-    using Alvedor.Backend.Installer.LicenseConnect.Model;
+    using Alvedor.Api.Service.Security.LicenseConnect.Contracts;
+    using Alvedor.Api.Service.Security.LicenseConnect.Model;
     using System;
     using System.IO;
     using System.Threading.Tasks;
@@ -73,7 +73,7 @@ namespace Alvedor.Backend.Installer
 
         public async Task<License> GetLicense()
         {
-            return await this._licenseConnector.GetLicense().ConfigureAwait(false);
+            return await this._licenseConnector.GetLicenseAsync().ConfigureAwait(false);
         }
     }
 }

@@ -1,6 +1,6 @@
 namespace Alvedor.Backend.Installer
 {
-    using Alvedor.Backend.Installer.LicenseConnect.Contracts;
+    using Alvedor.Api.Service.Security.LicenseConnect.Contracts;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -349,7 +349,7 @@ namespace Alvedor.Backend.Installer
             }
         }
 
-        private async Task<(string token, string adresskuerzel)> GetBackendConnectorTokenAndAdresskuerzel(Alvedor.Backend.Installer.LicenseConnect.Model.License license)
+        private async Task<(string token, string adresskuerzel)> GetBackendConnectorTokenAndAdresskuerzel(Alvedor.Api.Service.Security.LicenseConnect.Model.License license)
         {
             string url = "https://id.vendor.example/realms/alvedor-prod/protocol/openid-connect/token";
             using (HttpClient httpClient = new HttpClient())

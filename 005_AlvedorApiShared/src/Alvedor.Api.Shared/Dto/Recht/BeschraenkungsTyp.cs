@@ -14,5 +14,15 @@ public enum BeschraenkungsTyp
     /// <summary>
     /// Adressbeschränkung
     /// </summary>
-    Adresse = 2
+    Adresse = 2,
+
+    /// <summary>
+    /// Projektbeschränkung (Projektnummern-Muster)
+    /// </summary>
+    Projektnr = Projekt,
+
+    /// <summary>
+    /// Adressbeschränkung (Adress-Selekt-Muster)
+    /// </summary>
+    Adressnr = Adresse
 }

@@ -1,6 +1,7 @@
 using System.Net;
+using Alvedor.Api.Web.Contracts;
 
-namespace Alvedor.Api.Web.WebConnect
+namespace Alvedor.Api.Web.Services.WebConnect
 {
     // ReSharper disable once UnusedType.Global
     public class NetworkCredentialFactory : INetworkCredentialFactory
