@@ -228,6 +228,8 @@ public interface IAlvedorContext : IDisposable
 
     DbSet<TEntity> Set<TEntity>() where TEntity : class;
     Microsoft.EntityFrameworkCore.ChangeTracking.EntityEntry<TEntity> Attach<TEntity>(TEntity entity) where TEntity : class;
+    Microsoft.EntityFrameworkCore.ChangeTracking.EntityEntry<TEntity> Entry<TEntity>(TEntity entity) where TEntity : class;
+    Microsoft.EntityFrameworkCore.Infrastructure.DatabaseFacade Database { get; }
     CommittableTransaction OpenSerializableTransaction();
 
     Task<int> GetNextBankIdAsync();

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Transactions;
 #if !STANDALONE_SERVICES
 using Microsoft.AspNetCore.Http;
-using Alvedor.Api.Shared.Web;
 #endif
 using Alvedor.Api.Model.Configuration.Contracts;
 using Alvedor.Api.Model.Entities.Personal;

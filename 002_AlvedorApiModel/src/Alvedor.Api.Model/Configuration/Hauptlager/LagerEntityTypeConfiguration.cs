@@ -1,4 +1,3 @@
-using Alvedor.Api.Model.Entities.Global;
 using Alvedor.Api.Model.Entities.Grunddaten;
 using Alvedor.Api.Model.Entities.Hauptlager;
 using Microsoft.EntityFrameworkCore;

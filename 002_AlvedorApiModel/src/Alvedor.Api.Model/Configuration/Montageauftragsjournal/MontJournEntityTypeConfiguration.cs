@@ -11,7 +11,7 @@ using Alvedor.Api.Model.Values.Montageauftrag;
 
 namespace Alvedor.Api.Model.Configuration.Montageauftragsjournal
 {
-    internal class MontJournEntityTypeConfiguration : IEntityTypeConfiguration<MontJourn>
+    internal class MontJournEntityTypeConfiguration : IEntityTypeConfiguration<MontJourn>, Contracts.IWartungV1
     {
         public void Configure(EntityTypeBuilder<MontJourn> builder)
         {

@@ -7,7 +7,7 @@ using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace Alvedor.Api.Model.Configuration.Montageauftragsjournal
 {
-    internal class MontJournWWV2EntityTypeConfiguration : IEntityTypeConfiguration<MontJourn>
+    internal class MontJournWWV2EntityTypeConfiguration : IEntityTypeConfiguration<MontJourn>, Contracts.IWartungV2
     {
         public void Configure(EntityTypeBuilder<MontJourn> builder)
         {
@@ -46,7 +46,7 @@ namespace Alvedor.Api.Model.Configuration.Montageauftragsjournal
 						 .HasValue<MontJournProjekt>(Vorgangsart.Projekt)
 						 .HasValue<MontJournRegie>(Vorgangsart.Regie)
 						 .HasValue<MontJournWartungAuftragV2>(Vorgangsart.Wartung)
-						 .HasValue<MontJournWartungAuftrag>(Vorgangsart.Wartungsauftrag)
+						 .HasValue<MontJournWartungAuftrag>(Vorgangsart.NichtZugewiesen)
 						 .HasValue<MontJournMobilerMonteur>(Vorgangsart.MobilerMonteur)
 						 .HasValue<MontJourn>(Vorgangsart.Sonstiges);
 		}

@@ -1,4 +1,3 @@
-using Alvedor.Api.Model.Comparer;
 using Alvedor.Api.Model.Entities.Regie;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;

@@ -1,4 +1,5 @@
 using Alvedor.Api.Model.Entities.Wartungswesen;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace Alvedor.Api.Model.Configuration.Wartungswesen;

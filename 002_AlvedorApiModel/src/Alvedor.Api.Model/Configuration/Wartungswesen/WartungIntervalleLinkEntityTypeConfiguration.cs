@@ -1,4 +1,3 @@
-using Alvedor.Api.Model.Entities.Communication;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Metadata.Builders;

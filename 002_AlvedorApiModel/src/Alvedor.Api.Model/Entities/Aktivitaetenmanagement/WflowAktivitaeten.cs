@@ -73,7 +73,7 @@ public class WflowAktivitaeten
     public int? TerminId { get; set; }
     public int? CheckListe { get; set; }
     public string? AktiveRueckmeldungUser { get; set; }
-    public AktiveRueckmeldungArt? AktiveRueckmeldungArt { get; set; } = AktiveRueckmeldungArt.Nie;
+    public AktiveRueckmeldungArt? AktiveRueckmeldungArt { get; set; } = Values.AktiveRueckmeldungArt.Nie;
     public string? UnteraktivitaetenIds { get; set; }
     public string? VorherigerEigentuemer { get; set; }
     public bool? Privat { get; set; }

@@ -15,7 +15,7 @@ public partial class KategorienVerzeichnisStruktur
     public bool? Qualifikation { get; set; }
     public int? Hintergrundfarbe { get; set; }
 
-    public ICollection<Projekt> ProjektKategorien { get; set; }
+    public ICollection<Projekt.Projekt> ProjektKategorien { get; set; }
     public ICollection<RegieBase> RegieKategorien { get; set; }
     public ICollection<WartAuftraege> WartAuftragKategorien { get; set; }
 }

@@ -65,7 +65,7 @@ public abstract class AnlageBase
     /// <summary>
     /// Adresse des Auftraggebers (Verweis aus tblAdressen) (tblWartung_Anlagen.AdrNr = tblAdressen.AdrNr)
     /// </summary>
-    public Wartung.AdrAdressen AdresseEigentuemer { get; set; } = null!;
+    public Adressen.AdrAdressen AdresseEigentuemer { get; set; } = null!;
 
     /// <summary>
     /// Ansprechpartner zu Eigentümer
@@ -75,7 +75,7 @@ public abstract class AnlageBase
     /// <summary>
     /// Ansprechpartner zum AGG
     /// </summary>
-    public Wartung.AdrAnsprechpartner AnsprechpartnerEigentuemer { get; set; } = null!;
+    public Adressen.AdrAnsprechpartner AnsprechpartnerEigentuemer { get; set; } = null!;
 
     public DateTime ErfasstDatum { get; set; }
 
@@ -98,11 +98,11 @@ public abstract class AnlageBase
     // RECHNUNGSEMPFAENGER
     public string? AdresseRechnungKuerzel { get; set; } = null!;
 
-    public Wartung.AdrAdressen AdresseRechnung { get; set; } = null!;
+    public Adressen.AdrAdressen AdresseRechnung { get; set; } = null!;
 
     public long? AnsprechpartnerIdRechnung { get; set; }
 
-    public Wartung.AdrAnsprechpartner AnsprechpartnerRechnung { get; set; } = null!;
+    public Adressen.AdrAnsprechpartner AnsprechpartnerRechnung { get; set; } = null!;
 
     public string? Selekt { get; set; }
 

@@ -7,7 +7,6 @@ using Alvedor.Api.Model.Entities.Regie;
 using Alvedor.Api.Model.Entities.Termindaten;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Model.Values;
-using Alvedor.Api.Model.Values.Auftrag;
 
 using Alvedor.Api.Model.Values.Wartungswesen;
 

@@ -3,7 +3,6 @@ using Alvedor.Api.Model.Entities.Grunddaten;
 using Alvedor.Api.Model.Entities.Journal;
 using Alvedor.Api.Model.Entities.Position;
 using Alvedor.Api.Model.Values;
-using Alvedor.Api.Model.Values.Auftrag;
 
 namespace Alvedor.Api.Model.Entities.Regie
 {

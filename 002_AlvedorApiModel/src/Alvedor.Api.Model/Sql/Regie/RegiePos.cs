@@ -1,5 +1,4 @@
 using Alvedor.Api.Model.Entities.Position;
-using Alvedor.Api.Model.Values.Auftrag;
 
 namespace Alvedor.Api.Model.Entities.Regie
 {

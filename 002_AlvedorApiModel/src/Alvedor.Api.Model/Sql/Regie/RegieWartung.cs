@@ -2,7 +2,6 @@ using Alvedor.Api.Model.Entities.Grunddaten;
 using Alvedor.Api.Model.Entities.Termindaten;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Model.Values;
-using Alvedor.Api.Model.Values.Auftrag;
 using Alvedor.Api.Model.Values.Termindaten;
 using Alvedor.Api.Model.Values.Wartungswesen;
 

@@ -55,6 +55,8 @@ namespace Alvedor.Api.Model.EntityFramework
             [XmlEnum("Katalogssteuerdatei")]
             Katalogssteuerdatei,
             [XmlEnum("ArtikeldatenbankSQL")]
-            ArtikeldatenbankSql
+            ArtikeldatenbankSql,
+            // Systemdatenbank (DbAvailabilityService prüft sie beim Start)
+            Sys
         }
 }

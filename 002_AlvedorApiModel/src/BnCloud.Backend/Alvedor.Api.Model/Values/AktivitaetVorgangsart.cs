@@ -9,5 +9,7 @@ public enum AktivitaetVorgangsart : short
     Adresse = 3,
     Bestellung = 4,
     Eingangsrechnung = 5,
-    Sonstiges = 99
+    Sonstiges = 99,
+    WartAnlage = Wartung,
+    Unbekannt = None
 }

@@ -11,4 +11,14 @@ public enum ArbeitszeitVorgangsart : short
     Montageauftrag=99,
     
     NichtZugewiesen = -1,
+
+    // Namen der Diskriminator-Konfigurationen (IWartungV1/IWartungV2): die aktive Wartungsversion bekommt den Code 3,
+    // die andere den Platzhalter -1.
+    WartungAnlage = Wartungsanlage,
+    WartungAuftragV1 = Wartungsauftrag,
+    WartungAuftragV2 = NichtZugewiesen,
+    Keine = Sonstiges,
+    // Namen der Aufrufer (004/006)
+    Wartung = Wartungsauftrag,
+    SonstigeZuschlaege = Sonstiges,
 }

@@ -11,5 +11,8 @@ public enum TerminStatus
     Erledigt = 4,
     Abgesagt = 5,
     Benutzerdefiniert = 9,
-    NichtDefiniert = 10
+    NichtDefiniert = 10,
+    // Namen der Aufrufer (004/006)
+    Default = NichtDefiniert,
+    Frei = Offen,
 }

@@ -7,5 +7,6 @@ public enum TextbausteinVorgangsArt :short
     Projekt = 2,
     Wartung = 3,
     Adresse = 4,
-    Aktivitaet = 5
+    Aktivitaet = 5,
+    Mahnung = 6
 }

@@ -10,7 +10,7 @@ using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace Alvedor.Api.Model.Configuration.Termindaten
 {
-    class MontStrgTermineEntityTypeConfiguration : IEntityTypeConfiguration<MontStrgTermine>
+    class MontStrgTermineEntityTypeConfiguration : IEntityTypeConfiguration<MontStrgTermine>, Contracts.IWartungV1
     {
         public void Configure(EntityTypeBuilder<MontStrgTermine> builder)
         {

@@ -9,7 +9,7 @@ namespace Alvedor.Api.Model.Configuration.Termindaten
     {
         public void Configure(EntityTypeBuilder<MontStrgTermineProjekt> builder)
         {
-            builder.HasOne<Projekt>(d => d.Projekt)
+            builder.HasOne<Entities.Projekt.Projekt>(d => d.Projekt)
                 .WithMany(p => p.Termine)
                 .HasForeignKey(d => d.TypNr);
         }

@@ -9,7 +9,7 @@ namespace Alvedor.Api.Model.Configuration.Termindaten
     {
         public void Configure(EntityTypeBuilder<MontStrgTermineRegie> builder)
         {
-            builder.HasOne<Regie>(d => d.Regie)
+            builder.HasOne<Entities.Regie.Regie>(d => d.Regie)
                 .WithMany(p => p.Termine)
                 .HasForeignKey(d => d.TypNr);
         }

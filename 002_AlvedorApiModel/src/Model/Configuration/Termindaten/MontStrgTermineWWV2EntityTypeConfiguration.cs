@@ -10,7 +10,7 @@ using Microsoft.EntityFrameworkCore.Metadata.Builders;
 
 namespace Alvedor.Api.Model.Configuration.Termindaten
 {
-    class MontStrgTermineWWV2EntityTypeConfiguration : IEntityTypeConfiguration<MontStrgTermine>
+    class MontStrgTermineWWV2EntityTypeConfiguration : IEntityTypeConfiguration<MontStrgTermine>, Contracts.IWartungV2
     {
         public void Configure(EntityTypeBuilder<MontStrgTermine> builder)
         {

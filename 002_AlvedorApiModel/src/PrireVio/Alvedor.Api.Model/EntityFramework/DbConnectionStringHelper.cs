@@ -60,7 +60,7 @@ internal class DbConnectionStringHelper : IDbConnectionStringHelper
         DatabaseFamily dbFamily = GetDatabaseFamily(tablename);
         string mandant = GetMandantnameForSettingsFile(tenant);
 
-        return _configParser.GetDbFamilySection(mandant, dbFamily).ParsedPfad.Datenbank;
+        return _configParser.GetDbFamilySection(mandant, dbFamily).ParsedPfad.database;
     }
 
     /// <summary>
@@ -112,9 +112,9 @@ internal class DbConnectionStringHelper : IDbConnectionStringHelper
         _logger.LogTrace("{Method}())", nameof(GetIdentityConnectionString));
 
         var parsedPfad = _configParser.GetDbFamilySection(DefaultMandantname, DatabaseFamily.Benutzerdaten).ParsedPfad;
-        var host = parsedPfad.Host;
-        var user = parsedPfad.Benutzername;
-        var password = parsedPfad.Kennwort;
+        var host = parsedPfad.server;
+        var user = parsedPfad.userName;
+        var password = parsedPfad.password;
         var database = "IdentitySrv";
 
         if (_configuration.GetValue<bool>("RenameIdentitySrvDb", false))

@@ -1,4 +1,3 @@
-using Alvedor.Api.Model.Entities.Allgemein;
 
 namespace Alvedor.Api.Model.Entities.Wartungswesen;
 

@@ -1,6 +1,5 @@
 using Alvedor.Api.Model.Entities.Adressen;
 using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
-using Alvedor.Api.Model.Entities.Base;
 using Alvedor.Api.Model.Entities.Grunddaten;
 using Alvedor.Api.Model.Entities.Journal;
 using Alvedor.Api.Model.Entities.Position;

@@ -12,4 +12,7 @@ public enum Abschlussart: short
      * in Extensions ergänzen!!!
      * TerminaktiivtätStatusExtension
      ********************************************************************* */
+    // Namen der Aufrufer (004/006)
+    Offen = NichtErledigt,
+    OK = Erledigt,
 }

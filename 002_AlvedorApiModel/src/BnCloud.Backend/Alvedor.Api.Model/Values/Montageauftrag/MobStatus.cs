@@ -12,4 +12,8 @@ public enum MobStatus : short
     Arbeitbeendet=300,
     Auftragabgeschlossen=400,
     Auftragzurueckuebertragen=500,
+    // Namen der Aufrufer (004/006)
+    Neu = WartetaufAbholung,
+    Aendern = WartetaufAbholung,
+    Rueckgemeldet = Auftragzurueckuebertragen,
 }

@@ -16,5 +16,12 @@ public enum Status : short
     InBearbeitung = 70,
     ZurAbrechnung = 75,
     Erledigt = 80,
-    ErledigtStorniert = 90
+    ErledigtStorniert = 90,
+    // Namen der Aufrufer (004/006)
+    AusgegebenMobilerMonteur = AnMobMonteurAusgegeben,
+    AnMobilenMonteurAusgegeben = AnMobMonteurAusgegeben,
+    Erstellt = Erzeugt,
+    Erfasst = Erzeugt,
+    Geschlossen = Erledigt,
+    Abgeschlossen = Erledigt,
 }

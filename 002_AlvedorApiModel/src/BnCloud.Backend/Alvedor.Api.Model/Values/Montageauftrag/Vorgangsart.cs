@@ -12,4 +12,15 @@ public enum Vorgangsart : byte
     MobilerMonteur = 3,
     Sonstiges = 9,
     NichtZugewiesen = 99,
+
+    // Namen der Diskriminator-Konfigurationen (IWartungV1/IWartungV2) und der Aufrufer
+    Wartung = Wartungsauftrag,
+    WartungAuftrag = Wartungsauftrag,
+    WartungAuftragV2 = NichtZugewiesen,
+    None = Sonstiges,
+    // Namen der Aufrufer (004/006)
+    Angebotsprojekt = Projekt,
+    Regieauftrag = Regie,
+    Unbekannt = NichtZugewiesen,
+    WartungAnlage = Wartungsauftrag,
 }

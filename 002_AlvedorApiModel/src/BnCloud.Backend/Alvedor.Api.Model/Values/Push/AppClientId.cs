@@ -4,5 +4,7 @@ public enum AppClientId
 {
     BnApp = 0,
     MobilerMonteur = 1,
-    BnAppV2 = 2
+    BnAppV2 = 2,
+    // Namen der Aufrufer (004/006)
+    KandA = 3,
 }

@@ -5,5 +5,9 @@ public enum ZeitAppHerkunft
     NichtDefiniert = 0,
     SelbstErfasst = 1,
     Huckepack = 3,
-    MobMonteurV2=4
+    MobMonteurV2=4,
+    // Namen der Aufrufer (004/006)
+    Direkt = SelbstErfasst,
+    IndirektUeberMontMeldungen = Huckepack,
+    MobilerMonteurV2 = MobMonteurV2,
 }

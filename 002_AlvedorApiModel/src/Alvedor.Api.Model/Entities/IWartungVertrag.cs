@@ -1,0 +1,8 @@
+namespace Alvedor.Api.Model.Entities;
+
+/// <summary>
+/// Kennzeichnet einen Wartungsvertrag einer Anlage (siehe <see cref="IAnlageMitVertraege{T}"/>).
+/// </summary>
+public interface IWartungVertrag
+{
+}
