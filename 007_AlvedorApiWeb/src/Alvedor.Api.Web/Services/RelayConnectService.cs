@@ -60,7 +60,8 @@ internal class RelayConnectService : IRelayConnectService
             linkId);
 
         using var httpConnect = _httpClientFactory.CreateClient(IHttpConnect.HttpClientName);
-        var response = await httpConnect.GetAsync("https://loadbalancer.vendor.example/Relay/LinkConfig?linkId=" + linkId);
+        var linkConfigUrl = _configuration.GetValue("Relay:LinkConfigUrl", "https://loadbalancer.vendor.example/Relay/LinkConfig");
+        var response = await httpConnect.GetAsync(linkConfigUrl + "?linkId=" + linkId);
         if (!response.IsSuccessStatusCode)
         {
             return null;

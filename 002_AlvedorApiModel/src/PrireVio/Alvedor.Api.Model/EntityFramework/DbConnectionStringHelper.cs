@@ -26,7 +26,7 @@ internal class DbConnectionStringHelper : IDbConnectionStringHelper
         _logger = logger;
         _configuration = configuration;
 
-        string defaultDbFamilyPfad = _configParser.GetDbFamilySection(DefaultMandantname, DatabaseFamily.Benutzerdaten).ParsedPfad.Item1;
+        string defaultDbFamilyPfad = _configParser.GetDbFamilySection(DefaultMandantname, DatabaseFamily.Benutzerdaten).ParsedPfad.server;
         _logger.LogInformation("Connection to identity-server-database: {server}", defaultDbFamilyPfad);
     }
 
