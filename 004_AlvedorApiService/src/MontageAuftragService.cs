@@ -4,27 +4,18 @@ using Alvedor.Api.Model;
 using Alvedor.Api.Model.EntityFramework.Contracts;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto;
-using Alvedor.Api.Service.Dto.Common;
 using Alvedor.Api.Service.Dto.Montageauftrag;
-using Alvedor.Api.Service.Dto.MfrConnect;
-using Alvedor.Api.Service.Exceptions;
-using Alvedor.Api.Service.Filter;
-using Alvedor.Api.Service.Mapping.AutoMapper.Contracts.Profiles;
-using Alvedor.Api.Service.Mapping.AutoMapper.Contracts.UoW;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Adresse.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using Alvedor.Api.Service.Services.MfrConnect;
-using Alvedor.Api.Service.Services.Montageauftrag.Job.Mfr;
 using Alvedor.Api.Service.Services.Nummernkreis.Contracts;
 using Alvedor.Api.Service.Services.Termin.Contracts;
 using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
 using Alvedor.Api.Shared.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
-using Spire.Doc;
-using Spire.Doc.Documents;
 
 namespace Alvedor.Api.Service.Services.Montageauftrag
 {
@@ -89,6 +80,7 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
             _terminService = terminService;
             _vertragService = vertragService;
         }
+#if OTHER_VERSION // Andere Version von LoadMontageauftragAsync (liest _ctx.Montageauftrag, das es nicht gibt); gebaut wird die aus src/Api/Alvedor.Api.Service/Services/Montageauftrag/MontageAuftragService.cs.
     public async Task<TResult> LoadMontageauftragAsync<TResult>(int montageauftragId,
         params Action<IMapperConfigurationExpression>[] zusaetzlicheMappings)
         where TResult : DtoMontageauftrag
@@ -137,5 +129,6 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
         var mapper = _mapperconfigurationFactory.Create(zusaetzlicheMappings).CreateMapper();
         return mapper.Map<TResult>(auftrag);
     }
+#endif
 }
 }

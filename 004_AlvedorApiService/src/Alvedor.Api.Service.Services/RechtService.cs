@@ -1,4 +1,5 @@
 using AutoMapper;
+using LinqKit;
 using Alvedor.Api.Model.Entities.Adressen;
 using Alvedor.Api.Model.Entities.Journal;
 using Alvedor.Api.Model.Entities.Projekt;

@@ -50,7 +50,7 @@ namespace Alvedor.Api.Service.Services
                 VorgangsNr2 = aktivitaet.VorgangsNr2
             };
 
-            string? dbConnectionAktivitaeten = _dbConnectionStringHelper.GetDatenbankPfadForDbFamily(DatabaseFamily.LocalAktivitaeten);
+            string? dbConnectionAktivitaeten = _dbConnectionStringHelper.GetDatenbankPfadForDbFamily(DatabaseFamily.Aktivitaetenmanagement);
             if (string.IsNullOrEmpty(dbConnectionAktivitaeten))
             {
                 _logger.LogError("Der Datenbankpfad für die Aktivitäten-DB konnnte für die ElasticSearch-Indexierung nicht ermittelt werden.");
@@ -87,7 +87,7 @@ namespace Alvedor.Api.Service.Services
                 Editdate = adresse.DatumAenderung ?? adresse.DatumErfasst ?? DateTime.Now
             };
 
-            string? dbConnectionAdressen = _dbConnectionStringHelper.GetDatenbankPfadForDbFamily(DatabaseFamily.Local);
+            string? dbConnectionAdressen = _dbConnectionStringHelper.GetDatenbankPfadForDbFamily(DatabaseFamily.Adressen);
             if (string.IsNullOrEmpty(dbConnectionAdressen))
             {
                 _logger.LogError("Der Datenbankpfad für die Adressen-DB konnnte für die ElasticSearch-Indexierung nicht ermittelt werden.");

@@ -19,7 +19,7 @@ internal class StatusService : IStatusService
     {
         return vorgangsart switch
         {
-            HauptvorgangArt.Auftrag => status switch
+            HauptvorgangArt.Regie => status switch
             {
                 0 => AuftragErhalten,
                 2 => AuftragAbgeschlossen,
@@ -27,7 +27,7 @@ internal class StatusService : IStatusService
                 4 => AuftragNochNichtVergeben,
                 _ => AuftragNochNichtVergeben
             },
-            HauptvorgangArt.Textannahme => status switch
+            HauptvorgangArt.Projekt => status switch
             {
                 0 => AuftragNochNichtVergeben,
                 1 => AuftragNichtErhalten,
@@ -35,7 +35,7 @@ internal class StatusService : IStatusService
                 9 => AuftragAbgeschlossen,
                 _ => AuftragNochNichtVergeben
             },
-            HauptvorgangArt.Regie => status switch
+            HauptvorgangArt.Wartung => status switch
             {
                 0 => AuftragNochNichtVergeben,
                 1 => AuftragNichtErhalten,

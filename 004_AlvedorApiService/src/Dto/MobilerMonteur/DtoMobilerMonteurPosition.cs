@@ -31,6 +31,9 @@ public class DtoMobilerMonteurPosition : DtoMobilerMonteurPositionBase
    public int? Kostenart { get; set; }
    public decimal Einzelpreis { get; set; }
    public decimal Gesamtpreis { get; set; }
+
+   /// <summary>Artikelnummer wie in MontJournPos.PosArtNr gespeichert: 4 Zeichen Katalog, dann die Artikelnummer.</summary>
+   public string? GetArtikelNummerForDb() => string.IsNullOrEmpty(Katalog) ? Artikelnummer : Katalog.PadRight(4).Substring(0, 4) + Artikelnummer;
 }
 
 public class DtoMobilerMonteurTitel : DtoMobilerMonteurPositionBase

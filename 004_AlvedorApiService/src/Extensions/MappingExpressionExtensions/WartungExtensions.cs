@@ -28,7 +28,7 @@ internal static partial class WartungExtensions
     {
         var mapping = mapper.CreateMap<WartungVertraege, DtoVertragBase>()
             .ForMember(d => d.ResolvedStatus, opt => opt.MapFrom(r => ResolveVertragStatus(r)))
-            .ForMember(d => d.AngebotAbgelehnt, opt => opt.MapFrom(r => r.Status == VertragStatus.AngebotAbgelehnt));
+            .ForMember(d => d.AngebotAbgelehnt, opt => opt.MapFrom(r => r.Status == VertragStatusArt.AngebotAbgelehnt));
 
         mapper.CreateMap<WartungVertraegeAnlage, DtoVertragBase>()
             .IncludeAllDerived()
@@ -57,6 +57,6 @@ internal static partial class WartungExtensions
         return mapper.CreateMap<WartungVertraege, DtoVertrag>()
             .ForMember(v => v.RechnungszyklusInMonaten, opt => opt.MapFrom(e => e.Rechnungszyklus))
             .ForMember(d => d.ResolvedStatus, opt => opt.MapFrom(e => ResolveVertragStatus(e)))
-            .ForMember(d => d.AngebotAbgelehnt, opt => opt.MapFrom(r => r.Status == VertragStatus.AngebotAbgelehnt));
+            .ForMember(d => d.AngebotAbgelehnt, opt => opt.MapFrom(r => r.Status == VertragStatusArt.AngebotAbgelehnt));
     }
 }

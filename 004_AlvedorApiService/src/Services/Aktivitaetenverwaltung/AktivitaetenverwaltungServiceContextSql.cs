@@ -80,7 +80,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaetenverwaltung
         /// <returns>Eine <see cref="string"/>.</returns>
         private async Task<string> GetVerknuepfungenSqlQuery()
         {
-            var aktivitaetenVerknuepfungenDbName =await _dbConnectionStringHelper.GetDbNameAsync("WflowVerknuepfungen").ConfigureAwait(false);
+            var aktivitaetenVerknuepfungenDbName =await Task.FromResult(_dbConnectionStringHelper.GetDbNameMitStandardSchema("wflowverknuepfungen"));
             return @$"declare @parent as int;
 
                         with v_tree_parent as (

@@ -224,8 +224,8 @@ internal class ArtikelService(
     private async Task<IConfigurationProvider> CreateMapperAsync()
     {
         List<DtoRecht> rechte = (await rechtService.LoadRechteByIdsAsync(Recht.EKPreisAnzeigen, Recht.VKPreisAnzeigen)).ToList();
-        bool nettoPreiseAnzeigen = rechte.First(r => r.Recht == Recht.EKPreisAnzeigen).Level >= 10;
-        bool bruttoPreiseAnzeigen = rechte.First(r => r.Recht == Recht.VKPreisAnzeigen).Level >= 10;
+        bool nettoPreiseAnzeigen = rechte.First(r => r.Recht == Recht.EKPreisAnzeigen).Level >= RechtLevel.Lesen;
+        bool bruttoPreiseAnzeigen = rechte.First(r => r.Recht == Recht.VKPreisAnzeigen).Level >= RechtLevel.Lesen;
 
         var mapper = mapperConfigurationFactory.Create(cfg => cfg.CreateMap<ArtSatzA, DtoArtikel>().MapArtikel(bruttoPreiseAnzeigen, nettoPreiseAnzeigen));
         return mapper;

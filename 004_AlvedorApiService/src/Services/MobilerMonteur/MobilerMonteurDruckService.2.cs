@@ -38,8 +38,20 @@ internal partial class MobilerMonteurDruckService : DruckService, IMobilerMonteu
         var mapperConfig = _mapperConfigurationFactory.Create(cfg =>
         {
             cfg.CreateMap<MontJournPos, DtoPosition>()
-                .ForMember(dto => dto.NetPrice, opt => opt.MapFrom(e => nettopreisAnzeigen ? (decimal?)e.PosEP : (decimal?)default(decimal)))
-                .ForMember(dto => dto.NetBrashPrice, opt => opt.MapFrom(e => nettopreisAnzeigen ? (decimal?)e.PosGP : (decimal?)default(decimal)));
+                // Preise nur mit dem Recht auf Einkaufspreise (DtoPosition: Einzelpreis/Gesamtpreis)
+                .ForMember(dto => dto.Einzelpreis, opt => opt.MapFrom(e => nettopreisAnzeigen ? (decimal)(e.PosEP ?? 0d) : 0m))
+                .ForMember(dto => dto.Gesamtpreis, opt => opt.MapFrom(e => nettopreisAnzeigen ? (decimal)(e.PosGP ?? 0d) : 0m))
+                .ForMember(dto => dto.Titel, opt => opt.MapFrom(e => e.PosTitel))
+                .ForMember(dto => dto.Positionsnummer, opt => opt.MapFrom(e => e.PosNr))
+                .ForMember(dto => dto.Unterpositionsnummer, opt => opt.MapFrom(e => e.PosUNr))
+                .ForMember(dto => dto.Artikelnummer, opt => opt.MapFrom(e => e.PosArtNr))
+                .ForMember(dto => dto.Kurztext1, opt => opt.MapFrom(e => e.PosText1))
+                .ForMember(dto => dto.Kurztext2, opt => opt.MapFrom(e => e.PosText2))
+                .ForMember(dto => dto.Infotext, opt => opt.MapFrom(e => e.PosInfo))
+                .ForMember(dto => dto.Langtext, opt => opt.MapFrom(e => e.PosLText))
+                .ForMember(dto => dto.Menge, opt => opt.MapFrom(e => (decimal)(e.PosMenge ?? 0d)))
+                .ForMember(dto => dto.Einheit, opt => opt.MapFrom(e => e.PosEinh))
+                .ForMember(dto => dto.NichtDrucken, opt => opt.MapFrom(e => e.UPosDrucken == false));
         });
         var montageAuftrag = await _ctx.MontJourn
                                        .Where(m => m.Montageauftragsnummer == montageauftragNr)

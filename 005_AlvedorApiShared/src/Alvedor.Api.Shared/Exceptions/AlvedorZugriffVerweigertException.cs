@@ -20,5 +20,11 @@ public enum Zugriff
     Adresse,
     Projekt,
     Archiv,
-    Aktivitaet
+    Aktivitaet,
+    // Archiv: fehlendes Recht, fehlendes Verzeichnisrecht, fehlendes Schreibrecht
+    Recht,
+    Verzeichnis,
+    Schreibrecht,
+    // Aktivitäten: anderer Name der fehlenden Berechtigung auf die Aktivitätenart
+    KeinerWeg = Aktivitaet
 }

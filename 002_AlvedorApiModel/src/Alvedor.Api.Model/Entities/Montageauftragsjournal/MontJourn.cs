@@ -33,6 +33,8 @@ public class MontJourn
     public string Qualifikation { get; set; }
     public string Unterzeichner { get; set; }
     public decimal? PlanStunden { get; set; }
+    public short? MobBedarfsmeldung { get; set; }
+    public bool? AnLevatisUebertragen { get; set; }
     public DateTime? Termin { get; set; }
     public DateTime? TerminBis { get; set; }
     public short? Folgeauftrag { get; set; }

@@ -49,4 +49,39 @@ public class MontJournPos
     public DateTime? PosDatAend { get; set; }
     public string PosVonAend { get; set; }
     public ICollection<MontJournPosMat> Materialien { get; set; } = new HashSet<MontJournPosMat>();
+
+    // Spalten wie PositionBase: MontageAuftragService (004) kopiert die Positionen des Vorgangs hierher
+    public double? PosAufmMenge { get; set; }
+    public double? PosMatZ { get; set; }
+    public double? PosZubM { get; set; }
+    public double? PosZubZ { get; set; }
+    public double? PosZub { get; set; }
+    public double? PosLohnW { get; set; }
+    public double? PosLohnB { get; set; }
+    public double? PosLohnM { get; set; }
+    public double? PosAZtWNetto { get; set; }
+    public double? PosNMatM { get; set; }
+    public double? PosNMatZ { get; set; }
+    public double? PosNZubM { get; set; }
+    public double? PosNZubZ { get; set; }
+    public double? PosNZub { get; set; }
+    public double? PosBrutto { get; set; }
+    public double? PosAZtW { get; set; }
+    public double? PosAZtB { get; set; }
+    public double? PosAZt { get; set; }
+    public double? PosMwst { get; set; }
+    public DateTime? PosDatKalk { get; set; }
+    public string PosZTab { get; set; }
+    public string PosKalkMerk { get; set; }
+    public string PosVerarb { get; set; }
+    public decimal? BruttoByIncl { get; set; }
+    public bool? UPosDrucken { get; set; }
+    public float? PosNachlass { get; set; }
+    public float? DelNotiz { get; set; }
+    public bool? LtDrucken { get; set; }
+    public string PosInfo { get; set; }
+    public DateTime? CheckDateORG { get; set; }
+    public string SerienNrGUID { get; set; }
+    public double? PosSaNT { get; set; }
+    public int? LvSeite { get; set; }
 }

@@ -14,6 +14,10 @@ namespace Alvedor.Api.Model.Entities.Regie
 {
     public partial class Regie : RegieBase
     {
+        /// <summary>Kategorie der Sammelprojekte (Baustellenlager) für Regie- bzw. Wartungsaufträge.</summary>
+        public const string XRE = "XRE";
+        public const string XWA = "XWA";
+
         public Regie()
         {
             Aktivitaeten = new HashSet<WflowAktivitaetenRegie>();

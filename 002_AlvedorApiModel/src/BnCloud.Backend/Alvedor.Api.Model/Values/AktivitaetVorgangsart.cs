@@ -11,5 +11,10 @@ public enum AktivitaetVorgangsart : short
     Eingangsrechnung = 5,
     Sonstiges = 99,
     WartAnlage = Wartung,
-    Unbekannt = None
+    Unbekannt = None,
+    // Namen der Aufrufer (004, Aktivitäten/Termine)
+    Aufgabe = Projekt,
+    Kunde = Regie,
+    Monteur = Wartung,
+    Ticket = Wartung
 }

@@ -21,4 +21,8 @@ public enum ArbeitszeitVorgangsart : short
     // Namen der Aufrufer (004/006)
     Wartung = Wartungsauftrag,
     SonstigeZuschlaege = Sonstiges,
+    // Namen der Aufrufer (004): Zeitmeldungen des mob. Monteurs zum Montageauftrag
+    Anwesend = Montageauftrag,
+    Montage = Montageauftrag,
+    MonteurDeviceLogin = Montageauftrag,
 }

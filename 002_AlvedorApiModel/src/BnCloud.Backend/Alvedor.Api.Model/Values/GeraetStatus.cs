@@ -4,4 +4,5 @@ public enum GeraetStatus
 {
     Lagernd =0,
     Ausgegeben =1,
+    Eigen = Lagernd, // Name der Aufrufer (004): nicht ausgegeben
 }

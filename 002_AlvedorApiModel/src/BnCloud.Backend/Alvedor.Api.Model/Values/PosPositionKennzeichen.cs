@@ -10,4 +10,14 @@ public enum PosPositionKennzeichen
     Kulanz = 5,
     Unterposition = 6,
     Dummy = 7,
+    // Namen der Aufrufer (004, Positionen der Wartungsverträge): Kennzeichen nach PosSaSZ/PosZsKZ (1-Grün … 6-Frei)
+    Unbekannt = -1,
+    Zusatzleistung = Normal,
+    ArbeitMaterialFrei = 1,
+    ZusatzleistungeInArbeitEnthalten = 2,
+    ZusatzleistungNurMaterialFrei = 3,
+    ZusatzleistungOhneMaterialFrei = 4,
+    MaterialFrei = 5,
+    ZusatzleistungMitMaterialFrei = 6,
+    Standardposition = Normal, // Name der Aufrufer (004, MfrConnect)
 }

@@ -11,5 +11,20 @@ public enum ProjektHauptstatus : short
     NichtErhaltenSonstigeGruende = 6,
     Zugesagt = 7,
     Erhalten = 8,
-    Abgeschlossen = 9
+    Abgeschlossen = 9,
+    Ausgearbeitet = Abgeschlossen, // Name der Aufrufer (004): Projekt abgeschlossen
+    InUeberwachung = Erhalten, // Name der Aufrufer (004, HalloPetraService: offene Aufträge bis "erhalten")
+    Montage = Erhalten, // Name der Aufrufer (004, Baustellenlager): laufendes Sammelprojekt der Montage
+    // Namen der Aufrufer (004, Zeiterfassung)
+    Beauftragt = Erhalten,
+    Gewonnen = Erhalten,
+    AbschlussInBearbeitung = Erhalten,
+    AuftragsAbgeschlossen = Abgeschlossen,
+    NochNichtEingegangen = NochNichtVergeben,
+    Erfasst = NochNichtVergeben,
+    Angebot = NochNichtVergeben,
+    Interessent = NeuAusgeschrieben,
+    KalkulationAnfrage = NeuAusgeschrieben,
+    KalkulationAbgeschlossen = Ersatzangebot,
+    Planung = Zurueckgestellt,
 }

@@ -15,4 +15,12 @@ public enum TerminStatus
     // Namen der Aufrufer (004/006)
     Default = NichtDefiniert,
     Frei = Offen,
+    Abgeschlossen = Erledigt,
+    // Namen der Aufrufer (004, Aktivitäten/Termine)
+    Neu = Offen,
+    Geaendert = InArbeit,
+    Zugesagt = Unterbrochen,
+    Fixiert = Erledigt,
+    Ungefixt = Geplant,
+    Storniert = Abgesagt
 }

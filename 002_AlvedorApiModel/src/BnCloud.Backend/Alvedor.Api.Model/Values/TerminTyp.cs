@@ -16,5 +16,12 @@ public enum TerminTyp
     Sonstige = 7,
     NichtDefiniert = 8,
     Benutzereigen = 9,
-    NichtZugewiesen = -1, //ob das gut ist :/ aber es ist das Ergebnis von sonstige Projekte, Regie...
+    NichtZugewiesen = -1, //ob das gut ist :/ aber es ist das Ergebnis von sonstige Projekte, Regie...,
+    // Feiertage (nur angezeigt, nicht gespeichert)
+    Feiertag = 10,
+    // Namen der Aufrufer (004, Aktivitäten/Termine)
+    Krankheit = Krank,
+    Sonstiges = Sonstige,
+    Allgemein = NichtDefiniert,
+    Benutzerdefiniert = Benutzereigen
 }

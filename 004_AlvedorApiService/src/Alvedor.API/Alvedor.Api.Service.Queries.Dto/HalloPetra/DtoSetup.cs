@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Alvedor.Api.Model.Values;
-using Alvedor.Api.Model.Values.Adressen;
 
 namespace Alvedor.Api.Service.Dto.HalloPetra;
 

@@ -72,7 +72,7 @@ namespace Alvedor.Api.Service.Services
                 var requestUri = "https://pwaidentity.alvedor.example/relay/alvedor-updatedistributor/api/Update/Applikation?" +
                                  $"adresskuerzel={adresskuerzelDto.Value}&applikationId={applikationId}";
                 
-                var updateInfo = await _httpConnect.GetAsync<DtoUpdateInfo>(requestUri, string.Empty);
+                var updateInfo = await _httpConnect.GetAsync<Alvedor.Api.Shared.Dto.Update.DtoUpdateInfo>(requestUri, string.Empty);
 
                 return new DtoUpdateInfoLegacy
                 {
@@ -225,9 +225,9 @@ namespace Alvedor.Api.Service.Services
                 var targetFilename = Path.Combine(targetFolderPath, UpdaterZipFileName);
 
                 await _httpConnect.GetFileAsync(
-                    useWebApi: "https://onlineupdate.alvedor.example/",
-                    endpoint: @"ApplikationUpdates/BackendApi",
-                    filename: UpdaterZipFileName, 
+                    url: _configuration.GetValue("CentralTargets:OnlineUpdateUrl", "https://onlineupdate.alvedor.example/"),
+                    sourceDirectory: @"ApplikationUpdates/BackendApi",
+                    sourceFilename: UpdaterZipFileName, 
                     targetFilename);
 
                 _logger.LogInformation($"Download completed ({{{nameof(UpdaterZipFileName)}}} to {{{nameof(targetFolderPath)}}}).",  UpdaterZipFileName, targetFolderPath);

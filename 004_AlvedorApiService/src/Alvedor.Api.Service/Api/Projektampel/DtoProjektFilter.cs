@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using Alvedor.Api.Model.Values.Projektampel;
 using Alvedor.Api.Service.Enums.Aktivitaeten;
 
 namespace Alvedor.Api.Service.Dto.Projektampel

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Alvedor.Api.Model.Values.Projektampel;
 using Alvedor.Api.Service.Enums.Aktivitaeten;
 
 namespace Alvedor.Api.Service.Dto.Projektampel

@@ -27,15 +27,15 @@ internal static partial class WartungExtensions
         // Wir setzen auf der alten ID, da diese einmalig ist
         // (kann verwendet werden, um letzten aktiven Vertrag von der neuen ID im DtoSearchResult zu erhalten)
         mapping.ForMember(d => d.LatestActiveVertragId,
-            opt => opt.MapFrom(r => r.VertraegeListWartung
+            opt => opt.MapFrom(r => r.Vertraege
                 // Ist irgendwo ein Vertrag aktiv?
                 .Any(w => w.VertragGedrucktAm != null && w.VertragZurueck != true
                           && (w.Ende == null || DateTime.Now.Date <= w.Ende.Value.Date))
-                ? r.VertraegeListWartung
+                ? r.Vertraege
                     .Where(w => w.VertragGedrucktAm != null && w.VertragZurueck != true
                                                             && (w.Ende == null || DateTime.Now.Date <= w.Ende.Value.Date))
-                    .OrderByDescending(w => w.CreateDate ?? w.EditDate)
-                    .Select(w => w.MainId)
+                    .OrderByDescending(w => w.GeaendertDatum ?? w.ErfasstDatum)
+                    .Select(w => (int?)w.Id)
                     .FirstOrDefault()
                 : default(int?))
         );

@@ -107,7 +107,7 @@ internal class DebitKreditNummerService : IDebitKreditNummerService
 
     public async Task<bool> CheckDebitKreditNummerVergeben(long debitKreditnummer, string adrNrGes, Adressart adressArt)
     {
-        var debitKreditnummerdb = await _ctx.AdrAdressen.Where(a => a.Adressart == (int)adressArt)
+        var debitKreditnummerdb = await _ctx.AdrAdressen.Where(a => a.Adressart == adressArt)
                                                         .Where(a => a.AdrNrGes != adrNrGes)
                                               .Where(a => a.DebitKreditNr == debitKreditnummer)
                                                         .Select(a => a.DebitKreditNr).FirstOrDefaultAsync();
@@ -242,7 +242,7 @@ internal class DebitKreditNummerService : IDebitKreditNummerService
             }
 
             var debitNrTmp = int.Parse(debitNr);
-            var debitNrTmpAlreadyExisting = _ctx.AdrAdressen.Where(a => a.Adressart == (int)adressArt && (a.DebitKreditNr ?? 0L) == debitNrTmp).Select(a => a.DebitKreditNr).FirstOrDefault();
+            var debitNrTmpAlreadyExisting = _ctx.AdrAdressen.Where(a => a.Adressart == adressArt && (a.DebitKreditNr ?? 0L) == debitNrTmp).Select(a => a.DebitKreditNr).FirstOrDefault();
             if (debitNrTmpAlreadyExisting == default)
             {
                 idx = true;

@@ -8,10 +8,8 @@ using Alvedor.Api.Service.Contracts;
 using Alvedor.Api.Service.Dto;
 using Alvedor.Api.Service.Dto.Aktivitaeten;
 using Alvedor.Api.Service.Dto.Allgemein;
-using Alvedor.Api.Service.Dto.Werte;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 using Alvedor.Api.Service.Services.Aktivitaet.Contracts;
-using Alvedor.Api.Shared.Checker;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
@@ -88,7 +86,7 @@ internal class AktivitaetenArtService : IAktivitaetenArtService
             _ctx
                 .WflowArten
                 .Where(a => a.ArtId == artId)
-                .Select(a => new { MitTermin = a.TerminAktivitaet == (int)ArtTerminAktivitaet.Trigger || a.TerminAktivitaet == (int)ArtTerminAktivitaet.Ausloeser })
+                .Select(a => new { MitTermin = a.TerminAktivitaet == ArtTerminAktivitaet.Trigger || a.TerminAktivitaet == ArtTerminAktivitaet.Ausloeser })
                 .FirstOrDefaultAsync();
 
         if (dbArt == null)

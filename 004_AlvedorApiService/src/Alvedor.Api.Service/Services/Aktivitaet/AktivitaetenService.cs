@@ -8,7 +8,6 @@ using Alvedor.Api.Model.Values.Aktivitaet;
 using Alvedor.Api.Model.Values.Wartungswesen;
 using Alvedor.Api.Service.Contracts;
 using Alvedor.Api.Service.Dto.Aktivitaeten;
-using Alvedor.Api.Service.Dto.ArtikelInfo;
 using Alvedor.Api.Service.Enums.Aktivitaeten;
 using Alvedor.Api.Service.Services.Aktivitaet.Contracts;
 using Alvedor.Api.Service.Dto.Termin;
@@ -16,8 +15,6 @@ using Alvedor.Api.Service.Extensions;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
-using Alvedor.Api.Service.Security.Jwt;
-using Alvedor.Api.Shared.DapperContrib;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
@@ -30,7 +27,6 @@ using System.Threading.Tasks;
 using System.Transactions;
 using Alvedor.Api.Service.Dto.Allgemein;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
-using Alvedor.Api.Shared.Extensions;
 using System.Linq.Expressions;
 
 namespace Alvedor.Api.Service.Services.Aktivitaet
@@ -287,7 +283,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet
             await _aktivitaetenRechtService.EnsureAktivitaetArtAsync(aktivitaet.ArtId, RechtLevel.Schreiben);
 
             var isTerminAktivitaet = aktivitaet is DtoAktivitaet || terminId is not null;
-            await _aktivitaetenArtService.EnsureArtAsync(aktivitaet.ArtId, isTerminAktivitaet);
+            await _aktivitaetenArtService.EnsureArtAsync(aktivitaet.ArtId ?? -1, isTerminAktivitaet);
 
             EnsureStatus(aktivitaet.Status);
 

@@ -2,6 +2,7 @@ using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Adressen;
 using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
 using Alvedor.Api.Model.Values.Wartungswesen;
+using Alvedor.Api.Model.Values;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Aktivitaeten;
 using Alvedor.Api.Service.Dto.Adressen;
@@ -91,17 +92,17 @@ internal class AktivitaetenverwaltungWartungServiceWwv1 : IAktivitaetenverwaltun
                 cfg.CreateMap<WflowAktivitaeten, DtoAktivitaet>()
                     .ForMember(a => a.Vorgangsbetreff,
                         opt => opt.MapFrom(a =>
-                            (int)a.Vorgang == (int)EnAktivitaetenKopieDaten.Projekt
+                            (int)a.Vorgang == (int)AktivitaetVorgangsart.Projekt
                                 ? ((WflowAktivitaetenProjekt)a).Projekt.ProjBezeichnung
-                                : (int)a.Vorgang == (int)EnAktivitaetenKopieDaten.Regie
+                                : (int)a.Vorgang == (int)AktivitaetVorgangsart.Regie
                                     ? ((WflowAktivitaetenRegie)a).Regie.ProjBezeichnung
-                                    : (int)a.Vorgang == (int)EnAktivitaetenKopieDaten.Wartungsvertrag
+                                    : (int)a.Vorgang == (int)AktivitaetVorgangsart.Wartung
                                         ? ((WflowAktivitaetenWartAnlage)a).WartungsAnlage.Bezeichnung
-                                        : (int)a.Vorgang == (int)EnAktivitaetenKopieDaten.KontaktOhneWV
+                                        : (int)a.Vorgang == (int)AktivitaetVorgangsart.Adresse
                                             ? (((WflowAktivitaetenAdresse)a).Adresse.Vorname + " " + ((WflowAktivitaetenAdresse)a).Adresse.Name).Trim()
-                                            : (int)a.Vorgang == (int)EnAktivitaetenKopieDaten.AWV
+                                            : (int)a.Vorgang == (int)AktivitaetVorgangsart.Bestellung
                                                 ? ((WflowAktivitaetenBestellung)a).Bestellung.Bezeichnung
-                                                : (int)a.Vorgang == (int)EnAktivitaetenKopieDaten.Eingangsrechnung
+                                                : (int)a.Vorgang == (int)AktivitaetVorgangsart.Eingangsrechnung
                                                     ? ((WflowAktivitaetenEingangsrechnung)a).Eingangsrechnung.Bezeichnung
                                                     : string.Empty))
                     .MapBenutzerfelder(rechtLevels)

@@ -123,22 +123,22 @@ internal class AktivitaetenverwaltungWartungServiceWwv2 : IAktivitaetenverwaltun
         return aktivitaet;
     }
 
-    private async Task<AutoMapper.IConfigurationProvider> MapAktivitaetenAsync() {
+    private async Task<global::AutoMapper.IConfigurationProvider> MapAktivitaetenAsync() {
         _logger.LogTrace("{Method} ()", nameof(MapAktivitaetenAsync));
         var levels = await _aktivitaetenRechtService.LoadAllAktivitaetenArtRechteAsync();
         return _mapperConfigurationFactory.Create(cfg => {
             cfg.CreateMap<WflowAktivitaeten, DtoAktivitaet>()
                 .ForMember(a => a.Vorgangsbetreff, opt => opt.MapFrom(a =>
-                    a.Vorgang == 0
-                        ? a.Projekt!.Projekt.ProjBezeichnung
-                        : a.Vorgang == 1
-                            ? a.Regie!.Regie.ProjBezeichnung
-                            : a.Vorgang == 3
-                                ? a.Adresse!.Adresse.Vorname + " " + a.Adresse!.Adresse.Name.Trim()
-                                : a.Vorgang == 4
-                                    ? a.Bestellung!.Bestellung.Bezeichnung
-                                    : a.Vorgang == 5
-                                        ? a.Eingangsrechnung!.Eingangsrechnung.Bezeichnung
+                    (int)a.Vorgang == 0
+                        ? ((WflowAktivitaetenProjekt)a).Projekt.ProjBezeichnung
+                        : (int)a.Vorgang == 1
+                            ? ((WflowAktivitaetenRegie)a).Regie.ProjBezeichnung
+                            : (int)a.Vorgang == 3
+                                ? ((WflowAktivitaetenAdresse)a).Adresse.Vorname + " " + ((WflowAktivitaetenAdresse)a).Adresse.Name.Trim()
+                                : (int)a.Vorgang == 4
+                                    ? ((WflowAktivitaetenBestellung)a).Bestellung.Bezeichnung
+                                    : (int)a.Vorgang == 5
+                                        ? ((WflowAktivitaetenEingangsrechnung)a).Eingangsrechnung.Bezeichnung
                                         : string.Empty))
                 .MapBenutzerfelder(levels)
                 .MapInfos(_benutzerContext.Anmeldekuerzel, levels)

@@ -13,7 +13,7 @@ namespace Alvedor.Api.Service.Services.Archiv
 {
     internal partial class ArchivService : IArchivService
     {
-        public async Task<int> CountHeaderAsync(string bezugsnummer, Bezugsart bezugsart)
+        public async Task<int> CountHeaderAsync(Bezugsart bezugsart, string bezugsnummer)
         {
             int result;
             _logger.LogTrace("{Method}({bezugsart}, {bezugsnummer})", nameof(CountHeaderAsync), bezugsart, bezugsnummer);
@@ -24,9 +24,9 @@ namespace Alvedor.Api.Service.Services.Archiv
                 .Where(h =>
                     h.Geloescht == false &&
                     (
-                        (h.HVorgangsNr == bezugsnummer && h.HVorgangsArt == (int)bezugsart) ||
-                        (h.HBezugsNr1 == bezugsnummer && h.HBezugsArt1 == (int)bezugsart) ||
-                        (h.HBezugsNr2 == bezugsnummer && h.HBezugsArt2 == (int)bezugsart) ||
+                        (h.HVorgangsNr == bezugsnummer && h.HVorgangsArt == bezugsart) ||
+                        (h.HBezugsNr1 == bezugsnummer && h.HBezugsArt1 == bezugsart) ||
+                        (h.HBezugsNr2 == bezugsnummer && h.HBezugsArt2 == bezugsart) ||
                         h.HAdrNrGes1 == bezugsnummer ||
                         h.HAdrNrGes2 == bezugsnummer ||
                         h.HAdrNrGes3 == bezugsnummer
@@ -40,7 +40,7 @@ namespace Alvedor.Api.Service.Services.Archiv
                 .TagWith("Mittels Weitere Bezuege angesprochene ArchivHeader")
                 .Where(r => r.ArchivHeaderId != null)
                 .Where(r => r.ArchivHeader!.Geloescht == false)
-                .Where(r => r.BezugsArt == (int)bezugsart && r.BezugsNr == bezugsnummer)
+                .Where(r => r.BezugsArt == bezugsart && r.BezugsNr == bezugsnummer)
                 .Select(r => r.ArchivHeaderId!.Value)
                 .ToListAsync();
 

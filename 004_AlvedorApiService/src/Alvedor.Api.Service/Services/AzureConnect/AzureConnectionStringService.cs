@@ -78,7 +78,7 @@ internal class AzureConnectionStringService : IAzureConnectionStringService
 
         var alvedorAzureConnectTarget =
             _configuration.GetValue<string>("CentralTargets:AlvedorAzureConnect", "alvedor-azureconnect");
-        var url = string.Format(AzureConnectionUrlTemplateGetAlvedorAzureConnection, alvedorAzureConnectTarget);
+        var url = string.Format(_configuration.GetValue("CentralTargets:AzureConnectUrlTemplate", AzureConnectionUrlTemplateGetAlvedorAzureConnection), alvedorAzureConnectTarget);
         return url;
     }
 

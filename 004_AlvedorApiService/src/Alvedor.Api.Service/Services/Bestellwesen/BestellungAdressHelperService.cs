@@ -21,7 +21,7 @@ internal class BestellungAdressHelperService : IBestellungAdressHelperService
         _ctx = ctx;
     }
 
-    public async Task<(string Lieferadresse, string Kommission)> GetLieferKommissionAdresseAsync(DtoVorgangDaten vorgangDaten, DtoEinstellungen bestellSettings, string firmenAdresse)
+    public async Task<(string lieferadresse, string Kommission)> GetLieferKommissionAdresseAsync(DtoVorgangDaten vorgangDaten, DtoEinstellungen bestellSettings, string firmenAdresse)
     {
         _logger.LogTrace("{Method} ({vorgangDaten}, {bestellSettings}, {firmenAdresse})", nameof(GetLieferKommissionAdresseAsync), vorgangDaten, bestellSettings, firmenAdresse);
         // LIEFERADRESSE BESTIMMEN

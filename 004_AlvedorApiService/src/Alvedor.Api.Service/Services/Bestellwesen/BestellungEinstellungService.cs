@@ -11,7 +11,6 @@ using Services.Contracts;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
-using Dto.Allgemein;
 
 internal class BestellungEinstellungService : IBestellungEinstellungService
 {

@@ -1,6 +1,5 @@
 using System.Linq.Expressions;
 using AutoMapper;
-using AutoMapper.EquivalencyExpression;
 using AutoMapper.QueryableExtensions;
 using ICSharpCode.SharpZipLib.Core;
 using Alvedor.Api.Model;
@@ -10,7 +9,6 @@ using Alvedor.Api.Model.Values.Bestelldaten;
 using Alvedor.Api.Service.AutoMapper;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Adressen;
-using Alvedor.Api.Service.Dto.Context;
 using Alvedor.Api.Service.Dto.LieferscheinApp;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Nummernkreis;
@@ -18,9 +16,7 @@ using Alvedor.Api.Service.Enums.Vorgangssuche;
 using Alvedor.Api.Service.Extensions;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 using Alvedor.Api.Service.Extensions.QueryableExtensions;
-using Alvedor.Api.Service.QueryFilters;
 using Alvedor.Api.Service.Security.Contracts;
-using Alvedor.Api.Service.Security.Contracts.Models;
 using Alvedor.Api.Service.Services.Adresse.Contracts;
 using Alvedor.Api.Service.Services.Bestellwesen.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
@@ -31,7 +27,6 @@ using Alvedor.Api.Service.Services.Nummernkreis.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Alvedor.Api.Shared.Exceptions.Configuration;
-using Alvedor.Api.Shared.Extensions;
 using LinqKit;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -123,14 +118,14 @@ class BestellungService : IBestellungService
 		var bestellSettings = await _bestellungEinstellungService.LoadEinstellungenAsync();
 
 		var firmenAdresse = await _firmenstammService.LoadEigeneFirmaAsync();
-		if (firmenAdresse.Firmenadresse == null && bestellSettings.LieferadresseAusFirmenstamm != KundenadreseLieferant.NichtAusfuellen)
+		if (firmenAdresse.Firmenadresse == null && bestellSettings.LieferadresseAusFirmenstamm != Enums.LieferscheinApp.LieferadresseAusFirmenstamm.Nie)
 			throw new AlvedorServerConfigurationException("Eigene Adresse (Lieferadresse) konnte nicht aufgeloest werden.");
 
 		await _vorgangHelperService.EnsureVorgangAsync(bestellDaten.Vorgang);
 		var vorgangDaten = await _vorgangHelperService.LoadVorgangDatenAsync(bestellDaten.Vorgang);
 
 		var addresseKuerzel = await _bestellungAdressHelperService.GetLieferKommissionAdresseAsync(vorgangDaten, bestellSettings, firmenAdresse.Firmenadresse?.AdrNrGes);
-		var adressen = await LoadAdressenAsync(addresseKuerzel.lieferantKuerzel, addresseKuerzel.kommissionKuerzel, bestellDaten.Lieferant);
+		var adressen = await LoadAdressenAsync(addresseKuerzel.lieferadresse, addresseKuerzel.Kommission, bestellDaten.Lieferant);
 		if (adressen.lieferant == null) throw new AlvedorServerConfigurationException("Lieferant '" + bestellDaten.Lieferant + "' konnte nicht aufgeloest werden.");
 
 		vorgangDaten.AbteilungsNr ??= await _abteilungService.LoadDefaultAbteilungAsync();

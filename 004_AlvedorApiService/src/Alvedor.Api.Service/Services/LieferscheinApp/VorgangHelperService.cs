@@ -2,7 +2,6 @@ using LinqKit;
 using Alvedor.Api.Service.Dto.LieferscheinApp;
 using Alvedor.Api.Service.Services.LieferscheinApp.Contracts;
 using Alvedor.Api.Model;
-using Alvedor.Api.Model.Result.LieferscheinApp;
 using Microsoft.Extensions.Logging;
 using Microsoft.EntityFrameworkCore;
 using Alvedor.Api.Shared.Exceptions;

@@ -20,7 +20,6 @@ using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using Alvedor.Api.Service.Services.Termin.Contracts;
 using Alvedor.Api.Service.Services.Zeiterfassung.Contracts;
-using Alvedor.Api.Service.Validierung;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;

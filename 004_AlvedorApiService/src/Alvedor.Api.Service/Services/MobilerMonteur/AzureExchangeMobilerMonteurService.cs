@@ -80,7 +80,7 @@ internal class AzureExchangeMobilerMonteurService : AzureExchangeBaseService, IA
     {
         Logger.LogTrace("{Method} ({guid}, {anhangId})", nameof(ExportMobilerMonteurAnhangAsync), guid, anhangId);
 
-        var dbPfad = _dbConnectionStringHelper.GetDatenbankPfadForDbFamily(DatabaseFamily.Lab1);
+        var dbPfad = _dbConnectionStringHelper.GetDatenbankPfadForDbFamily(DatabaseFamily.Montageauftragsjournal);
         var connectionString = _dbConnectionStringHelper.BuildStandardSqlConnectionString(dbPfad);
         await using var connection = new SqlConnection(connectionString);
         var stub = new
@@ -199,7 +199,7 @@ internal class AzureExchangeMobilerMonteurService : AzureExchangeBaseService, IA
 
         var entity = new MontJournBase64Items
         {
-            Art = importInfo.AnhangArt,
+            Art = (int)importInfo.AnhangArt,
             CreateDate = DateTime.Now,
             CreateUser = _benutzerContext.Anmeldekuerzel,
             ItemDateiname = importInfo.Dateiname,

@@ -12,7 +12,6 @@ using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Mobilermonteur.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
-using Alvedor.Api.Shared.Validation;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 

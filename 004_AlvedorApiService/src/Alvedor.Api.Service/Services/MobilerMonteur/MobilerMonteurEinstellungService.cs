@@ -1,13 +1,10 @@
-using Alvedor.Api.Service.Data.Generic.Contracts;
 using Alvedor.Api.Service.Extensions;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
-using Alvedor.Api.Shared.Constants.MobilerMonteur;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Alvedor.Api.Service.Dto.Mobilermonteur;
-using Alvedor.Api.Service.Services.Systemadministration.Contracts;
 
 namespace Alvedor.Api.Service.Services.MobilerMonteur;
 

@@ -191,7 +191,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             return _ctx.MontJournMobLog
                 .Where(l => l.MontJournId == montageauftragId)
                 .OrderByDescending(l => l.Zeitpunkt)
-                .Select(l => l.LogMOBStatusNachher)
+                .Select(l => (int?)l.LogMOBStatusNachher)
                 .FirstOrDefaultAsync();
         }
 

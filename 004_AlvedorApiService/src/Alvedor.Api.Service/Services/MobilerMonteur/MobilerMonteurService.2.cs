@@ -5,58 +5,15 @@ using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities;
-using Alvedor.Api.Model.Entities.Raumdaten;
-using Alvedor.Api.Model.Entities.Montage;
-using Alvedor.Api.Model.Entities.Globals;
-using Alvedor.Api.Model.Entities.Artikeldaten;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
-using Alvedor.Api.Model.Entities.Montagefreimeldungsdaten;
-using Alvedor.Api.Model.Entities.Montageauftragsklaerungsdaten;
-using Alvedor.Api.Model.Entities.Montageauftraege;
-using Alvedor.Api.Model.Entities.Montageauftragsabrechnung;
-using Alvedor.Api.Model.Entities.Meldungsdaten;
-using Alvedor.Api.Model.Entities.MontageRakli;
-using Alvedor.Api.Model.Entities.Projektdaten;
-using Alvedor.Api.Model.Entities.Server.Serverprozessjournal;
 using Alvedor.Api.Model.Entities.Termindaten;
 using Alvedor.Api.Model.Values;
-using Alvedor.Api.Model.Values.Master;
 using Alvedor.Api.Model.Values.Montageauftrag;
-using Alvedor.Api.Model.Values.Auftragsabwicklung;
-using Alvedor.Api.Model.Values.Server.Serverprozessjournal;
-using Alvedor.Api.Service.Authentication;
 using Alvedor.Api.Service.Dto.Adressen;
 using Alvedor.Api.Service.Dto.MobilerMonteur;
-using Alvedor.Api.Service.Dto.MobilerMonteur.Montagefreimeldung;
-using Alvedor.Api.Service.Dto.Montage;
-using Alvedor.Api.Service.Dto.Montageauftraege;
-using Alvedor.Api.Service.Dto.Projektdaten;
-using Alvedor.Api.Service.Dto.Raumdaten;
-using Alvedor.Api.Service.Exceptions;
 using Alvedor.Api.Service.Extensions;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
-using Alvedor.Api.Service.Extensions.UriSchemeExtensions;
-using Alvedor.Api.Service.Helpers;
-using Alvedor.Api.Service.Services.Configuration.Contracts;
-using Alvedor.Api.Service.Services.Email;
-using Alvedor.Api.Service.Services.Email.Models;
-using Alvedor.Api.Service.Services.Geolocation.Contracts;
-using Alvedor.Api.Service.Services.Globals.Contracts;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
-using Alvedor.Api.Service.Services.MobilerMonteur.Models;
-using Alvedor.Api.Service.Services.Montageauftraege.Contracts;
-using Alvedor.Api.Service.Services.Montageauftragsjournal.Contracts;
-using Alvedor.Api.Service.Services.Montageauftragsklaerungsdaten.Contracts;
-using Alvedor.Api.Service.Services.Montagefreimeldungsdaten.Contracts;
-using Alvedor.Api.Service.Services.Montageservice.Contracts;
-using Alvedor.Api.Service.Services.Montageservice.Models;
-using Alvedor.Api.Service.Services.Reports.Abstract;
-using Alvedor.Api.Service.Services.Reports.Abstract.Settings;
-using Alvedor.Api.Service.Services.Reports.Montage;
-using Alvedor.Api.Service.Services.Reports.Montageservice;
-using Alvedor.Api.Service.Services.Server.Contracts;
-using Alvedor.Api.Service.Services.Storage;
-using Alvedor.Identity.Service.Services.Account.Contracts;
 using LinqKit;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.StaticFiles;
@@ -93,7 +50,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
                     .ForMember(a => a.Auftraggeber, opt => opt.MapFrom(m => m.AuftrGeber))
                     .ForMember(a => a.Vorgangsart, opt => opt.MapFrom(m => m.Vorgangsart))
                     .ForMember(a => a.Vorgangsnummer, opt => opt.MapFrom(m => m.VorgangsNr))
-                    .ForMember(a => a.Planstunden, opt => opt.MapFrom(m => m.VorgPlanstd!.Value))
+                    .ForMember(a => a.Planstunden, opt => opt.MapFrom(m => m.PlanStunden ?? 0))
                     .ForMember(a => a.Status, opt => opt.MapFrom(m => m.Status))
                     .ForMember(a => a.Termin, opt => opt.MapFrom(m => m.MontStrgTermin))
                     .ForMember(a => a.LetzteAenderung, opt => opt.MapFrom(m => m.EditDate ?? m.CreateDate))

@@ -2,31 +2,19 @@ using System.Data;
 using System.Transactions;
 using AutoMapper;
 using ICSharpCode.SharpZipLib.Zip;
-using Alvedor.Api.Model.Context;
-using Alvedor.Api.Model.Data;
-using Alvedor.Api.Model.Data.MobilerMonteur;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
-using Alvedor.Api.Model.Entities.Partner;
 using Alvedor.Api.Model.Values.Montageauftrag;
-using Alvedor.Api.Service.Core.Adressen.Contracts;
 using Alvedor.Api.Service.Dto;
 using Alvedor.Api.Service.Dto.Adressen;
-using Alvedor.Api.Service.Dto.Service;
 using Alvedor.Api.Service.Dto.Termin;
-using Alvedor.Api.Service.Dto.VorgangsPositionsAbruf;
 using Alvedor.Api.Service.Enums.MobilerMonteur;
 using Alvedor.Api.Service.Extensions;
-using Alvedor.Api.Service.Helper;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Artikel.Contracts;
-using Alvedor.Api.Service.Services.Finanz;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
-using Alvedor.Api.Service.Services.Service.Contracts;
 using Alvedor.Api.Service.Services.Termin.Contracts;
-using Alvedor.Api.Shared.Dto.Font;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
-using Alvedor.Api.Shared.Helper;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 
@@ -100,7 +88,7 @@ internal partial class MobilerMonteurService : IMobilerMonteurService
                         }]
                 };
 
-                entity.TerminId = await _terminService.SaveTerminAsync(termin);
+                entity.TerminId = await _terminService.SaveTerminAsync(termin, false);
             }
             else
             {

@@ -1,41 +1,26 @@
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
-using Alvedor.Api.Model.Entities.Basis;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Service.AutoMapper.Contracts;
-using Alvedor.Api.Service.Dateien;
-using Alvedor.Api.Service.Dateien.Contracts;
 using Alvedor.Api.Service.Dto.Artikel;
-using Alvedor.Api.Service.Dto.Dateien;
 using Alvedor.Api.Service.Dto.Montageauftrag;
 using Alvedor.Api.Service.Dto.MobilerMonteur;
-using Alvedor.Api.Service.Dto.PdfGenerierung;
 using Alvedor.Api.Service.Dto.Result;
 using Alvedor.Api.Service.Dto.Termin;
 using Alvedor.Api.Service.Enums;
 using Alvedor.Api.Service.Enums.MobilerMonteur;
 using Alvedor.Api.Service.Extensions;
 using Alvedor.Api.Service.Security.Contracts;
-using Alvedor.Api.Service.ServiceSignalR.Contracts;
 using Alvedor.Api.Service.Services.Artikel;
 using Alvedor.Api.Service.Services.Artikel.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
-using Alvedor.Api.Service.Services.CrudService;
-using Alvedor.Api.Service.Services.Dateien.Contracts;
-using Alvedor.Api.Service.Services.DokumentenService.Contracts;
-using Alvedor.Api.Service.Services.DokumentenService.Sortierer.Pdf.Sortierung;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
 using Alvedor.Api.Service.Services.Mobilermonteur.Contracts;
-using Alvedor.Api.Service.Services.Projekt.Contracts;
-using Alvedor.Api.Service.Services.SignalR;
 using Alvedor.Api.Service.Services.Termin.Contracts;
-using Alvedor.Api.Shared.Dto.Bestellvorschlag;
-using Alvedor.Api.Shared.Dto.MobilerMonteur;
-using Alvedor.Api.Shared.Dto.Projekt;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
@@ -44,7 +29,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using FileService = Alvedor.Api.Service.Services.Dateien.FileService;
 
 namespace Alvedor.Api.Service.Services.MobilerMonteur
 {
@@ -67,7 +51,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
       {
         foreach (var anhangArt in anhangArten)
         {
-          await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.AnhangGeloescht, null,
+          await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.AnhangartGeloescht, null,
                                                               $"{anhangArt} gelöscht");
 
           await _mobilerMonteurAnhangService.DeleteAnhangArtAsync(montageauftragId, anhangArt);

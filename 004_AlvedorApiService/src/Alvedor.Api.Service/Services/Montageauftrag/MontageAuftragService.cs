@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using System.Linq;
 using Alvedor.Api.Shared.Exceptions;
 using Alvedor.Api.Service.Dto.Allgemein;
-using Alvedor.Api.Service.Dto.Lohngruppen;
 using Alvedor.Api.Service.Dto.Adressen;
 using System.Collections.Generic;
 using Alvedor.Api.Model.Entities.Regie;
@@ -20,7 +19,7 @@ using Alvedor.Api.Model.Entities.Termindaten;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Service.Dto.Termin;
 using Alvedor.Api.Service.Dto.Wartungswesen;
-using Alvedor.Api.Service.Dto.Vertrag;
+using DtoTermin = Alvedor.Api.Service.Dto.Termin.DtoTermin;
 
 namespace Alvedor.Api.Service.Services.Montageauftrag
 {
@@ -57,17 +56,17 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
                 cfg.CreateMap<Model.Entities.Montageauftragsjournal.MontJournPos, DtoMontageauftragPosition>()
                     .ForMember(m => m.ArtNr, opt => opt.MapFrom(m => m.PosArtNr))
                     .ForMember(m => m.Einheit, opt => opt.MapFrom(m => m.PosEinh))
-                    .ForMember(m => m.Einzelpreis, opt => opt.MapFrom(m => m.Preis))
+                    .ForMember(m => m.Einzelpreis, opt => opt.MapFrom(m => m.PosEP))
                     .ForMember(m => m.Kurztext1, opt => opt.MapFrom(m => m.PosText1))
                     .ForMember(m => m.Kurztext2, opt => opt.MapFrom(m => m.PosText2))
-                    .ForMember(m => m.Materialanteil, opt => opt.MapFrom(m => m.PosWMat))
-                    .ForMember(m => m.MaterialanteilNetto, opt => opt.MapFrom(m => m.PosWMatN))
-                    .ForMember(m => m.PreisEinheit, opt => opt.MapFrom(m => m.PosVKPreisH))
-                    .ForMember(m => m.Menge, opt => opt.MapFrom(m => m.PosMng))
+                    .ForMember(m => m.Materialanteil, opt => opt.MapFrom(m => m.PosMat))
+                    .ForMember(m => m.MaterialanteilNetto, opt => opt.MapFrom(m => m.PosNMat))
+                    .ForMember(m => m.PreisEinheit, opt => opt.MapFrom(m => m.PosPEinh))
+                    .ForMember(m => m.Menge, opt => opt.MapFrom(m => m.PosMenge))
                     .ForMember(m => m.Titel, opt => opt.MapFrom(m => m.PosTitel))
-                    .ForMember(m => m.Verkaufspreis1, opt => opt.MapFrom(m => m.PosVKPreis1))
-                    .ForMember(m => m.Verkaufspreis2, opt => opt.MapFrom(m => m.PosVKPreis2))
-                    .ForMember(m => m.Verkaufspreis3, opt => opt.MapFrom(m => m.PosVKPreis3))
+                    .ForMember(m => m.Verkaufspreis1, opt => opt.MapFrom(m => m.PosVK1))
+                    .ForMember(m => m.Verkaufspreis2, opt => opt.MapFrom(m => m.PosVK2))
+                    .ForMember(m => m.Verkaufspreis3, opt => opt.MapFrom(m => m.PosVK3))
                     .ForMember(m => m.Positionsart, opt => opt.MapFrom(m => m.PosSaSZ))
                     .ForMember(m => m.LangtextRtf, opt => opt.MapFrom(m => string.Empty))                    
                     .ForMember(m => m.Langtext, opt => opt.MapFrom(m => m.PosLText))
@@ -76,10 +75,10 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
                     .ForMember(m => m.PosInfotext, opt => opt.MapFrom(m => m.PosInfo))
                     .ForMember(m => m.VertragId, opt => opt.MapFrom(m => m.FkVertragId))
                     .ForMember(m => m.Seriennummer, opt => opt.MapFrom(m => m.SerienNrGUID))
-                    .ForMember(m => m.WertMaterial, opt => opt.MapFrom(m => m.PosMatWert))
-                    .ForMember(m => m.WertLohn, opt => opt.MapFrom(m => m.PosLohnWert))
-                    .ForMember(m => m.Kostenart, opt => opt.MapFrom(m => m.PosKAWert))
-                    .ForMember(m => m.PosArbeitszeit, opt => opt.MapFrom(m => m.PosAZ)); ;
+                    .ForMember(m => m.WertMaterial, opt => opt.MapFrom(m => m.PosMatM))
+                    .ForMember(m => m.WertLohn, opt => opt.MapFrom(m => m.PosLohn))
+                    .ForMember(m => m.Kostenart, opt => opt.MapFrom(m => m.PosKoArt))
+                    .ForMember(m => m.PosArbeitszeit, opt => opt.MapFrom(m => m.PosAZt)); ;
 
                 
 
@@ -93,8 +92,10 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
                     .ForMember(m => m.Betreff, opt => opt.MapFrom(m => m.ProjBezeichnung))
                     .ForMember(m => m.LieferAdressKuerzel, opt => opt.MapFrom(m => m.BauHrAdr))
                     .ForMember(m => m.RechnungAdressKuerzel, opt => opt.MapFrom(m => m.ProjAdr)) 
+#if OTHER_VERSION // Regie hat kein ProjStart/MontStrgtermin (andere Version der Regie)
                     .ForMember(m => m.TerminVon, opt => opt.MapFrom(m => m.ProjStart))
                     .ForMember(m => m.MontStrgTermin, opt => opt.MapFrom(m => m.MontStrgtermin))
+#endif
                     .ForMember(m => m.LieferAdressAnsprechpartnerId, opt => opt.MapFrom(m => m.LieferAdresseAnsprechpartnerId))
                     .ForMember(m => m.RechnungAdressAnsprechpartnerId, opt => opt.MapFrom(m => m.RechnungAdresseAnsprechpartnerId));
 
@@ -116,17 +117,17 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
                 cfg.CreateMap<RegiePos, DtoMontageauftragPosition>()
                     .ForMember(m => m.ArtNr, opt => opt.MapFrom(m => m.PosArtNr))
                     .ForMember(m => m.Einheit, opt => opt.MapFrom(m => m.PosEinh))
-                    .ForMember(m => m.Einzelpreis, opt => opt.MapFrom(m => m.Preis))
+                    .ForMember(m => m.Einzelpreis, opt => opt.MapFrom(m => m.PosEP))
                     .ForMember(m => m.Kurztext1, opt => opt.MapFrom(m => m.PosText1))
                     .ForMember(m => m.Kurztext2, opt => opt.MapFrom(m => m.PosText2))
-                    .ForMember(m => m.Materialanteil, opt => opt.MapFrom(m => m.PosWMat))
-                    .ForMember(m => m.MaterialanteilNetto, opt => opt.MapFrom(m => m.PosWMatN))
-                    .ForMember(m => m.Menge, opt => opt.MapFrom(m => m.PosMng))
-                    .ForMember(m => m.PreisEinheit, opt => opt.MapFrom(m => m.PosVKPreisH))
+                    .ForMember(m => m.Materialanteil, opt => opt.MapFrom(m => m.PosMat))
+                    .ForMember(m => m.MaterialanteilNetto, opt => opt.MapFrom(m => m.PosNMat))
+                    .ForMember(m => m.Menge, opt => opt.MapFrom(m => m.PosMenge))
+                    .ForMember(m => m.PreisEinheit, opt => opt.MapFrom(m => m.PosPEinh))
                     .ForMember(m => m.Titel, opt => opt.MapFrom(m => m.PosTitel))
-                    .ForMember(m => m.Verkaufspreis1, opt => opt.MapFrom(m => m.PosVKPreis1))
-                    .ForMember(m => m.Verkaufspreis2, opt => opt.MapFrom(m => m.PosVKPreis2))
-                    .ForMember(m => m.Verkaufspreis3, opt => opt.MapFrom(m => m.PosVKPreis3))
+                    .ForMember(m => m.Verkaufspreis1, opt => opt.MapFrom(m => m.PosVK1))
+                    .ForMember(m => m.Verkaufspreis2, opt => opt.MapFrom(m => m.PosVK2))
+                    .ForMember(m => m.Verkaufspreis3, opt => opt.MapFrom(m => m.PosVK3))
                     .ForMember(m => m.Positionsart, opt => opt.MapFrom(m => m.PosSaSZ))
                     .ForMember(m => m.Langtext, opt => opt.MapFrom(m => m.PosLText))
                     .ForMember(m => m.LangtextRtf, opt => opt.MapFrom(m => string.Empty))                    
@@ -135,10 +136,10 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
                     .ForMember(m => m.PosInfotext, opt => opt.MapFrom(m => m.PosInfo))
                     .ForMember(m => m.VertragId, opt => opt.MapFrom(m => m.FkVertragId))
                     .ForMember(m => m.Seriennummer, opt => opt.MapFrom(m => m.SerienNrGUID))
-                    .ForMember(m => m.WertMaterial, opt => opt.MapFrom(m => m.PosMatWert))
-                    .ForMember(m => m.WertLohn, opt => opt.MapFrom(m => m.PosLohnWert))
-                    .ForMember(m => m.Kostenart, opt => opt.MapFrom(m => m.PosKAWert))
-                    .ForMember(m => m.PosArbeitszeit, opt => opt.MapFrom(m => m.PosAZ));
+                    .ForMember(m => m.WertMaterial, opt => opt.MapFrom(m => m.PosMatM))
+                    .ForMember(m => m.WertLohn, opt => opt.MapFrom(m => m.PosLohn))
+                    .ForMember(m => m.Kostenart, opt => opt.MapFrom(m => m.PosKoArt))
+                    .ForMember(m => m.PosArbeitszeit, opt => opt.MapFrom(m => m.PosAZt));
 
                 #endregion
             });
@@ -146,11 +147,11 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
             DtoMontageauftragDruckInfos? montageauftrag;
             if (montageauftragId.HasValue)
             {
-                montageauftrag = await _ctx.MontJourn.Where(m => m.MontJournId == montageauftragId).ProjectTo<DtoMontageauftragDruckInfos>(mapper.ConfigurationProvider).FirstOrDefaultAsync();
+                montageauftrag = await _ctx.MontJourn.Where(m => m.MontJournId == montageauftragId).ProjectTo<DtoMontageauftragDruckInfos>(mapper).FirstOrDefaultAsync();
             }
             else
             {
-                montageauftrag = await _ctx.RegieWartung.Where(m => m.ProjNr == wartungsauftragsnummer).ProjectTo<DtoMontageauftragDruckInfos>(mapper.ConfigurationProvider).FirstOrDefaultAsync();
+                montageauftrag = await _ctx.RegieWartung.Where(m => m.ProjNr == wartungsauftragsnummer).ProjectTo<DtoMontageauftragDruckInfos>(mapper).FirstOrDefaultAsync();
             }
 
             if (montageauftrag == null)

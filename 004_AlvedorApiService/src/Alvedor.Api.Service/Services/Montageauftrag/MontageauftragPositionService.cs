@@ -12,7 +12,6 @@ using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
-using Alvedor.Api.Shared.Dto.System;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -20,7 +19,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using LogLevel = Alvedor.Api.Shared.Dto.System.LogLevel;
 
 namespace Alvedor.Api.Service.Services.Montageauftrag
 {

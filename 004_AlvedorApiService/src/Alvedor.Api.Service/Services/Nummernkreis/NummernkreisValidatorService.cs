@@ -130,7 +130,7 @@ internal class NummernkreisValidatorService : INummernkreisValidatorService
                     .Where(r => r.RechArt == WartungsRechnungsArtAuftrag || r.RechArt == WartungsRechnungsArtVertrag)
                     .Select(a => a.ProjNr)
                     .Union(_ctx.Angebot.Where(a => a.ProjektNr == vorgangsNummer)
-                        .Where(r => (int)r.AngArt == ((int)AngebotsArt.Wartung))
+                        .Where(r => r.AngArt == Model.Values.HauptvorgangArt.Wartung)
                         .Select(a => a.ProjektNr))
                     .FirstOrDefaultAsync();
 
@@ -141,7 +141,8 @@ internal class NummernkreisValidatorService : INummernkreisValidatorService
 
                 var hasArchivVorgang = await _ctx.ArchivHeader
                     .Where(a => a.HVorgangsNr == vorgangsNummer)
-                    .Where(r => r.HVorgangsArt == Bezugsart.Wartung)
+                    // Archiv-Einträge zu Vorgängen des Wartungswesens (Anlage, Auftrag, Vertrag)
+                    .Where(r => r.HVorgangsArt == Bezugsart.Wartungsanlage || r.HVorgangsArt == Bezugsart.Wartungsauftrag || r.HVorgangsArt == Bezugsart.Wartungsvertrag)
                     .Select(a => a.HVorgangsNr)
                     .FirstOrDefaultAsync();
 

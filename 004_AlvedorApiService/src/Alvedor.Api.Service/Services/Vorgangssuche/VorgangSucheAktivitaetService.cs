@@ -3,7 +3,6 @@ using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
 using Alvedor.Api.Model.Values.Archiv;
-using Alvedor.Api.Service.Aktivitaetenmanagement.Dto.Aktivitaeten.Suche;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Aktivitaetenverwaltung;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
@@ -57,7 +56,7 @@ internal class VorgangSucheAktivitaetService : AktivitaetenSuchServiceBase, IVor
         return new DtoVorgangSucheErgebnisKategorie
         {
             Name = null,
-            Anzahl = anzahlErgebnisse.aktivitaetsPaareCount + anzahlErgebnisse.aktivitaetenCount
+            Anzahl = anzahlErgebnisse.allCount + anzahlErgebnisse.filterdCount
         };
     }
 

@@ -1,20 +1,21 @@
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Microsoft.Extensions.Logging;
 using AutoMapper;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Bestelldaten;
-using Alvedor.Api.Model.Queries.Vorgang.Artikel;
 using Alvedor.Api.Model.Values.Bestelldaten;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
 using Alvedor.Api.Service.Extensions;
 using System.Linq.Expressions;
-using ExpressionExtensions = Alvedor.Api.Service.Extensions.ExpressionExtensions;
 using LinqKit;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche;
 
-internal class VorgangSucheBestellungPositionService : VorgangSucheBase<BestellPos, DtoVorgangSucheErgebnisBestellungPosition, string>
+internal class VorgangSucheBestellungPositionService(ILogger<VorgangSucheBestellungPositionService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<BestellPos, DtoVorgangSucheErgebnisBestellungPosition, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.BestellPositionen_Allgemein, p => p.BestellNr, p => p.ArtText1, p => p.BestellNr, _ => LookupType.BestellungPosition)
 {
-    protected override LookupType[] LookupTypes { get; } = [LookupType.BestellNr, LookupType.KatalogNummer, LookupType.LieferscheinNr, LookupType.RechnungsNr];
+    protected override LookupType[] LookupTypes { get; } = [LookupType.BestellungPosition];
 
     protected override Dictionary<string, Expression<Func<BestellPos, string, bool>>> FilterTypes { get; } = new()
     {

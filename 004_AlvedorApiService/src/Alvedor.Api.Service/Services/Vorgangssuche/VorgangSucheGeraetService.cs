@@ -1,27 +1,24 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Microsoft.Extensions.Logging;
 using AutoMapper;
 using Alvedor.Api.Service.Dto.Artikel;
-using Alvedor.Api.Service.Dto.Geraete;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
 using Alvedor.Api.Model.Entities.Geraete;
 using Alvedor.Api.Model.Extensions;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Artikel;
-using Alvedor.Api.Model.Values.Geraete.Stammdaten;
-using Alvedor.Api.Service.Dto.Geraete.Classify;
 using System.Linq.Expressions;
 using Alvedor.Api.Model.Values.Archiv;
 using System.Threading.Channels;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
-    internal class VorgangSucheGeraetService : VorgangSucheBase<GumvStammdaten, DtoVorgangSucheErgebnisGeraet, string>
+    internal class VorgangSucheGeraetService(ILogger<VorgangSucheGeraetService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<GumvStammdaten, DtoVorgangSucheErgebnisGeraet, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Geraete_Aufruf, g => g.Geraetenummer, g => g.Geraetename, g => g.Geraetenummer, _ => LookupType.Geraet)
     {
-        protected override LookupType[] LookupTypes => new[]
-        {
-            LookupType.ExactMatch,
-            LookupType.Contains,
-        };
+        protected override LookupType[] LookupTypes => [LookupType.Geraet];
         protected override Dictionary<string, Expression<Func<GumvStammdaten, string, bool>>> FilterTypes => new()
         {
             {"Geraetenummer", (g, value) => g.Geraetenummer == value },

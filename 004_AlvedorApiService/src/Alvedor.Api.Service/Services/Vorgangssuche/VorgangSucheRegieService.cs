@@ -8,17 +8,16 @@ using Alvedor.Api.Service.Enums.Vorgangssuche;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
 using Alvedor.Api.Model.Values;
 
-using AutoMapper;
-using AutoMapper.QueryableExtensions;
+using global::AutoMapper;
+using global::AutoMapper.QueryableExtensions;
 
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 
-internal class VorgangSucheRegieService(Model.AlvedorContext alvedorContext,
-    IBetriebssystemUriUmsetzungService betriebssystemUriUmsetzungService,
-    IRechtService rechtService, Model.IAlvedorContext alvedorContextNew,
-    Microsoft.Extensions.Options.IOptions<AppSettingsOptions> appSettingsOptions, IDbErfassungslogService dbErfassungslogService) : VorgangSucheBase<Regie, DtoVorgangSucheErgebnisRegie, string>(alvedorContext, betriebssystemUriUmsetzungService, rechtService,alvedorContextNew, appSettingsOptions, dbErfassungslogService), IVorgangSucheRegieService, IVorgangLoadService
+internal class VorgangSucheRegieService(ILogger<VorgangSucheRegieService> logger, Model.IAlvedorContext ctx,
+    Alvedor.Api.Service.AutoMapper.Contracts.IMapperConfigurationFactory mapperConfigurationFactory,
+    Alvedor.Api.Service.Services.Contracts.IRechtService rechtService) : VorgangSucheBase<Regie, DtoVorgangSucheErgebnisRegie, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Regie_Aufruf, r => r.ProjNr, r => r.ProjBezeichnung, r => r.ProjNr, _ => LookupType.Regie), IVorgangSucheRegieService, IVorgangLoadService
 {
     protected override LookupType[] LookupTypes { get; } = [LookupType.Regie];
 

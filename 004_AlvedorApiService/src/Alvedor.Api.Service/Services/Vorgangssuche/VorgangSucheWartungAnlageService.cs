@@ -1,3 +1,6 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model.Entities.Wartung;
@@ -12,7 +15,7 @@ using System.Linq.Expressions;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
-    internal class VorgangSucheWartungAnlageService : VorgangSucheBase<WartAnlagen, DtoVorgangSucheErgebnisWartungAnlage, string>, IVorgangSucheWartungAnlageService, IVorgangLoadService
+    internal class VorgangSucheWartungAnlageService(ILogger<VorgangSucheWartungAnlageService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<WartAnlagen, DtoVorgangSucheErgebnisWartungAnlage, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Wartung_Allgemein, a => a.AnlagenNr, a => a.Bezeichnung, a => a.AnlagenNr, _ => LookupType.Wartungsanlage), IVorgangSucheWartungAnlageService, IVorgangLoadService
     {
         protected override LookupType[] LookupTypes { get; } = [LookupType.Wartungsanlage];
         protected override Dictionary<string, Expression<Func<WartAnlagen, string, bool>>> FilterTypes { get; } = new()

@@ -1,19 +1,17 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
 using System.ComponentModel;
 
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 
-using Alvedor.Api.Model.Context;
 using Alvedor.Api.Model.Entities.Wartungswesen;
-using Alvedor.Api.Model.Enums;
 using Alvedor.Api.Model.Values.Archiv;
 using Alvedor.Api.Model.Values.Wartungswesen;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
-using Alvedor.Api.Service.Expressions.ProjectsTo;
-using Alvedor.Api.Service.Services.Extensions;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
-using Alvedor.ElasticSearch.Library.Shared.Contracts;
 
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
@@ -27,7 +25,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche;
 /// Service zum Suchen von RahmenAnlagen als Ganzes
 /// </summary>
 [Description("Wartung.RahmenAnlagen")]
-internal class VorgangSucheWwv2WartungRahmenService : VorgangSucheBase<WartungRahmenanlage, DtoVorgangSucheErgebnisWartungAnlage, string>, IVorgangSucheWartungRahmenAnlageService, IVorgangLoadService
+internal class VorgangSucheWwv2WartungRahmenService(ILogger<VorgangSucheWwv2WartungRahmenService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<WartungRahmenanlage, DtoVorgangSucheErgebnisWartungAnlage, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Wartung_Allgemein, a => a.AnlagenNr, a => a.Bezeichnung, a => a.AnlagenNr, _ => LookupType.Wartungsrahmenanlage), IVorgangSucheWartungRahmenAnlageService, IVorgangLoadService
 {
     /// <summary>
     /// Erlaubte <see cref="LookupType"/>s

@@ -1,7 +1,9 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Microsoft.Extensions.Logging;
 using AutoMapper;
 using Alvedor.Api.Model.Entities.Wartung;
-using Alvedor.Api.Model.Repositories.Wartung;
-using Alvedor.Api.Model.Values.Adressen;
 using Alvedor.Api.Model.Values.Archiv;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
@@ -14,14 +16,11 @@ using System.Threading.Tasks;
 namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
     #region Klasse
-    internal class VorgangSucheWartungVertragService : VorgangSucheBase<WartVertraege, DtoVorgangSucheErgebnisWartungVertrag, string>
+    internal class VorgangSucheWartungVertragService(ILogger<VorgangSucheWartungVertragService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<WartVertraege, DtoVorgangSucheErgebnisWartungVertrag, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Wartung_Vertrag, v => v.Nummer, v => v.Text, v => v.Nummer, _ => LookupType.Wartungsvertrag)
     {
-        protected override LookupType[] LookupTypes => new LookupType[] {
-            LookupType.LookupAktivWartung, LookupType.LookupAktivWartung, // DOPPELT, damit LookupTyp immer groesser 0 ist.
-            LookupType.LookupAll
-        };
+        protected override LookupType[] LookupTypes => [LookupType.Wartungsvertrag];
 
-        protected override Dictionary<string, Expression<Func<WartVertraege, string, bool>>> FilterTypes => Dictionaries.FilterTypeDictionaryWartVertraege;
+        protected override Dictionary<string, Expression<Func<WartVertraege, string, bool>>> FilterTypes => new();
 
         protected override async Task<IQueryable<WartVertraege>> BaueAbfrageAsync(IQueryable<WartVertraege> query, DtoVorgangSucheBase suche)
         {

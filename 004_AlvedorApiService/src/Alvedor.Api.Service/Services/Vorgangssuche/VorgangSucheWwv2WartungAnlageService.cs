@@ -1,3 +1,6 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,7 +17,7 @@ using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
-    internal class VorgangSucheWwv2WartungAnlageService : VorgangSucheBase<WartungAnlage, DtoVorgangSucheErgebnisWartungAnlage, string>, IVorgangSucheWartungAnlageService, IVorgangLoadService
+    internal class VorgangSucheWwv2WartungAnlageService(ILogger<VorgangSucheWwv2WartungAnlageService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<WartungAnlage, DtoVorgangSucheErgebnisWartungAnlage, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Wartung_Allgemein, a => a.AnlagenNr, a => a.Bezeichnung, a => a.AnlagenNr, _ => Enums.Vorgangssuche.LookupType.Wartungsanlage), IVorgangSucheWartungAnlageService, IVorgangLoadService
     {
         protected override Enums.Vorgangssuche.LookupType[] LookupTypes { get; } = [
             Enums.Vorgangssuche.LookupType.Wartungsanlage

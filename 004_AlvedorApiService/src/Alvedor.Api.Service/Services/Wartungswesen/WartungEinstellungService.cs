@@ -419,7 +419,7 @@ internal class WartungEinstellungService(
             {
                 Aktiv = false,
                 Index = i,
-                AuswahlTexte = new(),
+                AuswahlTexte = new List<string>(),
                 Bezeichnung = $"Benutzerfeld {i}",
                 Typ = BenutzerfeldTyp.Freitext
             };
@@ -441,7 +441,7 @@ internal class WartungEinstellungService(
             {
                 Aktiv = false,
                 Index = i,
-                AuswahlTexte = new(),
+                AuswahlTexte = new List<string>(),
                 Bezeichnung = $"Benutzerfeld {i}",
                 Typ = BenutzerfeldTyp.Freitext
             };

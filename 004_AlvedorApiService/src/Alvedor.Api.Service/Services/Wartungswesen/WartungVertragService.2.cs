@@ -2,15 +2,10 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;
-using Alvedor.Api.Model.Context;
 using Alvedor.Api.Shared.Dto.Recht;
-using Alvedor.Api.Shared.Dto.Wartungswesen;
 using Alvedor.Api.Shared.Exceptions;
-using Alvedor.Api.Shared.Models;
-using Alvedor.Api.Web.Shared.Context;
 using Microsoft.Extensions.Logging;
 using Alvedor.Api.Model.Entities.Wartungswesen;
-using Alvedor.Api.Service.Services.Auftragswesen.Absatz.Contracts;
 using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
 using Microsoft.EntityFrameworkCore;
 

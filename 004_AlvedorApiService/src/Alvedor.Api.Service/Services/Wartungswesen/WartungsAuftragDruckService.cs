@@ -7,9 +7,7 @@ using Alvedor.Api.Model.Values.Wartungswesen;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Result;
 using Alvedor.Api.Service.Dto.Wartungswesen;
-using Alvedor.Api.Service.Errors;
 using Alvedor.Api.Service.Extensions;
-using Alvedor.Api.Service.Helpers.Contracts;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
@@ -50,7 +48,7 @@ internal class WartungsAuftragDruckService : IWartungsAuftragDruckService
         await EnsureAlvedorInternIsSetAsync();
         var configuration = _mapperConfigurationFactory.Create(cfg =>
         {
-            MappingExpressionExtensions.WartungExtensions.MapWartungAuftraege(cfg);
+            Extensions.MappingExpressionExtensions.WartungExtensions.MapWartungAuftraege(cfg);
         });
 
         var q1 = _ctx.RegieWartung

@@ -27,7 +27,7 @@ using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Model.Values.Zeiterfassung;
 namespace Alvedor.Api.Service.Services.Zeiterfassung
 {
-    internal class ZeiterfassungService : IZeiterfassungService
+    internal partial class ZeiterfassungService : IZeiterfassungService
     {
         private readonly ILogger<ZeiterfassungService> _logger;
         private readonly IAlvedorContext _ctx;
@@ -201,6 +201,7 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
                 .FirstOrDefaultAsync();
         }
 
+#if OTHER_VERSION // andere Version der Vorgangssuche (DtoSearchResultZeiterfassungKomplett mit MontAuftraege/Projekte/Regie/Wartung, MontJourn.MajzStatus, Projekt.Status … gibt es nicht); gebaut werden die Methoden aus ZeiterfassungService.Suche.cs
         public async Task<DtoSearchResultZeiterfassungKomplett> SearchVorgaengeAktiveAsync(string searchTerm)
         {
             _logger.LogTrace("{Method} ({searchTerm})", nameof(SearchVorgaengeAktiveAsync), searchTerm);
@@ -389,6 +390,7 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
 
             return komplett;
         }
+#endif
 
         public async Task<IEnumerable<DtoSearchResultZeiterfassungTermin>> SearchTerminVorgaengeAsync(
             DateTime von,

@@ -103,7 +103,7 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
         }
 
         /// <summary>
-        /// Wartungsaufträge zurückgeben was KEINE gültigen Regienummern sind
+        /// Wartungsaufträge zurückgeben, die gültige (buchbare) Regienummern sind
         /// </summary>
         /// <param name="wartungsAuftraege"></param>
         /// <param name="buchungAufAbgeschlossene"></param>
@@ -126,9 +126,8 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
                 .Select(p => p.ProjNr)
                 .ToListAsync();
 
-            var except = wartungsAuftraege.Except(gueltigeWartungsAuftraege);
-
-            return except;
+            // der Aufrufer (ZeiterfassungFavoritenService) behält die Favoriten, deren Nummer hier enthalten ist: die gültigen
+            return gueltigeWartungsAuftraege;
         }
 
         /// <summary>
@@ -283,65 +282,65 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
         {
             mapper.CreateMap<Model.Entities.Termindaten.MontStrgTermine, DtoSearchResultZeiterfassungTermin>()
                 .ForMember(b => b.Vorgangsart, opt => opt
-                    .MapFrom(a => a.Typ == 0
+                    .MapFrom(a => (int)a.Typ == 0
                         ? SearchResultVorgangsart.Projekt
-                        : a.Typ == 1
+                        : (int)a.Typ == 1
                         ? SearchResultVorgangsart.Regie
-                        : a.Typ == 2
+                        : (int)a.Typ == 2
                         ? SearchResultVorgangsart.Wartung
                         : SearchResultVorgangsart.Montageauftrag))
                 .ForMember(b => b.Vorgangsnummer, opt => opt
                     .MapFrom(a =>
-                        a.Typ == 0
+                        (int)a.Typ == 0
                         ? ((MontStrgTermineProjekt)a).Projekt!.ProjNr ?? a.TypNr
-                        : a.Typ == 1
+                        : (int)a.Typ == 1
                         ? ((MontStrgTermineRegie)a).Regie!.ProjNr ?? a.TypNr
-                        : a.Typ == 2
+                        : (int)a.Typ == 2
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.ProjNr ?? a.TypNr
                         : a.TypNr))
                 .ForMember(b => b.Betreff, opt => opt
                     .MapFrom(a =>
-                        a.Typ == 0
+                        (int)a.Typ == 0
                         ? ((MontStrgTermineProjekt)a).Projekt!.ProjBezeichnung ?? a.Kurzbezeichnung
-                        : a.Typ == 1
+                        : (int)a.Typ == 1
                         ? ((MontStrgTermineRegie)a).Regie!.ProjBezeichnung ?? a.Kurzbezeichnung
-                        : a.Typ == 2
+                        : (int)a.Typ == 2
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.ProjBezeichnung ?? a.Kurzbezeichnung
                         : a.Kurzbezeichnung))
                 .ForMember(b => b.Auftraggeber, opt => opt
                     .MapFrom(a =>
-                        a.Typ == 0
+                        (int)a.Typ == 0
                         ? ((MontStrgTermineProjekt)a).Projekt!.Auftraggeber
-                        : a.Typ == 1
+                        : (int)a.Typ == 1
                         ? ((MontStrgTermineRegie)a).Regie!.Auftraggeber
-                        : a.Typ == 2
+                        : (int)a.Typ == 2
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.Auftraggeber
                         : string.Empty))
                 .ForMember(b => b.ExtAuftragsNummer, opt => opt
                     .MapFrom(a =>
-                        a.Typ == 0
+                        (int)a.Typ == 0
                         ? ((MontStrgTermineProjekt)a).Projekt!.ExterneAuftragsnr
-                        : a.Typ == 1
+                        : (int)a.Typ == 1
                         ? ((MontStrgTermineRegie)a).Regie!.ExterneAuftragsnr
-                        : a.Typ == 2
+                        : (int)a.Typ == 2
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.ExterneAuftragsnr
                         : string.Empty))
                 .ForMember(b => b.Kategorie, opt => opt
                     .MapFrom(a =>
-                        a.Typ == 0
+                        (int)a.Typ == 0
                         ? ((MontStrgTermineProjekt)a).Projekt!.Kategorie!.KategorieBez
-                        : a.Typ == 1
+                        : (int)a.Typ == 1
                         ? ((MontStrgTermineRegie)a).Regie!.Kategorie!.KategorieBez
-                        : a.Typ == 2
+                        : (int)a.Typ == 2
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.Kategorie!.KategorieBez
                         : null))
                 .ForMember(b => b.Anlage, opt => opt
                     .MapFrom(a =>
-                        a.Typ == 0
+                        (int)a.Typ == 0
                         ? ((MontStrgTermineProjekt)a).Projekt!.ProjAnlage
-                        : a.Typ == 1
+                        : (int)a.Typ == 1
                         ? ((MontStrgTermineRegie)a).Regie!.ProjAnlage
-                        : a.Typ == 2
+                        : (int)a.Typ == 2
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.ProjAnlage
                         : a.CreateDate
                     )
@@ -367,9 +366,9 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
             {
                 return query
                     .Where(v =>
-                        (v.Typ == 0 && ((MontStrgTermineProjekt)v).Projekt!.AuftragStatus != ProjektHauptstatus.Abgeschlossen) ||
-                        (v.Typ == 1 && ((MontStrgTermineRegie)v).Regie!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
-                        (v.Typ == 2 && ((MontStrgTermineWartungsAuftragV2)v).WartungAuftragV2!.AuftragStatus != RegieHauptStatus.Abgeschlossen)
+                        ((int)v.Typ == 0 && ((MontStrgTermineProjekt)v).Projekt!.AuftragStatus != ProjektHauptstatus.Abgeschlossen) ||
+                        ((int)v.Typ == 1 && ((MontStrgTermineRegie)v).Regie!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
+                        ((int)v.Typ == 2 && ((MontStrgTermineWartungsAuftragV2)v).WartungAuftragV2!.AuftragStatus != RegieHauptStatus.Abgeschlossen)
                     );
             }
 
@@ -384,8 +383,8 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
                 .WhereIstTerminTeilnehmer(_benutzerContext.Anmeldekuerzel, _benutzerContext.Personalnummer)
                 .WhereVorgaengeWartungTerminStatusGesetzt()
                 .OrderByDescending(v =>
-                    v.Typ == 0 ? ((MontStrgTermineProjekt)v).Projekt!.ProjAnlage
-                  : v.Typ == 1 ? ((MontStrgTermineRegie)v).Regie!.ProjAnlage
+                    (int)v.Typ == 0 ? ((MontStrgTermineProjekt)v).Projekt!.ProjAnlage
+                  : (int)v.Typ == 1 ? ((MontStrgTermineRegie)v).Regie!.ProjAnlage
                   : ((MontStrgTermineWartungsAuftragV2)v).WartungAuftragV2!.ProjAnlage
                 )
                 .Take(50)

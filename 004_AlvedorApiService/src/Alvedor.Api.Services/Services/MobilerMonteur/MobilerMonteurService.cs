@@ -36,7 +36,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
                     .ForMember(a => a.Auftraggeber, opt => opt.MapFrom(m => m.AuftrGeber))
                     .ForMember(a => a.Vorgangsart, opt => opt.MapFrom(m => m.Vorgangsart))
                     .ForMember(a => a.Vorgangsnummer, opt => opt.MapFrom(m => m.VorgangsNr))
-                    .ForMember(a => a.Planstunden, opt => opt.MapFrom(m => m.MontStrgTermin.Persarten!.Persart!.PlanStd!.Value))
+                    .ForMember(a => a.Planstunden, opt => opt.MapFrom(m => m.PlanStunden ?? 0))
                     .ForMember(a => a.Status, opt => opt.MapFrom(m => m.Status))
                     .ForMember(a => a.Termin, opt => opt.MapFrom(m => m.MontStrgTermin))
                     .ForMember(a => a.LetzteAenderung, opt => opt.MapFrom(m => m.EditDate ?? m.CreateDate))
@@ -62,7 +62,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             try
             {
-                var unterschriftenIds = await _ctx.MontJournBase64Items.Where(a => a.MontJournId == montJournId && (a.Art == AnhangArt.Unterschrift_Kunde_Zertifikat || a.Art == AnhangArt.Unterschrift_Monteur_Zertifikat)).Select(a => a.Id).ToListAsync();
+                var unterschriftenIds = await _ctx.MontJournBase64Items.Where(a => a.MontJournId == montJournId && (a.Art == (int)AnhangArt.Unterschrift_Kunde_Zertifikat || a.Art == (int)AnhangArt.Unterschrift_Monteur_Zertifikat)).Select(a => a.Id).ToListAsync();
 
                 if (unterschriftenIds.Any() == true)
                 {

@@ -1,3 +1,7 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -12,7 +16,7 @@ using Microsoft.EntityFrameworkCore;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
-    internal class VorgangSucheRechnungService : VorgangSucheBase<Rechnung, DtoVorgangSucheErgebnisRechnungGutschriftMahnung, string>
+    internal class VorgangSucheRechnungService(ILogger<VorgangSucheRechnungService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<Rechnung, DtoVorgangSucheErgebnisRechnungGutschriftMahnung, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Rechnung_Aufruf, r => r.RechNr, r => r.RechNr, r => r.RechNr, _ => LookupType.Rechnung)
     {
         private const int Gutschrift = 2;
         
@@ -27,7 +31,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
             new()
             {
                 [nameof(DtoVorgangSucheFilterRechnungGutschriftMahnung.AdrAbt)] =
-                    (rechnung, filtertext) => rechnung.AdrAbt.Contains(filtertext),
+                    (rechnung, filtertext) => rechnung.AbtNr.ToString().Contains(filtertext),
                 [nameof(DtoVorgangSucheFilterRechnungGutschriftMahnung.AdrFirma)] =
                     (rechnung, filtertext) => rechnung.Adresse.Name.Contains(filtertext),
                 [nameof(DtoVorgangSucheFilterRechnungGutschriftMahnung.AdrStrasse)] =

@@ -9,5 +9,7 @@ namespace Alvedor.Api.Service.Services.Contracts
 			where T : class, new();
 		Task<DtoGrunddaten> LoadMandantenBezogenAsync(string grdnummer);
 		Task<long> SaveMandantenBezogenAsync(DtoGrunddaten grunddaten);
+		/// <summary>Allgemeine (nicht benutzer-/mandantenbezogene) Grunddaten; implementiert von GrunddatenService, der Basisklasse.</summary>
+		Task<IEnumerable<DtoGrunddaten>> LoadAllgemeinAsync(params string[] grdnummern);
 	}
 }

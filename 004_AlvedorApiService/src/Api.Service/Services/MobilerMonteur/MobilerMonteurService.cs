@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
-using Alvedor.Api.Model.Entities.Enumerations;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Personal;
 using Alvedor.Api.Model.Entities.Termindaten;
@@ -12,17 +11,12 @@ using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Model.Values.Zeiterfassung;
 using Alvedor.Api.Service.Contracts;
-using Alvedor.Api.Service.Dto.Artikel.VkArtikelsortimente;
 using Alvedor.Api.Service.Dto.MobilerMonteur;
 using Alvedor.Api.Service.Dto.Termin;
 using Alvedor.Api.Service.Dto.Zeiterfassung;
 using Alvedor.Api.Service.Extensions;
-using Alvedor.Api.Service.Helpers;
-using Alvedor.Api.Service.Mapper;
 using Alvedor.Api.Service.Security.Contracts;
-using Alvedor.Api.Service.Services.Compact525Anwender.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
-using Alvedor.Api.Service.Services.Helpers.Contracts;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
 using Alvedor.Api.Service.Services.Termin.Contracts;
 using Alvedor.Api.Service.Services.Zeiterfassung.Contracts;
@@ -180,7 +174,7 @@ internal partial class MobilerMonteurService : IMobilerMonteurService
     /// <param name="zusaetzlicheMappings">Falls contravariante Klasse (z. B. "DtoMobilerMonteurAuftragInfoMitEinsaezten") Mapping muss, optional mit Mittel-Klasse</param>
     private Task<List<TResult>> LoadAuftragInfosOhneEinsaetzeAsync<TResult>(
         int? montJournId,
-        params Action<AutoMapper.IMapperConfigurationExpression>[] zusaetzlicheMappings)
+        params Action<global::AutoMapper.IMapperConfigurationExpression>[] zusaetzlicheMappings)
         where TResult : DtoMobilerMonteurAuftragInfo
     {
         _logger.LogTrace(

@@ -1,3 +1,6 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,7 +19,7 @@ using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
-    internal class VorgangSucheProjektService : VorgangSucheBase<Projekt, DtoVorgangSucheErgebnisProjekt, string>, IVorgangSucheProjektService, IVorgangLoadService
+    internal class VorgangSucheProjektService(ILogger<VorgangSucheProjektService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<Projekt, DtoVorgangSucheErgebnisProjekt, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Projekt_Aufruf, p => p.ProjNr, p => p.ProjBezeichnung, p => p.ProjNr, _ => LookupType.Projekt), IVorgangSucheProjektService, IVorgangLoadService
     {
         protected override LookupType[] LookupTypes { get; } = { LookupType.Projekt };
 
@@ -101,17 +104,17 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
 
                 if (dtoVorgangSuchProjekt.ArchitektSuchbegriff != null)
                 {
-                    query = query.Where(q => q.ArchitektenAdresse.Name.Contains(dtoVorgangSuchProjekt.ArchitektSuchbegriff) || q.ArchitektenAdresse.Suchbegriff.Contains(dtoVorgangSuchProjekt.ArchitektSuchbegriff));
+                    query = query.Where(q => q.ArchitektenAdresse.Name.Contains(dtoVorgangSuchProjekt.ArchitektSuchbegriff) || q.ArchitektenAdresse.AdrNrGes.Contains(dtoVorgangSuchProjekt.ArchitektSuchbegriff));
                 }
 
                 if (dtoVorgangSuchProjekt.BauherrSuchbegriff != null)
                 {
-                    query = query.Where(q => q.BauherrenAdresse.Name.Contains(dtoVorgangSuchProjekt.BauherrSuchbegriff) || q.BauherrenAdresse.Suchbegriff.Contains(dtoVorgangSuchProjekt.BauherrSuchbegriff));
+                    query = query.Where(q => q.BauherrenAdresse.Name.Contains(dtoVorgangSuchProjekt.BauherrSuchbegriff) || q.BauherrenAdresse.AdrNrGes.Contains(dtoVorgangSuchProjekt.BauherrSuchbegriff));
                 }
 
                 if (dtoVorgangSuchProjekt.RechnungsadresseSuchbegriff != null)
                 {
-                    query = query.Where(q => q.RechnungsAdresse.Name.Contains(dtoVorgangSuchProjekt.RechnungsadresseSuchbegriff) || q.RechnungsAdresse.Suchbegriff.Contains(dtoVorgangSuchProjekt.RechnungsadresseSuchbegriff));
+                    query = query.Where(q => q.RechnungsAdresse.Name.Contains(dtoVorgangSuchProjekt.RechnungsadresseSuchbegriff) || q.RechnungsAdresse.AdrNrGes.Contains(dtoVorgangSuchProjekt.RechnungsadresseSuchbegriff));
                 }
 
                 if (dtoVorgangSuchProjekt.Postleitzahl != null)
@@ -122,7 +125,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
 
                 if (dtoVorgangSuchProjekt.Baumassnahme != null)
                 {
-                    query = query.Where(q => q.BaumassnahmeAdresse.Name.Contains(dtoVorgangSuchProjekt.Baumassnahme) || q.BaumassnahmeAdresse.Suchbegriff.Contains(dtoVorgangSuchProjekt.Baumassnahme));
+                    query = query.Where(q => q.ProjektAdresse.Name.Contains(dtoVorgangSuchProjekt.Baumassnahme) || q.ProjektAdresse.AdrNrGes.Contains(dtoVorgangSuchProjekt.Baumassnahme));
                 }
 
                 if (dtoVorgangSuchProjekt.Status != null)

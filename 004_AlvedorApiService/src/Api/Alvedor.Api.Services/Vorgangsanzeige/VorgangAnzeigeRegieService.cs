@@ -3,7 +3,6 @@ using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Position;
 using Alvedor.Api.Model.Entities.Regie;
-using Alvedor.Api.Model.ALVEDOR_0025_Einstellungen;
 using Alvedor.Api.Model.Values;
 
 using Alvedor.Api.Service.AutoMapper.Contracts;
@@ -19,7 +18,6 @@ using Alvedor.Api.Service.Enums.Vorgangsanzeige;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 using Alvedor.Api.Service.Services.Adresse.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
-using Alvedor.Api.Service.Services.Ressource.Contracts;
 using Alvedor.Api.Service.Services.Vorgangsanzeige.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;

@@ -37,7 +37,7 @@ namespace Alvedor.Api.Service.Services.Push
         /// Die Menge der Benachrichtigungen bzgl. erhaltener und verlorener Aufträge im Mandanten
         /// </summary>
         /// <param name="mandant"></param>
-        public async Task<(IEnumerable<DtoNotificationInfo<string>> NeueAuftraege, IEnumerable<DtoNotificationInfo<string>> EntzogeneAuftraege)> GetAuftragNotificationsAsync(string mandant)
+        public async Task<(IEnumerable<DtoNotificationInfo<string>> neueAuftraege, IEnumerable<DtoNotificationInfo<string>> entzogeneAuftraege)> GetAuftragNotificationsAsync(string mandant)
         {
             Logger.LogTrace("{Method} ({mandant})", nameof(GetAuftragNotificationsAsync), mandant);
             

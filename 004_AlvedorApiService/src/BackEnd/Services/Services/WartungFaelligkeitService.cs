@@ -57,12 +57,13 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
             entity.Benutzerfeld10 = vertrag.Benutzerfeld10;
             entity.AbweichendeRechnungsAdresse = vertrag.AbweichendeRechnungsAdresse;
             entity.AutomatischeErhoehungAktiv = vertrag.AutomatischeErhoehungAktiv;
-            entity.Status = vertrag.AngebotAbgelehnt == true ? VertragStatusArt.Storniert : GetObsoleteStatus(vertrag.ResolvedStatus);
+            entity.Status = vertrag.AngebotAbgelehnt == true ? VertragStatusArt.Storniert : vertrag.Status;
             entity.VertragZurueck = vertrag.VertragZurueck;
             entity.AbrechnungNachErbrachterLeistung = vertrag.AbrechnungNachErbrachterLeistung;
             entity.ExterneAuftragsnummer = vertrag.ExterneAuftragsnummer;
         }
 
+#if OTHER_VERSION // andere Version der Statusumrechnung (ResolvedVertragStatus.Bereit/SignedOff/Vetoed … gibt es nicht); SetStandardVertragsEntitys nimmt DtoVertragBase.Status
         [Obsolete]
         private static VertragStatusArt GetObsoleteStatus(ResolvedVertragStatus? vertragResolvedStatus)
         {
@@ -79,6 +80,7 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
                 _ => VertragStatusArt.Information,
             };
         }
+#endif
 
         private IQueryable<WartungVertraege> BaueAbfrage(IQueryable<WartungVertraege> query, DtoVertragFilter filter)
         {

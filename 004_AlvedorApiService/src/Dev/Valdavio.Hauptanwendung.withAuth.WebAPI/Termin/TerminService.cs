@@ -5,7 +5,6 @@ using System.Transactions;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
-using Alvedor.Api.Model.Entities.Allgemein;
 using Alvedor.Api.Model.Entities.Personal;
 using Alvedor.Api.Model.Entities.Regie;
 using Alvedor.Api.Model.Entities.Termindaten;

@@ -4,16 +4,12 @@ using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Service.AutoMapper.Contracts;
-using Alvedor.Api.Service.Configurations.Notifications;
 using Alvedor.Api.Service.Dto;
 using Alvedor.Api.Service.Dto.Aktivitaeten;
-using Alvedor.Api.Service.Dto.Notifications;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Aktivitaet.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
-using Alvedor.Api.Service.Validations.Dtos.Aktivitaeten;
-using Alvedor.Api.Shared.Constants;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
@@ -228,7 +224,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet
             }
 
             EnsureStatus(aktivitaetParameter.Status);
-            await _aktivitaetenArtService.EnsureArtAsync(aktivitaetParameter.ArtId, onlyErfasstbar: true);
+            await _aktivitaetenArtService.EnsureArtAsync(aktivitaetParameter.ArtId, ignoreTerminAktivitaet: false);
             await _aktivitaetenPrioService.EnsurePrioritaetAsync(aktivitaetParameter.PrioritaetId);
         }
 

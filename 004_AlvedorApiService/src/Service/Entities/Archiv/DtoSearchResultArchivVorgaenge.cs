@@ -2,7 +2,7 @@ using Alvedor.Api.Model.Values.Archiv;
 
 namespace Alvedor.Api.Service.Dto.Archiv
 {
-    public class DtoSearchResultArchivVorgaenge
+    public class DtoSearchResultArchivVorgang
     {
         public Bezugsart? Vorgangsart { get; set; }
 

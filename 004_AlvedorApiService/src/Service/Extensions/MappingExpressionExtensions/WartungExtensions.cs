@@ -1,6 +1,5 @@
 using AutoMapper;
 using Alvedor.Api.Model.Entities.Wartungswesen;
-using Alvedor.Api.Shared.Enums;
 using Alvedor.Api.Service.Dto.Wartungswesen;
 using System.Linq;
 

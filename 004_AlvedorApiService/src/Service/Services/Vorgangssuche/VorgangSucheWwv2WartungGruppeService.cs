@@ -1,7 +1,9 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
 using System.Linq.Expressions;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
-using Alvedor.Api.Model.Contracts;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Model.Values.Archiv;
 using Alvedor.Api.Model.Values.Wartungswesen;
@@ -18,8 +20,8 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
     /// <summary>
     /// Vorgangssuche Wwv2 für Lookuptype Wartungsgruppenanlage
     /// </summary>
-    internal class VorgangSucheWwv2WartungGruppeService : VorgangSucheBase<WartungGruppenanlage, DtoVorgangSucheErgebnisWartungAnlage,
-        string>, IVorgangSucheWartungGruppenAnlageService, IVorgangLoadService
+    internal class VorgangSucheWwv2WartungGruppeService(ILogger<VorgangSucheWwv2WartungGruppeService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<WartungGruppenanlage, DtoVorgangSucheErgebnisWartungAnlage,
+        string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Wartung_Allgemein, a => a.AnlagenNr, a => a.Bezeichnung, a => a.AnlagenNr, _ => LookupType.Wartungsgruppenanlage), IVorgangSucheWartungGruppenAnlageService, IVorgangLoadService
     {
         protected override LookupType[] LookupTypes { get; } = { LookupType.Wartungsgruppenanlage };
 

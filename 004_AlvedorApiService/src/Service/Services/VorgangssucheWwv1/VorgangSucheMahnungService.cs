@@ -1,3 +1,6 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,21 +9,16 @@ using System.Reflection;
 using System.Threading.Tasks;
 using AutoMapper;
 using Alvedor.Api.Model.Entities.Journal;
-using Alvedor.Api.Model.Interfaces;
-using Alvedor.Api.Model.Interfaces.Debitoren;
-using Alvedor.Api.Model.Interfaces.Journal;
 using Alvedor.Api.Model.Values.Archiv;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
-using Alvedor.Api.Service.Services.Credentials;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
-using Alvedor.Api.Service.Utils;
 using LinqKit;
 using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
-    internal class VorgangSucheMahnungService : VorgangSucheBase<Rechnung, DtoVorgangSucheErgebnisRechnungGutschriftMahnung, string>
+    internal class VorgangSucheMahnungService(ILogger<VorgangSucheMahnungService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<Rechnung, DtoVorgangSucheErgebnisRechnungGutschriftMahnung, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Rechnung_Aufruf, r => r.RechNr, r => r.RechNr, r => r.RechNr, _ => LookupType.Mahnung)
     {
         protected override LookupType[] LookupTypes { get; }
 

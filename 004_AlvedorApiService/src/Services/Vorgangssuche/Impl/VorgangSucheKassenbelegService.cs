@@ -1,3 +1,7 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Microsoft.Extensions.Logging;
 using System.Linq.Expressions;
 using AutoMapper;
 using Alvedor.Api.Model.Entities.Barverkauf;
@@ -8,10 +12,10 @@ using LinqKit;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche;
 
-internal class VorgangSucheKassenbelegService
-    : VorgangSucheBase<KbuBelege, DtoVorgangSucheErgebnisKassenbeleg, int>
+internal class VorgangSucheKassenbelegService(ILogger<VorgangSucheKassenbelegService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService)
+    : VorgangSucheBase<KbuBelege, DtoVorgangSucheErgebnisKassenbeleg, int>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Kassenbuch_Aufruf, k => k.BelegNr.ToString(), k => k.Betreff, k => k.BelegNr.ToString(), _ => LookupType.Kassenbeleg)
 {
-    protected override LookupType[] LookupTypes => [LookupType.Kassenbelege];
+    protected override LookupType[] LookupTypes => [LookupType.Kassenbeleg];
     
     protected override Dictionary<string, Expression<Func<KbuBelege, string, bool>>> FilterTypes => new()
     {

@@ -2,15 +2,11 @@ using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities;
-using Alvedor.Api.Model.Entities.Auftragsgruppierung;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
-using Alvedor.Api.Model.Entities.StatusEntities;
 using Alvedor.Api.Service.AutoMapper.Contracts;
-using Alvedor.Api.Service.Dto.EndlosscannerZeiterfassung;
 using Alvedor.Api.Service.Dto.MobilerMonteur;
 using Alvedor.Api.Service.Enums;
 using Alvedor.Api.Service.Extensions.QueryableExtensions;
-using Alvedor.Api.Service.Extensions.QueryableExtensions.Montageauftragsjournal;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
@@ -88,6 +84,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             return order.Skip(filter.Offset).Take(filter.Count).ProjectTo<DtoMobilerMonteurAuftragInfo>(mapper).ToListAsync();
         }
 
+#if OTHER_VERSION // andere Version (andere DTO-Felder, kein AuftragEinsatz); gebaut werden LoadAuftragVorratSummeOhneEinsaetzeAsync aus src/server_rep/…, LoadAuftragInfoHistorienAsync aus src/Alvedor.Api.Service/…/MobilerMonteurService.2.cs, LoadAuftragInfoHistorienAnzahlAsync aus src/GALNOTIX.APP/…
         private async Task<DtoAuftragvorratSumme> LoadAuftragVorratSummeOhneEinsaetzeAsync(int? personalNummer)
         {
             var montagenFreigegeben = personalNummer == null ? 
@@ -127,19 +124,15 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
                 Anzahl = montagen.Count
             };
         }
+#endif
 
         private IConfigurationProvider CreateMapper<T>(params Action<IMapperConfigurationExpression>[] zusaetzlicheMappings) where T : DtoMobilerMonteurAuftragInfo
         {
-            return _mapperConfigurationFactory.Create(config =>
-            {
-                config.ForSourceType<MontJourn>().AddDtoMobilerMonteurAuftragInfoMapping<T>();
-                foreach (var zusaetzlichesMapping in zusaetzlicheMappings)
-                {
-                    zusaetzlichesMapping(config);
-                }
-            });
+            // Das Mapping MontJourn -> T steht in ConfigureAutoMapper<T> (src/Alvedor.Api.Services/…/MobilerMonteurService.cs)
+            return ConfigureAutoMapper<T>(zusaetzlicheMappings).ConfigurationProvider;
         }
 
+#if OTHER_VERSION // andere Version (DtoLetzterEinsatz ohne Storno-Felder, kein AuftragEinsatz); gebaut wird PatchLetzterEinsatzAsync aus src/alvedor-api-service/…/MobilerMonteurService.cs
         /// <summary>
         /// Patcht die Property LetzterEinsatz bei den übergebenen Aufträgen
         /// </summary>
@@ -168,5 +161,6 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
                 auftrag.LetzterEinsatz = einsatz.letzterEinsatz;
             }
         }
+#endif
     }
 }

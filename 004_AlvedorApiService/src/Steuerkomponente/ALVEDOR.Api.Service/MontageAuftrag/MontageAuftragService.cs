@@ -1,10 +1,9 @@
 namespace Alvedor.Api.Service.Services.Montageauftrag;
 
-using AutoMapper;
-using AutoMapper.QueryableExtensions;
+using global::AutoMapper;
+using global::AutoMapper.QueryableExtensions;
 using Dto;
 using Extensions.MappingExpressionExtensions;
-using KlassenErweiterung.Extensions.Enumerations;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Position;
@@ -16,6 +15,7 @@ using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Montageauftrag;
 using Alvedor.Api.Service.Dto.Termin;
 using Alvedor.Api.Service.Dto.Wartungswesen;
+using DtoTermin = Alvedor.Api.Service.Dto.Termin.DtoTermin;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
@@ -104,14 +104,16 @@ internal partial class MontageAuftragService : IMontageAuftragService
                 montageauftragPosition.UPosDrucken = sourcePos.UPosDrucken != 0;
                 montageauftragPosition.PosNachlass = sourcePos.PosNachlass;
                 montageauftragPosition.DelNotiz = sourcePos.DelNotiz;
+#if OTHER_VERSION // PosBild gibt es in keiner Positionstabelle (Bilder stehen in PosBilder)
                 montageauftragPosition.PosBild = sourcePos.PosBild;
+#endif
                 montageauftragPosition.LtDrucken = sourcePos.LtDrucken != 0;
                 montageauftragPosition.PosInfo = sourcePos.PosInfo;
                 montageauftragPosition.CheckDateORG = sourcePos.CheckDate;
 
                 switch (verabeitungsart)
                 {
-                    case Verabeitungsart.FromRegie:
+                    case Verabeitungsart.RegieWartung:
                         montageauftragPosition.SerienNrGUID = sourcePos.SerienNrGUID;
 
                         var regiePos = (RegiePos)sourcePos;
@@ -153,7 +155,7 @@ internal partial class MontageAuftragService : IMontageAuftragService
         }
 
         var rechtLevel = await _rechtService.LoadRechtByIdAsync(Recht.MontageauftragOeffnenAusSuche);
-        if (rechtLevel.Level < LevelExtension.NormalerBenutzer)
+        if (rechtLevel.Level < RechtLevel.Lesen)
         {
             return null;
         }

@@ -13,4 +13,12 @@ public enum VerarbeitungsMerker : short
     Pause = 8,
     GleitzeitKorrektur = 9,
     GleitzeitAuszahlung = 10,
+    // Namen der Aufrufer (004)
+    Krank = Krankheit,
+    Lohnart = FesteBetraege,
+    BetragsPause = VariableBetraege,
+    // Lohnarten von Buchungen auf Vorgänge (nur Filter der Zeiterfassung, so nicht gespeichert)
+    Projekt = 11,
+    Regie = 12,
+    Wartung = 13,
 }

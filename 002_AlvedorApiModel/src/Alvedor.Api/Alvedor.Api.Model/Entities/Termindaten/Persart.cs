@@ -19,4 +19,8 @@ public enum Persart
     Firma = Benutzer,
     IntTechniker = Benutzer,
     Extern = 3,
+    // Namen der Aufrufer (004): VK-Berater mit Benutzerkürzel, Montagedienst mit Personalnummer
+    VKBERATER = Benutzer,
+    MONTAGEDIENST = PersonalNummer,
+    AusKomponenteSoftENP = PersonalNummer, // Name der Aufrufer (004): Teilnehmer mit Personalnummer
 }

@@ -8,4 +8,6 @@ public enum Kontaktart
     Internet = 3,
     Mobil = 4,
     Bemerkung = 5,
+    // Name der Aufrufer (004, Projektampel): die geschäftliche E-Mail-Adresse
+    Geschaeftlich = EMail
 }

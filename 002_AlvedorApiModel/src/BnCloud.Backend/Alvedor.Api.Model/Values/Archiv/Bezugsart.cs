@@ -37,5 +37,41 @@ public enum Bezugsart
     Kassenbeleg = -200,
     Preisspiegel = -210,
     Arbeitszeitberichte=-220,
-    FiBuUebergabe = -230
+    FiBuUebergabe = -230,
+
+    // Bezüge der Archiv-Bezugsuche, die keinen der Werte oben haben (eigene Werte, weil die Suche sie unterscheidet)
+    ProjektAbschnitt = 26,
+    RahmenanlageGruppe = 27,
+    RahmenanlageTeileinheit = 28,
+    SonstigesAngebot = -101,
+    Rechnung_TeilRechnung = -111,
+    Rechnung_Regie = -112,
+
+    // Namen der Aufrufer (004, Archiv-Bezugsuche) für Werte oben
+    NichtZugeordnet = Keine,
+    LeerOderSonstiges = Keine,
+    Undefiniert = Keine,
+    Kunde = Adresse,
+    AdrStamm = Adresse,
+    Wartungsanlagen = Wartungsanlage,
+    WartungAnlage = Wartungsanlage,
+    Rahmenanlage = Wartungsanlage,
+    WartungsAuftrag = Wartungsauftrag,
+    Wartungsbuch = Wartungsvertrag,
+    Aumassposition = AufmassPosition,
+    Leistungsverzeichnisanlage = AnlageLeistungsverzeichnis,
+    VerkaufsangebotWartungAngebot = Angebot,
+    Rechnung_Rechnung = Rechnung,
+    // Namen der Aufrufer (004, Vorgangssuche) für Werte oben
+    WartungVertrag = Wartungsvertrag,
+    KundenwartungVertrag = Wartungsvertrag,
+    AlvedorWartungVertrag = Wartungsvertrag,
+    Anlage = Wartungsanlage,
+    RahmenAnlage = Wartungsanlage,
+    AktivitaetenAnlagen = Wartungsanlage,
+    WartungsAnlagenNr = Wartungsanlage,
+    ProjektArchiv = Projekt,
+    ProjektNr = Projekt,
+    Adressen = Adresse,
+    GWGeraet = Geraet,
 }

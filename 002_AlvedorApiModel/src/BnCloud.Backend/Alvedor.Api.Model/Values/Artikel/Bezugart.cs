@@ -16,5 +16,8 @@ public enum Bezugart : short
     WarenhauptWarengruppen = 5,
     
     //gibt es auch nicht, wird vergeben, wird auf EinzelArtikel gemappt
-    Matchcode = 6
+    Matchcode = 6,
+
+    // Name der Aufrufer (004, Artikelverzeichnis)
+    Einzeln = EinzelArtikel
 }

@@ -11,4 +11,7 @@ public enum BestellFortschritt
     RechnungTeilgeprueft = 6,
     Abgeschlossen = 7,
     Storniert = 90,
+    Geschlossen = Abgeschlossen, // Name der Aufrufer (004),
+    // Name der Aufrufer (004, Bestellung)
+    Eingetragen = Erfasst
 }

@@ -8,5 +8,8 @@ public enum ZahlungStatus
     Bezahlt = 2,
     TeilVerrechnet = 7,
     Verrechnet = 8,
-    Storno = 9
+    Storno = 9,
+    // Namen der Aufrufer (004, HalloPetraService: unbezahlte Rechnungen)
+    NichtBezahlt = Offen,
+    Teilbezahlt = Teilzahlung,
 }

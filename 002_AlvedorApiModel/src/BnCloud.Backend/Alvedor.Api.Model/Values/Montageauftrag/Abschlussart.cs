@@ -15,4 +15,6 @@ public enum Abschlussart: short
     // Namen der Aufrufer (004/006)
     Offen = NichtErledigt,
     OK = Erledigt,
+    NichtFestgelegt = KeinAngabe, // Name der Aufrufer (004)
+    Nein = NichtErledigt,
 }

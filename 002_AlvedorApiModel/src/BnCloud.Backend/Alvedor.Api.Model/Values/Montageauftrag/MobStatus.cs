@@ -16,4 +16,8 @@ public enum MobStatus : short
     Neu = WartetaufAbholung,
     Aendern = WartetaufAbholung,
     Rueckgemeldet = Auftragzurueckuebertragen,
+    // Namen der Aufrufer (004, mob. Monteur): Auftrag muss neu abgeholt werden
+    NichtBearbeitet = WartetaufAbholung,
+    Offline = WartetaufAbholung,
+    Nicht_relevant = -2, // Name der Aufrufer (004, MfrConnect): Auftrag geht nie an den mob. Monteur
 }

@@ -24,4 +24,25 @@ public enum Status : short
     Erfasst = Erzeugt,
     Geschlossen = Erledigt,
     Abgeschlossen = Erledigt,
+    // Namen der Aufrufer (004, mob. Monteur): Aufträge beim mob. Monteur / Arbeitsvorrat
+    WirdDurchgeführt = AnMobMonteurAusgegeben,
+    DurchfuehrungOk = AnMobMonteurAusgegeben,
+    Abgearbeitet = AnMobMonteurAusgegeben,
+    Geplant = AnMonteurAusgegeben,
+    Zugewiesen = AnMonteurAusgegeben,
+    Create = Erzeugt,
+    SentToFieldService = AnMonteurAusgegeben,
+    SentToMobileFieldService = AnMobMonteurAusgegeben,
+    Done = ErledigtStorniert,
+    Reported = Rueckgemeldet,
+    ReadyForInvoice = ZurAbrechnung,
+    Vorbereitungsabgeschlossen = Freigegeben,
+    // Namen der Aufrufer (004, Favoriten): beim Monteur, noch nicht durchgeführt bzw. angehalten
+    NichtDurchgefuehrt = AnMonteurAusgegeben,
+    Stopt = Wartend,
+    Offen = Erzeugt,
+    Rückgemeldet = Rueckgemeldet,
+    // Namen der Aufrufer (004, MfrConnect)
+    AUF_10_Im_trieb = InArbeit,
+    ABG_02_Tags_Erfasst = Rueckgemeldet,
 }

@@ -23,4 +23,13 @@ public enum Vorgangsart : byte
     Regieauftrag = Regie,
     Unbekannt = NichtZugewiesen,
     WartungAnlage = Wartungsauftrag,
+    Zeiterfassung = MobilerMonteur, // Name der Aufrufer (004): am mob. Monteur angelegter Auftrag
+    // Namen der Aufrufer (004, Montageauftrag anlegen): Angebot/Rahmenauftrag liegen in Regie, Serviceauftrag im Projekt
+    Angebot = Regie,
+    Rahmenauftrag = Wartungsauftrag,
+    Serviceauftrag = Projekt,
+    // Namen der Aufrufer (004, Archiv-Bezugsuche Montageauftrag): geplant zum Projekt, Auftrag (Regie), Wartungswesen-Anlage
+    GToP = Projekt,
+    Auftrag = Regie,
+    WartungswesenAnlage = Wartungsauftrag,
 }

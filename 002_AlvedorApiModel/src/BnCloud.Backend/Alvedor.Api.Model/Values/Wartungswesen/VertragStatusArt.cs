@@ -15,5 +15,12 @@ public enum VertragStatusArt : short
     [Obsolete]
     VertragBeendet = 5,
     [Obsolete]
-    Ersatzangebot = 6
+    Ersatzangebot = 6,
+    // Namen der Aufrufer (004) für die gespeicherten Werte oben
+    Offen = Vertragsentwurf,
+    AngebotLiegtVor = Vertragsangebot,
+    VertragAnPartnerGesendet = Vertragsangebot,
+    VertragAuslaufend = VertragGekuendigt,
+    VertragAbgelaufen = VertragBeendet,
+    Storniert = AngebotAbgelehnt,
 }

@@ -10,4 +10,7 @@ public enum ZeitAppHerkunft
     Direkt = SelbstErfasst,
     IndirektUeberMontMeldungen = Huckepack,
     MobilerMonteurV2 = MobMonteurV2,
+    // Namen der Aufrufer (004, Zeiterfassung)
+    Mpa = SelbstErfasst,
+    Ausloesung = SelbstErfasst,
 }

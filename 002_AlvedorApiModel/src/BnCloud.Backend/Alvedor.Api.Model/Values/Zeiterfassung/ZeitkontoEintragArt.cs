@@ -13,5 +13,13 @@ public enum ZeitkontoEintragArt
     Urlaub = 100,
     Krank = 101,
     Schule = 102,
-    Gleitzeit = 103
+    Gleitzeit = 103,
+    // Namen der Aufrufer (004, Zeitkonto-Lookup)
+    Wartung = Wartungsauftrag,
+    WartungAnlage = Wartungsanlage,
+    SonstigeZuschlaege = Sonstiges,
+    SonstigeU = Urlaub,
+    SonstigeK = Krank,
+    SonstigeS = Schule,
+    SonstigeEZ = Gleitzeit,
 }

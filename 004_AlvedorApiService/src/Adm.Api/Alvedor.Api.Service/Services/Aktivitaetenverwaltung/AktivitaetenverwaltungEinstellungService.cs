@@ -1,6 +1,5 @@
 using Alvedor.Api.Service.Dto.Allgemein;
 using Alvedor.Api.Service.Dto.Aktivitaetenverwaltung;
-using Alvedor.Api.Service.Helpers;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Aktivitaetenverwaltung.Contracts;
 using Alvedor.Api.Service.Services.Contracts;

@@ -9,13 +9,13 @@ using Alvedor.Api.Service.Dto.Vorgangsanzeige;
 using Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions;
 using Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions.Container;
 using Alvedor.Api.Service.Dto.Vorgangsanzeige.Filter;
-using Alvedor.Api.Service.Enums.Kalkulation;
 using Alvedor.Api.Service.Enums.Vorgangsanzeige;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Vorgangsanzeige.Contracts;
 using Alvedor.Api.Shared.Exceptions;
 using System.Linq.Expressions;
+using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Vorgangsanzeige;
 

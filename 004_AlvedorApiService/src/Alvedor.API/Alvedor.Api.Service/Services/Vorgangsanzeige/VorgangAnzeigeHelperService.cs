@@ -2,6 +2,7 @@ using AutoMapper;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Adressen;
 using Alvedor.Api.Service.Services.Vorgangsanzeige.Contracts;
+using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Vorgangsanzeige;
 

@@ -1,3 +1,6 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model.Entities.Projekt;
@@ -5,7 +8,6 @@ using Alvedor.Api.Model.Entities.Wartung;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
-using Alvedor.Api.Model.Entities.Adress;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Archiv;
 using LinqKit;
@@ -19,16 +21,15 @@ using System.Threading.Tasks;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
-  internal class VorgangSucheWartungAuftragService : VorgangSucheBase<WartAuftraege, DtoVorgangSucheErgebnisWartungAuftrag, string>, IVorgangSucheWartungAuftragService, IVorgangLoadService
+  internal class VorgangSucheWartungAuftragService(ILogger<VorgangSucheWartungAuftragService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<WartAuftraege, DtoVorgangSucheErgebnisWartungAuftrag, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Wartung_Auftraege, a => a.AuftragsNr, a => a.Betreff, a => a.AuftragsNr, _ => LookupType.Wartungsauftrag), IVorgangSucheWartungAuftragService, IVorgangLoadService
   {
     protected override LookupType[] LookupTypes =>
     [
       LookupType.Wartungsauftrag,
     ];
-    protected override Dictionary<string, Func<IQueryable<WartAuftraege>, string, IQueryable<WartAuftraege>>> FilterTypes => new Dictionary<string, Func<IQueryable<WartAuftraege>, string, IQueryable<WartAuftraege>>>
+    protected override Dictionary<string, Expression<Func<WartAuftraege, string, bool>>> FilterTypes => new()
     {
-      { "*", (current, term) => current
-        .Where(w =>
+      { "*", (w, term) =>
           w.AuftragsNr.Contains(term)
           || w.AnlagenNr.Contains(term)
           || w.Betreff.Contains(term)
@@ -73,7 +74,6 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
           || w.ZuProjNr.Contains(term)
           || w.Qualifikation.Contains(term)
           || w.Abteilung.Bezeichnung.Contains(term)
-        )
       },
     };
 
@@ -105,7 +105,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
       if (suche.AdditionalSearchParams != null && suche.AdditionalSearchParams.TryGetValue("status", out var statusp))
       {
         var status = statusp.Split(';').Select(_ => (WartAuftragStatus)int.Parse(_)).ToArray();
-        query = query.Where(_ => status.Contains(_.Status));
+        query = query.Where(_ => status.Contains(_.Status.Value));
       }
 
       if (await RechtService.ErzeugeBeschraenkterWartAuftragAdresszugriffAsync() is { } rechte)

@@ -1,5 +1,4 @@
 using Alvedor.Api.Service.Dto.Allgemein;
-using Alvedor.Api.Service.Dto.Basis;
 using Alvedor.Api.Service.Enums.Nummernkreis;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Nummernkreis.Contracts;

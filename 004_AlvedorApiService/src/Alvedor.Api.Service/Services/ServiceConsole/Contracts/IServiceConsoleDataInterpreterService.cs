@@ -1,4 +1,3 @@
-using Alvedor.Api.Service.Dto.ServiceConsole;
 
 namespace Alvedor.Api.Service.Services.ServiceConsole.Contracts;
 

@@ -1,3 +1,7 @@
+using Alvedor.Api.Model;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Microsoft.Extensions.Logging;
 using System.Linq.Expressions;
 using AutoMapper;
 using Alvedor.Api.Model.Entities;
@@ -5,32 +9,22 @@ using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Model.Values.Archiv;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
-using Alvedor.Api.Service.Services.VorgangssucheZusatzsuchen;
 using LinqKit;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche;
 
-internal class VorgangSucheWwv2WartungVertragService : VorgangSucheBase<WartungVertraege, DtoVorgangSucheErgebnisWartungVertrag, string>
+internal partial class VorgangSucheWwv2WartungVertragService(ILogger<VorgangSucheWwv2WartungVertragService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<WartungVertraege, DtoVorgangSucheErgebnisWartungVertrag, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Wartung_Vertrag, v => v.VertragsNr, v => v.Bezeichnung, v => v.VertragsNr, _ => LookupType.Wartungsvertrag)
 {
-    protected override LookupType[] LookupTypes { get; } = [
-        LookupType.Rechnungsadresse,
-        LookupType.Anlagenadresse,
-        LookupType.Eigentuemeradresse,
-        LookupType.Kunde_Betreuer,
-        LookupType.Anlagen,
-        LookupType.Anlagenbetreuer,
-        LookupType.Personal_bBtreuer,
-        LookupType.Rechnungsadresse
-    ];
+    protected override LookupType[] LookupTypes { get; } = [LookupType.Wartungsvertrag];
 
     protected override Dictionary<string, Expression<Func<WartungVertraege, string, bool>>> FilterTypes { get; } = new()
     {
-        { "Globalsuche", (entity, begriff) => entity.VertragsNr.Contains(begriff) || entity.Bezeichnungen.Any(b => b.Bezeichnung.Contains(begriff)) }
+        { "Globalsuche", (entity, begriff) => entity.VertragsNr.Contains(begriff) || entity.Bezeichnung.Contains(begriff) }
     };
 
     protected override Task<IQueryable<WartungVertraege>> BaueAbfrageAsync(IQueryable<WartungVertraege> query, DtoVorgangSucheBase suche)
     {
-        query = suche.Begriffe.Aggregate(query, ((final, begriff) => final.AsExpandable().Where(entity => FilterTypes[suche.FilterComboKey].Invoke(entity, begriff))));
+        query = suche.Begriffe.Aggregate(query, ((final, begriff) => final.AsExpandable().Where(entity => FilterTypes["Globalsuche"].Invoke(entity, begriff))));
 
         if (suche.SucheType == SucheType.Aktive)
             query = query.Where(v => v.Ende < DateTime.Now);

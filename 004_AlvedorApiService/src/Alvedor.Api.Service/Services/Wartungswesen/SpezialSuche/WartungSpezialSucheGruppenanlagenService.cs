@@ -8,6 +8,7 @@ using Alvedor.Api.Service.Enums.Wartungswesen.Spezialsuche;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
+using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Wartungswesen.SpezialSuche;
 

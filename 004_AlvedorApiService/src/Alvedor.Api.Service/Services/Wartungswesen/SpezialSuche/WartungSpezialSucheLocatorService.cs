@@ -1,6 +1,7 @@
 using Alvedor.Api.Service.Dto.Wartungswesen.Spezialsuche;
 using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
 using Alvedor.Api.Shared.Exceptions;
+using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Wartungswesen.SpezialSuche;
 

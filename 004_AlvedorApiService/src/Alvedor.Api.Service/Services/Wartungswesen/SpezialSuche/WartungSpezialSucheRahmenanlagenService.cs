@@ -7,6 +7,7 @@ using Alvedor.Api.Service.Dto.Wartungswesen.Spezialsuche;
 using Alvedor.Api.Service.Enums.Wartungswesen.Spezialsuche;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
+using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Wartungswesen.SpezialSuche;
 

@@ -1,16 +1,12 @@
 using AutoMapper;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Position;
-using Alvedor.Api.Service.Dto.Common.Identity;
 using Alvedor.Api.Service.Dto.Montageauftrag;
 using Alvedor.Api.Service.Dto.Termin;
-using Alvedor.Api.Service.Services.Mitarbeiter.Contracts;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using LinqKit;
 using System.Linq.Expressions;
 using Alvedor.Api.Model.Entities.Regie;
-using Alvedor.Api.Service.Dto.Essperre;
-using Alvedor.Api.Service.Services.Essperre.Contracts;
 
 namespace Alvedor.Api.Service.Services.Montageauftrag
 {

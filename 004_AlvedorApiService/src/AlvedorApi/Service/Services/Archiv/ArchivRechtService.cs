@@ -1,6 +1,5 @@
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Extensions;
-using Alvedor.Api.Model.Entities.Rechte;
 using Alvedor.Api.Service.Dto.Allgemein;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Archiv.Contracts;
@@ -9,7 +8,6 @@ using Alvedor.Api.Shared;
 using Alvedor.Api.Shared.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
-using Alvedor.Api.Shared.Settings;
 using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;

@@ -20,6 +20,7 @@ using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Projekt;
 using Alvedor.Api.Model.Entities.Regie;
 using Alvedor.Api.Model.Entities.Wartung;
+using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Shared.Exceptions;
 using LinqKit;

@@ -4,7 +4,7 @@ namespace Alvedor.Api.Service.Services.Archiv.Contracts
 {
     public interface IArchivServiceContextSql
     {
-        Task<IEnumerable<(int?, int?)>> GetArchivVerzeichnisInhalteAsync(Model.Values.Archiv.Bezugsart? bezugsart, string bezugsnummer, string dokumenttyp);
+        Task<IEnumerable<(int? Id, int? Summe)>> GetArchivVerzeichnisInhalteAsync(Model.Values.Archiv.Bezugsart? bezugsart, string bezugsnummer, string dokumenttyp);
         Task<DtoLizenzInfo> GetAktivesArchivLizenzInfoAsync();
         Task<string> GetEanCodeAsync(DtoLizenzInfo lizenzInfo);
 

@@ -4,8 +4,8 @@ namespace Alvedor.Api.Service.Services.Archiv.Contracts
 {
     public interface IArchivWartungService
     {
-        Task<IEnumerable<DtoSearchResultArchivVorgang>> SearchWartungVorgaengeAsync(string searchTerm, AutoMapper.IConfigurationProvider mapper);
-        Task<IEnumerable<DtoSearchResultArchivVorgang>> SearchWartungVertraegeAsync(string searchTerm, AutoMapper.IConfigurationProvider mapper);
-        Task<IEnumerable<DtoSearchResultArchivVorgang>> SearchWartungAnlagenAsync(string searchTerm, AutoMapper.IConfigurationProvider mapper);
+        Task<IEnumerable<DtoSearchResultArchivVorgang>> SearchWartungVorgaengeAsync(string searchTerm, global::AutoMapper.IConfigurationProvider mapper);
+        Task<IEnumerable<DtoSearchResultArchivVorgang>> SearchWartungVertraegeAsync(string searchTerm, global::AutoMapper.IConfigurationProvider mapper);
+        Task<IEnumerable<DtoSearchResultArchivVorgang>> SearchWartungAnlagenAsync(string searchTerm, global::AutoMapper.IConfigurationProvider mapper);
     }
 }

@@ -8,7 +8,7 @@ namespace Alvedor.Api.Service.Services.ArtikelScanner.Contracts
         Task SaveAktuellesLagerAsync(DtoValue<int> lagerId);
 
         Task InsertGuidAsync(Guid guid);
-        Task<(Guid guid, DateTime datum)?> LoadGuidAsync();
+        Task<(Guid Guid, DateTime GuidDatum)?> LoadGuidAsync();
 
     }
 }

@@ -1,5 +1,4 @@
 using Alvedor.Api.Service.Dto.LieferscheinApp;
-using Alvedor.Api.Model.Entities.Bestellwesen;
 
 namespace Alvedor.Api.Service.Services.Bestellwesen.Contracts
 {

@@ -1,72 +1,18 @@
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model.Entities.Adressen;
-using Alvedor.Api.Model.Entities.Ansprechpartner;
-using Alvedor.Api.Model.Entities.Basisartikel;
-using Alvedor.Api.Model.Entities.Hersteller;
-using Alvedor.Api.Model.Entities.Kategorie;
-using Alvedor.Api.Model.Entities.Kopftext;
-using Alvedor.Api.Model.Entities.MassenImport;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
-using Alvedor.Api.Model.Entities.Montageauftragsposition;
-using Alvedor.Api.Model.Entities.Montageauftragspositionbilder;
-using Alvedor.Api.Model.Entities.Montageauftragspositionhistorie;
-using Alvedor.Api.Model.Entities.Montageauftragspositionmemo;
-using Alvedor.Api.Model.Entities.Montageauftragspositionselect;
-using Alvedor.Api.Model.Entities.Montagemelder;
-using Alvedor.Api.Model.Entities.OrgBaum;
 using Alvedor.Api.Model.Entities.Projekt;
 using Alvedor.Api.Model.Entities.Regie;
-using Alvedor.Api.Model.Factories.ValueList;
 using Alvedor.Api.Model.Values;
-using Alvedor.Api.Model.Values.Adressen;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Service.Dto;
 using Alvedor.Api.Service.Dto.Adressen;
 using Alvedor.Api.Service.Dto.Montageauftrag;
-using Alvedor.Api.Service.Dto.Montageauftragsmaterial;
-using Alvedor.Api.Service.Dto.MontageauftragsPosition.MontageauftragsPositionBilder;
-using Alvedor.Api.Service.Dto.MontageauftragsPosition.MontageauftragsPositionMemo;
-using Alvedor.Api.Service.Dto.MontageauftragsPosition.MontageauftragsPositionSelect;
-using Alvedor.Api.Service.Dto.OrgBaum.Abteilung;
-using Alvedor.Api.Service.Dto.Projekt;
-using Alvedor.Api.Service.Dto.Wartungsanlagen;
-using Alvedor.Api.Service.Enums.Kopftext;
-using Alvedor.Api.Service.Enums.MontageauftragsStatus;
 using Alvedor.Api.Service.Enums.Nummernkreis;
-using Alvedor.Api.Service.Helper.Reports;
-using Alvedor.Api.Service.Kopftext;
-using Alvedor.Api.Service.Mailing.Templating;
-using Alvedor.Api.Service.Services.Adressen.Contracts;
-using Alvedor.Api.Service.Services.AusAenderungen.Contracts;
-using Alvedor.Api.Service.Services.Benutzer.Contracts;
-using Alvedor.Api.Service.Services.ChangeLogging.Contracts;
-using Alvedor.Api.Service.Services.Checkliste.Contracts;
-using Alvedor.Api.Service.Services.Einstellungen;
-using Alvedor.Api.Service.Services.HostConfiguration.Contracts;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
-using Alvedor.Api.Service.Services.Montageauftragsjournal;
-using Alvedor.Api.Service.Services.Nummernkreise.Contracts;
-using Alvedor.Api.Service.Services.Positionierung;
-using Alvedor.Api.Service.Services.Positionsstruktur.Contracts;
-using Alvedor.Api.Service.Services.Recht.Contracts;
-using Alvedor.Api.Service.Services.Regie.Contracts;
-using Alvedor.Api.Service.Services.Stempeln.Contracts;
-using Alvedor.Api.Service.Services.Stempeln.Dto;
-using Alvedor.Api.Service.Services.Universalbilder;
-using Alvedor.Api.Service.Services.Universalbilder.Contracts;
-using Alvedor.Api.Service.Services.Urlaub.Contracts;
-using Alvedor.Api.Service.Services.Validation.Validators.Montageauftrag;
-using Alvedor.Api.Service.Services.Vertrag.Contracts;
-using Alvedor.Api.Service.Services.Wartungsauftrag.Contracts;
-using Alvedor.Api.Service.Services.WartungsMeldung.Contracts;
-using Alvedor.Api.Service.SignalR;
-using Alvedor.Api.Service.SignalR.Entities;
-using Alvedor.Api.Service.Wrappers.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
-using Alvedor.Api.Shared.Extensions;
-using Alvedor.ElasticSearch.Limit;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
@@ -92,8 +38,11 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
                     action(x);
 
                 x.CreateMap<MontJourn, TResult>()
+#if OTHER_VERSION // andere Version: DtoMontageauftrag hat kein PersonalNrBearb/DokumentationVollstaendigkeitGeprueft, MontJourn keinen Bearbeiter
                     .ForMember(m => m.PersonalNrBearb, b => b.MapFrom(m => m.Bearbeiter.PersonalNummerMontage))
-                    .ForMember(m => m.DokumentationVollstaendigkeitGeprueft, b => b.Ignore());
+                    .ForMember(m => m.DokumentationVollstaendigkeitGeprueft, b => b.Ignore())
+#endif
+                    ;
             });
 
             var result = await _ctx.MontJourn
@@ -253,12 +202,12 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
             else if (vorgangsart is Vorgangsart.Rahmenauftrag or Vorgangsart.Angebot)
             {
                 result = await _ctx.Regie.Where(r => r.ProjNr == montageauftragVorgangsnummer)
-                    .AnyAsync(r => r.AuftragStatus == ((int)RegieHauptStatus.Geschlossen));
+                    .AnyAsync(r => r.AuftragStatus == RegieHauptStatus.Geschlossen);
             }
             else
             {
                 result = await _ctx.Projekt.Where(r => r.ProjNr == montageauftragVorgangsnummer)
-                    .AnyAsync(r => r.AuftragStatus == ((int)ProjektHauptstatus.Ausgearbeitet));
+                    .AnyAsync(r => r.AuftragStatus == ProjektHauptstatus.Ausgearbeitet);
             }
 
             return result;

@@ -44,7 +44,7 @@ namespace Alvedor.Api.Service.Services
 		}
 
 		/// <inheritdoc />
-		public async Task<IEnumerable<(int personalnummer, string name)>> GetPersonalnamenAsync(IList<int> personalnummern)
+		public async Task<IEnumerable<(int personalnummer, string personalname)>> GetPersonalnamenAsync(IList<int> personalnummern)
 		{
 			_logger.LogTrace("{Method} ({personalnummern})", nameof(GetPersonalnamenAsync), personalnummern);
 

@@ -3,6 +3,10 @@ namespace Alvedor.Api.Service.Enums
     public enum SortierungArt
     {
         Aufsteigend,
-        Absteigend
+        Absteigend,
+
+        // Namen der Aufrufer (Vorgangsanzeige)
+        Auf = Aufsteigend,
+        Ab = Absteigend
     }
 }

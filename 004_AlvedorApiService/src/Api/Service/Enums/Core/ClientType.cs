@@ -15,5 +15,9 @@ public enum ClientType
     /// <summary>
     /// Der blaue Schriftzug auf der Login-Seite für den mobilen Monteur v2
     /// </summary>
-    bnAppV2 = 2
+    bnAppV2 = 2,
+    /// <summary>
+    /// Ältere Clients: Updates nach dem alten Verfahren (Versionsabfrage beim Lizenz-Relay).
+    /// </summary>
+    LegacyClient = 3
 }

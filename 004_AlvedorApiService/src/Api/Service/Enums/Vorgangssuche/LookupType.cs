@@ -50,6 +50,9 @@ namespace Alvedor.Api.Service.Enums.Vorgangssuche
         [Display(Name = "Wartungsgruppenanlagen")]
         Wartungsgruppenanlage = 20,
         [Display(Name = "Wartungsrahmenanlagen")]
-        Wartungsrahmenanlage = 21
+        Wartungsrahmenanlage = 21,
+        /// <summary>Veraltet: wird in der Suche nicht mehr angeboten.</summary>
+        [Display(Name = "Kontakte")]
+        Kontakt = 22
     }
 }

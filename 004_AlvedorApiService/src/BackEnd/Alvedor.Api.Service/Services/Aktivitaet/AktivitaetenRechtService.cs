@@ -13,8 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using Alvedor.Api.Service.Services.Kernaufgaben.Contracts;
-using Alvedor.Api.Service.Dto.Kernaufgaben;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Extensions;
 using Microsoft.AspNetCore.Http;

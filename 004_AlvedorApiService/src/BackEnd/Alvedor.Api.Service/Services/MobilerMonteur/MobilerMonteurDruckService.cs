@@ -1,25 +1,14 @@
 using AutoMapper;
-using Alvedor.Api.Service.Dto.MobilerMonteur.DiensteinsatzDruck;
 using Alvedor.Api.Service.Dto.MobilerMonteur.MontageauftragDruck;
-using Alvedor.Api.Service.Dto.MobilerMonteur.StundenberichtDruck;
-using Alvedor.Api.Service.Dto.MobilerMonteur.StundenbuchungDruck;
 using Alvedor.Api.Service.Extensions;
-using Alvedor.Api.Service.Extensions.Functions;
 using Alvedor.Api.Service.Security.Contracts;
-using Alvedor.Api.Service.Services.Ablage.Contracs;
 using Alvedor.Api.Service.Services.Druck;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
-using Alvedor.Api.Service.Services.SageFibuDataservice;
-using Alvedor.Api.Service.Services.SageFibuDataservice.Contracts;
-using Alvedor.Api.Service.Services.Systemsettings.Contracts;
-using Alvedor.LibraryService.Models.Enums.Backend;
-using Alvedor.Model.Enums.AlvedorAblage;
-using Alvedor.Shared.Models.Abstracts.Backend;
-using Alvedor.Shared.Models.Enums.Backend;
-using Alvedor.Shared.Models.Extensions;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.MobilerMonteur;
+#if OTHER_VERSION // Kopf einer anderen Generation (Primärkonstruktor); der Konstruktor steht in src/include-master/…/MobilerMonteurDruckService.cs
 internal partial class MobilerMonteurDruckService(
 
     AlvedorContext ctx,
@@ -39,6 +28,9 @@ internal partial class MobilerMonteurDruckService(
        benutzerContext,
        ablageService,
        prozSystemService), IMobilerMonteurDruckService
+#else
+internal partial class MobilerMonteurDruckService : DruckService, IMobilerMonteurDruckService
+#endif
 {
 
     async Task PatchMonteurNameAsync(DtoMontageauftrag montageAuftrag)
@@ -78,6 +70,7 @@ internal partial class MobilerMonteurDruckService(
             : monteur.Adresse?.Name + ", " + monteur.Adresse?.Vorname;
     }
 
+#if OTHER_VERSION // andere Version: AlvedorErfassung und DtoMontageauftrag.Maschinen gibt es nicht, kein Aufrufer
     private async Task PatchMitarbeiterNameColumnAsync(DtoMontageauftrag montageauftrag)
     {
         var mitarbeiterDict = await _ctx.AlvedorErfassung
@@ -93,5 +86,6 @@ internal partial class MobilerMonteurDruckService(
                 .Select(m => m.Key));
         }
     }
+#endif
 
 }

@@ -62,7 +62,7 @@ namespace Alvedor.Api.Service.Security
 
       var result = version switch
       {
-        PasswordServiceVersion.Sha1Managed => _serviceProvider.GetRequiredService<IPasswordServiceSha1Managed>(),
+        PasswordServiceVersion.Sha1Managed => (IPasswordService)_serviceProvider.GetRequiredService<IPasswordServiceSha1Managed>(),
         PasswordServiceVersion.Rfc2898DeriveBytes => _serviceProvider.GetRequiredService<IPasswordServiceRfc2898DeriveBytes>(),
         _ => throw new AlvedorServerConfigurationException($"Der angeforderte Passwortverschlüsselungsalgorithmus \"{version}\" existiert nicht.")
       };

@@ -1,6 +1,5 @@
 using Alvedor.Api.Service.Dto.Montageauftrag;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
-using Alvedor.Api.Shared.Service;
 using Microsoft.EntityFrameworkCore;
 
 namespace Alvedor.Api.Service.Services.Montageauftrag

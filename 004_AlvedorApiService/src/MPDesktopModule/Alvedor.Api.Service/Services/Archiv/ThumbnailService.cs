@@ -99,7 +99,7 @@ namespace Alvedor.Api.Service.Services.Archiv
 				if (byteArray is { Length: > 0 })
 					return _archivService.GetJpgImageFromMemoryStream(new MemoryStream(byteArray));
 
-				byteArray = await _revisionService.GetByteArrayForArchivFilesRevisionAsync(afr);
+				byteArray = await _revisionService.GetByteArrayForArchivFilesRevisionAsync(afr, false);
 			}
 
 			if (byteArray == null) return _archivService.GetDummyImage();

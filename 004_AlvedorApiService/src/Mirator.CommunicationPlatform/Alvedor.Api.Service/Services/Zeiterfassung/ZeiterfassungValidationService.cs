@@ -56,7 +56,7 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
 				invalideOjects.UngueltigeRegieauftraege = (await GetUngueltigeRegieAuftraegeAsync(regieAuftraege, einstellungen.Grunddaten.BuchungAufNochNichtEingegangeAuftraege, einstellungen.Grunddaten.BuchungAufAbgeschlosseneAuftraege)).ToList();
 
 				var wartungsauftraege = zeitmeldungen.Where(z => z.Vorgangsart == ArbeitszeitVorgangsart.Wartung && z.Vorgangsnummer != null).Select(z => z.Vorgangsnummer).ToList();
-				invalideOjects.UngueltigeWartungsauftraege = (await _zeiterfassungWartungService.GetUngueltigeWartungsAuftraegeAsync(wartungsauftraege, einstellungen.Grunddaten.BuchungAufNochNichtEingegangeAuftraege, einstellungen.Grunddaten.BuchungAufAbgeschlosseneAuftraege)).ToList();
+				invalideOjects.UngueltigeWartungsauftraege = (await _zeiterfassungWartungService.GetUngueltigeWartungsAuftraegeAsync(wartungsauftraege, buchungAufAbgeschlossene: einstellungen.Grunddaten.BuchungAufAbgeschlosseneAuftraege, buchungAufNochNichtEingegangene: einstellungen.Grunddaten.BuchungAufNochNichtEingegangeAuftraege)).ToList();
 			}
 
 			var bereitsAbgeschlosseneTageProPersNr = await GetAbgeschlosseneTageProPersNrAsync(persNrs);
@@ -265,7 +265,7 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
 				if (adrNrGesWartungsAuftrag != null)
 				{
 					sonstigeZeitmeldungMitVorgangsnummer.Vorgangsart = ArbeitszeitVorgangsart.Wartung;
-					sonstigeZeitmeldungMitVorgangsnummer.AdrNrGes = adrNrGesWartungsAuftrag.Value.AdrNrGes;
+					sonstigeZeitmeldungMitVorgangsnummer.AdrNrGes = adrNrGesWartungsAuftrag.Value.Item2;
 					continue;
 				}
 

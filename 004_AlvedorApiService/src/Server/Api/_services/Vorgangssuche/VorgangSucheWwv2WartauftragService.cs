@@ -1,3 +1,5 @@
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +26,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
 	/// Implementiert die <see cref="Vorgangssuche"/> für den Vorgang
 	/// `Wartungsaufträge`.
 	/// </summary>
-	internal class VorgangSucheWwv2WartauftragService : VorgangSucheBase<RegieWartungAnlage, DtoVorgangSucheErgebnisWartungAuftrag, string>,
+	internal class VorgangSucheWwv2WartauftragService(ILogger<VorgangSucheWwv2WartauftragService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<RegieWartungAnlage, DtoVorgangSucheErgebnisWartungAuftrag, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Wartung_Auftraege, a => a.Regie.ProjNr, a => a.Regie.ProjBezeichnung, a => a.Regie.ProjNr, _ => LookupType.Wartungsauftrag),
 		IVorgangSucheWartungAuftragService, IVorgangLoadService
 	{
 		#region Eigenschaften
@@ -156,8 +158,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
 				var predicateBuilder = PredicateBuilder.New<RegieWartungAnlage>();
 
 				predicateBuilder = group.Aggregate(predicateBuilder, (current
-				                                                   , filter) => current.Or(item => item.Regie.ProjektAdresse.Region1.TeneoId
-				                                                                                   == filter.Id));
+				                                                   , filter) => current.Or(item => FilterTypes[group.Key].Invoke(item, filter.Wert)));
 
 				// Zuletzt ergänzen wir den Teilausdruck des Filters.
 				query = query.Where(predicateBuilder);

@@ -2,13 +2,10 @@ using AutoMapper;
 using AutoMapper.Internal;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Archivdaten;
-using Alvedor.Api.Model.Entities.Dokumente;
-using Alvedor.Api.Model.Extensions.Archiv;
 using Alvedor.Api.Model.Values.Archiv;
 using Alvedor.Api.Model.Values.Wartungswesen;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Archiv;
-using Alvedor.Api.Service.Exceptions;
 using Alvedor.Api.Service.Extensions;
 using Alvedor.Api.Service.Extensions.QueryableExtensions;
 using Alvedor.Api.Service.Services.Archiv.Contracts;
@@ -89,7 +86,7 @@ internal partial class ArchivService : IArchivService
         var result = new DtoArchivSetup
         {
             Ordner = await GetArchivVerzeichnisse(),
-            BenutzerfeldBezeichnungen = (await GetBenutzerfeldBezeichnungenLookupAsync()).AsSetupLookup(),
+            BenutzerfeldBezeichnungen = await GetBenutzerfeldBezeichnungenLookupAsync(),
             AzureConnectionUri = await _azureExchangeArchivService.GetConnectionStringAsync(),
             Lookups = new DtoArchivLookups
             {

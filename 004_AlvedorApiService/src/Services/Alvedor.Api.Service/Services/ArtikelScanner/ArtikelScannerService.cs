@@ -10,7 +10,6 @@ using Alvedor.Api.Service.Dto;
 using Alvedor.Api.Service.Dto.ArtikelScanner;
 using Alvedor.Api.Service.Dto.ArtikelScanner.Buchungen;
 using Alvedor.Api.Service.Security.Contracts;
-using Alvedor.Api.Service.Services.ArtikelScanner.Buchungsautomat;
 using Alvedor.Api.Service.Services.ArtikelScanner.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;

@@ -1,3 +1,6 @@
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Microsoft.Extensions.Logging;
 using System.Linq.Expressions;
 using AutoMapper;
 using Alvedor.Api.Model;
@@ -10,15 +13,9 @@ using System.Linq;
 
 namespace Alvedor.Api.Service.Services.Vorgangssuche;
 
-internal class VorgangSucheMontageauftragService : VorgangSucheBase<MontJourn, DtoVorgangSucheErgebnisMontageauftrag, string>
+internal class VorgangSucheMontageauftragService(ILogger<VorgangSucheMontageauftragService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<MontJourn, DtoVorgangSucheErgebnisMontageauftrag, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Montageauftragsjournal_Aufruf, m => m.Montageauftragsnummer, m => m.Betreff, m => m.Montageauftragsnummer, _ => LookupType.Montageauftrag)
 {
-    protected override LookupType[] LookupTypes => new[]
-    {
-        LookupType.None,
-        LookupType.Betreff,
-        LookupType.Adresse,
-        LookupType.Rechnungsadresse
-    };
+    protected override LookupType[] LookupTypes => [LookupType.Montageauftrag];
 
     protected override Dictionary<string, Expression<Func<MontJourn, string, bool>>> FilterTypes => null;
 

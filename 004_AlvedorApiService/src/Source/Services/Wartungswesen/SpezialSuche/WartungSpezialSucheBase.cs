@@ -158,7 +158,12 @@ internal abstract class WartungSpezialSucheBase<TEntity, TResult> : IWartungSpez
 		var filterTypes = await GetFilterTypesAsync();
 		foreach (var group in suche.Filter.GroupBy(f => f.Type))
 		{
-			var where = group.Aggregate(PredicateBuilder.New<TEntity>(), (current, filter) => current.And(filterTypes[filter.Type], filter.Wert));
+			var where = group.Aggregate(PredicateBuilder.New<TEntity>(), (current, filter) =>
+			{
+				var ausdruck = filterTypes[filter.Type];
+				var wert = filter.Wert;
+				return current.And(entity => ausdruck.Invoke(entity, wert));
+			});
 			query = query.Where(where);
 		}
 

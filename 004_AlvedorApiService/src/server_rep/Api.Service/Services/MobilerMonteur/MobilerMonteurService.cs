@@ -20,6 +20,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 {
     internal partial class MobilerMonteurService : IMobilerMonteurService
     {
+#if OTHER_VERSION // andere Version: LoadAuftragInfosAsync<TResult> wird aus src/projekte/…/MobilerMonteurService.cs gebaut; DtoMobilerMonteurAuftrag und PatchAuftragsStatusAsync gibt es nicht, kein Aufrufer
         public async Task<IEnumerable<DtoMobilerMonteurAuftrag>?> LoadAuftragsuebersichtAsync(string bereich, Action<IMapperConfigurationExpression>[] zusaetzlicheMappings)
         {
             _logger.LogTrace("{Method}({bereich})", nameof(LoadAuftragsuebersichtAsync), bereich);
@@ -56,8 +57,9 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             return result;
         }
+#endif
 
-        public async Task<DtoAuftragvorratSumme?> LoadAuftragVorratSummeOhneEinsaetzeAsync(int? personalNummer)
+        public async Task<DtoAuftragvorratSumme?> LoadAuftragVorratSummeOhneEinsaetzeAsync(int? personalNummer = null)
         {
             _logger.LogTrace("{Method}({personalNummer})", nameof(LoadAuftragVorratSummeOhneEinsaetzeAsync), personalNummer);
 
@@ -76,6 +78,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             return result;
         }
 
+#if OTHER_VERSION // andere Version: passt nicht zu DtoMobilerMonteurAuftragHistorieInfo, kein Aufrufer
         public async Task<List<DtoMobilerMonteurAuftragHistorieInfo>> LoadEinzelauftragHistorieAsync(int montJournId)
         {
             _logger.LogTrace("{Method}({montJournId})", nameof(LoadEinzelauftragHistorieAsync), montJournId);
@@ -93,6 +96,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             return result;
         }
+#endif
 
         public async Task<DtoImage?> LoadDateiAsync(int anhangId)
         {
@@ -120,6 +124,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             return result;
         }
 
+#if OTHER_VERSION // andere Version: passt nicht zu DtoMobilerMonteurAnhang (die Anhänge lädt LoadListeAnhaengeAsync), kein Aufrufer
         public async Task<IEnumerable<DtoMobilerMonteurAnhang>> LoadDokumenteAsync(string montageauftragNr)
         {
             var result = await _ctx.MontJournBase64Items.Where(owner => owner.MontJournItem.OwnerMontJourn.MontageAuftragNr == montageauftragNr)
@@ -146,5 +151,6 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             return result;
         }
+#endif
     }
 }

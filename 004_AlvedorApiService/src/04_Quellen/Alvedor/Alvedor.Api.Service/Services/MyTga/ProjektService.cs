@@ -15,7 +15,7 @@ using Alvedor.Api.Service.Services.MyTga.Contracts;
 
 namespace Alvedor.Api.Service.Services.MyTga
 {
-    internal class ProjektService : IProjektService
+    internal class ProjektService : MyTga.Contracts.IProjektService
     {
         private readonly IMapperConfigurationFactory _mapperConfigurationFactory;
         private readonly Services.Contracts.IProjektService _projektService;

@@ -25,10 +25,10 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             var adressen = (await _adresseService.LoadAdressenDetailsAsync(adressKuerzels)).ToList();
 
-            if (!string.IsNullOrEmpty(montageAuftrag.AdresseKuerzel)) { montageAuftrag.Adresse = adressen.FirstOrDefault(adresse => adresse.Kuerzel == montageAuftrag.AdresseKuerzel)!; }
-            if (!string.IsNullOrEmpty(montageAuftrag.RechnungAdresseKuerzel)) { montageAuftrag.RechnungAdresse = adressen.FirstOrDefault(adresse => adresse.Kuerzel == montageAuftrag.RechnungAdresseKuerzel)!; }
-            if (!string.IsNullOrEmpty(montageAuftrag.BauherrAdresseKuerzel)) { montageAuftrag.BauherrAdresse = adressen.FirstOrDefault(adresse => adresse.Kuerzel == montageAuftrag.BauherrAdresseKuerzel)!; }
-            if (!string.IsNullOrEmpty(montageAuftrag.ProjektAdresseKuerzel)) { montageAuftrag.ProjektAdresse = adressen.FirstOrDefault(adresse => adresse.Kuerzel == montageAuftrag.ProjektAdresseKuerzel)!; }
+            if (!string.IsNullOrEmpty(montageAuftrag.AdresseKuerzel)) { montageAuftrag.Adresse = adressen.FirstOrDefault(adresse => adresse.AdrNrGes == montageAuftrag.AdresseKuerzel)!; }
+            if (!string.IsNullOrEmpty(montageAuftrag.RechnungAdresseKuerzel)) { montageAuftrag.RechnungAdresse = adressen.FirstOrDefault(adresse => adresse.AdrNrGes == montageAuftrag.RechnungAdresseKuerzel)!; }
+            if (!string.IsNullOrEmpty(montageAuftrag.BauherrAdresseKuerzel)) { montageAuftrag.BauherrAdresse = adressen.FirstOrDefault(adresse => adresse.AdrNrGes == montageAuftrag.BauherrAdresseKuerzel)!; }
+            if (!string.IsNullOrEmpty(montageAuftrag.ProjektAdresseKuerzel)) { montageAuftrag.ProjektAdresse = adressen.FirstOrDefault(adresse => adresse.AdrNrGes == montageAuftrag.ProjektAdresseKuerzel)!; }
 
             // Wenn eine Adresse oder eine Rechnungsadresse fehlt, muss sie aus dem Journal holen (weil Inaktive Adressen).
             if (montageAuftrag.Adresse == null || montageAuftrag.RechnungAdresse == null)
@@ -57,7 +57,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
                 if (journalRecord != null)
                 {
-                    if (montageAuftrag.Adresse == null) { montageAuftrag.Adresse = new DtoAdresseDetails { Vorname = journalRecord.Vorname, Zusatz = journalRecord.Zusatz, Name = journalRecord.Name, Strasse = journalRecord.Strasse, Ort = new DtoOrt { Ort = journalRecord.Ort, Plz = journalRecord.PLZ }, Hauptkontakt1 = new DtoKontakt { Kontaktart = Kontaktart.Telefon, Kontakt = journalRecord.Kontakt1 }, Hauptkontakt2 = new DtoKontakt { Kontaktart = Kontaktart.Mobil, Kontakt = journalRecord.Kontakt2 }, Hauptkontakt3 = new DtoKontakt { Kontaktart = Kontaktart.Mail, Kontakt = journalRecord.Kontakt3 } }; }
+                    if (montageAuftrag.Adresse == null) { montageAuftrag.Adresse = new DtoAdresseDetails { Vorname = journalRecord.Vorname, Zusatz = journalRecord.Zusatz, Name = journalRecord.Name, Strasse = journalRecord.Strasse, Ort = new DtoOrt { Ort = journalRecord.Ort, Plz = journalRecord.PLZ }, Hauptkontakt1 = new DtoKontakt { Kontaktart = Kontaktart.Telefon, Kontakt = journalRecord.Kontakt1 }, Hauptkontakt2 = new DtoKontakt { Kontaktart = Kontaktart.Mobil, Kontakt = journalRecord.Kontakt2 }, Hauptkontakt3 = new DtoKontakt { Kontaktart = Kontaktart.EMail, Kontakt = journalRecord.Kontakt3 } }; }
                     if (montageAuftrag.RechnungAdresse == null) { montageAuftrag.RechnungAdresse = new DtoAdresseDetails { Vorname = journalRecord.RechVorname, Zusatz = journalRecord.RechZusatz, Name = journalRecord.RechName, Strasse = journalRecord.RechStrasse, Ort = new DtoOrt { Ort = journalRecord.RechOrt, Plz = journalRecord.RechPLZ } }; }
                 }
             }

@@ -61,7 +61,7 @@ internal class AktivitaetenSuchServiceBase
         if (string.IsNullOrWhiteSpace(suche.Suchbegriff) || suche.Filter.Any(f => !FilterTypes.ContainsKey(f.Type))) return false;
 
         var recht = await _rechtService.LoadRechtByIdAsync(Recht.AktivitaetenSuche);
-        return recht.Level >= RechtStufe.Benutzer;
+        return recht.Level >= RechtLevel.Lesen;
     }
 
     private Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> LoadFilterTypes()

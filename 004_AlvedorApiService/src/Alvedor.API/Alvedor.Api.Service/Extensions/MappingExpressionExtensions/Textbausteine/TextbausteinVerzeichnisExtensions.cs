@@ -1,6 +1,6 @@
 namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 
-using AutoMapper;
+using global::AutoMapper;
 using Alvedor.Api.Model.Entities.Grunddaten;
 using Alvedor.Api.Service.Dto.Textbaustein;
 

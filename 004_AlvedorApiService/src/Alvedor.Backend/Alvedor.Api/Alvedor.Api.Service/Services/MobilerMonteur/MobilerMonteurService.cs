@@ -18,7 +18,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             var mapper = _mapperConfigurationFactory.Create(cfg =>
             {
                 cfg.CreateMap<MontJournBase64Items, DtoMobilerMonteurAnhang>()
-                .ForMember(a => a.Art, opt => opt.MapFrom(i => i.Art == null ? AnhangArt.Random : i.Art))
+                .ForMember(a => a.Art, opt => opt.MapFrom(i => i.Art == null ? AnhangArt.Random : (AnhangArt)i.Art))
                 .ForMember(a => a.Beschreibung, opt => opt.MapFrom(i => i.ItemBeschreibung))
                 .ForMember(a => a.Dateiname, opt => opt.MapFrom(i => i.ItemDateiname))
                 .ForMember(a => a.Dateiendung, opt => opt.MapFrom(i => i.ItemEndung))
@@ -28,7 +28,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             return await _ctx.MontJournBase64Items
                 .Where(i => i.MontJourn.Montageauftragsnummer == montageauftragNr)
-                .Where(i => i.Art != AnhangArt.Openable && i.Art != AnhangArt.Normal)
+                .Where(i => i.Art != (int)AnhangArt.Openable && i.Art != (int)AnhangArt.Normal)
                 .ProjectTo<DtoMobilerMonteurAnhang>(mapper)
                 .ToListAsync();
         }

@@ -21,7 +21,7 @@ internal class WartungSpezialSucheAnlagenService(
     IGrunddatenService grunddatenService)
     : WartungSpezialSucheBase<WartungAnlage, DtoSpezialSucheErgebnisAnlage>(logger, ctx, mapperConfigurationFactory, rechtService, Recht.WartungSpezialSucheAnlagen, a => Anlagenart.Wartung, x => x.AnlagenNr)
 {
-    protected override LookupType[] LookupTypes { get; } = [LookupType.Wartungsanlage];
+    protected override LookupType[] LookupTypes { get; } = [LookupType.Anlagen];
 
     private Dictionary<string, Expression<Func<WartungAnlage, string, bool>>> _filterTypes;
 

@@ -6,9 +6,10 @@ using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Archiv.BezugSuche;
 
-internal class BezugSucheKassenbelegService(ILogger<BezugSucheKassenbelegService> logger, IAlvedorContext context, IMapperConfigurationFactory mapperConfigurationFactory) : BezugSucheServiceBase<KasseLogBeleg>(logger, context, mapperConfigurationFactory)
+internal class BezugSucheKassenbelegService(ILogger<BezugSucheKassenbelegService> logger, IAlvedorContext context, IMapperConfigurationFactory mapperConfigurationFactory) : BezugSucheServiceBase<KasseLogBeleg>(logger, context, mapperConfigurationFactory,
+    new ArchivBezugEntityMapping<KasseLogBeleg> { HauptBezug1Art = _ => Bezugsart.Kassenbeleg, HauptBezug1Nummer = k => k.KassenNr + "-" + k.BelegNr, Hauptadresse1 = k => k.Adresse })
 {
-    protected override Bezugsart[] LookupType { get; }
+    protected override Bezugsart[] LookupType { get; } = [Bezugsart.Kassenbeleg];
 
     protected override IQueryable<KasseLogBeleg> BaueAbfrageAsync(IQueryable<KasseLogBeleg> query, string bezug)
     {

@@ -1,9 +1,9 @@
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Values.Archiv;
-using Alvedor.Api.Model.Values.Montagewesen;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Microsoft.Extensions.Logging;
+using Montagevorgangsart = Alvedor.Api.Model.Values.Montageauftrag.Vorgangsart;
 
 namespace Alvedor.Api.Service.Services.Archiv.BezugSuche;
 

@@ -3,14 +3,9 @@ using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Service.Dto.MobilerMonteur;
 using Alvedor.Api.Service.Extensions.QueryableExtensions;
-using Alvedor.Api.Service.Interfaces;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
-using Alvedor.Api.Service.Services.Montageauftrag.Contracts.Tables;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
-using Alvedor.Api.Service.Services.MobilerMonteur.Models;
-using Alvedor.Api.Service.Services.MobilerMonteur.Security;
-using Alvedor.Api.Service.Services.Montageauftrag.Contracts.Status;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 using System;
@@ -18,9 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Alvedor.Api.Service.Extensions.Objects;
-using Alvedor.Api.Service.Extensions.Objects.DI;
-using Alvedor.Api.Service.Services.Mail.Contracts;
 
 namespace Alvedor.Api.Service.Services.MobilerMonteur
 {
@@ -54,6 +46,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             return anzahl;
         }
 
+#if OTHER_VERSION // andere Version: passt nicht zu DtoMobilerMonteurAuftragHistorieInfo (BenuArt, MontJournFile), kein Aufrufer
         public async Task<List<DtoMobilerMonteurAuftragHistorieInfo>> LoadAuftragInfoHistorienUebersichtAsync(Expression<Func<Model.Entities.Montageauftragsjournal.MontJourn, bool>> filter)
         {
             _logger.LogTrace("{Method} ({filter})", nameof(LoadAuftragInfoHistorienUebersichtAsync), filter);
@@ -86,5 +79,6 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             return auftraegeWithFiles;
         }
+#endif
     }
 }

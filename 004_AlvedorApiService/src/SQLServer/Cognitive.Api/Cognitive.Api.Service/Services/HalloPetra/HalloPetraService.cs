@@ -23,7 +23,6 @@ using Alvedor.Api.Service.Services.Aktivitaet.Contracts;
 using Alvedor.Api.Service.Services.Aktivitaetenverwaltung.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.HalloPetra.Contracts;
-using Alvedor.Api.Service.Services.Termine.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -149,7 +148,7 @@ namespace Alvedor.Api.Service.Services.HalloPetra
         {
             _logger.LogTrace("{Method} ({adresskuerzel}, {alvedorIntern})", nameof(LoadAktivitaetenAsync), adresskuerzel, alvedorIntern);
 
-            var recht = await _rechtService.LoadRechtByIdAsync(DtoRecht.AktivitaetenAnzeigenRecht);
+            var recht = await _rechtService.LoadRechtByIdAsync(Recht.AktivitaetenverwaltungAndereBenutzer);
 
             var rechtLevels = await _aktivitaetenRechtService.LoadAllAktivitaetenArtRechteAsync();
 
@@ -166,7 +165,7 @@ namespace Alvedor.Api.Service.Services.HalloPetra
                 .Where(a =>
                 (
                     adresskuerzel.Contains(a.AdrNrGes) ||
-                        (a.Vorgang == 3 && adresskuerzel.Contains(a.VorgangsNr))
+                        (a.Vorgang == AktivitaetVorgangsart.Adresse && adresskuerzel.Contains(a.VorgangsNr))
                 ));
 
             if (!alvedorIntern)

@@ -8,8 +8,6 @@ using Alvedor.Api.Service.Dto.Artikel;
 using Alvedor.Api.Service.Dto.Mobilermonteur;
 using Alvedor.Api.Service.Dto.MobilerMonteur;
 using Alvedor.Api.Service.Dto.Montageauftrag;
-using Alvedor.Api.Service.Dto.Montageauftrag.Base64;
-using Alvedor.Api.Service.Dto.Montageauftrag.MobilerMonteur;
 using Alvedor.Api.Service.Dto.Result;
 using Alvedor.Api.Service.Dto.Termin;
 using Alvedor.Api.Service.Enums.MobilerMonteur;
@@ -18,7 +16,6 @@ using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Artikel.Contracts;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
 using Alvedor.Api.Service.Services.Mobilermonteur.Contracts;
-using Alvedor.Api.Service.Services.Montageauftrag.Base64;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using Alvedor.Api.Service.Services.Termin.Contracts;
 using Alvedor.Api.Shared.Exceptions;
@@ -117,7 +114,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             return await _ctx.MontStrgTerminVerschiebungMm
                 .Where(m => ((m.fkMontJournID != null && montjournIds.Contains((int)m.fkMontJournID)) || m.TerminId != null && terminIds.Contains((int)m.TerminId)))
-                .Where(m => m.MMSync == false && (m.MMSyncAm > checkDate || m.MMSyncAm is null))
+                .Where(m => m.MMSync == false && (m.MMSyncAm > checkDate || m.MMSyncAm == null))
                 .ProjectTo<DtoMobilerMonteurAuftragAenderung>(config)
                 .ToListAsync();
         }

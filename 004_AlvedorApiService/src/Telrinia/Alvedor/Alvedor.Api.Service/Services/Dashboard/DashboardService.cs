@@ -3,6 +3,7 @@ using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Dashboard;
+using Alvedor.Api.Service.Extensions;
 using Alvedor.Api.Service.Extensions.QueryableExtensions;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Aktivitaet.Contracts;

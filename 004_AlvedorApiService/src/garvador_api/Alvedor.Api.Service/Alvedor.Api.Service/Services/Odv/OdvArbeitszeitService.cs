@@ -1,7 +1,6 @@
 using Alvedor.Api.Service.Dto.Odv;
 using Alvedor.Api.Service.Dto.Personal;
 using Alvedor.Api.Service.Services.Contracts;
-using Alvedor.Api.Service.Services.Mapper;
 using Alvedor.Api.Service.Services.Odv.Contracts;
 using Microsoft.Extensions.Logging;
 

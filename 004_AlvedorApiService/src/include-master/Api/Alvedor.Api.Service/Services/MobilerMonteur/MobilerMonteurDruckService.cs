@@ -113,7 +113,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             _ctx.MontJournBase64Items.Add(new MontJournBase64Items
             {
                 MontJournId = montJournId,
-                Art = AnhangArt.Montageberichte,
+                Art = (int)AnhangArt.Montageberichte,
                 ItemDateiname = montageauftragNr + PdfEndung,
                 CreateDate = DateTime.Now,
                 CreateUser = _benutzerContext.Anmeldekuerzel,
@@ -129,6 +129,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             return stream;
         }
 
+#if OTHER_VERSION // andere Version (DtoMontageauftrag ohne Adressen/Unterschriften); gebaut wird LoadMontageauftragAsync aus src/Services/MobilerMonteur/MobilerMonteurDruckService.2.cs
         private async Task<IEnumerable<DtoMontageauftrag>> LoadMontageauftragAsync(string montageauftragNr)
         {
             Logger.LogTrace("{Method} ({montageauftragNr})", nameof(LoadMontageauftragAsync), montageauftragNr);
@@ -162,6 +163,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             return dtoMontageaufträge;
         }
+#endif
 
         private async Task PatchWartungsInformationAsync(DtoMontageauftrag montageAuftrag)
         {
@@ -223,6 +225,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             montageAuftrag.Wartung = wartungsInfo;
         }
 
+#if OTHER_VERSION // andere Version (Personenstamm, DtoMontageauftrag.DtoAdressdaten, MontJournBase64ItemsId, MonteurSchichten gibt es nicht); gebaut werden PatchMonteurNameAsync aus src/BackEnd/…, PatchAdressenAsync aus src/ALVEDOR_OG_v2.281.5/…, LoadUnterschriftAsync aus src/Services/MobilerMonteur/MobilerMonteurDruckService.2.cs, PatchZeitstempelAsync aus src/Alvedor.Api.Service/…/MobilerMonteurDruckService.cs
         private async Task PatchMonteurNameAsync(DtoMontageauftrag montageAuftrag)
         {
             Logger.LogTrace("{Method} ({montageAuftrag})", nameof(PatchMonteurNameAsync), montageAuftrag.Montageauftragsnummer);
@@ -271,7 +274,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             MontJournBase64Items unterschrift = await _ctx.MontJournBase64Items
                 .Where(item => EF.Functions.Like(item.MontJourn.Montageauftragsnummer, montageauftragNr) &&
-                               item.Art.Value == anhangArt)
+                               item.Art.Value == (int)anhangArt)
                 .OrderByDescending(item => item.MontJournBase64ItemsId).FirstOrDefaultAsync();
 
             if (unterschrift == null) return null;
@@ -288,5 +291,6 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             montageauftrag.ZeitstempelBericht = AuslesenZeitstempel(monteurSchicht);
             montageauftrag.ZeitstempelWartung = AuslesenZeitstempelWartung(montageauftrag);
         }
+#endif
     }
 }

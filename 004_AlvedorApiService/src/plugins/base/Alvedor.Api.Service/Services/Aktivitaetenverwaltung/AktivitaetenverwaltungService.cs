@@ -236,7 +236,7 @@ internal class AktivitaetenverwaltungService : IAktivitaetenverwaltungService
             }
         );
         var dtoAdressen = await _ctx.WflowAdressen
-            .Where(a => a.AktivitaetenId == aktivitaetenId && sichtbareAktivitaetenIds.Contains(a.AktivitaetenId))
+            .Where(a => a.AktivitaetenId == aktivitaetenId && sichtbareAktivitaetenIds.Contains(a.AktivitaetenId.Value))
             .ProjectTo<DtoZusatzAdresse>(config)
             .ToListAsync();
         return dtoAdressen;

@@ -1,9 +1,7 @@
 using AutoMapper;
 using Alvedor.Api.Model;
-using Alvedor.Api.Model.Entities.Artikel;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Wartungswesen;
-using Alvedor.Api.Model.JoinModels;
 using Alvedor.Api.Model.Values.Artikel;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Model.Values.Zeiterfassung;
@@ -19,7 +17,6 @@ using Alvedor.Api.Service.Dto.Wartungswesen;
 using Alvedor.Api.Service.Dto.Zeiterfassung;
 using Alvedor.Api.Service.Enums.MobilerMonteur;
 using Alvedor.Api.Service.Extensions;
-using Alvedor.Api.Service.Linq;
 using Alvedor.Api.Service.Security.Contracts;
 using Alvedor.Api.Service.Services.Artikel.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
@@ -43,11 +40,8 @@ using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using DlcMM = Alvedor.Api.Model.Values.Zeiterfassung.Dlc;
-using PzmMM = Alvedor.Api.Model.Values.Zeiterfassung.Pzm;
 using MmStatus = Alvedor.Api.Model.Values.Montageauftrag.Status;
 using StatusMobMonteur = Alvedor.Api.Model.Values.Montageauftrag.MobStatus;
-using StValues = Alvedor.Api.Model.Values.Aadressen.Staat;
 
 namespace Alvedor.Api.Service.Services.MobilerMonteur
 {
@@ -193,6 +187,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             return dtoMobilerMonteurAuftragInfos;
         }
 
+#if OTHER_VERSION // andere Version; gebaut wird LoadAuftragInfoForSyncAsync aus src/GALNOTIX.APP/…/MobilerMonteurService.cs (passt zu DtoMobilerMonteurAuftragSyncInfo)
         public async Task<IEnumerable<DtoMobilerMonteurAuftragSyncInfo>> LoadAuftragInfoForSyncAsync()
         {
             var infos = await LoadAuftragInfosAsync<DtoMobilerMonteurAuftragSyncInfo>(
@@ -208,6 +203,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             }
             return infos;
         }
+#endif
 
         private async Task<IEnumerable<TResult>> LoadAuftragInfosAsync<TResult>(int? montJournId = null, params Action<global::AutoMapper.IMapperConfigurationExpression>[] zusaetzlicheMappings) where TResult : DtoMobilerMonteurAuftragInfo
         {
@@ -278,7 +274,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             await _rechtService.EnsureZugriffAsync(Recht.Arbeitsvorrat, RechtLevel.Lesen);
 
-            var zugeordneteAuftraege = await LoadAuftragVorratSummeOhneEinsaetzeAsync(personalNr: _benutzerContext.Personalnummer);
+            var zugeordneteAuftraege = await LoadAuftragVorratSummeOhneEinsaetzeAsync(personalNummer: _benutzerContext.Personalnummer);
             var nichtZugeordneteAuftraege = await LoadAuftragVorratSummeOhneEinsaetzeAsync();
 
             return new DtoAuftragvorratSummen
@@ -288,6 +284,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             };
         }
 
+#if OTHER_VERSION // andere Version; gebaut werden LoadListeAnhaengeAsync aus src/Alvedor.Backend/…/MobilerMonteurService.cs und LoadDateiAsync aus src/server_rep/…/MobilerMonteurService.cs (passen zu DtoMobilerMonteurAnhang/DtoImage)
         public async Task<IEnumerable<DtoMobilerMonteurAnhang>> LoadListeAnhaengeAsync(string montageauftragNr)
         {
             _logger.LogTrace($"{nameof(LoadListeAnhaengeAsync)} Starting, auftragsnr:'{montageauftragNr}'");
@@ -390,9 +387,11 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             return new DtoImage { Image = image };
         }
+#endif
         #endregion
 
         #region Auftraege aktualisieren
+#if OTHER_VERSION // andere Version; gebaut wird TakeMontageauftragAusArbeitsvorratAsync aus src/Alvedor.Api.Service/Services/MobilerMonteur/MobilerMonteurService.3.cs
         public async Task TakeMontageauftragAusArbeitsvorratAsync(int montageauftragId)
         {
             _logger.LogTrace("{Method} ({montageauftragId})", nameof(TakeMontageauftragAusArbeitsvorratAsync), montageauftragId);
@@ -426,6 +425,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.AuftragAngenommen);
             await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.Reparaturtermin, montageauftrag.RepTerminNeu);
         }
+#endif
 
         public async Task<DateTime> SaveMontageauftragAbschlussinfosAsync(int montageauftragId, DtoMobilerMonteurAuftragAbschluss abschlussInfos)
         {

@@ -3,17 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper.QueryableExtensions;
-using Alvedor.Api.DataAccessObjects.Wartungswesen.Vertrag.Contracts;
 using Alvedor.Api.Model.Entities.Regie;
 using Alvedor.Api.Model.Entities.Wartungswesen;
-using Alvedor.Api.Model.Exceptions;
-using Alvedor.Api.Model.Utilities.AutoMapper;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Wartungswesen;
 using Alvedor.Api.Service.Dto.Wartungswesen.VertragDruck;
 using Alvedor.Api.Service.Extensions;
 using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
-using Alvedor.Api.Service.Utilities;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
@@ -68,12 +64,12 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
                 .ForMember(d => d.VertragId,
                     opt => opt.MapFrom(r => ((RegieWartung)r.Regieauftrag).HerkunftId))
                 .ForMember(d => d.Einheit, opt => opt.MapFrom(r => r.PosEinh))
-                .ForMember(d => d.Einzelpreis, opt => opt.MapFrom(r => r.PosInt1))
+                .ForMember(d => d.Einzelpreis, opt => opt.MapFrom(r => r.PosEP))
                 .ForMember(d => d.Langtext, opt => opt.MapFrom(r => r.PosLText))
                 .ForMember(d => d.Menge, opt => opt.MapFrom(r => r.PosMenge))
                 .ForMember(d => d.Nummer, opt => opt.MapFrom(r => r.PosNr))
                 .ForMember(d => d.Titel, opt => opt.MapFrom(r => r.PosTitel))
-                .ForMember(d => d.Text, opt => opt.MapFrom(r => r.PosTxBez))
+                .ForMember(d => d.Text, opt => opt.MapFrom(r => r.PosText1))
                 .ForMember(d => d.TextpositionDrucken, opt => opt.MapFrom(r => r.PosTexKZ))
             );
 

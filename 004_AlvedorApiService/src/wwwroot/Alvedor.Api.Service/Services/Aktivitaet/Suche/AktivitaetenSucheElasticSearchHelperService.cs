@@ -62,7 +62,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet.Suche
             {
                 Einschraenkung = new DtoAktivitaetCondition
                 {
-                    Eigentuemer = rechtAufNichtEigeneAktivitaeten.Level > TechnischeRolle.Gast ? null : _benutzerContext.Anmeldekuerzel,
+                    Eigentuemer = rechtAufNichtEigeneAktivitaeten.Level > RechtLevel.Kein ? null : _benutzerContext.Anmeldekuerzel,
                     Status = aktivitaetConditionStatus
                 },
                 Suchbegriff = string.Join(" ", suche.Begriffe)
@@ -97,8 +97,8 @@ namespace Alvedor.Api.Service.Services.Aktivitaet.Suche
             {
                 Einschraenkung = new DtoAktivitaetCondition
                 {
-                    Eigentuemer = rechtAufNichtEigeneAktivitaeten.Level > TechnischeRolle.Gast ? null : _benutzerContext.Anmeldekuerzel,
-                    Status = suche.Filtertyp == AktivitaetConditionStatus.Alle ? null : suche.Filtertyp
+                    Eigentuemer = rechtAufNichtEigeneAktivitaeten.Level > RechtLevel.Kein ? null : _benutzerContext.Anmeldekuerzel,
+                    Status = (AktivitaetConditionStatus)suche.Filtertyp == AktivitaetConditionStatus.Alle ? null : (AktivitaetConditionStatus)suche.Filtertyp
                 },
                 Suchbegriff = string.Join(" ", suche.Begriffe),
                 Count = suche.Count,

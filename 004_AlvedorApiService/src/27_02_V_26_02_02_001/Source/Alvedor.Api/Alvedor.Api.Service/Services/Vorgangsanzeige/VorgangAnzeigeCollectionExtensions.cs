@@ -1,6 +1,7 @@
 using Alvedor.Api.Service.Dto.Vorgangsanzeige;
 using Alvedor.Api.Service.Services.Vorgangsanzeige.Contracts;
 using Alvedor.Api.Shared;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Alvedor.Api.Service.Services.Vorgangsanzeige;
 

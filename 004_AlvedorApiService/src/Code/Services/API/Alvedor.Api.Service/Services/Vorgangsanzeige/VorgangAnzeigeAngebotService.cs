@@ -7,7 +7,6 @@ using Alvedor.Api.Model.Entities.Adressen;
 using Alvedor.Api.Model.Entities.Journal;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Service.AutoMapper.Contracts;
-using Alvedor.Api.Service.Constants;
 using Alvedor.Api.Service.Dto.Adressen;
 using Alvedor.Api.Service.Dto.Vorgangsanzeige;
 using Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions;

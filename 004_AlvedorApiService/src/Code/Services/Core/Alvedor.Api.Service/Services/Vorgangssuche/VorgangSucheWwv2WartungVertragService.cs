@@ -5,8 +5,6 @@ using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums;
-using Alvedor.Api.Service.ElasticSearch;
-using Alvedor.Api.Service.Services.ElasticSearch.Contracts;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.Extensions.Logging;

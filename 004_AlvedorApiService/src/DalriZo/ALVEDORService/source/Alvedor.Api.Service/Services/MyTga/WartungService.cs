@@ -13,7 +13,7 @@ using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.MyTga
 {
-    internal class WartungService : IWartungService
+    internal class WartungService : MyTga.Contracts.IWartungService
     {
         private readonly IWartungGeraeteService _wartungGeraeteService;
         private readonly Contracts.IRegieService _regieService;

@@ -16,7 +16,7 @@ internal class ArchivUnzipHelper : Contracts.IArchivUnzipHelper
         _archivConstants = archivConstants;
     }
 
-    public async Task<(MemoryStream stream, Dto.Allgemein.DtoTargetPaths targetPaths)> CreateUnzipFolderThenGetStreamAndTargetPathsForAchivFilesRevisionAsync(ArchivFilesRevision archivFilesRevision, byte[] byteArray)
+    public async Task<(MemoryStream Stream, Dto.Allgemein.DtoTargetPaths TargetPaths)> CreateUnzipFolderThenGetStreamAndTargetPathsForAchivFilesRevisionAsync(ArchivFilesRevision archivFilesRevision, byte[] byteArray)
     {
         _logger.LogTrace("{Method} ({archivFilesRevision},{byteArray})", nameof(CreateUnzipFolderThenGetStreamAndTargetPathsForAchivFilesRevisionAsync), archivFilesRevision, byteArray);
 

@@ -314,7 +314,7 @@ internal class PushService : IPushService
         _logger.LogTrace("{Method} ()", nameof(BuildSendPushUrl));
         
         var alvedorPushTarget = _configuration.GetValue("CentralTargets:AlvedorPush", "alvedor-pushsrv")!;
-        return string.Format(SendPushUrlTemplate, alvedorPushTarget);
+        return string.Format(_configuration.GetValue("CentralTargets:PushUrlTemplate", SendPushUrlTemplate)!, alvedorPushTarget);
     }
     
     private const string SendPushUrlTemplate = "https://identity.example/relay/{0}/api/push/SendNotification";

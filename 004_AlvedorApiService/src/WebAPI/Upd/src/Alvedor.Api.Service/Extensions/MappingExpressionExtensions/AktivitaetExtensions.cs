@@ -3,23 +3,18 @@ using System.Collections.Generic;
 using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
 using System.Linq;
 using Dtos = Alvedor.Api.Service.Dto.Aktivitaeten;
-using Alvedor.Api.Service.Extensions.BusinessExtensions;
 using Alvedor.Api.Model.Entities.Journal;
-using Alvedor.Api.Model.Values.Infos;
 using dtos = Alvedor.Api.Service.Dto;
 using AutoMapper;
-using Alvedor.Api.Model.Entities.EntityCore;
 using Alvedor.Api.Service.Dto.Projektampel;
 using Alvedor.Api.Service.Dto.Aktivitaeten;
 using Alvedor.Api.Model.Entities.Adressen;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Adresse;
-using Alvedor.Api.Service.Extensions.ReportExtensions.DataExtensions;
-using AutoMapper.EquivalencyExpression;
 using Alvedor.Api.Service.Dto;
-using Alvedor.Api.Service.Extensions.BusinessExtensions.AktivitaetExtensions;
 using Adressen = Alvedor.Api.Model.Entities.Adressen;
 using Alvedor.Api.Model.Entities;
+using Alvedor.Api.Shared.Dto.Recht;
 
 namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
 {
@@ -65,25 +60,53 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
             return map.ForMember(d => d.AktiveRueckmeldungArt, opt => opt.MapFrom(a => a.AktiveRueckmeldungArt.GetValueOrDefault()));
         }
 
-        public static IMappingExpression<T, TDtoAktivitaetBase> MapInfos<T, TDtoAktivitaetBase>(this IMappingExpression<T, TDtoAktivitaetBase> map, string benutzerId) where T : WflowAktivitaeten
+        /// <summary>Info-Einträge, die der Benutzer sehen darf; mit <paramref name="rechtLevels"/> keine der Aktivitätenarten, auf die er kein Recht hat.</summary>
+        public static IMappingExpression<T, TDtoAktivitaetBase> MapInfos<T, TDtoAktivitaetBase>(this IMappingExpression<T, TDtoAktivitaetBase> map, string benutzerId, Dictionary<int, RechtLevel> rechtLevels = null) where T : WflowAktivitaeten
                                                                                                                                                 where TDtoAktivitaetBase : DtoAktivitaetBase
         {
-            return map.ForMember(a => a.Infos, opt => opt.MapFrom(a => a.Infos.Where(i => i.Aktivitaet.Privat == false
+            var gesperrteArten = GesperrteArten(rechtLevels);
+            return map.ForMember(a => a.Infos, opt => opt.MapFrom(a => a.Infos.Where(i => !gesperrteArten.Contains(i.Aktivitaet.ArtId ?? -1)).Where(i => i.Aktivitaet.Privat == false
                                                                                        || i.Aktivitaet.Privat == null
                                                                                        || i.Aktivitaet.EigentuemerId == benutzerId
                                                                                        || i.Aktivitaet.Users.Any(user => user.BenutzerId == benutzerId)).OrderBy(i => i.InfoDatum)));
         }
         public static IMappingExpression<T, DtoProjektampelAktivitaet> MapEmail<T>(this IMappingExpression<T, DtoProjektampelAktivitaet> map) where T : WflowAktivitaeten
         {
-            return map.ForMember(a => a.EMailAdresse, opt => opt.MapFrom(a => a.Hauptadresse.Kontakt1.Kontaktart == (int)Kontaktart.Geschaeftlich ? a.Hauptadresse.Kontakt1.Kontakt
-                                                     : a.Hauptadresse.Kontakt2.Kontaktart == (int)Kontaktart.Geschaeftlich ? a.Hauptadresse.Kontakt2.Kontakt
-                                                     : a.Hauptadresse.Kontakt3.Kontaktart == (int)Kontaktart.Geschaeftlich ? a.Hauptadresse.Kontakt3.Kontakt
-                                                     : a.Hauptadresse.Kontakte.FirstOrDefault(k => k.Kontaktart == (int)Kontaktart.Geschaeftlich).Kontakt ?? string.Empty));
+            return map.ForMember(a => a.EMailAdresse, opt => opt.MapFrom(a => a.Hauptadresse.Kontakt1.Kontaktart == Kontaktart.Geschaeftlich ? a.Hauptadresse.Kontakt1.Kontakt
+                                                     : a.Hauptadresse.Kontakt2.Kontaktart == Kontaktart.Geschaeftlich ? a.Hauptadresse.Kontakt2.Kontakt
+                                                     : a.Hauptadresse.Kontakt3.Kontaktart == Kontaktart.Geschaeftlich ? a.Hauptadresse.Kontakt3.Kontakt
+                                                     : a.Hauptadresse.Kontakte.FirstOrDefault(k => k.Kontaktart == Kontaktart.Geschaeftlich).Kontakt ?? string.Empty));
         }
-        public static IMappingExpression<T, DtoArt> MapTerminAktivitaet<T>(this IMappingExpression<T, DtoArt> map) where T : WflowArten
+        public static IMappingExpression<T, TDtoArt> MapTerminAktivitaet<T, TDtoArt>(this IMappingExpression<T, TDtoArt> map) where T : WflowArten where TDtoArt : DtoArtBase
         {
-            return map.ForMember(a => a.IsTermin, opt => opt.MapFrom(a => a.TerminAktivitaet == (int)ArtTerminAktivitaet.AbsoluterTermin || a.TerminAktivitaet == (int)ArtTerminAktivitaet.Termin));
+            return map.ForMember(a => a.IsTermin, opt => opt.MapFrom(a => a.TerminAktivitaet == ArtTerminAktivitaet.AbsoluterTermin || a.TerminAktivitaet == ArtTerminAktivitaet.Termin));
         }
+        /// <summary>Das Recht des Benutzers auf die Aktivitätenart (ohne Eintrag: kein Recht).</summary>
+        public static IMappingExpression<T, TDtoArt> MapAktivitaetArtRecht<T, TDtoArt>(this IMappingExpression<T, TDtoArt> map, Dictionary<int, RechtLevel> rechtLevels) where T : WflowArten where TDtoArt : DtoArtBase
+        {
+            return map.ForMember(a => a.Recht, opt => opt.MapFrom(a => rechtLevels != null && rechtLevels.ContainsKey(a.ArtId) ? rechtLevels[a.ArtId] : RechtLevel.Kein));
+        }
+
+        /// <summary>Die Benutzerfelder nur bei Aktivitätenarten, auf die der Benutzer ein Recht hat; sonst bleiben sie leer.</summary>
+        public static IMappingExpression<T, TDto> MapBenutzerfelder<T, TDto>(this IMappingExpression<T, TDto> map, Dictionary<int, RechtLevel> rechtLevels) where T : WflowAktivitaeten where TDto : DtoAktivitaet
+        {
+            var gesperrteArten = GesperrteArten(rechtLevels);
+            var quelle = System.Linq.Expressions.Expression.Parameter(typeof(T), "a");
+            var artId = System.Linq.Expressions.Expression.Coalesce(System.Linq.Expressions.Expression.Property(quelle, nameof(WflowAktivitaeten.ArtId)), System.Linq.Expressions.Expression.Constant(-1));
+            var gesperrt = System.Linq.Expressions.Expression.Call(typeof(Enumerable), nameof(Enumerable.Contains), new[] { typeof(int) }, System.Linq.Expressions.Expression.Constant(gesperrteArten), artId);
+            for (var i = 1; i <= 20; i++)
+            {
+                var feld = System.Linq.Expressions.Expression.Property(quelle, $"Benutzerfeld{i}");
+                var wert = System.Linq.Expressions.Expression.Condition(gesperrt, System.Linq.Expressions.Expression.Default(feld.Type), feld);
+                var lambda = System.Linq.Expressions.Expression.Lambda<Func<T, object>>(System.Linq.Expressions.Expression.Convert(wert, typeof(object)), quelle);
+                map.ForMember($"Benutzerfeld{i}", opt => opt.MapFrom(lambda));
+            }
+            return map;
+        }
+
+        private static List<int> GesperrteArten(Dictionary<int, RechtLevel> rechtLevels)
+            => rechtLevels?.Where(r => r.Value <= RechtLevel.Kein).Select(r => r.Key).ToList() ?? new List<int>();
+
         public static IMapperConfigurationExpression MapAktivitaeten<T>(this IMapperConfigurationExpression mapper) where T : dtos.Adressen.DtoAdresse
         {
             mapper.CreateMap<WflowArten, DtoArt>()
@@ -92,7 +115,7 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
             mapper.MapAdresse<T>();
             mapper.MapKategorie();
             mapper.CreateMap<WflowInfos, DtoInfoEintrag>();
-            mapper.MapTermin();
+            mapper.MapTermin<dtos.Termin.DtoTermin>();
             mapper.MapTerminTeilnehmer();
             mapper.CreateMap<WflowUsers, DtoUser>();
             return mapper;

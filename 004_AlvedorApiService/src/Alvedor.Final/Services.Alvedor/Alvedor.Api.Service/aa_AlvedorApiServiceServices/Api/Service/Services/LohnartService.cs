@@ -10,7 +10,6 @@ using Alvedor.Api.Service.Dto.Zeiterfassung;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Zeiterfassung.Contracts;
-using z.Extensions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 

@@ -71,7 +71,7 @@ namespace Alvedor.Api.Service.Services
             _logger.LogTrace("{Method} ()", nameof(BuildSendMailUrl));
 
             var linkId = _configuration.GetValue<string>("CentralTargets:AlvedorMail", "alvedor-mailsrv");
-            return string.Format(SendMailUrlTemplate, linkId);
+            return string.Format(_configuration.GetValue("CentralTargets:MailUrlTemplate", SendMailUrlTemplate), linkId);
         }
 
         /// <summary>
@@ -92,7 +92,7 @@ namespace Alvedor.Api.Service.Services
                 mailLinkBase = baseUri;                
             else
             {
-                var appRelay = await _httpConnect.GetStringAsync("https://loadbalancer.example/Relay/GetAppUrl?linkId=" + linkId, null);
+                var appRelay = await _httpConnect.GetStringAsync(_configuration.GetValue("CentralTargets:AppUrlQuery", "https://loadbalancer.example/Relay/GetAppUrl?linkId=") + linkId, (string)null);
                 mailLinkBase = $"{appRelay}/relay/{linkId.ToLower()}/{targetName.ToLower()}";
             }                
 

@@ -1,6 +1,5 @@
 using Alvedor.Api.Model.Entities.AlvedorUser;
 using Alvedor.Api.Shared;
-using MM.Shared.Logging.LoggerMessages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,9 +15,6 @@ using Alvedor.Api.Shared.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Logging;
-using z.Enums;
-using z.Extensions;
-using z.Primitives;
 
 namespace Alvedor.Api.Service.Services
 {

@@ -17,11 +17,11 @@ internal class BezugSucheAngebotService : BezugSucheServiceBase<Angebot>
     public BezugSucheAngebotService(ILogger<BezugSucheAngebotService> logger, IAlvedorContext context, IMapperConfigurationFactory mapperConfigurationFactory)
         : base(logger, context, mapperConfigurationFactory, new ArchivBezugEntityMapping<Angebot>()
             {
-                HauptVorgangArt = m => m.AngArt == (int)Hauptbezugsart.Projekt
+                HauptVorgangArt = m => (int)m.AngArt == (int)Hauptbezugsart.Projekt
                     ? Hauptbezugsart.Projekt
-                    : m.AngArt == (int)Hauptbezugsart.WVertraege
+                    : (int)m.AngArt == (int)Hauptbezugsart.WVertraege
                         ? Hauptbezugsart.WVertraege
-                        : m.AngArt == (int)Hauptbezugsart.Reinigung
+                        : (int)m.AngArt == (int)Hauptbezugsart.Reinigung
                             ? Hauptbezugsart.Reinigung
                             : Hauptbezugsart.LeerOderSonstiges,
                 HauptVorgangNummer = m => m.ProjektNr,

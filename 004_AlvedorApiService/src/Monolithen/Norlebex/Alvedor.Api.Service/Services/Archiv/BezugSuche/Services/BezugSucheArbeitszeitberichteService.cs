@@ -16,11 +16,12 @@ internal class BezugSucheArbeitszeitberichteService(ILogger<BezugSucheArbeitszei
         IAlvedorContext context,
         IMapperConfigurationFactory mapperConfigurationFactory,
         IBezugSucheWartungService bezugSucheWartungService)
-    : BezugSucheServiceBase<Arbeitszeit>(logger, context, mapperConfigurationFactory)
+    : BezugSucheServiceBase<Arbeitszeit>(logger, context, mapperConfigurationFactory,
+        new ArchivBezugEntityMapping<Arbeitszeit> { HauptBezug1Art = _ => Bezugsart.Arbeitszeitberichte, HauptBezug1Nummer = a => a.BelegNr })
 {
     private readonly IBezugSucheWartungService _bezugSucheWartungService = bezugSucheWartungService;
 
-    protected override Bezugsart[] LookupType { get; }
+    protected override Bezugsart[] LookupType { get; } = [Bezugsart.Arbeitszeitberichte];
     
     
     protected override IQueryable<Arbeitszeit> BaueAbfrageAsync(IQueryable<Arbeitszeit> query, string bezug)
@@ -34,7 +35,7 @@ internal class BezugSucheArbeitszeitberichteService(ILogger<BezugSucheArbeitszei
         Logger.LogTrace("{Method} ({bezugsart}, {bezug}, {@archivBezug})", nameof(PatchZusatzInfos), bezugsart, bezug, archivBezug);
 
         var projektNr = await BaueAbfrageAsync(Context.Arbeitszeit.AsExpandable(), archivBezug.HauptBezug1Nummer)
-            .Where(a => a.VorgangsArt == (int)Anlagenart.Wartung)
+            .Where(a => a.VorgangsArt == Model.Values.ArbeitszeitVorgangsart.Wartungsauftrag)
             .Select(a => a.ProjektNr)
             .FirstOrDefaultAsync();
 

@@ -16,13 +16,13 @@ internal class BezugSucheBestellungService : BezugSucheServiceBase<Bestellung>
         : base(logger, context, mapperConfigurationFactory, new ArchivBezugEntityMapping<Bestellung>()
         {
             HauptVorgangNummer = b => b.VorgangsNr,
-            HauptVorgangArt = b => b.BestellArt == (int)BestellArt.Lagerbestellung
+            HauptVorgangArt = b => b.BestellArt == Model.Values.Bestelldaten.BestellArt.Projekt
                 ? Hauptbezugsart.Projekt
-                : b.BestellArt == (int)BestellArt.Fremdbestellung
-                    ? Hauptbezugsart.WVertraege
-                    : b.BestellArt == (int)BestellArt.InterneBestellung
-                        ? Hauptbezugsart.Reinigung
-                        : Hauptbezugsart.LeerOderSonstiges,
+                : b.BestellArt == Model.Values.Bestelldaten.BestellArt.Wartungsanlage
+                    ? Hauptbezugsart.Wartung
+                    : b.BestellArt == Model.Values.Bestelldaten.BestellArt.Wartungsauftrag
+                        ? Hauptbezugsart.Wartungsauftrag
+                        : b.BestellArt == Model.Values.Bestelldaten.BestellArt.Regie ? Hauptbezugsart.Regie : Hauptbezugsart.LeerOderSonstiges,
             HauptBezug1Art = _ => Bezugsart.Bestellung,
             HauptBezug1Nummer = b => b.BestellNr,
             Hauptadresse1 = b => b.BestellAdr,

@@ -1,0 +1,6 @@
+namespace Alvedor.Api.Service.Dto.Archiv;
+
+public class DtoArchivLookups
+{
+    public IDictionary<int, string> SortierungArchiv { get; set; }
+}
