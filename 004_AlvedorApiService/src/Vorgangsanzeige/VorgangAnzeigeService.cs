@@ -141,7 +141,7 @@ internal class VorgangAnzeigeService : IVorgangAnzeigeService
     {
         _logger.LogTrace("{Method} ({filter})", nameof(LoadPositionenAsync), filter);
 
-        var positionenDisabled = (await _rechtService.LoadRechtByIdAsync(Recht.Recht_Warenpositionen)).Level < 10;
+        var positionenDisabled = (await _rechtService.LoadRechtByIdAsync(Recht.Recht_Warenpositionen)).Level < RechtLevel.Lesen;
         
         if (positionenDisabled)
             return Array.Empty<DtoVorgangPosition>();
@@ -188,7 +188,7 @@ internal class VorgangAnzeigeService : IVorgangAnzeigeService
                 anzahlen = showWartungenNew ?
                     await _vorgangAnzeigeWartungService.LoadAnzahlenAsync(vorgangNr)
                     : new DtoVorgangAnzahlen();
-                anzahlen.ArchivEintraege = await _archivService.CountHeaderAsync(Bezugsart.Ma, vorgangNr);
+                anzahlen.ArchivEintraege = await _archivService.CountHeaderAsync(Bezugsart.Wartungsauftrag, vorgangNr);
                 break;
             default:
                 throw new AlvedorArgumentException($"Die Art \"{art}\" ist nicht definiert.", nameof(art));
@@ -262,13 +262,13 @@ internal class VorgangAnzeigeService : IVorgangAnzeigeService
     
     private static Dictionary<PosPositionKennzeichen, string> PositionKennzeichenLookup => new()
     {
-        { PosPositionKennzeichen.normal, "Normal" },
-        { PosPositionKennzeichen.alternativ, "Alternativ" },
-        { PosPositionKennzeichen.garantie, "Garantie" },
-        { PosPositionKennzeichen.kulanz, "Kulanz" },
-        { PosPositionKennzeichen.unterposition, "Unterposition" },
-        { PosPositionKennzeichen.dummy, "Dummy" },
-        { PosPositionKennzeichen.eventualMitPreis, "Eventual mit Preis" },
-        { PosPositionKennzeichen.eventualOhnePreis, "Eventual ohne Preis" }
+        { PosPositionKennzeichen.Normal, "Normal" },
+        { PosPositionKennzeichen.Alternativ, "Alternativ" },
+        { PosPositionKennzeichen.Garantie, "Garantie" },
+        { PosPositionKennzeichen.Kulanz, "Kulanz" },
+        { PosPositionKennzeichen.Unterposition, "Unterposition" },
+        { PosPositionKennzeichen.Dummy, "Dummy" },
+        { PosPositionKennzeichen.EventualMitPreis, "Eventual mit Preis" },
+        { PosPositionKennzeichen.EventualOhnePreis, "Eventual ohne Preis" }
     };
 }

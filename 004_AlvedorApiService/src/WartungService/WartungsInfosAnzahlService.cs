@@ -1,3 +1,4 @@
+using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model;
 using Alvedor.Api.Service.AutoMapper.Contracts;
 using Alvedor.Api.Service.Dto.Wartungswesen;
@@ -299,18 +300,18 @@ internal class WartungsInfosAnzahlService : IWartungInfosAnzahlService
     {
         return new Dictionary<Model.Values.Wartungswesen.Faelligkeit, string>
         {
-            { Model.Values.Wartungswesen.Faelligkeit.Januar, "fällig im Jan." },
-            { Model.Values.Wartungswesen.Faelligkeit.Februar, "fällig im Feb." },
-            { Model.Values.Wartungswesen.Faelligkeit.Maerz, "fällig im Mär." },
-            { Model.Values.Wartungswesen.Faelligkeit.April, "fällig im Apr." },
-            { Model.Values.Wartungswesen.Faelligkeit.Mai, "fällig im Mai" },
-            { Model.Values.Wartungswesen.Faelligkeit.Juni, "fällig im Jun." },
-            { Model.Values.Wartungswesen.Faelligkeit.Juli, "fällig im Jul." },
-            { Model.Values.Wartungswesen.Faelligkeit.August, "fällig im Aug." },
-            { Model.Values.Wartungswesen.Faelligkeit.September, "fällig im Sep." },
-            { Model.Values.Wartungswesen.Faelligkeit.Oktober, "fällig im Okt." },
-            { Model.Values.Wartungswesen.Faelligkeit.November, "fällig im Nov." },
-            { Model.Values.Wartungswesen.Faelligkeit.Dezember, "fällig im Dez." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligJan, "fällig im Jan." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligFeb, "fällig im Feb." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligMaer, "fällig im Mär." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligApr, "fällig im Apr." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligMai, "fällig im Mai" },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligJun, "fällig im Jun." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligJul, "fällig im Jul." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligAug, "fällig im Aug." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligSep, "fällig im Sep." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligOkt, "fällig im Okt." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligNov, "fällig im Nov." },
+            { Model.Values.Wartungswesen.Faelligkeit.FaelligDez, "fällig im Dez." },
         };
     }
 
@@ -335,19 +336,19 @@ internal class WartungsInfosAnzahlService : IWartungInfosAnzahlService
         infos.Add(new DtoWartungsInfo
         {
             Art = Enums.Wartungswesen.WartungsInfoArt.Vereinbarte,
-            Anzahl = await _wartungIntervallService.LoadFaelligeIntervalleAnzahlAsync(true, GetLastDayOfCurrentMonth()) + await _wartungAuftragService.LoadOffeneAuftraegeAnzahlAsync(true),
+            Anzahl = await _wartungIntervallService.LoadFaelligeIntervalleAnzahlAsync(true, GetLastDayOfCurrentMonth()) + await _wartungAuftragService.LoadOffeneAuftraegeAnzahlAsync(terminiert: true, nurManuelle: false),
             AnzahlAnlagen = await LoadAnzahlAnlagenFaelligeTerminierteIntervalleUndAuftraegeAsync(),
             TageAeltesterAuftrag = tageAeltesterTerminiert,
-            Planstunden = await _wartungIntervallService.LoadFaelligeIntervallePlanstundenAsync(true, GetLastDayOfCurrentMonth()) + await _wartungAuftragService.LoadOffeneAuftraegePlanstundenAsync(true)
+            Planstunden = await _wartungIntervallService.LoadFaelligeIntervallePlanstundenAsync(true, GetLastDayOfCurrentMonth()) + await _wartungAuftragService.LoadOffeneAuftraegePlanstundenAsync(terminiert: true, nurManuelle: false)
         });
 
         infos.Add(new DtoWartungsInfo
         {
             Art = Enums.Wartungswesen.WartungsInfoArt.Stoerungen,
-            Anzahl = await _wartungAuftragService.LoadOffeneAuftraegeAnzahlAsync(withStoerungen: true),
+            Anzahl = await _wartungAuftragService.LoadOffeneAuftraegeAnzahlAsync(terminiert: false, nurManuelle: true),
             AnzahlAnlagen = await _wartungAuftragService.LoadOffeneManuelleAuftraegeAnlagenAnzahlAsync(),
             TageAeltesterAuftrag = tageAeltesterManuellerAuftrag,
-            Planstunden = await _wartungAuftragService.LoadOffeneAuftraegePlanstundenAsync(withStoerungen: true)
+            Planstunden = await _wartungAuftragService.LoadOffeneAuftraegePlanstundenAsync(terminiert: false, nurManuelle: true)
         });
 
         return infos;
@@ -397,10 +398,10 @@ internal class WartungsInfosAnzahlService : IWartungInfosAnzahlService
                 break;
             case WartungsInfoArt.Vereinbarte:
                 var intervalle = await _wartungIntervallService.LoadFaelligeIntervalleAnlagennummerAsync(true, GetLastDayOfCurrentMonth());
-                var auftraege = await _wartungAuftragService.LoadOffeneAuftraegeAnlagennummerAsync(Model.Values.Wartungswesen.Anlagenart.Wartungsanlage, true);
+                var auftraege = await _wartungAuftragService.LoadOffeneAuftraegeAnlagennummerAsync(Model.Values.Wartungswesen.Anlagenart.Wartungsanlage, terminiert: true, nurManuelle: false);
                 wartungsanlagenNummern = intervalle.Concat(auftraege).Distinct();
 
-                gruppenanlagenNummern = await _wartungAuftragService.LoadOffeneAuftraegeAnlagennummerAsync(Model.Values.Wartungswesen.Anlagenart.Gruppenanlage, true);
+                gruppenanlagenNummern = await _wartungAuftragService.LoadOffeneAuftraegeAnlagennummerAsync(Model.Values.Wartungswesen.Anlagenart.Gruppenanlage, terminiert: true, nurManuelle: false);
                 break;
             case WartungsInfoArt.Stoerungen:
                 wartungsanlagenNummern = await _wartungAuftragService.LoadOffeneAuftraegeAnlagennummerAsync(Model.Values.Wartungswesen.Anlagenart.Wartungsanlage, false, true);
@@ -413,8 +414,8 @@ internal class WartungsInfosAnzahlService : IWartungInfosAnzahlService
 
         var mapper = _mapperConfigurationFactory.Create(cfg =>
         {
-            _ = cfg.MapAnlageSearch();
-            _ = cfg.MapGruppeSearch();
+            cfg.MapAnlageSearch();
+            cfg.MapGruppeSearch();
         });
 
         var wartungsanlagen = await _ctx.WartungAnlagen
@@ -512,11 +513,11 @@ internal class WartungsInfosAnzahlService : IWartungInfosAnzahlService
         var intervalle = await _ctx.RegieWartung
             .Where(r => r.Herkunft == Model.Values.Wartungswesen.Herkunft.Auftragspool || r.Herkunft == Model.Values.Wartungswesen.Herkunft.Intervall)
             .WhereOffeneWartauftraege()
-            .WhereTerminiert()
+            .WhereTerminiert(true)
             .Select(r => new { Nummer = r.Anlagennummer, Art = r.Anlagenart })
             .ToListAsync();
 
-        var intervalleUmGruppenAnlage = await _ctx.WartungIntervalle.Where(i => i.NaechsteWartungFaelligAm <= GetLastDayOfCurrentMonth()).Where(i => i.NaechsteWartungFaelligAm != null).WhereTerminiert()
+        var intervalleUmGruppenAnlage = await _ctx.WartungIntervalle.Where(i => i.NaechsteWartungFaelligAm <= GetLastDayOfCurrentMonth()).Where(i => i.NaechsteWartungFaelligAm != null).WhereTerminiert(true)
             .Select(i => new { Nummer = i.AnlagenNummer, Art = Model.Values.Wartungswesen.Anlagenart.Wartungsanlage }).ToListAsync();
 
         return intervalle

@@ -20,7 +20,7 @@ namespace Alvedor.Identity.Storage
 
             app.UseMiddleware<RelayBasePathMiddleware>();
             app.ConfigureCors();
-            app.UseMiddleware<MutualTlsEndpointMiddleware>();
+            app.UseMiddleware<MutualTlsTokenEndpointMiddleware>();
             app.UseMiddleware<IdentityServerMiddleware>();
             return app;
         }

@@ -4,6 +4,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 using Alvedor.Identity.Storage;
 using Alvedor.Identity.Storage.Database;
+using ConfigurationDbContext = IdentityServer4.EntityFramework.DbContexts.ConfigurationDbContext;
 using Alvedor.Identity.Storage.Database.Contracts;
 using Alvedor.Api.Model.EntityFramework.Contracts;
 using Alvedor.Api.Shared.Exceptions.Configuration;
@@ -46,6 +47,8 @@ namespace Alvedor.Identity.Storage
                    })
                    .AddRedirectUriValidator<AlvedorRedirectUriValidator>()
                    .AddConfigurationStore<ConfigurationDbContext>()
+                   .AddClientStore<AlvedorClientStore>()
+                   .AddResourceStore<AlvedorResourceStore>()
                    .AddOperationalStore<PersistedGrantDbContext>(options =>
                    {
                        options.EnableTokenCleanup = true;

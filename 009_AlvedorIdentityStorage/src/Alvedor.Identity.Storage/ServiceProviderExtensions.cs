@@ -3,8 +3,11 @@ using System.Collections.Generic;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
+using Microsoft.EntityFrameworkCore.Storage;
 using Alvedor.Api.Shared.Exceptions.Configuration;
 using Alvedor.Identity.Storage.Database;
+using ConfigurationDbContext = IdentityServer4.EntityFramework.DbContexts.ConfigurationDbContext;
 
 namespace Alvedor.Identity.Storage
 {
@@ -14,9 +17,19 @@ namespace Alvedor.Identity.Storage
         {
             using(IServiceScope scope = provider.CreateScope())
             {
+                // Keine EF-Migrationen im Repo: eine neue oder leere Identity-Datenbank bekommt die Tabellen aller Identity-Kontexte aus
+                // deren Modellen (der erste legt sie an), eine bestehende bleibt, wie sie ist.
+                bool created = false;
                 foreach(DbContext dbContext in scope.ServiceProvider.GetIdentityDbContextes())
                 {
-                    dbContext.Database.Migrate();
+                    if (created)
+                    {
+                        dbContext.GetService<IRelationalDatabaseCreator>().CreateTables();
+                    }
+                    else
+                    {
+                        created = dbContext.Database.EnsureCreated();
+                    }
                 }
             }
         }

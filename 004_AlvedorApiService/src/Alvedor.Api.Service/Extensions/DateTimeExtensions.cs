@@ -7,6 +7,9 @@ namespace Alvedor.Api.Service.Extensions;
 /// </summary>
 internal static class DateTimeExtensions
 {
+    /// <summary>Leeres Datum der Altprogramme (VB6, 30.12.1899); dieselbe Konstante wie im Modell (dieser Name verdeckt die Modellklasse in Alvedor.Api.Service.*).</summary>
+    public static readonly DateTime Vb6MinDate = Model.Extensions.DateTimeExtensions.Vb6MinDate;
+
     /// <summary>Addiert Werktage (Montag bis Freitag); Samstage und Sonntage werden übersprungen.</summary>
     public static DateTime AddWerktage(this DateTime datum, int werktage)
     {

@@ -424,7 +424,7 @@ namespace Alvedor.Api.Service
                 .AddScoped<IWartungMessdatenService, WartungMessdatenService>()
                 .AddScoped<IWartungProjektService, WartungProjektService>()
                 .AddScoped<IWartungRaumbuchService, WartungRaumbuchService>()
-                .AddScoped<IWartungService, WartungService>()
+                .AddScoped<IWartungService, Services.Wartungswesen.WartungService>()
                 .AddEnumerable<IWartungSpezialSucheService>(ServiceLifetime.Scoped)
                 .AddScoped<IWartungSpezialSucheLocatorService, WartungSpezialSucheLocatorService>()
                 .AddScoped<IWartungVorschauService, WartungVorschauService>()

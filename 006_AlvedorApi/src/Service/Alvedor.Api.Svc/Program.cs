@@ -37,7 +37,7 @@ namespace Alvedor.Api.Svc
         public static void Main()
         {
             IConfiguration configuration = GetConfiguration();
-            ServiceProvider serviceProvider = GetServiceProvider(configuration);
+            ServiceProvider serviceProvider = GetServiceCollection(configuration).BuildServiceProvider();
 
             Log.Logger = ConfigLogger(configuration);
             try
@@ -92,7 +92,7 @@ namespace Alvedor.Api.Svc
             }
         }
 
-        private static int GetWaitForDbTries(IConfiguration configuration)
+        internal static int GetWaitForDbTries(IConfiguration configuration)
         {
             const int MinUptimeMinutes = 5;
             const int minUpTime = 0;
@@ -162,7 +162,7 @@ namespace Alvedor.Api.Svc
                 .CreateLogger();
         }
 
-        private static ServiceProvider GetServiceProvider(IConfiguration configuration)
+        internal static IServiceCollection GetServiceCollection(IConfiguration configuration)
         {
             IniHelper iniHelper = new IniHelper();
             string path = BnContrlIniFilePath(configuration);
@@ -209,7 +209,7 @@ namespace Alvedor.Api.Svc
             serviceCollection
                 .AddAlvedorWebCollection();
 
-            return serviceCollection.BuildServiceProvider();
+            return serviceCollection;
         }
 
         private static string BnContrlIniFilePath(IConfiguration alvedorConfig)

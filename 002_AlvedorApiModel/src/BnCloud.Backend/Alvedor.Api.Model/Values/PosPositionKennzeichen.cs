@@ -20,4 +20,21 @@ public enum PosPositionKennzeichen
     MaterialFrei = 5,
     ZusatzleistungMitMaterialFrei = 6,
     Standardposition = Normal, // Name der Aufrufer (004, MfrConnect)
+    // Kennzeichen der Regie-/Wartungspositionen (RegiePos, Vorgangsanzeige): PosSaSZ A (Lohn; PosZsKZ G/B/K), N, U, D, E
+    Lohn = 10,
+    Ganztag = 11,
+    Halbtag = 12,
+    Konjunktion = 13,
+    Material = 14,
+    Urlaub = 15,
+    Deputat = 16,
+    Eigenleistung = 17,
+    // Kennzeichen der Projektpositionen (Position, Vorgangsanzeige Projekt): PosSaSZ A (Angebot; PosZsKZ G/B/K) und die Subzeilen
+    Angebot = 20,
+    Angebot_Verzicht = 21,
+    Angebot_Bedarf = 22,
+    Angebot_Info_Kurztext = 23,
+    Nebenangebot = 24,
+    Unbestimmt = 25,
+    Gestrichen = 26,
 }

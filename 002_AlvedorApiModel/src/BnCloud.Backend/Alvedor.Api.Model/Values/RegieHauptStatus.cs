@@ -32,4 +32,5 @@ public enum RegieHauptStatus
     Abschluss = Abgeschlossen,
     Beendet = Abgeschlossen,
     Festgeschrieben = Abgeschlossen,
+    Fertig = Erhalten, // Name der Aufrufer (004, offene Wartungsaufträge): angelegt oder erhalten, noch nicht abgeschlossen
 }

@@ -28,7 +28,7 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
             _logger.LogTrace("{Method} ({vorgangNr})", nameof(LoadProjektUebersichtAsync), vorgangNr);
 
             var beauftragteNachtragsNummern = await _ctx.ProjektNachtrag.TagWith("Beauftragte Nachtraege")
-                .Where(n => n.ProjNr == vorgangNr && n.Status == -1)
+                .Where(n => n.ProjNr == vorgangNr && n.Status == Model.Values.Projekt.NachtragStatus.Beauftragt)
                 .Select(n => n.Nachtrag)
                 .ToArrayAsync();
 

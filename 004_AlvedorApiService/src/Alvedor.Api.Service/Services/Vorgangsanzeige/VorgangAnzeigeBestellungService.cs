@@ -43,11 +43,11 @@ internal class VorgangAnzeigeBestellungService(
             {BestellFortschritt.Angelegt, "angelegt"},
             {BestellFortschritt.Erfasst, "erfasst"},
             {BestellFortschritt.Gedruckt, "gedruckt"},
-            {BestellFortschritt.LiefermengeErreicht, "teilgeliefert"},
-            {BestellFortschritt.GeliefertAberNichtGeprueft, "geliefert"},
-            {BestellFortschritt.GeliefertMehrAlsMenge, "zu viel geliefert"},
-            {BestellFortschritt.RechnungsSummeErreicht, "Rechnung teilgeprüft"},
-            {BestellFortschritt.Bezahlt9Deprecated, "abgeschlossen"},
+            {BestellFortschritt.Teillieferung, "teilgeliefert"},
+            {BestellFortschritt.LieferungErfolgt, "geliefert"},
+            {BestellFortschritt.ZuvielGeliefert, "zu viel geliefert"},
+            {BestellFortschritt.RechnungTeilgeprueft, "Rechnung teilgeprüft"},
+            {BestellFortschritt.Abgeschlossen, "abgeschlossen"},
             {BestellFortschritt.Storniert, "storniert"}
         };
     }
@@ -92,9 +92,9 @@ internal class VorgangAnzeigeBestellungService(
 
         return art switch
         {
-            ErgebnisArt.Projekt => BestellArt.Artikel,
-            ErgebnisArt.Regie => BestellArt.Dienstleistung,
-            ErgebnisArt.Wartung => BestellArt.Wartung,
+            ErgebnisArt.Projekt => BestellArt.Projekt,
+            ErgebnisArt.Regie => BestellArt.Regie,
+            ErgebnisArt.Wartung => BestellArt.Wartungsauftrag,
             _ => throw new AlvedorArgumentException($"Die Art \"{art}\" ist nicht definiert.", nameof(art))
         };
     }

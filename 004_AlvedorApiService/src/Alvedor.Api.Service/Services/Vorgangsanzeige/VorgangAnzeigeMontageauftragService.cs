@@ -204,7 +204,7 @@ internal class VorgangAnzeigeMontageauftragService : IVorgangAnzeigeMontageauftr
                         Name = "Status",
                         Entity = nameof(MontJourn.Status),
                         DestinationExpression = d => d.Status,
-                        ValueExpression = m => m.Status!.Value
+                        ValueExpression = m => m.Status
                     },
                     new DtoColumnDefinitionMontageauftrag<decimal?>
                     {

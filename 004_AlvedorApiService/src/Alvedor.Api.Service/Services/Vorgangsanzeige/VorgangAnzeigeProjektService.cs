@@ -77,7 +77,7 @@ internal class VorgangAnzeigeProjektService : IVorgangAnzeigeProjektService
     {
         _logger.LogTrace("{Method} ({vorgangNr})", nameof(LoadAdressenAsync), vorgangNr);
 
-        await _rechtService.EnsureZugriffAsync(Recht.Projekt_Vorgangsanzeige_Tab_Adressen);
+        await _rechtService.EnsureZugriffAsync(Recht.Projekt_Vorgangsanzeige_Tab_Adressen, RechtLevel.Lesen);
 
         var projektQuery = await GetDefaultQueryAsync(new[] { vorgangNr });
 
@@ -322,7 +322,7 @@ internal class VorgangAnzeigeProjektService : IVorgangAnzeigeProjektService
     {
         _logger.LogTrace("{Method} ({vorgangNr})", nameof(LoadDetailsAsync), vorgangNr);
 
-        await _rechtService.EnsureZugriffAsync(Recht.Projekt_Vorgangsanzeige);
+        await _rechtService.EnsureZugriffAsync(Recht.Projekt_Vorgangsanzeige, RechtLevel.Lesen);
 
         var mapper = _mapperConfigurationFactory.Create(cfg =>
         {
@@ -357,7 +357,7 @@ internal class VorgangAnzeigeProjektService : IVorgangAnzeigeProjektService
     {
         _logger.LogTrace("{Method} ({filter})", nameof(LoadPositionenAsync), filter);
 
-        await _rechtService.EnsureZugriffAsync(Recht.Projekt_Vorgangsanzeige);
+        await _rechtService.EnsureZugriffAsync(Recht.Projekt_Vorgangsanzeige, RechtLevel.Lesen);
 
         if (!await IstProjektSichtbarAsync(filter.VorgangNr)) return Array.Empty<DtoVorgangPosition>();
 
@@ -576,7 +576,7 @@ internal class VorgangAnzeigeProjektService : IVorgangAnzeigeProjektService
                 Name = "Wert",
                 Entity = nameof(DtoNachtrag.Wert),
                 DestinationExpression = d => d.Wert,
-                ValueExpression = r => r.Projekt.Positionen.Where(p => p.PosSaNT == r.Nachtrag && (p.PosSaKZ == "P" || (p.PosSaKZ == "Z" && (p.PosZsKZ == "P" || p.PosZsKZ == "N" || p.PosZsKZ == "E")) || (p.PosSaKZ == "Z" && p.PosZsKZ == "A" && p.PosZsSZ != "U"))).Sum(p => (decimal)(p.PosGP ?? 0)),
+                ValueExpression = r => r.Projekt.Positionen.Where(p => p.PosSaNT == r.Nachtrag && (p.PosSaKZ == "P" || (p.PosSaKZ == "Z" && (p.PosZsKZ == "P" || p.PosZsKZ == "N" || p.PosZsKZ == "E")) || (p.PosSaKZ == "Z" && p.PosZsKZ == "A" && p.PosSaSZ != "U"))).Sum(p => (decimal)(p.PosGP ?? 0)),
             },
             new DtoColumnDefinitionNachtrag<DateTime?>
             {

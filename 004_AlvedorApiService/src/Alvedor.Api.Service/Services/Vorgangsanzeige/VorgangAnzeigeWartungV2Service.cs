@@ -537,17 +537,18 @@ internal class VorgangAnzeigeWartungV2Service : IVorgangAnzeigeWartungService
                     Name = "Positionskennzeichen",
                     Entity = nameof(DtoVorgangPositionWartung.PositionKennzeichen),
                     DestinationExpression = d => d.PositionKennzeichen,
+                    // RegiePos wie in der Regie-Anzeige (VorgangAnzeigeRegieService): dieselben Kennzeichen für dieselbe Kodierung
                     ValueExpression = p => p.PosSaSZ == "A" ? 
                         (
-                        p.PosZsKZ == "G" ? PosPositionKennzeichen.Gesperrt :
-                        p.PosZsKZ == "B" ? PosPositionKennzeichen.Bedenkenposition :
-                        p.PosZsKZ == "K" ? PosPositionKennzeichen.KriteriumErfuellt :
-                        PosPositionKennzeichen.Leistungsposition
+                        p.PosZsKZ == "G" ? PosPositionKennzeichen.Ganztag :
+                        p.PosZsKZ == "B" ? PosPositionKennzeichen.Halbtag :
+                        p.PosZsKZ == "K" ? PosPositionKennzeichen.Konjunktion :
+                        PosPositionKennzeichen.Lohn
                         )
-                        : p.PosSaSZ == "N" ? PosPositionKennzeichen.Normal :
-                        p.PosSaSZ == "U" ? PosPositionKennzeichen.Fremdbezug :
-                        p.PosSaSZ == "D" ? PosPositionKennzeichen.Geloescht :
-                        p.PosSaSZ == "E" ? PosPositionKennzeichen.GeloeschtAusschreibung :
+                        : p.PosSaSZ == "N" ? PosPositionKennzeichen.Material :
+                        p.PosSaSZ == "U" ? PosPositionKennzeichen.Urlaub :
+                        p.PosSaSZ == "D" ? PosPositionKennzeichen.Deputat :
+                        p.PosSaSZ == "E" ? PosPositionKennzeichen.Eigenleistung :
                         null
                 },
             }

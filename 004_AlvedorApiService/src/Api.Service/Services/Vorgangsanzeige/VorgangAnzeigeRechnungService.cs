@@ -36,7 +36,7 @@ internal class VorgangAnzeigeRechnungService(ILogger<VorgangAnzeigeRechnungServi
     logger.LogTrace("{Method} ({art}, {vorgangNr})", nameof(LoadAnzahlAsync), art, vorgangNr);
 
     var recht = await rechtService.LoadRechtByIdAsync(Recht.Rechnung_Abfragen);
-    if (recht.Level < 10)
+    if (recht.Level < RechtLevel.Lesen)
       return 0;
 
     var rechArt = GetRechArt(art);
@@ -76,9 +76,9 @@ internal class VorgangAnzeigeRechnungService(ILogger<VorgangAnzeigeRechnungServi
     var result = new Dictionary<ZahlungStatus, string> {
       { ZahlungStatus.Bezahlt, "Bezahlt" },
       { ZahlungStatus.Offen, "Offen" },
-      { ZahlungStatus.Storniert, "Storniert" },
-      { ZahlungStatus.Teilverrechnet, "Teilverrechnet" },
-      { ZahlungStatus.Teilweise, "Teilbezahlt" },
+      { ZahlungStatus.Storno, "Storniert" },
+      { ZahlungStatus.TeilVerrechnet, "Teilverrechnet" },
+      { ZahlungStatus.Teilzahlung, "Teilbezahlt" },
       { ZahlungStatus.Verrechnet, "Verrechnet" }
     };
 
@@ -102,7 +102,7 @@ internal class VorgangAnzeigeRechnungService(ILogger<VorgangAnzeigeRechnungServi
     logger.LogTrace("{Method} ({filter})", nameof(LoadRechnungenAsync), filter);
 
     var recht = await rechtService.LoadRechtByIdAsync(Recht.Rechnung_Abfragen);
-    if (recht.Level < 10)
+    if (recht.Level < RechtLevel.Lesen)
       return [];
 
     var columnDefinitions = ((DtoColumnDefinitionsContainerRechnung) RechnugColumnDefinitionsContainer).Definitions;

@@ -284,7 +284,7 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
         {
             _logger.LogTrace("{Method} ({vorgangNr})", nameof(LoadDetailsAsync), vorgangNr);
 
-            await _rechtService.EnsureZugriffAsync(Recht.RegieAlle);
+            await _rechtService.EnsureZugriffAsync(Recht.RegieAlle, RechtLevel.Lesen);
 
             var mapper = _mapperConfigurationFactory.Create(cfg =>
             {
@@ -317,7 +317,7 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
         public async Task<IEnumerable<DtoVorgangPosition>> LoadPositionenAsync(DtoVorgangFilter filter)
         {
             _logger.LogTrace("{Method} ({filter})", nameof(LoadPositionenAsync), filter);
-            await _rechtService.EnsureZugriffAsync(Recht.Regie);
+            await _rechtService.EnsureZugriffAsync(Recht.Regie, RechtLevel.Lesen);
 
             var columnDefinitions = ((DtoColumnDefinitionsContainerRegie)PositionColumnDefinitionsContainer).Definitions;
             var mapper = _mapperConfigurationFactory.Create((cfg) =>

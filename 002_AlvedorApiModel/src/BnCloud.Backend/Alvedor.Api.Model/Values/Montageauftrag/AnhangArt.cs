@@ -19,10 +19,8 @@ public enum AnhangArt : short
     Random = KeineAngabe,
     CustomerSignature = UnterschriftKunde,
     Kundenunterschrift = UnterschriftKunde,
-    Unterschrift_Kunde_Zertifikat = UnterschriftKunde,
     HandymanSignature = UnterschriftMonteur,
     Monteurunterschrift = UnterschriftMonteur,
-    Unterschrift_Monteur_Zertifikat = UnterschriftMonteur,
     ConstructionSitePicture = Baustellenbild,
     Note = Notiz,
     AnyAttachment = SonstigerAnhang,
@@ -35,4 +33,7 @@ public enum AnhangArt : short
     // nur am Desktop zu öffnende Anhänge, nicht an den mob. Monteur übertragen
     Normal = 9,
     Openable = 10,
+    // Zertifikate der Unterschriften (nur während der Bearbeitung am mob. Monteur; beim Rückmelden gelöscht, die Unterschriften selbst bleiben)
+    Unterschrift_Kunde_Zertifikat = 11,
+    Unterschrift_Monteur_Zertifikat = 12,
 }

@@ -15,6 +15,7 @@ using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Vorgangsanzeige.Contracts;
 using Alvedor.Api.Shared.Exceptions;
 using System.Linq.Expressions;
+using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
 namespace Alvedor.Api.Service.Services.Vorgangsanzeige;
@@ -121,7 +122,7 @@ internal class VorgangAnzeigeEingangsrechnungService : IVorgangAnzeigeEingangsre
         var columnDefinitions = ((DtoColumnDefinitionsContainerEingangsrechnung)RechnugColumnDefinitionsContainer).Definitions;
         var config = _mapperConfigurationFactory.Create(cfg =>
         {
-            cfg.MapAdresse<DtoAdresse>(extra: false);
+            cfg.MapAdresse<DtoAdresse>(false);
 
             var map = cfg.CreateMap<Model.Entities.Eingangsrechnungsbuch.RebEinRechnung, DtoEingangsrechnung>();
             foreach (var c in columnDefinitions)

@@ -31,7 +31,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
             }
         }
 
-        public abstract void Map<TDtoVorgangPosition>(IMappingExpression<TEntity, TTarget> mappingExpression);
+        public abstract void Map(IMappingExpression<TEntity, TTarget> mappingExpression);
 
         public abstract IQueryable<TEntity> AddSorting(IQueryable<TEntity> query, SortierungArt sortierungArt);
     }

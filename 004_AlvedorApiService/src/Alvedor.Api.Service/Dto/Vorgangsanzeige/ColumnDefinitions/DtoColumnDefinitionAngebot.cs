@@ -19,7 +19,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<Angebot, TDestination>> ValueExpression { private get; set; }
         public Expression<Func<DtoAngebot, TDestination>> DestinationExpression { private get; set; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<Angebot, DtoAngebot> mappingExpression)
+        public override void Map(IMappingExpression<Angebot, DtoAngebot> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }
@@ -37,7 +37,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<Angebot, TValueDestination>> ValueExpression { private get; set; }
         public Expression<Func<DtoAngebot, TDestination>> DestinationExpression { private get; set; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<Angebot, DtoAngebot> mappingExpression)
+        public override void Map(IMappingExpression<Angebot, DtoAngebot> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }

@@ -18,7 +18,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<Bestellung, TDestination>> ValueExpression { private get; set; }
         public Expression<Func<DtoBestellung, TDestination>> DestinationExpression { private get; set; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<Bestellung, DtoBestellung> mappingExpression)
+        public override void Map(IMappingExpression<Bestellung, DtoBestellung> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }
@@ -36,7 +36,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<Bestellung, TValueDestination>> ValueExpression { private get; set; }
         public Expression<Func<DtoBestellung, TDestination>> DestinationExpression { private get; set; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<Bestellung, DtoBestellung> mappingExpression)
+        public override void Map(IMappingExpression<Bestellung, DtoBestellung> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }

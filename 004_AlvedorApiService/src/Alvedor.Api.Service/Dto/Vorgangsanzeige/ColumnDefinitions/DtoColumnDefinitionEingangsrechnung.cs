@@ -20,7 +20,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<RebEinRechnung, TDestination>> ValueExpression { private get; init; }
         public Expression<Func<DtoEingangsrechnung, TDestination>> DestinationExpression { private get; init; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<RebEinRechnung, DtoEingangsrechnung> mappingExpression)
+        public override void Map(IMappingExpression<RebEinRechnung, DtoEingangsrechnung> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }
@@ -39,7 +39,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<RebEinRechnung, TValueDestination>> ValueExpression { private get; init; }
         public Expression<Func<DtoEingangsrechnung, TDestination>> DestinationExpression { private get; init; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<RebEinRechnung, DtoEingangsrechnung> mappingExpression)
+        public override void Map(IMappingExpression<RebEinRechnung, DtoEingangsrechnung> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }

@@ -18,7 +18,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<MontJourn, TDestination>> ValueExpression { private get; set; }
         public Expression<Func<DtoMontageauftrag, TDestination>> DestinationExpression { private get; set; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<MontJourn, DtoMontageauftrag> mappingExpression)
+        public override void Map(IMappingExpression<MontJourn, DtoMontageauftrag> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }
@@ -36,7 +36,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<MontJourn, TValueDestination>> ValueExpression { private get; set; }
         public Expression<Func<DtoMontageauftrag, TDestination>> DestinationExpression { private get; set; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<MontJourn, DtoMontageauftrag> mappingExpression)
+        public override void Map(IMappingExpression<MontJourn, DtoMontageauftrag> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }

@@ -21,7 +21,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public Expression<Func<ProjektNachtrag, TDestination>> ValueExpression { private get; set; }
         public Expression<Func<DtoNachtrag, TDestination>> DestinationExpression { private get; set; }
        
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<ProjektNachtrag, DtoNachtrag> mappingExpression)
+        public override void Map(IMappingExpression<ProjektNachtrag, DtoNachtrag> mappingExpression)
         {
             mappingExpression.ForMember(DestinationExpression, expression => expression.MapFrom(ValueExpression));
         }

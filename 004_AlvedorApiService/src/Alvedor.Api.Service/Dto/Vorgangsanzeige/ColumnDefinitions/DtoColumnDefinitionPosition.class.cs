@@ -11,7 +11,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public System.Linq.Expressions.Expression<System.Func<TEntity, TDestination>> ValueExpression { private get; set; }
         public System.Linq.Expressions.Expression<System.Func<TTarget, TDestination>> DestinationExpression { private get; set; }
 
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<TEntity, TTarget> mappingExpression)
+        public override void Map(IMappingExpression<TEntity, TTarget> mappingExpression)
         {
             mappingExpression
                 .ForMember(DestinationExpression, expression => { expression.MapFrom(ValueExpression); });

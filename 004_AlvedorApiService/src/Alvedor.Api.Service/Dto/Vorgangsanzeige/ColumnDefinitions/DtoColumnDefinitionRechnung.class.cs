@@ -9,7 +9,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public System.Linq.Expressions.Expression<System.Func<Model.Entities.Journal.Rechnung, TDestination>> ValueExpression { private get; set; }
         public System.Linq.Expressions.Expression<System.Func<DtoRechnung, TDestination>> DestinationExpression { private get; set; }
 
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<Model.Entities.Journal.Rechnung, DtoRechnung> mappingExpression)
+        public override void Map(IMappingExpression<Model.Entities.Journal.Rechnung, DtoRechnung> mappingExpression)
         {
             mappingExpression
                 .ForMember(DestinationExpression, expression => { expression.MapFrom(ValueExpression); });
@@ -34,7 +34,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public System.Linq.Expressions.Expression<System.Func<Model.Entities.Journal.Rechnung, TValueDestination>> ValueExpression { private get; set; }
         public System.Linq.Expressions.Expression<System.Func<DtoRechnung, TDestination>> DestinationExpression { private get; set; }
 
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<Model.Entities.Journal.Rechnung, DtoRechnung> mappingExpression)
+        public override void Map(IMappingExpression<Model.Entities.Journal.Rechnung, DtoRechnung> mappingExpression)
         {
             mappingExpression
                 .ForMember(DestinationExpression, expression => { expression.MapFrom(ValueExpression); });

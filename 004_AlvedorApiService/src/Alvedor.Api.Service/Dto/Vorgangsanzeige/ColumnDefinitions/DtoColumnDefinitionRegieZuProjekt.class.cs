@@ -9,7 +9,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public System.Linq.Expressions.Expression<System.Func<Model.Entities.Regie.Regie, TDestination>> ValueExpression { private get; set; }
         public System.Linq.Expressions.Expression<System.Func<DtoRegieZuProjekt, TDestination>> DestinationExpression { private get; set; }
 
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<Model.Entities.Regie.Regie, DtoRegieZuProjekt> mappingExpression)
+        public override void Map(IMappingExpression<Model.Entities.Regie.Regie, DtoRegieZuProjekt> mappingExpression)
         {
             mappingExpression
                 .ForMember(DestinationExpression, expression => { expression.MapFrom(ValueExpression); });
@@ -34,7 +34,7 @@ namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
         public System.Linq.Expressions.Expression<System.Func<Model.Entities.Regie.Regie, TValueDestination>> ValueExpression { private get; set; }
         public System.Linq.Expressions.Expression<System.Func<DtoRegieZuProjekt, TDestination>> DestinationExpression { private get; set; }
 
-        public override void Map<TDtoVorgangPosition>(IMappingExpression<Model.Entities.Regie.Regie, DtoRegieZuProjekt> mappingExpression)
+        public override void Map(IMappingExpression<Model.Entities.Regie.Regie, DtoRegieZuProjekt> mappingExpression)
         {
             mappingExpression
                 .ForMember(DestinationExpression, expression => { expression.MapFrom(ValueExpression); });

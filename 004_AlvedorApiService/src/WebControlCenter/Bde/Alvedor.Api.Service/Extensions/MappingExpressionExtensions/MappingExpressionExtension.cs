@@ -22,11 +22,11 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
 					opt =>
 						opt.MapFrom(
 							l =>
-								l.VerarbMerker == (int?)VerarbeitungsMerker.Krank
+								l.VerarbMerker == VerarbeitungsMerker.Krank
 									? grunddaten.BuchungAufLohnartKrank
-									: l.VerarbMerker == (int?)VerarbeitungsMerker.Schule
+									: l.VerarbMerker == VerarbeitungsMerker.Schule
 										? grunddaten.BuchungAufLohnartSchule
-										: l.VerarbMerker != (int?)VerarbeitungsMerker.Urlaub ||
+										: l.VerarbMerker != VerarbeitungsMerker.Urlaub ||
 										  grunddaten.BuchungAufLohnartUrlaub
 						));
 		}

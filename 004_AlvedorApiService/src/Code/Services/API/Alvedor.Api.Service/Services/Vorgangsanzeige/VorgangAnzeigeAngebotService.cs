@@ -54,8 +54,8 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
         {
             _logger.LogTrace("{Method} ({art}, {vorgangNr})", nameof(LoadAnzahlAsync), art, vorgangNr);
 
-            var recht = await _rechtService.LoadRechtByIdAsync(Rechte.Angebote);
-            if (recht.Level < Rechtestufe.Lesen)
+            var recht = await _rechtService.LoadRechtByIdAsync(Recht.Angebot_Aufruf);
+            if (recht.Level < RechtLevel.Lesen)
             {
                 return 0;
             }
@@ -75,8 +75,8 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
             return art switch
             {
                 ErgebnisArt.Projekt => HauptvorgangArt.Projekt,
-                ErgebnisArt.Regie => HauptvorgangArt.Regieauftrag,
-                ErgebnisArt.Wartung => HauptvorgangArt.Wartungsvertrag,
+                ErgebnisArt.Regie => HauptvorgangArt.Regie,
+                ErgebnisArt.Wartung => HauptvorgangArt.Wartung,
                 _ => throw new AlvedorArgumentException($"Die Art \"{art}\" ist nicht definiert.", nameof(art))
             };
         }
@@ -97,8 +97,8 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
         {
             _logger.LogTrace("{Method} ({filter})", nameof(LoadAngeboteAsync), filter);
 
-            var recht = await _rechtService.LoadRechtByIdAsync(Rechte.Angebote);
-            if (recht.Level < Rechtestufe.Lesen)
+            var recht = await _rechtService.LoadRechtByIdAsync(Recht.Angebot_Aufruf);
+            if (recht.Level < RechtLevel.Lesen)
             {
                 return Enumerable.Empty<DtoAngebot>();
             }

@@ -1,0 +1,91 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using RelayTargets;
+using Xunit;
+
+namespace Alvedor.Api.Service.Core.Tests;
+
+[CollectionDefinition(Name)]
+public sealed class CoreCollection : ICollectionFixture<CoreServers>
+{
+    public const string Name = "core";
+}
+
+/// <summary>
+/// Die Server, die der Dienst ruft, als Ersatz auf diesem Rechner: stubs/LicenseServer (eigener Prozess, verweigert jede Lizenz)
+/// und stubs/RelayTargets (Push-, Mail-, Azure-Relay-Ziele, Token-Endpunkt, Update-Server) im Prozess; dazu ein PathBnWin-Ordner.
+/// </summary>
+public sealed class CoreServers : IDisposable
+{
+    private readonly Process _licenseServer;
+    private readonly WebApplication _relayTargets;
+
+    public CoreServers()
+    {
+        LicenseServerPort = FreePort();
+        DiscoveryPort = FreePort();
+        _licenseServer = Process.Start(new ProcessStartInfo("dotnet",
+            $"\"{FindLicenseServerDll()}\" --LicenseServerPort {LicenseServerPort} --LicenseDiscoveryPort {DiscoveryPort}") { RedirectStandardOutput = true });
+        var started = Task.Run(() => _licenseServer!.StandardOutput.ReadLine());
+        if (!started.Wait(TimeSpan.FromSeconds(60)) || started.Result == null)
+        {
+            throw new InvalidOperationException("Der Lizenzserver-Ersatz ist nicht gestartet.");
+        }
+
+        _relayTargets = RelayTargetsServer.Start(FreePort());
+        RelayUrl = _relayTargets.Urls.Single() + "/";
+
+        File.WriteAllText(Path.Combine(PathBnWin, "BnSettings.xml"), """
+            <?xml version="1.0" encoding="utf-8"?>
+            <mandanten><mandant id="default"><dbfamilie>
+              <section name="Adressen" pfad="SQL:|localhost|ALV_Adressen||u1|p1" />
+              <section name="Benutzerdaten" pfad="" />
+            </dbfamilie></mandant></mandanten>
+            """);
+        File.WriteAllText(Path.Combine(PathBnWin, "bnContrl.ini"), "[ALVEDOR]\nWartungV2=1\n");
+    }
+
+    public int LicenseServerPort { get; }
+    public int DiscoveryPort { get; }
+    public string RelayUrl { get; }
+    public string PathBnWin { get; } = Directory.CreateTempSubdirectory("alvedor-core-").FullName;
+    public HttpClient Relay { get; } = new();
+
+    public void Dispose()
+    {
+        _licenseServer.Kill();
+        _licenseServer.Dispose();
+        _relayTargets.DisposeAsync().AsTask().Wait();
+        Directory.Delete(PathBnWin, true);
+    }
+
+    private static int FreePort()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        return port;
+    }
+
+    private static string FindLicenseServerDll()
+    {
+        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            var bin = Path.Combine(dir.FullName, "stubs", "LicenseServer", "bin");
+            if (Directory.Exists(bin))
+            {
+                return Directory.GetFiles(bin, "LicenseServer.dll", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTimeUtc).First();
+            }
+        }
+
+        throw new FileNotFoundException("stubs/LicenseServer ist nicht gebaut.");
+    }
+}

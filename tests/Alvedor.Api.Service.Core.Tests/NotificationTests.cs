@@ -1,0 +1,136 @@
+using System;
+using System.Linq;
+using System.Net.Http.Json;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Alvedor.Api.Model;
+using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
+using Alvedor.Api.Model.Entities.AlvedorUser;
+using Alvedor.Api.Model.Entities.Montageauftragsjournal;
+using Alvedor.Api.Model.Entities.Personal;
+using Alvedor.Api.Model.Values.Montageauftrag;
+using Alvedor.Api.Model.Values.Push;
+using Alvedor.Api.Service.Security.Contracts;
+using Alvedor.Api.Service.Services.Push.Contracts;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace Alvedor.Api.Service.Core.Tests;
+
+/// <summary>
+/// Wie die Benachrichtigungsjobs: der Dienst findet, was seit dem letzten Lauf neu ist, PushService sendet es an das Relay-Ziel.
+/// </summary>
+[Collection(CoreCollection.Name)]
+public sealed class NotificationTests(CoreServers servers)
+{
+    private static readonly DateTime Jetzt = new(2025, 3, 10, 9, 0, 0);
+
+    [Fact]
+    public async Task AktivitaetenFaelligSeitDemLetztenLaufWerdenGepusht()
+    {
+        using var host = PushHost("push-aktivitaet");
+        await host.SeedAsync(ctx =>
+        {
+            Registrieren(ctx, AppClientId.BnApp);
+            ctx.WflowAktivitaeten.AddRange(Aktivitaet(1, Jetzt.AddHours(-1)), Aktivitaet(2, Jetzt.AddHours(1)), Aktivitaet(3, Jetzt.AddHours(-2), erledigt: true));
+        });
+
+        Assert.Equal([1], await AktivitaetenAsync(host, Jetzt)); // erster Lauf: alles Fällige (der Job sendet dann nicht)
+        Assert.Empty(await AktivitaetenAsync(host, Jetzt));
+        var neue = await AktivitaetenAsync(host, Jetzt.AddHours(2)); // Nr. 2 ist inzwischen fällig
+        Assert.Equal([2], neue);
+
+        await host.RunAsync<IPushService, bool>(async push => { await push.SendNeueAktivitaetNachrichtAsync(2, ["MAX"]); return true; });
+        var gesendet = Assert.Single(await PushesAsync("push-aktivitaet"));
+        Assert.Equal(2, (int)gesendet["body"]["Id"]);
+        Assert.Equal("#[2] - Aktivität 2", (string)gesendet["body"]["Betreff"]);
+        Assert.Equal("reg-max", (string)gesendet["body"]["Empfaenger"][0]["RegistrationId"]);
+        Assert.Contains("pushapi", Token(gesendet));
+    }
+
+    [Fact]
+    public async Task NeueUndEntzogeneAuftraegeSeitDemLetztenLaufWerdenGepusht()
+    {
+        using var host = PushHost("push-auftrag");
+        await host.SeedAsync(ctx =>
+        {
+            Registrieren(ctx, AppClientId.KandA);
+            ctx.Personal.Add(new Personal { PersonalNr = 7, BenutzerId = "MAX" });
+            ctx.MontJourn.Add(new MontJournProjekt { Montageauftragsnummer = "MA-1", Status = Status.Geschlossen, Hauptmonteur = 7 });
+        });
+
+        var (neue, entzogene) = await AuftraegeAsync(host);
+        Assert.Equal(["MA-1"], neue);
+        Assert.Empty(entzogene);
+        (neue, entzogene) = await AuftraegeAsync(host);
+        Assert.Empty(neue.Concat(entzogene));
+
+        await host.SeedAsync(ctx =>
+        {
+            var ma1 = ctx.MontJourn.Single(m => m.Montageauftragsnummer == "MA-1");
+            ma1.Hauptmonteur = 8;
+            ctx.MontJournMobLog.Add(new MontJournMobLog { MontJournId = ma1.MontJournId, LogEintrag = "Auftragsentzug im Hauptsystem", LogMOBStatusNachher = 0 });
+            ctx.MontJourn.Add(new MontJournProjekt { Montageauftragsnummer = "MA-2", Status = Status.Geschlossen, Hauptmonteur = 7, Betreff = "Heizung" });
+        });
+        (neue, entzogene) = await AuftraegeAsync(host);
+        Assert.Equal(["MA-2"], neue);
+        Assert.Equal(["MA-1"], entzogene);
+
+        await host.RunAsync<IPushService, bool>(async push =>
+        {
+            await push.SendNeuerAuftragNachrichtAsync("MA-2", ["MAX"]);
+            await push.SendAuftragEntzogenNotificationAsync("MA-1", ["MAX"]);
+            return true;
+        });
+        Assert.Equal(["Neuer Auftrag: MA-2 - Heizung", "Auftrag entzogen: MA-1"],
+            (await PushesAsync("push-auftrag")).Select(p => (string)p["body"]["Betreff"]));
+    }
+
+    [Fact]
+    public async Task OhneLizenzGibtEsKeinTokenUndKeinenPush()
+    {
+        using var host = new CoreTestHost(servers, pushTarget: "push-ohne-lizenz");
+        await host.SeedAsync(ctx => Registrieren(ctx, AppClientId.BnApp));
+
+        await Assert.ThrowsAnyAsync<InvalidOperationException>(() =>
+            host.RunAsync<IPushService, bool>(async push => { await push.SendNeueAktivitaetNachrichtAsync(1, ["MAX"]); return true; }));
+        Assert.Empty(await PushesAsync("push-ohne-lizenz"));
+    }
+
+    private CoreTestHost PushHost(string pushTarget)
+        => new(servers, services => services.AddScoped<IKeycloakConnector, ClientCredentialsKeycloakConnector>(), pushTarget);
+
+    private static void Registrieren(IAlvedorContext ctx, AppClientId app)
+        => ctx.LogNotificationRegistrations.Add(new LogNotificationRegistrations
+        {
+            Anmeldekuerzel = "MAX", RegistrationId = "reg-max", DeviceType = DeviceType.Google, AppClientId = app
+        });
+
+    private static WflowAktivitaeten Aktivitaet(int id, DateTime wiedervorlage, bool erledigt = false) => new WflowAktivitaetenSonstiges
+    {
+        AktivitaetenId = id,
+        Betreff = $"Aktivität {id}",
+        VorgangsNr = "",
+        Status = erledigt ? Model.Values.AktivitaetStatus.Erledigt : Model.Values.AktivitaetStatus.Offen,
+        Users = { new WflowUsers { BenutzerId = "MAX", DatumWiederVorlage = wiedervorlage } }
+    };
+
+    private static async Task<int[]> AktivitaetenAsync(CoreTestHost host, DateTime zeitpunkt)
+        => (await host.RunAsync<IAktivitaetNotificationService, System.Collections.Generic.IEnumerable<Dto.Push.DtoNotificationInfo<int>>>(
+            s => s.GetAktivitaetNotificationsAsync(zeitpunkt))).Select(n => n.Id).ToArray();
+
+    private static async Task<(string[], string[])> AuftraegeAsync(CoreTestHost host)
+    {
+        var (neue, entzogene) = await host.RunAsync<IAuftragNotificationService, (System.Collections.Generic.IEnumerable<Dto.Push.DtoNotificationInfo<string>>, System.Collections.Generic.IEnumerable<Dto.Push.DtoNotificationInfo<string>>)>(
+            s => s.GetAuftragNotificationsAsync(string.Empty));
+        return (neue.Select(n => n.Id).ToArray(), entzogene.Select(n => n.Id).ToArray());
+    }
+
+    private async Task<JsonArray> PushesAsync(string target)
+        => await servers.Relay.GetFromJsonAsync<JsonArray>($"{servers.RelayUrl}relay/{target}/api/push");
+
+    private static string Token(JsonNode push)
+        => Encoding.UTF8.GetString(Convert.FromBase64String(((string)push["authorization"]).Split(' ')[1]));
+}

@@ -1,0 +1,61 @@
+using System.Linq;
+using System.Threading.Tasks;
+using Alvedor.Api.Model.Entities.Grunddaten;
+using Alvedor.Api.Model.Values.Adresse;
+using Alvedor.Api.Service.Dto.Adressen;
+using Alvedor.Api.Service.Services.Adresse.Contracts;
+using Alvedor.Api.Shared.Exceptions;
+using Microsoft.EntityFrameworkCore;
+using Xunit;
+
+namespace Alvedor.Api.Service.Mid.Tests;
+
+public sealed class AdresseTests
+{
+    private static DtoAdresseNeuanlage Neu(string alphaTeil, string name) => new()
+    {
+        AdressKuerzelAlphaTeil = alphaTeil,
+        Adressart = Adressart.Kunde,
+        Name = name,
+        Strasse = "Hauptstraße 1",
+        Ort = new DtoOrt { Land = "D", Plz = "12345", Ort = "Musterstadt" }
+    };
+
+    [Fact]
+    public async Task NeueAdressenBekommenKuerzelDebitnummerUndOrtUndWerdenGefunden()
+    {
+        using var host = new MidTestHost();
+        // Debitnummern: 5-stellig, Vergabe an ("51")
+        await host.SeedAsync(ctx => ctx.GrdFelde.Add(new GrdFelde { Id = 1, GrdNummer = "ADRESS0005", GrdInhalt = "51" }));
+
+        var k1 = await host.RunAsync<IAdresseService, string>("ADMIN", s => s.AddAdresseAsync(Neu(" [*]müller* ", "Müller Haustechnik")));
+        var k2 = await host.RunAsync<IAdresseService, string>("ADMIN", s => s.AddAdresseAsync(Neu("MÜLLER", "Müller Bau")));
+        Assert.Equal(("MÜLLER1", "MÜLLER2"), (k1, k2));
+
+        var details = (await host.RunAsync<IAdresseService, System.Collections.Generic.IEnumerable<DtoAdresseDetails>>("ADMIN", s => s.LoadAdressenDetailsAsync([k1, k2]))).OrderBy(a => a.AdrNrGes).ToList();
+        // M → 13, dann die laufende Nummer dreistellig
+        Assert.Equal([13001L, 13002L], details.Select(a => a.DebitKreditNr!.Value));
+        Assert.Equal(("Musterstadt", "12345", Adressart.Kunde), (details[0].Ort.Ort, details[0].Ort.Plz, details[0].Adressart));
+        Assert.Equal(1, await host.QueryAsync(ctx => ctx.AdrOrte.CountAsync()));
+
+        var treffer = await host.RunAsync<IAdresseSuchService, DtoSearchResultAdresse>("ADMIN", s => s.SearchAsync("haustech"));
+        Assert.Equal([k1], treffer.Adressen.Select(a => a.AdrNrGes));
+        treffer = await host.RunAsync<IAdresseSuchService, DtoSearchResultAdresse>("ADMIN", s => s.SearchAsync("müller musterstadt"));
+        Assert.Equal([k1, k2], treffer.Adressen.Select(a => a.AdrNrGes).OrderBy(k => k));
+
+        // Eine Debitnummer gehört nur einer Adresse derselben Art
+        details[1].DebitKreditNr = 13001;
+        await Assert.ThrowsAsync<AlvedorConflictException>(() => host.RunAsync<IAdresseService>("ADMIN", s => s.SaveAdresseAsync(details[1])));
+    }
+
+    [Theory]
+    [InlineData("")]
+    [InlineData("ME1")]
+    [InlineData("ME-ER")]
+    public async Task UngueltigesAdresskuerzelWirdAbgelehnt(string alphaTeil)
+    {
+        using var host = new MidTestHost();
+        await Assert.ThrowsAsync<AlvedorDataException>(() => host.RunAsync<IAdresseService, string>("ADMIN", s => s.AddAdresseAsync(Neu(alphaTeil, "X"))));
+        Assert.Equal(0, await host.QueryAsync(ctx => ctx.AdrAdressen.CountAsync()));
+    }
+}

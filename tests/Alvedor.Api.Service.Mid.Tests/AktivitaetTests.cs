@@ -1,0 +1,95 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Alvedor.Api.Model.Entities.Adressen;
+using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
+using Alvedor.Api.Model.Values;
+using Alvedor.Api.Service.Dto;
+using Alvedor.Api.Service.Dto.Aktivitaeten;
+using Alvedor.Api.Service.Dto.Aktivitaetenverwaltung;
+using Alvedor.Api.Service.Enums.Aktivitaeten;
+using Alvedor.Api.Service.Services.Aktivitaet.Contracts;
+using Alvedor.Api.Service.Services.Aktivitaetenverwaltung.Contracts;
+using Alvedor.Api.Shared.Dto.Recht;
+using Alvedor.Api.Shared.Exceptions;
+using Microsoft.EntityFrameworkCore;
+using Xunit;
+
+namespace Alvedor.Api.Service.Mid.Tests;
+
+public sealed class AktivitaetTests
+{
+    private static DtoAktivitaetBase Aktivitaet(string betreff, string eigentuemer) => new()
+    {
+        Vorgang = AktivitaetVorgangsart.Adresse,
+        VorgangsNr = "KUNDE1",
+        AdrNrGes = "KUNDE1",
+        ArtId = 1,
+        Betreff = betreff,
+        EigentuemerId = eigentuemer,
+        Status = AktivitaetStatus.Offen
+    };
+
+    private static async Task<MidTestHost> HostMitStammdatenAsync()
+    {
+        var host = new MidTestHost();
+        await host.SeedAsync(ctx =>
+        {
+            ctx.WflowArten.Add(new WflowArten { ArtId = 1, Art = "Rückruf", TerminAktivitaet = ArtTerminAktivitaet.Keine });
+            ctx.AdrAdressen.AddRange(new AdrAdressen { AdrNrGes = "KUNDE1", Name = "Kunde" }, new AdrAdressen { AdrNrGes = "MIETER1", Name = "Mieter" });
+        });
+        // MAX darf Aktivitäten anlegen und suchen, aber nicht die Aktivitäten anderer sehen
+        await host.AddBenutzerAsync(7, "MAX", (Recht.Aktivitaeten, RechtLevel.Schreiben), (Recht.AktivitaetenSuche, RechtLevel.Lesen));
+        await host.AddBenutzerAsync(8, "OTTO");
+        return host;
+    }
+
+    [Fact]
+    public async Task AktivitaetWirdAngelegtVerknuepftUndGefunden()
+    {
+        using var host = await HostMitStammdatenAsync();
+
+        var id = await host.RunAsync<IAktivitaetenService, int>("ADMIN", s => s.AddAktivitaetAsync(Aktivitaet("Heizung prüfen", "ADMIN")));
+        var andere = await host.RunAsync<IAktivitaetenService, int>("ADMIN", s => s.AddAktivitaetAsync(Aktivitaet("Rechnung klären", "ADMIN")));
+        await host.RunAsync<IAktivitaetenService, int>("ADMIN", s => s.AddZusatzadresseAsync(id, "MIETER1", "Mieter"));
+
+        var zusatz = await host.QueryAsync(ctx => ctx.WflowAdressen.Where(a => a.AktivitaetenId == id).Select(a => a.AdrNrGes).ToListAsync());
+        Assert.Equal(["MIETER1"], zusatz);
+
+        var gefunden = await host.RunAsync<IAktivitaetenverwaltungSucheService, IEnumerable<DtoAktivitaetSearchResult>>("ADMIN",
+            s => s.SearchAsync(new DtoAktivitaetenverwaltungSuche { Suchbegriff = "Heizung", Filtertyp = AktivitaetenverwaltungSucheStatusFiltertyp.Alle }));
+        Assert.Equal([id], gefunden.Select(a => a.AktivitaetenId));
+
+        // Filter "adrges:" über die Hauptadresse findet beide, die Anzahl zählt sie als offen
+        var anzahl = await host.RunAsync<IAktivitaetenverwaltungSucheService, DtoAktivitaetSearchResultAnzahlen>("ADMIN",
+            s => s.CountAsync(new DtoSucheBase { Suchbegriff = "adrges:KUNDE1" }));
+        Assert.Equal((2, 0), (anzahl.Offen, anzahl.Erledigt));
+        Assert.NotEqual(id, andere);
+
+        // Eine Aktivität kann nicht mit sich selbst verknüpft werden
+        await Assert.ThrowsAsync<ArgumentOutOfRangeException>(() => host.RunAsync<IAktivitaetenVerknuepfungService, string>("ADMIN", s => s.AddVerknuepfungAsync(id, id)));
+    }
+
+    [Fact]
+    public async Task RechteBestimmenAnlegenUndSichtbarkeit()
+    {
+        using var host = await HostMitStammdatenAsync();
+        await host.RunAsync<IAktivitaetenService, int>("ADMIN", s => s.AddAktivitaetAsync(Aktivitaet("Heizung ADMIN", "ADMIN")));
+        var eigene = await host.RunAsync<IAktivitaetenService, int>("MAX", s => s.AddAktivitaetAsync(Aktivitaet("Heizung MAX", "MAX")));
+
+        // ohne Recht auf Aktivitäten kein Anlegen
+        await Assert.ThrowsAsync<AlvedorMissingRightsException>(() => host.RunAsync<IAktivitaetenService, int>("OTTO", s => s.AddAktivitaetAsync(Aktivitaet("Heizung OTTO", "OTTO"))));
+
+        // ohne Recht auf die Aktivitäten anderer findet MAX nur seine eigene, OTTO ohne Suchrecht nichts
+        var suche = new DtoAktivitaetenverwaltungSuche { Suchbegriff = "Heizung", Filtertyp = AktivitaetenverwaltungSucheStatusFiltertyp.Offen };
+        var max = await host.RunAsync<IAktivitaetenverwaltungSucheService, IEnumerable<DtoAktivitaetSearchResult>>("MAX", s => s.SearchAsync(suche));
+        Assert.Equal([eigene], max.Select(a => a.AktivitaetenId));
+        var otto = await host.RunAsync<IAktivitaetenverwaltungSucheService, IEnumerable<DtoAktivitaetSearchResult>>("OTTO",
+            s => s.SearchAsync(new DtoAktivitaetenverwaltungSuche { Suchbegriff = "Heizung" }));
+        Assert.Empty(otto);
+        var admin = await host.RunAsync<IAktivitaetenverwaltungSucheService, IEnumerable<DtoAktivitaetSearchResult>>("ADMIN",
+            s => s.SearchAsync(new DtoAktivitaetenverwaltungSuche { Suchbegriff = "Heizung" }));
+        Assert.Equal(2, admin.Count());
+    }
+}
