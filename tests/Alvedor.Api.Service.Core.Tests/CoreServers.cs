@@ -49,7 +49,7 @@ public sealed class CoreServers : IDisposable
               <section name="Benutzerdaten" pfad="" />
             </dbfamilie></mandant></mandanten>
             """);
-        File.WriteAllText(Path.Combine(PathBnWin, "bnContrl.ini"), "[ALVEDOR]\nWartungV2=1\n");
+        File.WriteAllText(Path.Combine(PathBnWin, "bnContrl.ini"), "[ALVEDOR]\nWartungV2=1\n[SQLConnect]\nALVEDORUser=SQL:|localhost|ALV_Benutzer||u1|p1\n");
     }
 
     public int LicenseServerPort { get; }
@@ -79,10 +79,13 @@ public sealed class CoreServers : IDisposable
     {
         for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
         {
-            var bin = Path.Combine(dir.FullName, "stubs", "LicenseServer", "bin");
-            if (Directory.Exists(bin))
+            // stubs/LicenseServer/bin, oder daneben bei gemeinsamem Ausgabeordner (dotnet build --artifacts-path)
+            foreach (var bin in new[] { Path.Combine(dir.FullName, "stubs", "LicenseServer", "bin"), Path.Combine(dir.FullName, "LicenseServer") })
             {
-                return Directory.GetFiles(bin, "LicenseServer.dll", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTimeUtc).First();
+                if (Directory.Exists(bin))
+                {
+                    return Directory.GetFiles(bin, "LicenseServer.dll", SearchOption.AllDirectories).OrderByDescending(File.GetLastWriteTimeUtc).First();
+                }
             }
         }
 

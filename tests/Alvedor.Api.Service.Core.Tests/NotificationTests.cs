@@ -37,10 +37,10 @@ public sealed class NotificationTests(CoreServers servers)
             ctx.WflowAktivitaeten.AddRange(Aktivitaet(1, Jetzt.AddHours(-1)), Aktivitaet(2, Jetzt.AddHours(1)), Aktivitaet(3, Jetzt.AddHours(-2), erledigt: true));
         });
 
-        Assert.Equal([1], await AktivitaetenAsync(host, Jetzt)); // erster Lauf: alles Fällige (der Job sendet dann nicht)
+        Assert.Equal(new[] { 1 }, await AktivitaetenAsync(host, Jetzt)); // erster Lauf: alles Fällige (der Job sendet dann nicht)
         Assert.Empty(await AktivitaetenAsync(host, Jetzt));
         var neue = await AktivitaetenAsync(host, Jetzt.AddHours(2)); // Nr. 2 ist inzwischen fällig
-        Assert.Equal([2], neue);
+        Assert.Equal(new[] { 2 }, neue);
 
         await host.RunAsync<IPushService, bool>(async push => { await push.SendNeueAktivitaetNachrichtAsync(2, ["MAX"]); return true; });
         var gesendet = Assert.Single(await PushesAsync("push-aktivitaet"));
@@ -62,7 +62,7 @@ public sealed class NotificationTests(CoreServers servers)
         });
 
         var (neue, entzogene) = await AuftraegeAsync(host);
-        Assert.Equal(["MA-1"], neue);
+        Assert.Equal(new[] { "MA-1" }, neue);
         Assert.Empty(entzogene);
         (neue, entzogene) = await AuftraegeAsync(host);
         Assert.Empty(neue.Concat(entzogene));
@@ -75,8 +75,8 @@ public sealed class NotificationTests(CoreServers servers)
             ctx.MontJourn.Add(new MontJournProjekt { Montageauftragsnummer = "MA-2", Status = Status.Geschlossen, Hauptmonteur = 7, Betreff = "Heizung" });
         });
         (neue, entzogene) = await AuftraegeAsync(host);
-        Assert.Equal(["MA-2"], neue);
-        Assert.Equal(["MA-1"], entzogene);
+        Assert.Equal(new[] { "MA-2" }, neue);
+        Assert.Equal(new[] { "MA-1" }, entzogene);
 
         await host.RunAsync<IPushService, bool>(async push =>
         {
@@ -84,7 +84,7 @@ public sealed class NotificationTests(CoreServers servers)
             await push.SendAuftragEntzogenNotificationAsync("MA-1", ["MAX"]);
             return true;
         });
-        Assert.Equal(["Neuer Auftrag: MA-2 - Heizung", "Auftrag entzogen: MA-1"],
+        Assert.Equal(new[] { "Neuer Auftrag: MA-2 - Heizung", "Auftrag entzogen: MA-1" },
             (await PushesAsync("push-auftrag")).Select(p => (string)p["body"]["Betreff"]));
     }
 

@@ -28,7 +28,8 @@ public sealed class MidTestHost : IDisposable
 {
     public const string Mandant = "M1";
     private const string Familien = """<section name="Adressen" pfad="SQL:|localhost|ALV_Adressen||u|p" /><section name="Wartung" pfad="SQL:|localhost|ALV_Wartung||u|p" /><section name="Benutzerdaten" pfad="" /><section name="Katalogssteuerdatei" pfad="" />""";
-    private readonly SqliteConnection _connection = new("DataSource=:memory:");
+    // Ohne Fremdschlüsselprüfung wie die Bestandsdatenbank: ALVEDOR speichert -1/0 als "kein Bezug" (Ansprechpartner, Selekt, Priorität …).
+    private readonly SqliteConnection _connection = new("DataSource=:memory:;Foreign Keys=False");
     private readonly string _pathBnWin = Directory.CreateTempSubdirectory("alvedor-mid-").FullName;
 
     public MidTestHost(bool wartungV2 = true, Action<IServiceCollection> replace = null)

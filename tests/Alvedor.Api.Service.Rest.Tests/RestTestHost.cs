@@ -27,11 +27,14 @@ namespace Alvedor.Api.Service.Rest.Tests;
 /// + AddAlvedorWebCollection, wie 006's Programme sie zusammensetzen). Getauscht sind nur die DbContextOptions des Alvedor-Kontexts
 /// (SQLite in-memory, wie tests/Alvedor.Api.Model.Tests). Aufrufe laufen als angemeldeter Benutzer (Claim "benutzername", Mandant über ?mandant=).
 /// SQLite bekommt ein LIKE mit den Zeichenklassen von SQL Server ("[0-9]"), die der Nummernkreis in seinen Mustern benutzt.
+/// Fremdschlüssel prüft SQLite hier nicht: die Datenbanken der Altprogramme haben keine (der Code schreibt z. B. Hauptmonteur -1 für "keiner").
+/// Angemeldet wird als ADMIN: andere Benutzer scheitern im BenutzerContext am Cache des Programms (IMemoryCache mit SizeLimit aus
+/// AddEntityFrameworkSqlServer, Einträge ohne Size; siehe /work/notes/004-needs.md).
 /// </summary>
 public sealed class RestTestHost : IDisposable
 {
     public const string Mandant = "M1";
-    private readonly SqliteConnection _connection = new("DataSource=:memory:");
+    private readonly SqliteConnection _connection = new("DataSource=:memory:;Foreign Keys=False");
     private readonly string _pathBnWin = Directory.CreateTempSubdirectory("alvedor-rest-").FullName;
 
     public RestTestHost(bool wartungV2 = true, string iniZusatz = "", Action<IServiceCollection> replace = null, ServiceProviderOptions options = null)

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using Alvedor.Identity.Storage.Database;
 using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Xunit;
@@ -24,13 +25,14 @@ public class HostTests
         listener.Stop();
         using var identityDb = new SqliteConnection("DataSource=:memory:");
         identityDb.Open();
+        var modelCache = new MemoryCache(new MemoryCacheOptions());
 
         // appsettings.json und bnwin/ des Programms liegen neben dem Test; die Identity-Datenbank legt der Host beim Start an
         using IHost host = Alvedor.Api.Host.Program.CreateWebHostBuilder(["--Port", port.ToString(), "--PathBnWin", Path.Combine(AppContext.BaseDirectory, "bnwin")], new ServiceCollection())
             .ConfigureServices(services =>
             {
-                ProgramTestHost.SwapToSqlite(services, typeof(ConfigurationDbContext), identityDb);
-                ProgramTestHost.SwapToSqlite(services, typeof(PersistedGrantDbContext), identityDb);
+                ProgramTestHost.SwapToSqlite(services, typeof(ConfigurationDbContext), identityDb, modelCache);
+                ProgramTestHost.SwapToSqlite(services, typeof(PersistedGrantDbContext), identityDb, modelCache);
             })
             .Build();
         await host.StartAsync();

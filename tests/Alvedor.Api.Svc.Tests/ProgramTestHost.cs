@@ -35,6 +35,9 @@ public sealed class ProgramTestHost : IDisposable
         </mandanten>
         """;
 
+    // EF legt je Modell-Cache einen internen Dienstcontainer an (ab 20 ein Fehler): ein Cache je WartungV2-Modus, da das Modell davon abhängt
+    private static readonly IMemoryCache[] ModelCaches = [new MemoryCache(new MemoryCacheOptions()), new MemoryCache(new MemoryCacheOptions())];
+
     private readonly SqliteConnection _connection = new("DataSource=:memory:");
     private readonly string _pathBnWin = Directory.CreateTempSubdirectory("alvedor-svc-").FullName;
 
@@ -52,7 +55,7 @@ public sealed class ProgramTestHost : IDisposable
         IServiceCollection services = Program.GetServiceCollection(configuration);
         services.Replace(ServiceDescriptor.Scoped(_ => configuration));
         _connection.Open();
-        SwapToSqlite(services, typeof(IAlvedorContext), _connection);
+        SwapToSqlite(services, typeof(IAlvedorContext), _connection, ModelCaches[wartungV2 ? 1 : 0]);
         if (record)
         {
             services.AddSingleton<RecordingServices>();
@@ -82,14 +85,14 @@ public sealed class ProgramTestHost : IDisposable
     }
 
     /// <summary>Ersetzt nur die DbContextOptions des Kontexts, der <paramref name="context"/> ist oder implementiert, durch SQLite (wie tests/Alvedor.Api.Model.Tests).</summary>
-    public static void SwapToSqlite(IServiceCollection services, Type context, SqliteConnection connection)
+    public static void SwapToSqlite(IServiceCollection services, Type context, SqliteConnection connection, IMemoryCache modelCache)
     {
         var descriptor = services.Single(d => d.ServiceType.IsGenericType
                                               && d.ServiceType.GetGenericTypeDefinition() == typeof(DbContextOptions<>)
                                               && context.IsAssignableFrom(d.ServiceType.GenericTypeArguments[0]));
         var builder = (DbContextOptionsBuilder)Activator.CreateInstance(
             typeof(DbContextOptionsBuilder<>).MakeGenericType(descriptor.ServiceType.GenericTypeArguments[0]))!;
-        builder.UseSqlite(connection).UseMemoryCache(new MemoryCache(new MemoryCacheOptions()));
+        builder.UseSqlite(connection).UseMemoryCache(modelCache);
         services.Remove(descriptor);
         services.AddSingleton(descriptor.ServiceType, builder.Options);
     }

@@ -38,6 +38,8 @@ public static class AlvedorModelServiceCollectionExtensions
         services.AddSingleton<IDbConnectionStringHelper, DbConnectionStringHelper>();
         services.AddSingleton<IAlvedorConnectionInterceptor, AlvedorConnectionInterceptor>();
 
+        // vor den EF-Diensten, die sonst einen größenbegrenzten IMemoryCache in den Anwendungscontainer bringen
+        services.AddMemoryCache();
         // EF-Dienste im Anwendungscontainer, damit die Ersatzdienste IDbConnectionStringHelper bekommen
         services.AddEntityFrameworkSqlServer();
         services.Replace(ServiceDescriptor.Singleton<ISqlGenerationHelper, AlvedorSqlServerSqlGenerationHelper>());

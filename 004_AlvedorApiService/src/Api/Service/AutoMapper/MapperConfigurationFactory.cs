@@ -8,12 +8,13 @@ namespace Alvedor.Api.Service.AutoMapper
     {
         public IConfigurationProvider Create(Action<IMapperConfigurationExpression> configure)
         {
-            return new MapperConfiguration(configure);
+            // AutoMapper 9 scheitert ab .NET 8 an privaten Enumerable-Methoden: private Methoden nicht abbilden
+            return new MapperConfiguration(expression => { expression.ShouldMapMethod = m => !m.IsPrivate; configure(expression); });
         }
 
         public IConfigurationProvider CreateMap<TSource, TDestination>()
         {
-            return new MapperConfiguration(expression => expression.CreateMap<TSource, TDestination>());
+            return Create(expression => expression.CreateMap<TSource, TDestination>());
         }
     }
 }

@@ -49,7 +49,7 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
 				.ForMember(a => a.Herstellernummer, opt => opt.MapFrom(z => z.HerstNummer))
 				.ForMember(a => a.Brutto, opt => opt.MapFrom(z => bruttoPreiseAnzeigen ? z.ArtSatzB.BruttoPreis : 0))
 				.ForMember(a => a.Netto, opt => opt.MapFrom(z => nettoPreiseAnzeigen ? z.ArtSatzB.NettoPreis : 0))
-				.ForMember(a => a.Kostenart, opt => opt.MapFrom(z => z.ArtSatzB.Kostenart))
+				.ForMember(a => a.Kostenart, opt => opt.MapFrom(z => (int?)z.ArtSatzB.Kostenart))
 				.ForMember(a => a.PreisPer, opt => opt.MapFrom(z => (decimal) z.ArtSatzB.Preiseinheit))
 				.ForMember(a => a.Rabattgruppe, opt => opt.MapFrom(z => z.ArtSatzB.Rabattgruppe))
 				.ForMember(a => a.Vk1, opt => opt.MapFrom(z =>  bruttoPreiseAnzeigen ? z.ArtSatzB.VkPreis1 : 0))

@@ -1,0 +1,39 @@
+using System.Threading.Tasks;
+using Alvedor.Api.Model.Entities.Journal;
+using Alvedor.Api.Model.Entities.Wartungswesen;
+using Alvedor.Api.Service.Enums.Nummernkreis;
+using Alvedor.Api.Service.Services.Nummernkreis.Contracts;
+using Alvedor.Api.Shared.Exceptions;
+using Xunit;
+
+namespace Alvedor.Api.Service.Rest.Tests;
+
+/// <summary>
+/// Nummernkreis mit Startnummer: die nächste Nummer folgt auf die größte vorhandene, die zum Muster der Startnummer passt;
+/// ist sie schon vergeben (hier an eine Wartungsrechnung), wird weitergezählt. Ohne Grunddaten gibt es keine Nummer.
+/// </summary>
+public sealed class NummernkreisTests
+{
+    [Fact]
+    public async Task NaechsteNummerNachMusterUndKollisionen()
+    {
+        using var host = new RestTestHost();
+        await host.AddGrunddatenAsync(("GLOBALWARTNR01", "1"), ("GLOBALWARTNR02", "WA0001"));
+        await host.SeedAsync(ctx =>
+        {
+            foreach (var nummer in new[] { "WA0003", "WA0007", "WA00070", "WB0009", "WAX999" })
+            {
+                ctx.WartungAnlagen.Add(new WartungAnlage { AnlagenNr = nummer, ErfasstUser = "ADMIN" });
+            }
+        });
+
+        Assert.Equal("WA0008", await host.RunAsync<INummernkreisService, string>("ADMIN", s => s.GetNextVorgangsNummerAsync(VorgangsArt.Wartungsanlage)));
+
+        // WA0008 ist schon die Nummer einer Wartungsrechnung: weiter mit WA0009
+        await host.SeedAsync(ctx => ctx.Rechnung.Add(new Rechnung { RechNr = "RE-1", ProjNr = "WA0008", RechArt = "W" }));
+        Assert.Equal("WA0009", await host.RunAsync<INummernkreisService, string>("ADMIN", s => s.GetNextVorgangsNummerAsync(VorgangsArt.Wartungsanlage)));
+
+        // ohne Startnummer in den Grunddaten
+        await Assert.ThrowsAsync<AlvedorInvalidOperationException>(() => host.RunAsync<INummernkreisService, string>("ADMIN", s => s.GetNextVorgangsNummerAsync(VorgangsArt.Wartungsvertrag)));
+    }
+}
