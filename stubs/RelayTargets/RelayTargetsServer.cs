@@ -66,22 +66,28 @@ public static class RelayTargetsServer
 
     private static IResult IssueToken(HttpRequest request)
     {
-        var form = request.Form;
-        var grantType = (string)form["grant_type"];
-        var required = grantType switch
+        var form = request.Form.ToDictionary(f => f.Key, f => (string)f.Value);
+        // Client-Daten im Formular oder als Basic-Authentifizierung ("client_id:client_secret", URL-kodiert)
+        var basic = request.Headers.Authorization.ToString();
+        if (!form.ContainsKey("client_id") && basic.StartsWith("Basic "))
+        {
+            form["client_id"] = System.Uri.UnescapeDataString(Encoding.UTF8.GetString(System.Convert.FromBase64String(basic[6..])).Split(':')[0]);
+        }
+
+        var required = form.GetValueOrDefault("grant_type") switch
         {
             "client_credentials" => new[] { "client_id" },
             "password" => new[] { "client_id", "username", "password" },
             _ => null
         };
-        if (required == null || required.Any(key => string.IsNullOrEmpty(form[key])))
+        if (required == null || required.Any(key => string.IsNullOrEmpty(form.GetValueOrDefault(key))))
         {
             return Results.Json(new { error = required == null ? "unsupported_grant_type" : "invalid_request" }, statusCode: 400);
         }
 
         // Token (nicht signiert): wer es für welchen Scope bekommen hat
-        var claims = new Dictionary<string, string> { ["client_id"] = form["client_id"], ["scope"] = form["scope"], ["sub"] = form["username"] };
+        var claims = new Dictionary<string, string> { ["client_id"] = form["client_id"], ["scope"] = form.GetValueOrDefault("scope"), ["sub"] = form.GetValueOrDefault("username") };
         var token = System.Convert.ToBase64String(Encoding.UTF8.GetBytes(JsonSerializer.Serialize(claims)));
-        return Results.Json(new { access_token = token, token_type = "Bearer", expires_in = 300, scope = (string)form["scope"] });
+        return Results.Json(new { access_token = token, token_type = "Bearer", expires_in = 300, scope = claims["scope"] });
     }
 }

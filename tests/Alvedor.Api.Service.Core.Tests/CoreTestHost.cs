@@ -24,6 +24,8 @@ namespace Alvedor.Api.Service.Core.Tests;
 /// </summary>
 public sealed class CoreTestHost : IDisposable
 {
+    // Ein Modell-Cache für alle Tests: das Modell (immer WartungV2) wird nur einmal gebaut
+    private static readonly MemoryCache ModelCache = new(new MemoryCacheOptions());
     private readonly SqliteConnection _connection = new("DataSource=:memory:");
 
     public CoreTestHost(CoreServers servers, Action<IServiceCollection> replace = null, string pushTarget = "alvedor-pushsrv")
@@ -94,7 +96,7 @@ public sealed class CoreTestHost : IDisposable
                                               && typeof(IAlvedorContext).IsAssignableFrom(d.ServiceType.GenericTypeArguments[0]));
         var builder = (DbContextOptionsBuilder)Activator.CreateInstance(
             typeof(DbContextOptionsBuilder<>).MakeGenericType(descriptor.ServiceType.GenericTypeArguments[0]))!;
-        builder.UseSqlite(_connection).UseMemoryCache(new MemoryCache(new MemoryCacheOptions()));
+        builder.UseSqlite(_connection).UseMemoryCache(ModelCache);
         services.Remove(descriptor);
         services.AddSingleton(descriptor.ServiceType, builder.Options);
     }

@@ -111,8 +111,8 @@ public sealed class NotificationTests(CoreServers servers)
     private static WflowAktivitaeten Aktivitaet(int id, DateTime wiedervorlage, bool erledigt = false) => new WflowAktivitaetenSonstiges
     {
         AktivitaetenId = id,
+        AnsprechpartnerId = null, // Vorgabe -1, in SQLite ein Fremdschlüssel
         Betreff = $"Aktivität {id}",
-        VorgangsNr = "",
         Status = erledigt ? Model.Values.AktivitaetStatus.Erledigt : Model.Values.AktivitaetStatus.Offen,
         Users = { new WflowUsers { BenutzerId = "MAX", DatumWiederVorlage = wiedervorlage } }
     };

@@ -42,7 +42,8 @@ public sealed class ServiceTests(CoreServers servers)
         Directory.Delete(logs, true);
         Assert.Equal((TextConstants.ServiceDisplayName, Environment.MachineName, (byte?)2), (row.ServiceName, row.Machine, row.HeartBeatIntervalMinutes));
         Assert.Equal((3, 1, 1, 0), (row.LogLevelLines, row.LogLevelWarnings, row.LogLevelErrors, row.LogLevelFatals));
-        Assert.Equal(("Information", logs), (row.LogLevel, row.LogDirectory));
+        // die Stufe wird für die Spalte auf 10 Zeichen gekürzt
+        Assert.Equal(("Informatio", logs), (row.LogLevel, row.LogDirectory));
     }
 
     [Fact]

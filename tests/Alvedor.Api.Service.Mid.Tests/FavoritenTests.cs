@@ -13,7 +13,6 @@ namespace Alvedor.Api.Service.Mid.Tests;
 
 /// <summary>
 /// Favoriten des Benutzers: gespeichert in seinen Grunddaten (AppVFav); beim Laden werden sie geprüft, und Vorgänge, die es nicht gibt, fallen heraus.
-/// (Ein zweiter Favorit im selben Scope scheitert an GrunddatenService.SaveAsync, siehe Bericht.)
 /// </summary>
 public sealed class FavoritenTests
 {
@@ -34,5 +33,9 @@ public sealed class FavoritenTests
         Assert.Equal(vorhanden ? [(projektNr, TransferReason.Favorit)] : [], favoriten.Select(f => (f.Bezugsnummer, f.TransferReason.GetValueOrDefault())));
         gespeichert = await host.QueryAsync(ctx => ctx.GrdFelde.Where(g => g.GrdNummer == "AppVFav").Select(g => g.GrdInhalt).SingleAsync());
         Assert.Equal(vorhanden, gespeichert.Contains(projektNr));
+
+        // ein weiterer Favorit zu schon gespeicherten: Laden (prüft und speichert) und Speichern im selben Scope
+        await host.RunAsync<IFavoritenService>("ADMIN", s => s.AddFavoritAsync(new DtoVorgangFavorit { Art = ErgebnisArt.Projekt, VorgangNr = "P-1" }));
+        Assert.Contains("P-1", await host.QueryAsync(ctx => ctx.GrdFelde.Where(g => g.GrdNummer == "AppVFav").Select(g => g.GrdInhalt).SingleAsync()));
     }
 }

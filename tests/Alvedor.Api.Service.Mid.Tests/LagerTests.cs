@@ -42,7 +42,8 @@ public sealed class LagerTests
 
         var auftraege = await host.QueryAsync(ctx => ctx.BuchungsAutomatXml.ToListAsync());
         Assert.Equal(2, auftraege.Count);
-        Assert.All(auftraege, a => Assert.Equal((BuchungsautomatHerkunft.ArtikelScanner, "ADMIN", MidTestHost.Mandant), (a.Herkunft, a.ErstelltDurch, a.Mandant)));
+        // der Mandant kommt kleingeschrieben aus der Anfrage (?mandant=)
+        Assert.All(auftraege, a => Assert.Equal((BuchungsautomatHerkunft.ArtikelScanner, "ADMIN", MidTestHost.Mandant.ToLowerInvariant()), (a.Herkunft, a.ErstelltDurch, a.Mandant)));
         Assert.Contains("<BuchungHauptlagerAufVorgang>", auftraege[0].Xml);
         Assert.Contains("<BuchungsNr>4711</BuchungsNr>", auftraege[0].Xml);
         Assert.Contains("<Lager>Hauptlager</Lager>", auftraege[0].Xml);

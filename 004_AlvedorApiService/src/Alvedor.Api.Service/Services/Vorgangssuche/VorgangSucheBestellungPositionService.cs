@@ -51,12 +51,12 @@ internal class VorgangSucheBestellungPositionService(ILogger<VorgangSucheBestell
             case Bezugsziel.Aktivitaet:
                 mappingExpression
                     .ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.BestellNr))
-                    .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => 4));
+                    .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (Alvedor.Api.Model.Values.Archiv.Bezugsart)4));
                 break;
             case Bezugsziel.Archiv:
                 mappingExpression
                     .ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.BestellNr))
-                    .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => -180));
+                    .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (Alvedor.Api.Model.Values.Archiv.Bezugsart)(-180)));
                 break;
         }
     }

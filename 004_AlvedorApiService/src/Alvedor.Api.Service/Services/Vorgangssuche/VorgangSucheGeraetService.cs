@@ -93,7 +93,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
             if (bezugsziel == Bezugsziel.Archiv)
             {
                 mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.Geraetenummer))
-                    .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.GWGeraet));
+                    .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.GWGeraet));
 
             }
         }

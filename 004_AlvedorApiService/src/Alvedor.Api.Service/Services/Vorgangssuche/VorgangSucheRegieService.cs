@@ -36,12 +36,12 @@ internal class VorgangSucheRegieService(ILogger<VorgangSucheRegieService> logger
         {
             case Bezugsziel.Aktivitaet:
                 mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.ProjNr));
-                mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => 1));
+                mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (Alvedor.Api.Model.Values.Archiv.Bezugsart)1));
                 break;
 
             case Bezugsziel.Archiv:
                 mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.ProjNr));
-                mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => 0));
+                mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (Alvedor.Api.Model.Values.Archiv.Bezugsart)0));
                 break;
         }
     }

@@ -37,14 +37,14 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
                 case Bezugsziel.Aktivitaet:
                     _ = mappingExpression
                         .ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AnlagenNr))
-                        .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.Anlage))
+                        .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.Anlage))
                     ;
                     break;
 
                 case Bezugsziel.Archiv:
                     _ = mappingExpression
                         .ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AnlagenNr))
-                        .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.Anlage))
+                        .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.Anlage))
                     ;
                     break;
             }

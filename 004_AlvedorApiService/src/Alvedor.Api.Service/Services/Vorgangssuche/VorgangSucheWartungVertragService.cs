@@ -114,11 +114,11 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
             {
                 case Bezugsziel.Aktivitaet:
                     mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AnlagenNr));
-                    mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.WartungVertrag));
+                    mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.WartungVertrag));
                     break;
                 case Bezugsziel.Archiv:
                     mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.Nummer));
-                    mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.AlvedorWartungVertrag));
+                    mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.AlvedorWartungVertrag));
                     break;
             }
         }

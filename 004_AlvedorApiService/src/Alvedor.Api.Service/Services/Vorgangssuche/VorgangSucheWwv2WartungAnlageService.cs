@@ -41,12 +41,12 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
                 case Enums.Vorgangssuche.Bezugsziel.Aktivitaet:
                     mappingExpression
                         .ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AnlagenNr))
-                        .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => 2));
+                        .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (Alvedor.Api.Model.Values.Archiv.Bezugsart)2));
                     break;
                 case Enums.Vorgangssuche.Bezugsziel.Archiv:
                     mappingExpression
                         .ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AnlagenNr))
-                        .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => 2));
+                        .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (Alvedor.Api.Model.Values.Archiv.Bezugsart)2));
                     break;
             }
         }

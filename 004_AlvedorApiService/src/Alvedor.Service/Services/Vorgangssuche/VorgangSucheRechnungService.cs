@@ -54,11 +54,11 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
             if (bezugsziel == Bezugsziel.Archiv)
             {
                 mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.RechNr))
-                    .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => lookupType == LookupType.Gutschrift ? -130 : -110));
+                    .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (Alvedor.Api.Model.Values.Archiv.Bezugsart)(lookupType == LookupType.Gutschrift ? -130 : -110)));
                 return;
             }
 
-            mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(e => lookupType == LookupType.Gutschrift ? -130 : -110));
+            mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(e => (Alvedor.Api.Model.Values.Archiv.Bezugsart)(lookupType == LookupType.Gutschrift ? -130 : -110)));
         }
 
         protected override Task<IQueryable<Rechnung>> BaueAbfrageAsync(IQueryable<Rechnung> query, DtoVorgangSucheBase suche)

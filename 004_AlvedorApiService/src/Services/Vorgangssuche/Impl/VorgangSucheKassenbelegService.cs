@@ -35,7 +35,7 @@ internal class VorgangSucheKassenbelegService(ILogger<VorgangSucheKassenbelegSer
         if (bezugsziel == Bezugsziel.Archiv)
             mappingExpression
                 .ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.BelegNr.ToString()))
-                .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(_ => (int)Bezugsart.Kassenbeleg));
+                .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(_ => Bezugsart.Kassenbeleg));
     }
 
     protected override Task<IQueryable<KbuBelege>> BaueAbfrageAsync(IQueryable<KbuBelege> query, DtoVorgangSucheBase suche) =>

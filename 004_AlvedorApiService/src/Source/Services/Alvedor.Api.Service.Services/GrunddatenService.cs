@@ -122,7 +122,7 @@ namespace Alvedor.Api.Service.Services
 				await _ctx.SaveChangesAsync();
 			}
 
-			entry.State = EntityState.Unchanged;
+			entry.State = EntityState.Detached;
 			return stub.Id;
 		}
 

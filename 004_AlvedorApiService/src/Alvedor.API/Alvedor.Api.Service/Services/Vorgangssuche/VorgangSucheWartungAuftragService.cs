@@ -91,11 +91,11 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
       {
         case Bezugsziel.Aktivitaet:
           mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AnlagenNr));
-          mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.Wartungsanlage));
+          mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.Wartungsanlage));
           break;
         case Bezugsziel.Archiv:
           mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AuftragsNr));
-          mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.Wartungsauftrag));
+          mappingExpression.ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.Wartungsauftrag));
           break;
       }
     }

@@ -110,7 +110,10 @@ internal class WartungVorschauService(ILogger<WartungVorschauService> logger, IR
                 AdresskuerzelAnlage = vorschauAnlage.AdresskuerzelAnlage,
                 AdresskuerzelRechnung = vorschauAnlage.AdresskuerzelRechnung,
                 Bezeichnung = vorschauAnlage.Bezeichnung,
-                Brennstoffart = vorschauAnlage.Brennstoffart
+                Brennstoffart = vorschauAnlage.Brennstoffart,
+                // die Selektion der Vorschau filtert auch nach Monteur und Selekt
+                Monteur = vorschauAnlage.Monteur,
+                Selekt = vorschauAnlage.Selekt
             };
             foreach (var monat in monate)
             {

@@ -31,11 +31,11 @@ internal class VorgangSucheAdresseHelperService : IVorgangSucheAdresseHelperServ
         {
             case Bezugsziel.Aktivitaet:
                 mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AdrNrGes))
-                                 .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.Aktivitaet));
+                                 .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.Aktivitaet));
                 break;
             case Bezugsziel.Archiv:
                 mappingExpression.ForMember(dto => dto.Bezugsnummer, opt => opt.MapFrom(entity => entity.AdrNrGes))
-                                 .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => (int)Bezugsart.Adressen));
+                                 .ForMember(dto => dto.Bezugsart, opt => opt.MapFrom(entity => Bezugsart.Adressen));
                 break;
         }
     }

@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Alvedor.Api.Model.Entities.Regie;
+using Alvedor.Api.Model.Entities.Wartung;
+using Alvedor.Api.Model.Entities.Wartungswesen;
+using Alvedor.Api.Model.Values;
+using Alvedor.Api.Service.Dto.Vorgangsanzeige.Details;
+using Alvedor.Api.Service.Dto.Vorgangsanzeige.Filter;
+using Alvedor.Api.Service.Dto.Vorgangsanzeige.Positionen;
+using Alvedor.Api.Service.Dto.Vorgangssuche;
+using Alvedor.Api.Service.Enums.Vorgangsanzeige;
+using Alvedor.Api.Service.Enums.Vorgangssuche;
+using Alvedor.Api.Service.Services.Vorgangsanzeige.Contracts;
+using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
+using Xunit;
+
+namespace Alvedor.Api.Service.Rest.Tests;
+
+/// <summary>
+/// Vorgangssuche und Vorgangsanzeige finden einen gespeicherten Regieauftrag (Suchbegriff, Details, Positionen mit ihrem Kennzeichen);
+/// die Suche nach Wartungsanlagen liest je nach Wartungswesen WartAnlagen (V1) oder WartungAnlagen (V2).
+/// </summary>
+public sealed class VorgangTests
+{
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task SucheUndAnzeigeFindenDenGespeichertenVorgang(bool wartungV2)
+    {
+        using var host = new RestTestHost(wartungV2);
+        await host.SeedAsync(ctx =>
+        {
+            ctx.Regie.AddRange(
+                new Regie { ProjNr = "R-7", ProjBezeichnung = "Heizungstausch Müller", AuftragStatus = RegieHauptStatus.Erhalten, SachBearb = "ADMIN" },
+                new Regie { ProjNr = "R-8", ProjBezeichnung = "Dachrinne", AuftragStatus = RegieHauptStatus.Erhalten });
+            ctx.RegiePos.AddRange(
+                new RegiePos { PosKey = "R-7|1", PosProj = "R-7", PosSaKZ = "T", PosTitel = "01", PosText1 = "Heizraum" },
+                new RegiePos { PosKey = "R-7|2", PosProj = "R-7", PosSaKZ = "P", PosTitel = "01", PosNr = "0001", PosText1 = "Kessel", PosSaSZ = "N", PosMenge = 1, PosEinh = "St", PosEP = 4000, PosGP = 4000 },
+                new RegiePos { PosKey = "R-7|3", PosProj = "R-7", PosSaKZ = "P", PosTitel = "01", PosNr = "0002", PosText1 = "Montage", PosSaSZ = "A", PosZsKZ = "G", PosMenge = 8, PosEinh = "h" },
+                new RegiePos { PosKey = "R-7|4", PosProj = "R-7", PosSaKZ = "P", PosTitel = "01", PosNr = "0003", PosText1 = "gelöscht", PosSaSZ = "D" });
+            ctx.ErlGrp.Add(new Model.Entities.Journal.ErlGrp { AbtNr = 1, Bezeichnung = "Kundendienst" });
+            if (wartungV2) ctx.WartungAnlagen.Add(new WartungAnlage { AnlagenNr = "A-100", Bezeichnung = "Kesselanlage Nord", Abteilungsnummer = 1, ErfasstUser = "ADMIN" });
+            else ctx.WartAnlagen.Add(new WartAnlagen { AnlagenNr = "A-100", Bezeichnung = "Kesselanlage Nord" });
+        });
+
+        Task<IEnumerable<DtoVorgangSucheErgebnisBase>> Suche(LookupType art, string begriff)
+            => host.RunAsync<IVorgangSucheLocatorService, IEnumerable<DtoVorgangSucheErgebnisBase>>("ADMIN",
+                s => s.SearchAsync(new DtoVorgangSuche { LookupType = art, Suchbegriff = begriff, Count = 10 }));
+
+        var regie = Assert.Single(await Suche(LookupType.Regie, "Heizungstausch"));
+        Assert.Equal(("R-7", "Heizungstausch Müller"), (regie.Vorgangsnummer, regie.Vorgangsbezeichnung));
+        Assert.Equal(["R-7", "R-8"], (await Suche(LookupType.Regie, "R-")).Select(r => r.Vorgangsnummer).OrderBy(n => n));
+        Assert.Empty(await Suche(LookupType.Regie, "Schwimmbad"));
+        Assert.Equal("A-100", Assert.Single(await Suche(LookupType.Wartungsanlage, "Kesselanlage")).Vorgangsnummer);
+
+        var details = Assert.IsType<DtoDetailsRegie>(await host.RunAsync<IVorgangAnzeigeService, DtoDetailsBase>("ADMIN", s => s.LoadDetailsAsync(ErgebnisArt.Regie, "R-7")));
+        Assert.Equal(("R-7", "Heizungstausch Müller", RegieHauptStatus.Erhalten), (details.Nummer, details.Betreff, details.Status));
+
+        // Positionen ohne die gelöschten (PosSaSZ D), mit dem Kennzeichen der Regieposition
+        var positionen = (await host.RunAsync<IVorgangAnzeigeService, IEnumerable<DtoVorgangPosition>>("ADMIN",
+            s => s.LoadPositionenAsync(new DtoVorgangFilter { Art = ErgebnisArt.Regie, VorgangNr = "R-7", Count = 50 }))).ToList();
+        Assert.Equal(["Heizraum", "Kessel", "Montage"], positionen.Select(p => p.Text?.Trim()));
+        Assert.Equal([null, PosPositionKennzeichen.Material, PosPositionKennzeichen.Ganztag], positionen.Select(p => p.PositionKennzeichen));
+        Assert.Equal(4000d, positionen[1].Gesamtpreis);
+    }
+}
