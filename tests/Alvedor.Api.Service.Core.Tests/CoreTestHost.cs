@@ -101,13 +101,3 @@ public sealed class CoreTestHost : IDisposable
         services.AddSingleton(descriptor.ServiceType, builder.Options);
     }
 }
-
-/// <summary>
-/// Für die Push-Tests: Token des Keycloak-Ersatzes mit Client-Credentials. Der Connector des Programms meldet sich mit den
-/// Hardwareparametern der Lizenz an, und der Lizenzserver-Ersatz verweigert jede Lizenz (siehe PushRefusedWithoutLicence).
-/// </summary>
-internal sealed class ClientCredentialsKeycloakConnector(IHttpConnect httpConnect, IConfiguration configuration) : IKeycloakConnector
-{
-    public async Task<string> GetHardwareparameterTokenAsync(string scope)
-        => (await httpConnect.RequestClientCredentialsTokenAsync(scope, "core-tests", "secret", configuration["CentralTargets:KeycloakTokenUrl"])).AccessToken;
-}

@@ -47,7 +47,7 @@ public sealed class LoginTests(CoreServers servers)
     }
 
     [Theory]
-    [InlineData(Passwort, "Lizenz", 0)]
+    [InlineData(Passwort, "Lizenz verweigert", 0)]
     [InlineData("falsch", "Password not correct.", 1)]
     public async Task LoginEndsInInvalidGrant(string eingegeben, string grund, int fehlversuche)
     {

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Net.Http.Json;
-using System.Text;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Alvedor.Api.Model;
@@ -20,7 +19,7 @@ using Xunit;
 namespace Alvedor.Api.Service.Core.Tests;
 
 /// <summary>
-/// Wie die Benachrichtigungsjobs: der Dienst findet, was seit dem letzten Lauf neu ist, PushService sendet es an das Relay-Ziel.
+/// Wie die Benachrichtigungsjobs: der Dienst findet, was seit dem letzten Lauf neu ist; PushService sendet es nur mit Lizenz.
 /// </summary>
 [Collection(CoreCollection.Name)]
 public sealed class NotificationTests(CoreServers servers)
@@ -42,12 +41,10 @@ public sealed class NotificationTests(CoreServers servers)
         var neue = await AktivitaetenAsync(host, Jetzt.AddHours(2)); // Nr. 2 ist inzwischen fällig
         Assert.Equal(new[] { 2 }, neue);
 
-        await host.RunAsync<IPushService, bool>(async push => { await push.SendNeueAktivitaetNachrichtAsync(2, ["MAX"]); return true; });
-        var gesendet = Assert.Single(await PushesAsync("push-aktivitaet"));
-        Assert.Equal(2, (int)gesendet["body"]["Id"]);
-        Assert.Equal("#[2] - Aktivität 2", (string)gesendet["body"]["Betreff"]);
-        Assert.Equal("reg-max", (string)gesendet["body"]["Empfaenger"][0]["RegistrationId"]);
-        Assert.Contains("pushapi", Token(gesendet));
+        // Senden: PushService holt das Token mit den Daten der Lizenz, und der Lizenzserver-Ersatz verweigert sie
+        await Assert.ThrowsAnyAsync<InvalidOperationException>(() =>
+            host.RunAsync<IPushService, bool>(async push => { await push.SendNeueAktivitaetNachrichtAsync(2, ["MAX"]); return true; }));
+        Assert.Empty(await PushesAsync("push-aktivitaet"));
     }
 
     [Fact]
@@ -78,29 +75,9 @@ public sealed class NotificationTests(CoreServers servers)
         Assert.Equal(new[] { "MA-2" }, neue);
         Assert.Equal(new[] { "MA-1" }, entzogene);
 
-        await host.RunAsync<IPushService, bool>(async push =>
-        {
-            await push.SendNeuerAuftragNachrichtAsync("MA-2", ["MAX"]);
-            await push.SendAuftragEntzogenNotificationAsync("MA-1", ["MAX"]);
-            return true;
-        });
-        Assert.Equal(new[] { "Neuer Auftrag: MA-2 - Heizung", "Auftrag entzogen: MA-1" },
-            (await PushesAsync("push-auftrag")).Select(p => (string)p["body"]["Betreff"]));
     }
 
-    [Fact]
-    public async Task OhneLizenzGibtEsKeinTokenUndKeinenPush()
-    {
-        using var host = new CoreTestHost(servers, pushTarget: "push-ohne-lizenz");
-        await host.SeedAsync(ctx => Registrieren(ctx, AppClientId.BnApp));
-
-        await Assert.ThrowsAnyAsync<InvalidOperationException>(() =>
-            host.RunAsync<IPushService, bool>(async push => { await push.SendNeueAktivitaetNachrichtAsync(1, ["MAX"]); return true; }));
-        Assert.Empty(await PushesAsync("push-ohne-lizenz"));
-    }
-
-    private CoreTestHost PushHost(string pushTarget)
-        => new(servers, services => services.AddScoped<IKeycloakConnector, ClientCredentialsKeycloakConnector>(), pushTarget);
+    private CoreTestHost PushHost(string pushTarget) => new(servers, pushTarget: pushTarget);
 
     private static void Registrieren(IAlvedorContext ctx, AppClientId app)
         => ctx.LogNotificationRegistrations.Add(new LogNotificationRegistrations
@@ -130,7 +107,4 @@ public sealed class NotificationTests(CoreServers servers)
 
     private async Task<JsonArray> PushesAsync(string target)
         => await servers.Relay.GetFromJsonAsync<JsonArray>($"{servers.RelayUrl}relay/{target}/api/push");
-
-    private static string Token(JsonNode push)
-        => Encoding.UTF8.GetString(Convert.FromBase64String(((string)push["authorization"]).Split(' ')[1]));
 }

@@ -50,7 +50,8 @@ public sealed class ServiceTests(CoreServers servers)
     public async Task UpdaterIsDownloadedButNotStartedWithoutLicence()
     {
         var appData = Directory.CreateTempSubdirectory("alvedor-appdata-").FullName;
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", appData);
+        var xdgDataHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", appData); // LocalApplicationData unter Linux
         using (var zip = new MemoryStream())
         {
             using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
@@ -71,6 +72,7 @@ public sealed class ServiceTests(CoreServers servers)
         Assert.Equal("updater", await File.ReadAllTextAsync(Path.Combine(updaterFolder, "Alvedor.Api.Updater.exe")));
         // Die Konfiguration für den Updater entsteht erst mit der Lizenz, direkt vor dessen Start
         Assert.False(File.Exists(Path.Combine(updaterFolder, "UpdaterConfiguration.json")));
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", xdgDataHome);
         Directory.Delete(appData, true);
     }
 }

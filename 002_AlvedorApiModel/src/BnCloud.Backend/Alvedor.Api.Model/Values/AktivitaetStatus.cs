@@ -6,7 +6,7 @@ public enum AktivitaetStatus : short
     InArbeit = 200,
     Zurueckgestellt = 210,
     Erledigt = 300,
-    Abgeschlossen = Erledigt, // Name der Aufrufer (004, HalloPetraService),
+    Abgeschlossen = Erledigt, // Name der Aufrufer (004, HalloPetraService)
     // Namen der Aufrufer (004, Aktivitäten/Termine)
     Neu = Offen,
     InBearbeitung = InArbeit,

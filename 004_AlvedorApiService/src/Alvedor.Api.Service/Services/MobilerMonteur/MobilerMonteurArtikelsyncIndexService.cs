@@ -268,7 +268,8 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
                 anyFailed = anyFailed | !await TryBuildIndexTableAsync(katalog, syncEinstellungen, ctx);
             }
 
-            return anyFailed;
+            // true = erfolgreich: die Aufrufer setzen damit den Status LOADED, sonst ERROR
+            return !anyFailed;
         }
 
 
