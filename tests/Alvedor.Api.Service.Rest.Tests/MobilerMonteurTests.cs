@@ -21,10 +21,8 @@ public sealed class MobilerMonteurTests
     private static async Task<RestTestHost> ErstelleHostAsync()
     {
         var host = new RestTestHost();
-        // Monteur ist der angemeldete Benutzer ADMIN (Personal 11); Personal 12 ist ein Kollege
-        await host.SeedAsync(ctx => ctx.Personal.AddRange(
-            new Model.Entities.Personal.Personal { PersonalNr = 11, Name = "Monteur", BenutzerId = "ADMIN" },
-            new Model.Entities.Personal.Personal { PersonalNr = 12, Name = "Kollege", BenutzerId = "KOLLEGE" }));
+        await host.AddBenutzerAsync(11, "MON", 11);
+        await host.AddBenutzerAsync(12, "KOLLEGE", 12);
         await host.SeedAsync(ctx => ctx.MontJourn.AddRange(
             new MontJournMobilerMonteur { MontJournId = 1, Montageauftragsnummer = "MA-1", Betreff = "Heizung entlüften", Status = Status.AnMobMonteurAusgegeben, Hauptmonteur = 11, PlanStunden = 2.5m, MOBStatus = MobStatus.Abgeholt },
             new MontJournMobilerMonteur { MontJournId = 2, Montageauftragsnummer = "MA-2", Betreff = "Kollege", Status = Status.AnMobMonteurAusgegeben, Hauptmonteur = 12 },
@@ -37,14 +35,14 @@ public sealed class MobilerMonteurTests
     {
         using var host = await ErstelleHostAsync();
 
-        var auftraege = (await host.RunAsync<IMobilerMonteurService, IEnumerable<DtoMobilerMonteurAuftragInfo>>("ADMIN", s => s.LoadAuftragInfosAsync())).ToList();
+        var auftraege = (await host.RunAsync<IMobilerMonteurService, IEnumerable<DtoMobilerMonteurAuftragInfo>>("MON", s => s.LoadAuftragInfosAsync())).ToList();
 
         var auftrag = Assert.Single(auftraege);
         Assert.Equal((1, "MA-1", "Heizung entlüften", 2.5m, Status.AnMobMonteurAusgegeben),
             (auftrag.MontageauftragId, auftrag.MontageauftragNummer, auftrag.Betreff, auftrag.Planstunden, auftrag.Status));
         // einzeln geladen wird auch ein fremder Auftrag; ein unbekannter ist ein Fehler
-        Assert.Equal("MA-2", Assert.Single(await host.RunAsync<IMobilerMonteurService, IEnumerable<DtoMobilerMonteurAuftragInfo>>("ADMIN", s => s.LoadAuftragInfosAsync(2))).MontageauftragNummer);
-        await Assert.ThrowsAsync<AlvedorDataException>(() => host.RunAsync<IMobilerMonteurService, IEnumerable<DtoMobilerMonteurAuftragInfo>>("ADMIN", s => s.LoadAuftragInfosAsync(99)));
+        Assert.Equal("MA-2", Assert.Single(await host.RunAsync<IMobilerMonteurService, IEnumerable<DtoMobilerMonteurAuftragInfo>>("MON", s => s.LoadAuftragInfosAsync(2))).MontageauftragNummer);
+        await Assert.ThrowsAsync<AlvedorDataException>(() => host.RunAsync<IMobilerMonteurService, IEnumerable<DtoMobilerMonteurAuftragInfo>>("MON", s => s.LoadAuftragInfosAsync(99)));
     }
 
     [Fact]
@@ -61,18 +59,18 @@ public sealed class MobilerMonteurTests
             AbschlussArt = Abschlussart.Erledigt, AusgefuehrteArbeiten = "Heizkörper entlüftet", FolgeauftragBemerkung = "Pumpe tauschen", FolgeauftragPlanstunden = 1.5m
         };
 
-        // nur der Hauptmonteur schließt ab (MA-2 gehört dem Kollegen)
-        await Assert.ThrowsAsync<AlvedorInvalidOperationException>(() => host.RunAsync<IMobilerMonteurService, DateTime>("ADMIN", s => s.SaveMontageauftragAbschlussinfosAsync(2, abschluss)));
-        await host.RunAsync<IMobilerMonteurService, DateTime>("ADMIN", s => s.SaveMontageauftragAbschlussinfosAsync(1, abschluss));
-        await host.RunAsync<IMobilerMonteurService>("ADMIN", s => s.SetMontageauftragRueckgemeldetAsync(1));
+        // nur der Hauptmonteur schließt ab
+        await Assert.ThrowsAsync<AlvedorInvalidOperationException>(() => host.RunAsync<IMobilerMonteurService, DateTime>("KOLLEGE", s => s.SaveMontageauftragAbschlussinfosAsync(1, abschluss)));
+        await host.RunAsync<IMobilerMonteurService, DateTime>("MON", s => s.SaveMontageauftragAbschlussinfosAsync(1, abschluss));
+        await host.RunAsync<IMobilerMonteurService>("MON", s => s.SetMontageauftragRueckgemeldetAsync(1));
 
         var auftrag = await host.QueryAsync(ctx => ctx.MontJourn.Include(m => m.Base64Items).Include(m => m.MobLogs).SingleAsync(m => m.MontJournId == 1));
-        Assert.Equal((Status.Rueckgemeldet, MobStatus.Rueckgemeldet, Abschlussart.Erledigt, "Heizkörper entlüftet", "Pumpe tauschen", 1.5m, "ADMIN"),
+        Assert.Equal((Status.Rueckgemeldet, MobStatus.Rueckgemeldet, Abschlussart.Erledigt, "Heizkörper entlüftet", "Pumpe tauschen", 1.5m, "MON"),
             (auftrag.Status, auftrag.MOBStatus, auftrag.AuftrErledigt, auftrag.AuftrAusgefArb, auftrag.FolgeauftragBeschreibung, auftrag.FolgeauftragPlanstunden, auftrag.EditUser));
         // die Unterschriften bleiben für den Montagebericht, die Zertifikate werden beim Rückmelden gelöscht
         Assert.Equal([(int)AnhangArt.UnterschriftKunde, (int)AnhangArt.UnterschriftMonteur], auftrag.Base64Items.Select(i => i.Art ?? 0).OrderBy(a => a));
         Assert.Equal([(short?)0, (short?)400, (short?)500], auftrag.MobLogs.OrderBy(l => l.Id).Select(l => l.LogMOBStatusNachher));
         // ein zurückgemeldeter Auftrag ist nicht mehr beim mob. Monteur
-        await Assert.ThrowsAsync<AlvedorInvalidOperationException>(() => host.RunAsync<IMobilerMonteurService>("ADMIN", s => s.SetMontageauftragRueckgemeldetAsync(1)));
+        await Assert.ThrowsAsync<AlvedorInvalidOperationException>(() => host.RunAsync<IMobilerMonteurService>("MON", s => s.SetMontageauftragRueckgemeldetAsync(1)));
     }
 }

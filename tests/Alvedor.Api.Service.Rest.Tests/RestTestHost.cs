@@ -28,8 +28,6 @@ namespace Alvedor.Api.Service.Rest.Tests;
 /// (SQLite in-memory, wie tests/Alvedor.Api.Model.Tests). Aufrufe laufen als angemeldeter Benutzer (Claim "benutzername", Mandant über ?mandant=).
 /// SQLite bekommt ein LIKE mit den Zeichenklassen von SQL Server ("[0-9]"), die der Nummernkreis in seinen Mustern benutzt.
 /// Fremdschlüssel prüft SQLite hier nicht: die Datenbanken der Altprogramme haben keine (der Code schreibt z. B. Hauptmonteur -1 für "keiner").
-/// Angemeldet wird als ADMIN: andere Benutzer scheitern im BenutzerContext am Cache des Programms (IMemoryCache mit SizeLimit aus
-/// AddEntityFrameworkSqlServer, Einträge ohne Size; siehe /work/notes/004-needs.md).
 /// </summary>
 public sealed class RestTestHost : IDisposable
 {
