@@ -10,7 +10,6 @@ namespace Alvedor.Api.Model.Tests;
 /// <summary>
 /// Tauscht in einem Container, den die Registrierungen des Programms gebaut haben, nur die DbContextOptions eines Kontexts
 /// gegen SQLite in-memory (eine offene Verbindung für die ganze Lebensdauer; EnsureCreated legt das Schema an).
-/// Zum Kopieren in andere Testprojekte: SwapToSqlite&lt;IAlvedorContext&gt;(services) nach AddAlvedorModel(...).
 /// </summary>
 public sealed class SqliteTestHelper : IDisposable
 {

@@ -20,7 +20,7 @@ public sealed class CoreCollection : ICollectionFixture<CoreServers>
 
 /// <summary>
 /// Die Server, die der Dienst ruft, als Ersatz auf diesem Rechner: stubs/LicenseServer (eigener Prozess, verweigert jede Lizenz)
-/// und stubs/RelayTargets (Push-, Mail-, Azure-Relay-Ziele, Token-Endpunkt, Update-Server) im Prozess; dazu ein PathBnWin-Ordner.
+/// und stubs/RelayTargets (Push-, Mail-, Azure-Relay-Ziele, Token-Endpunkt, Update-Server) im Prozess.
 /// </summary>
 public sealed class CoreServers : IDisposable
 {
@@ -41,21 +41,11 @@ public sealed class CoreServers : IDisposable
 
         _relayTargets = RelayTargetsServer.Start(FreePort());
         RelayUrl = _relayTargets.Urls.Single() + "/";
-
-        File.WriteAllText(Path.Combine(PathBnWin, "BnSettings.xml"), """
-            <?xml version="1.0" encoding="utf-8"?>
-            <mandanten><mandant id="default"><dbfamilie>
-              <section name="Adressen" pfad="SQL:|localhost|ALV_Adressen||u1|p1" />
-              <section name="Benutzerdaten" pfad="" />
-            </dbfamilie></mandant></mandanten>
-            """);
-        File.WriteAllText(Path.Combine(PathBnWin, "bnContrl.ini"), "[ALVEDOR]\nWartungV2=1\n[SQLConnect]\nALVEDORUser=SQL:|localhost|ALV_Benutzer||u1|p1\n");
     }
 
     public int LicenseServerPort { get; }
     public int DiscoveryPort { get; }
     public string RelayUrl { get; }
-    public string PathBnWin { get; } = Directory.CreateTempSubdirectory("alvedor-core-").FullName;
     public HttpClient Relay { get; } = new();
 
     public void Dispose()
@@ -63,7 +53,6 @@ public sealed class CoreServers : IDisposable
         _licenseServer.Kill();
         _licenseServer.Dispose();
         _relayTargets.DisposeAsync().AsTask().Wait();
-        Directory.Delete(PathBnWin, true);
     }
 
     private static int FreePort()

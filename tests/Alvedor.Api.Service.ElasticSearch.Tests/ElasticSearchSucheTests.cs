@@ -26,7 +26,6 @@ using Alvedor.Api.Service.Services.Artikel.Contracts;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
 using Alvedor.ElasticSearch.Library.Model.Dto.Documents;
-using Microsoft.EntityFrameworkCore;
 using Xunit;
 using DtoArtikel = Alvedor.Api.Service.Dto.Artikel.DtoArtikel;
 using EsArtikel = Alvedor.ElasticSearch.Library.Model.Dto.Documents.DtoArtikel;
@@ -88,8 +87,7 @@ public sealed class ElasticSearchSucheTests
 
     private static async Task SeedArtikelAsync(EsTestHost host)
     {
-        await using var artikel = new Alvedor.Api.Models.Artikel.ArtikelDbContext(
-            new DbContextOptionsBuilder<Alvedor.Api.Models.Artikel.ArtikelDbContext>().UseSqlite(host.ArtikelDb).Options);
+        await using var artikel = host.CreateArtikelDbContext();
         artikel.ArtSatzA.AddRange(
             new ArtSatzA { Schluessel = "DATA0001", Bereich = "DATA", Artikelnummer = "0001", Kurztext1 = "Kupferrohr 15 mm" },
             new ArtSatzA { Schluessel = "DATA0002", Bereich = "DATA", Artikelnummer = "0002", Kurztext1 = "Stahlrohr 15 mm" },

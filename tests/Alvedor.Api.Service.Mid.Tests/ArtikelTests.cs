@@ -2,33 +2,25 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Alvedor.Api.Model.Entities.Katalogssteuerdatei;
-using Alvedor.Api.Models.Artikel;
 using Alvedor.Api.Models.Artikel.Entities;
 using Alvedor.Api.Service.Dto.Artikel;
 using Alvedor.Api.Service.Services.Artikel.Contracts;
-using Microsoft.Data.Sqlite;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Alvedor.Api.Service.Mid.Tests;
 
 /// <summary>
-/// Kataloge und Artikelsuche. Die Artikeldatenbank baut 003's Fabrik mit UseSqlServer; hier baut dieselbe Fabrik-Schnittstelle den
-/// ArtikelDbContext auf SQLite in-memory (das Gegenstück zum Tausch der DbContextOptions des Alvedor-Kontexts).
+/// Kataloge und Artikelsuche (die Artikeldatenbank liegt im Testcontainer auf SQLite).
 /// </summary>
 public sealed class ArtikelTests
 {
     [Fact]
     public async Task KatalogeZaehlenIhreArtikelUndDieSucheFindetSieImKatalog()
     {
-        using var artikelDb = new SqliteConnection("DataSource=:memory:");
-        artikelDb.Open();
-        using var host = new MidTestHost(replace: services => services.AddSingleton<IArtikelDbContextFactory>(sp => new SqliteArtikelDbContextFactory(sp, artikelDb)));
+        using var host = new MidTestHost();
         await host.SeedAsync(ctx => ctx.Katalog.Add(new Katalog { LNr = 1, KatZ1 = "DATA", KatZ2 = "SANI", Pfad1 = "SQL:|localhost|ALV_Artikel||u|p" }));
-        using (var artikel = SqliteArtikelDbContextFactory.Create(artikelDb))
+        using (var artikel = host.CreateArtikelDbContext())
         {
-            artikel.Database.EnsureCreated();
             artikel.ArtSatzA.AddRange(
                 new ArtSatzA { Schluessel = "DATA0001", Bereich = "DATA", Artikelnummer = "0001", Kurztext1 = "Kupferrohr 15 mm" },
                 new ArtSatzA { Schluessel = "DATA0002", Bereich = "DATA", Artikelnummer = "0002", Kurztext1 = "Kupferrohr 18 mm" },
@@ -45,17 +37,5 @@ public sealed class ArtikelTests
         var treffer = await host.RunAsync<IArtikelService, IEnumerable<DtoArtikel>>("ADMIN", s => s.SearchArtikelAsync("Kupferrohr 18", "DATA"));
         Assert.Equal(["DATA0002"], treffer.Select(a => a.Schluessel));
         Assert.Empty(await host.RunAsync<IArtikelService, IEnumerable<DtoArtikel>>("ADMIN", s => s.SearchArtikelAsync("Kupferrohr", "SANI")));
-    }
-
-    private sealed class SqliteArtikelDbContextFactory(System.IServiceProvider provider, SqliteConnection connection) : IArtikelDbContextFactory
-    {
-        public IServiceScope GetDbContext(string katalog, out IArtikelDbContext context)
-        {
-            context = Create(connection);
-            return provider.CreateScope();
-        }
-
-        public static ArtikelDbContext Create(SqliteConnection connection)
-            => new(new DbContextOptionsBuilder<ArtikelDbContext>().UseSqlite(connection).Options);
     }
 }

@@ -7,9 +7,7 @@ using Alvedor.Api.Model.Values;
 using Alvedor.Api.Models.Artikel;
 using Alvedor.Api.Models.Artikel.Entities;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
-using Microsoft.Data.Sqlite;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace Alvedor.Api.Service.Rest.Tests;
@@ -18,21 +16,16 @@ namespace Alvedor.Api.Service.Rest.Tests;
 /// Artikelsync-Index des mob. Monteurs (der Job MobilerMonteurArtikelsyncIndexJob ruft RebuildIndexTablesAsync): der Index wird geleert und
 /// je Katalog der Einstellungen neu gefüllt, mit den zuletzt verwendeten Artikeln; ohne Einschränkung nur, wenn der Katalog nicht mehr Artikel
 /// hat als erlaubt. Der Status steht danach auf LOADED bzw. ERROR.
-/// Die Artikeldatenbank baut 003's Fabrik mit UseSqlServer; hier liefert dieselbe Schnittstelle einen ArtikelDbContext auf SQLite.
 /// </summary>
 public sealed class ArtikelsyncIndexTests
 {
     [Fact]
     public async Task IndexWirdNachDenEinstellungenNeuAufgebaut()
     {
-        // Fremdschlüssel wie in RestTestHost nicht geprüft (die Artikeldatenbanken der Altprogramme haben keine)
-        using var artikelDb = new SqliteConnection("DataSource=:memory:;Foreign Keys=False");
-        artikelDb.Open();
-        using var host = new RestTestHost(replace: s => s.AddScoped<IArtikelDbContextFactory>(sp => new SqliteArtikelDbContextFactory(sp, artikelDb)));
+        using var host = new RestTestHost();
         await host.SeedAsync(ctx => ctx.Katalog.Add(new Katalog { LNr = 1, KatZ1 = "DATA", KatZ2 = "SANI", Pfad1 = "SQL:|localhost|ALV_Artikel||u|p" }));
-        using (var artikel = SqliteArtikelDbContextFactory.Create(artikelDb))
+        using (var artikel = host.CreateArtikelDbContext())
         {
-            artikel.Database.EnsureCreated();
             artikel.ArtSatzA.AddRange(
                 new ArtSatzA { Schluessel = "DATA0001", Bereich = "DATA", Artikelnummer = "0001", LastUsage = DateTime.Today.AddDays(-10) },
                 new ArtSatzA { Schluessel = "DATA0002", Bereich = "DATA", Artikelnummer = "0002", LastUsage = DateTime.Today.AddDays(-100) },
@@ -52,7 +45,7 @@ public sealed class ArtikelsyncIndexTests
                 ctx.GrdFelde.Add(new GrdFelde { GrdNummer = "MOBV2KatalogSync", Mandant = RestTestHost.Mandant, Typ = GrunddatenTyp.ModulUebergreifend, GrdInhalt = einstellungen });
             });
             await host.RunAsync<IMobilerMonteurArtikelsyncIndexService>("ADMIN", s => s.RebuildIndexTablesAsync());
-            using var artikel = SqliteArtikelDbContextFactory.Create(artikelDb);
+            using var artikel = host.CreateArtikelDbContext();
             var index = await artikel.ArtikelToSyncMobilerMonteur.Select(a => a.Schluessel).OrderBy(s => s).ToArrayAsync();
             Assert.Equal(erwarteterIndex, index);
             Assert.Equal(erwarteterStatus, await host.QueryAsync(ctx => ctx.ArtikelToSyncMobilerMonteurState.Select(s => s.IndexState).SingleAsync()));
@@ -66,17 +59,5 @@ public sealed class ArtikelsyncIndexTests
             ["SANI0001"], ArtikelToSyncIndexState.ERROR);
         await NeuAufbauenAsync("""{"Lager":false,"Strukturartikel":false,"VerwendeteArtikelSeitDays":0,"MaxArtikel":10,"Kataloge":[]}""",
             ["DATA0001", "DATA0002", "DATA0003", "SANI0001"], ArtikelToSyncIndexState.LOADED);
-    }
-
-    private sealed class SqliteArtikelDbContextFactory(IServiceProvider provider, SqliteConnection connection) : IArtikelDbContextFactory
-    {
-        public IServiceScope GetDbContext(string katalog, out IArtikelDbContext context)
-        {
-            context = Create(connection);
-            return provider.CreateScope();
-        }
-
-        public static ArtikelDbContext Create(SqliteConnection connection)
-            => new(new DbContextOptionsBuilder<ArtikelDbContext>().UseSqlite(connection).Options);
     }
 }

@@ -5,6 +5,7 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using Alvedor.Identity.Storage.Database;
+using Alvedor.Tests.Shared;
 using Microsoft.Data.Sqlite;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
@@ -31,8 +32,8 @@ public class HostTests
         using IHost host = Alvedor.Api.Host.Program.CreateWebHostBuilder(["--Port", port.ToString(), "--PathBnWin", Path.Combine(AppContext.BaseDirectory, "bnwin")], new ServiceCollection())
             .ConfigureServices(services =>
             {
-                ProgramTestHost.SwapToSqlite(services, typeof(ConfigurationDbContext), identityDb, modelCache);
-                ProgramTestHost.SwapToSqlite(services, typeof(PersistedGrantDbContext), identityDb, modelCache);
+                AlvedorTestHost.SwapToSqlite(services, typeof(ConfigurationDbContext), identityDb, modelCache);
+                AlvedorTestHost.SwapToSqlite(services, typeof(PersistedGrantDbContext), identityDb, modelCache);
             })
             .Build();
         await host.StartAsync();

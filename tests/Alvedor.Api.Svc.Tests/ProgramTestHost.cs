@@ -4,9 +4,8 @@ using System.IO;
 using System.Linq;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.AlvedorUser;
+using Alvedor.Tests.Shared;
 using Microsoft.Data.Sqlite;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
@@ -35,9 +34,6 @@ public sealed class ProgramTestHost : IDisposable
         </mandanten>
         """;
 
-    // EF legt je Modell-Cache einen internen Dienstcontainer an (ab 20 ein Fehler): ein Cache je WartungV2-Modus, da das Modell davon abhängt
-    private static readonly IMemoryCache[] ModelCaches = [new MemoryCache(new MemoryCacheOptions()), new MemoryCache(new MemoryCacheOptions())];
-
     private readonly SqliteConnection _connection = new("DataSource=:memory:");
     private readonly string _pathBnWin = Directory.CreateTempSubdirectory("alvedor-svc-").FullName;
 
@@ -55,7 +51,7 @@ public sealed class ProgramTestHost : IDisposable
         IServiceCollection services = Program.GetServiceCollection(configuration);
         services.Replace(ServiceDescriptor.Scoped(_ => configuration));
         _connection.Open();
-        SwapToSqlite(services, typeof(IAlvedorContext), _connection, ModelCaches[wartungV2 ? 1 : 0]);
+        AlvedorTestHost.SwapToSqlite(services, typeof(IAlvedorContext), _connection, AlvedorTestHost.ModelCache(wartungV2));
         if (record)
         {
             services.AddSingleton<RecordingServices>();
@@ -84,16 +80,4 @@ public sealed class ProgramTestHost : IDisposable
         Directory.Delete(_pathBnWin, true);
     }
 
-    /// <summary>Ersetzt nur die DbContextOptions des Kontexts, der <paramref name="context"/> ist oder implementiert, durch SQLite (wie tests/Alvedor.Api.Model.Tests).</summary>
-    public static void SwapToSqlite(IServiceCollection services, Type context, SqliteConnection connection, IMemoryCache modelCache)
-    {
-        var descriptor = services.Single(d => d.ServiceType.IsGenericType
-                                              && d.ServiceType.GetGenericTypeDefinition() == typeof(DbContextOptions<>)
-                                              && context.IsAssignableFrom(d.ServiceType.GenericTypeArguments[0]));
-        var builder = (DbContextOptionsBuilder)Activator.CreateInstance(
-            typeof(DbContextOptionsBuilder<>).MakeGenericType(descriptor.ServiceType.GenericTypeArguments[0]))!;
-        builder.UseSqlite(connection).UseMemoryCache(modelCache);
-        services.Remove(descriptor);
-        services.AddSingleton(descriptor.ServiceType, builder.Options);
-    }
 }

@@ -6,10 +6,9 @@ using System.Threading.Tasks;
 using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.AlvedorUser;
 using Alvedor.Api.Service.Security.Contracts;
+using Alvedor.Tests.Shared;
 using IdentityServer4.EntityFramework.Entities;
 using Microsoft.Data.Sqlite;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Xunit;
@@ -61,9 +60,9 @@ public sealed class IdentityHostFixture : IAsyncLifetime
         Host = Alvedor.Api.Host.Program.CreateWebHostBuilder(args, new ServiceCollection())
             .ConfigureServices(services =>
             {
-                SwapToSqlite(services, typeof(ConfigurationDbContext), _identityDb);
-                SwapToSqlite(services, typeof(PersistedGrantDbContext), _identityDb);
-                SwapToSqlite(services, typeof(IAlvedorContext), _alvedorDb);
+                AlvedorTestHost.SwapToSqlite(services, typeof(ConfigurationDbContext), _identityDb);
+                AlvedorTestHost.SwapToSqlite(services, typeof(PersistedGrantDbContext), _identityDb);
+                AlvedorTestHost.SwapToSqlite(services, typeof(IAlvedorContext), _alvedorDb);
             })
             .Build();
         await Host.StartAsync();
@@ -99,19 +98,6 @@ public sealed class IdentityHostFixture : IAsyncLifetime
             HashedPassword = scope.ServiceProvider.GetRequiredService<IPasswordServiceRfc2898DeriveBytes>().ConvertPassword(UserName + Password, salt)
         });
         await alvedor.SaveChangesAsync();
-    }
-
-    /// <summary>Ersetzt DbContextOptions&lt;TContext&gt; des Kontexts, der <paramref name="context"/> ist oder implementiert.</summary>
-    private static void SwapToSqlite(IServiceCollection services, Type context, SqliteConnection connection)
-    {
-        ServiceDescriptor descriptor = services.Single(d => d.ServiceType.IsGenericType
-                                                            && d.ServiceType.GetGenericTypeDefinition() == typeof(DbContextOptions<>)
-                                                            && context.IsAssignableFrom(d.ServiceType.GenericTypeArguments[0]));
-        var builder = (DbContextOptionsBuilder)Activator.CreateInstance(
-            typeof(DbContextOptionsBuilder<>).MakeGenericType(descriptor.ServiceType.GenericTypeArguments[0]));
-        builder.UseSqlite(connection).UseMemoryCache(new MemoryCache(new MemoryCacheOptions()));
-        services.Remove(descriptor);
-        services.AddSingleton(descriptor.ServiceType, builder.Options);
     }
 
     public async Task DisposeAsync()
