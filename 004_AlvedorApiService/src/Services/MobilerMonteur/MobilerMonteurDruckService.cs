@@ -1,12 +1,16 @@
 using AutoMapper;
 using AutoMapper.QueryableExtensions;
+using Alvedor.Api.Model.DatabaseContext;
 using Alvedor.Api.Model.Entities;
+using Alvedor.Api.Model.Entities.MontAuftragsages;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Termindaten;
 using Alvedor.Api.Model.Values.Adresse;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Service.Dto.Adressen;
+using Alvedor.Api.Service.Dto.Helper;
 using Alvedor.Api.Service.Dto.MobilerMonteur.MontageauftragDruck;
+using Alvedor.Api.Service.ejm;
 using Alvedor.Api.Service.Extensions.MappingExpressionExtensions;
 using Alvedor.Api.Service.Services.Druck;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;

@@ -2,10 +2,12 @@ using AutoMapper;
 using Alvedor.Api.Model.Entities.Journal;
 using Alvedor.Api.Model.Values.Archiv;
 using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Dto.Offene_Posten;
 using Alvedor.Api.Service.Dto.Vorgangssuche;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
+using Alvedor.Shared;
 using Microsoft.Extensions.Logging;
 using System.Linq.Expressions;
 
@@ -23,7 +25,8 @@ internal class VorgangSucheAngebotService : VorgangSucheBase<Angebot, DtoVorgang
 
     protected override LookupType[] LookupTypes { get; } =
         [
-            LookupType.Angebot
+            LookupType.Angebot,
+            LookupType.Auftrag
         ];
 
     protected override Dictionary<string, Expression<Func<Angebot, string, bool>>> FilterTypes { get; } =
@@ -54,9 +57,9 @@ internal class VorgangSucheAngebotService : VorgangSucheBase<Angebot, DtoVorgang
         ILogger<VorgangSucheAngebotService> logger,
         IRechtService rechtService,
         IMapperConfigurationFactory mapperConfigurationFactory,
-        IStatusService statusService,
-        Alvedor.Api.Model.IAlvedorContext ctx) : base(logger, ctx, mapperConfigurationFactory,
-        rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Angebot_Aufruf, a => a.AngebotsNr, a => a.Betreff, a => a.AngebotsNr, _ => LookupType.Angebot)
+        IStatusService statusService) : base(logger,
+        rechtService,
+        mapperConfigurationFactory)
     {
         _statusService = statusService;
     }

@@ -1,5 +1,6 @@
 using AutoMapper;
 using Alvedor.Api.Model.Entities.Wartungswesen;
+using Alvedor.Api.Shared.Enums;
 using Alvedor.Api.Service.Dto.Wartungswesen;
 using System.Linq;
 

@@ -2,9 +2,14 @@ using System.Linq.Expressions;
 using AutoMapper.QueryableExtensions;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Service.Dto.Montageauftrag;
+using Alvedor.Api.Service.Dto.Montageauftrag.Models;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using Alvedor.Api.Shared.Dto;
 using Alvedor.Api.Shared.Exceptions;
+using Alvedor.Api.Shared.Helper;
+using Alvedor.Api.Shared.Resources.Services;
+using Alvedor.Api.Web.GraphQL.Filter;
+using Alvedor.Api.Web.GraphQL.Types.Article;
 using LinqKit;
 using Microsoft.EntityFrameworkCore;
 

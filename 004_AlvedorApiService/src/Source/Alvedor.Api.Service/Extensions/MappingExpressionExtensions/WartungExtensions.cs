@@ -6,89 +6,89 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
 {
     internal static partial class WartungExtensions
     {
-        internal static void MapAnlageListungExtensions<TAnlageBase>(this global::AutoMapper.IMappingExpression<TAnlageBase, DtoAnlageListungDruckInfos> conf) where TAnlageBase: AnlageBase
+        internal static void MapAnlageListungExtensions<TAnlageBase>(this AutoMapper.IMappingExpression<TAnlageBase, DtoAnlageListungDruckInfos> conf) where TAnlageBase: AnlageBase
         {
-            void MapAbteilung(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapAbteilung(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Abteilung.Bezeichnung);
             }
-            void MapBenutzerfeld1(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld1(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld1);
             }
-            void MapBenutzerfeld2(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld2(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld2);
             }
-            void MapBenutzerfeld3(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld3(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld3);
             }
-            void MapBenutzerfeld4(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld4(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld4);
             }
-            void MapBenutzerfeld5(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld5(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld5);
             }
-            void MapBenutzerfeld6(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld6(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld6);
             }
-            void MapBenutzerfeld7(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld7(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld7);
             }
-            void MapBenutzerfeld8(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld8(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld8);
             }
-            void MapBenutzerfeld9(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld9(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld9);
             }
-            void MapBenutzerfeld10(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld10(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld10);
             }
-            void MapBenutzerfeld11(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld11(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld11);
             }
-            void MapBenutzerfeld12(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld12(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld12);
             }
-            void MapBenutzerfeld13(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld13(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld13);
             }
-            void MapBenutzerfeld14(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld14(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld14);
             }
-            void MapBenutzerfeld15(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld15(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld15);
             }
-            void MapBenutzerfeld16(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld16(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld16);
             }
-            void MapBenutzerfeld17(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld17(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld17);
             }
-            void MapBenutzerfeld18(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld18(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld18);
             }
-            void MapBenutzerfeld19(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld19(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld19);
             }
-            void MapBenutzerfeld20(global::AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
+            void MapBenutzerfeld20(AutoMapper.IMemberConfigurationExpression<TAnlageBase, DtoAnlageListungDruckInfos, string> opt)
             {
                 opt.MapFrom(a => a.Benutzerfeld20);
             }

@@ -1,5 +1,6 @@
 using AutoMapper;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
+using Alvedor.Api.Service.Dto.Montageauftrag.Models;
 
 namespace Alvedor.Api.Service.Dto.Montageauftrag.Mapper
 {

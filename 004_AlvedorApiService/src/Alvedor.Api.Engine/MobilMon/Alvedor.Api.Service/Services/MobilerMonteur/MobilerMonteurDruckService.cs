@@ -1,13 +1,17 @@
 using AutoMapper;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Termindaten;
+using Alvedor.Api.Model.Entities.GenMobileMonteur;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Service.Dto.Adressen;
+using Alvedor.Api.Service.Dto.GenMobileMonteur;
 using Alvedor.Api.Service.Dto.MobilerMonteur;
 using Alvedor.Api.Service.Dto.MobilerMonteur.MontageauftragDruck;
+using Alvedor.Api.Service.Maui;
 using Alvedor.Api.Service.Services.Druck;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
+using Alvedor.Api.Service.Filters;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
@@ -15,6 +19,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Linq;
+using Alvedor.Api.Shared.Helper;
 
 namespace Alvedor.Api.Service.Services.MobilerMonteur
 {
