@@ -6,9 +6,7 @@ namespace Spire.Doc
 {
     public enum FileFormat
     {
-        Auto,
-        Doc,
-        Docx
+        Auto
     }
 
     public class Document

@@ -6,18 +6,14 @@ namespace Spire.Pdf
 {
     public enum PdfCompressionLevel
     {
-        None,
-        BestSpeed,
-        Normal,
-        AboveNormal,
-        Best
+        None
     }
 
     public class PdfDocument : IDisposable
     {
         private byte[] _inhalt = [];
 
-        public PdfCompressionLevel CompressionLevel { get; set; } = PdfCompressionLevel.Normal;
+        public PdfCompressionLevel CompressionLevel { get; set; }
 
         public void LoadFromStream(Stream stream)
         {
@@ -37,7 +33,6 @@ namespace Spire.Pdf.Graphics
 {
     public enum PdfImageType
     {
-        Bitmap,
-        Metafile
+        Bitmap
     }
 }

@@ -1,8 +1,7 @@
 // Stand-in for Thinktecture.Relay.OnPremiseConnector's RelayServerConnector (not served; there is no relay server here):
 // only the ctor, RelayedRequestHeader, RegisterOnPremiseTarget, ConnectAsync, Disconnect and Dispose as 006's Program calls them.
-// It keeps the registered targets and opens no connection.
+// It opens no connection.
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using System.Threading.Tasks;
 
@@ -13,8 +12,6 @@ namespace Thinktecture.Relay.OnPremiseConnector;
 /// </summary>
 public class RelayServerConnector : IDisposable
 {
-    private readonly Dictionary<string, Uri> _targets = new(StringComparer.OrdinalIgnoreCase);
-
     public RelayServerConnector(Assembly versionAssembly, string userName, string password, Uri relayServer, int requestTimeoutInSeconds)
     {
     }
@@ -22,7 +19,9 @@ public class RelayServerConnector : IDisposable
     /// <summary>Name des Headers, mit dem weitergeleitete Anfragen gekennzeichnet werden.</summary>
     public string RelayedRequestHeader { get; set; }
 
-    public void RegisterOnPremiseTarget(string key, Uri baseUri, bool followRedirects) => _targets[key] = baseUri;
+    public void RegisterOnPremiseTarget(string key, Uri baseUri, bool followRedirects)
+    {
+    }
 
     /// <summary>Ohne Relay-Server gibt es nichts zu verbinden.</summary>
     public Task ConnectAsync() => Task.CompletedTask;
@@ -31,5 +30,7 @@ public class RelayServerConnector : IDisposable
     {
     }
 
-    public void Dispose() => _targets.Clear();
+    public void Dispose()
+    {
+    }
 }

@@ -5,9 +5,7 @@ namespace evrilix.Reporting;
 
 public enum LlAutoMasterMode
 {
-    None,
-    AsFields,
-    AsVariables
+    AsFields
 }
 
 public enum LlExportTarget
@@ -19,13 +17,9 @@ public class ExportConfiguration
 {
     public ExportConfiguration(LlExportTarget target, string exportFile, string projectFile)
     {
-        Target = target;
-        ExportFile = exportFile;
         ProjectFile = projectFile;
     }
 
-    public LlExportTarget Target { get; }
-    public string ExportFile { get; }
     public string ProjectFile { get; }
 }
 

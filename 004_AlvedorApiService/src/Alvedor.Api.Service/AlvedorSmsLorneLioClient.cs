@@ -5,20 +5,19 @@ using System.Threading.Tasks;
 namespace LorneLio
 {
     /// <summary>
-    /// SOAP-Client des SMS-Dienstes (Form wie von svcutil erzeugt): SOAP 1.1 oder 1.2 über HTTPS.
+    /// SOAP-Client des SMS-Dienstes (Form wie von svcutil erzeugt): SOAP 1.2 über HTTPS.
     /// </summary>
     internal class AlvedorSmsLorneLioClient : ClientBase<ILorneLioClient>, ILorneLioClient
     {
         public enum EndpointConfiguration
         {
-            ServiceSoap,
             ServiceSoap12
         }
 
         private const string ServiceAddress = "https://sms.lornelio.example/service.asmx";
 
         public AlvedorSmsLorneLioClient(EndpointConfiguration endpointConfiguration)
-            : base(GetBinding(endpointConfiguration), new EndpointAddress(ServiceAddress))
+            : base(GetBinding(), new EndpointAddress(ServiceAddress))
         {
         }
 
@@ -26,12 +25,9 @@ namespace LorneLio
 
         public Task<getKontingentResponse> getKontingentAsync(getKontingentRequest request) => Channel.getKontingentAsync(request);
 
-        private static Binding GetBinding(EndpointConfiguration endpointConfiguration)
-        {
-            var soapVersion = endpointConfiguration == EndpointConfiguration.ServiceSoap12 ? EnvelopeVersion.Soap12 : EnvelopeVersion.Soap11;
-            return new CustomBinding(
-                new TextMessageEncodingBindingElement(MessageVersion.CreateVersion(soapVersion, AddressingVersion.None), System.Text.Encoding.UTF8),
+        private static Binding GetBinding()
+            => new CustomBinding(
+                new TextMessageEncodingBindingElement(MessageVersion.CreateVersion(EnvelopeVersion.Soap12, AddressingVersion.None), System.Text.Encoding.UTF8),
                 new HttpsTransportBindingElement { MaxReceivedMessageSize = int.MaxValue });
-        }
     }
 }

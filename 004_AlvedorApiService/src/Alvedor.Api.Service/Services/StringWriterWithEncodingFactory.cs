@@ -9,9 +9,4 @@ namespace Alvedor.Api.Service.Services;
 internal class StringWriterWithEncodingFactory : IStringWriterWithEncodingFactory
 {
     public StringWriter GetStringWriter(Encoding encoding = null) => new StringWriterWithEncoding(encoding ?? Encoding.UTF8);
-
-    private sealed class StringWriterWithEncoding(Encoding encoding) : StringWriter
-    {
-        public override Encoding Encoding => encoding;
-    }
 }

@@ -11,9 +11,4 @@ public class AlvedorApplicationException : Exception
         : base(message)
     {
     }
-
-    public AlvedorApplicationException(string message, Exception innerException)
-        : base(message, innerException)
-    {
-    }
 }

@@ -21,7 +21,6 @@ public class MontJournPos
     public string PosUNr { get; set; }
     public string PosTitel { get; set; }
     public string PosArtNr { get; set; }
-    public string PosBez { get; set; }
     public string PosText1 { get; set; }
     public string PosText2 { get; set; }
     public string PosLText { get; set; }
@@ -39,8 +38,6 @@ public class MontJournPos
     public double? PosVK1 { get; set; }
     public double? PosVK2 { get; set; }
     public double? PosVK3 { get; set; }
-    public string PosOrt { get; set; }
-    public string PosUr { get; set; }
     public int? FkVertragId { get; set; }
     public DateTime? Termin { get; set; }
     public DateTime? CheckDate { get; set; }

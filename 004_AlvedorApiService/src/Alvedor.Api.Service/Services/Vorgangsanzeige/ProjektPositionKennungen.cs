@@ -18,7 +18,6 @@ internal static class ALPositionsArt
 /// </summary>
 internal static class ALPositionsStatusSubzeile
 {
-    public const string Angebot = "A";
     public const string Eventualposition = "E";
     public const string Nebenangebot = "N";
     public const string Unbestimmt = "U";

@@ -11,9 +11,4 @@ public class AlvedorClientConfigurationException : Exception
         : base(message)
     {
     }
-
-    public AlvedorClientConfigurationException(string message, Exception innerException)
-        : base(message, innerException)
-    {
-    }
 }

@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Alvedor.ElasticSearch.Library.Mapper.Contracts;
 
 /// <summary>
@@ -8,9 +6,6 @@ namespace Alvedor.ElasticSearch.Library.Mapper.Contracts;
 public interface IFieldMapper<TFeld>
     where TFeld : struct
 {
-    /// <summary>Anzeigenamen der Felder.</summary>
-    IDictionary<TFeld, string> FelderLookup { get; }
-
     /// <summary>Name des Feldes im Elastic-Dokument.</summary>
     string Name(TFeld feld);
 }

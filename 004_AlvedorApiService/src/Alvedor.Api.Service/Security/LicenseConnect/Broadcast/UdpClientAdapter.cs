@@ -21,7 +21,7 @@ public sealed class UdpClientAdapter : IUdpClient
     public async Task<UdpResponse> ReceiveAsync()
     {
         UdpReceiveResult result = await _udpClient.ReceiveAsync().ConfigureAwait(false);
-        return new UdpResponse(Encoding.UTF8.GetString(result.Buffer), result.RemoteEndPoint);
+        return new UdpResponse(result.RemoteEndPoint);
     }
 
     public void Send(string message, IPEndPoint endPoint)

@@ -3,17 +3,14 @@ using System.Net;
 namespace Alvedor.Api.Service.Security.LicenseConnect.Broadcast;
 
 /// <summary>
-/// Eine empfangene UDP-Nachricht und ihr Absender.
+/// Der Absender einer empfangenen UDP-Nachricht.
 /// </summary>
 public class UdpResponse
 {
-    public UdpResponse(string message, IPEndPoint remoteEndPoint)
+    public UdpResponse(IPEndPoint remoteEndPoint)
     {
-        Message = message;
         RemoteEndPoint = remoteEndPoint;
     }
-
-    public string Message { get; }
 
     public IPEndPoint RemoteEndPoint { get; }
 }

@@ -14,7 +14,6 @@ internal static class Wartungsvertragsrechnungsturnus
     public const int Zweimonatlich = 2;
     public const int Quartalweise = 3;
     public const int Halbjaehrlich = 6;
-    public const int Jaehrlich = 12;
 }
 
 /// <summary>

@@ -15,7 +15,6 @@ internal class SerilogConfiguration
 
     internal class WriteToConfiguration
     {
-        public string Name { get; set; }
         public WriteToArgs Args { get; set; }
     }
 }
