@@ -60,6 +60,8 @@ public sealed class AktivitaetTests
         var gefunden = await host.RunAsync<IAktivitaetenverwaltungSucheService, IEnumerable<DtoAktivitaetSearchResult>>("ADMIN",
             s => s.SearchAsync(new DtoAktivitaetenverwaltungSuche { Suchbegriff = "Heizung", Filtertyp = AktivitaetenverwaltungSucheStatusFiltertyp.Alle }));
         Assert.Equal([id], gefunden.Select(a => a.AktivitaetenId));
+        // geladen wird sie auch mit leeren Benutzerfeldern
+        Assert.Equal("Heizung prüfen", (await host.RunAsync<IAktivitaetenverwaltungService, DtoAktivitaet>("ADMIN", s => s.LoadAktivitaetAsync(id))).Betreff);
 
         // Filter "adrges:" über die Hauptadresse findet beide, die Anzahl zählt sie als offen
         var anzahl = await host.RunAsync<IAktivitaetenverwaltungSucheService, DtoAktivitaetSearchResultAnzahlen>("ADMIN",

@@ -98,8 +98,8 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
             {
                 var feld = System.Linq.Expressions.Expression.Property(quelle, $"Benutzerfeld{i}");
                 var wert = System.Linq.Expressions.Expression.Condition(gesperrt, System.Linq.Expressions.Expression.Default(feld.Type), feld);
-                var lambda = System.Linq.Expressions.Expression.Lambda<Func<T, object>>(System.Linq.Expressions.Expression.Convert(wert, typeof(object)), quelle);
-                map.ForMember($"Benutzerfeld{i}", opt => opt.MapFrom(lambda));
+                if (feld.Type == typeof(string)) map.ForMember($"Benutzerfeld{i}", opt => opt.MapFrom(System.Linq.Expressions.Expression.Lambda<Func<T, string>>(wert, quelle)));
+                else map.ForMember($"Benutzerfeld{i}", opt => opt.MapFrom(System.Linq.Expressions.Expression.Lambda<Func<T, bool?>>(wert, quelle)));
             }
             return map;
         }
