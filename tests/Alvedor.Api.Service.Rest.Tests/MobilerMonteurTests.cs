@@ -43,6 +43,8 @@ public sealed class MobilerMonteurTests
         // einzeln geladen wird auch ein fremder Auftrag; ein unbekannter ist ein Fehler
         Assert.Equal("MA-2", Assert.Single(await host.RunAsync<IMobilerMonteurService, IEnumerable<DtoMobilerMonteurAuftragInfo>>("MON", s => s.LoadAuftragInfosAsync(2))).MontageauftragNummer);
         await Assert.ThrowsAsync<AlvedorDataException>(() => host.RunAsync<IMobilerMonteurService, IEnumerable<DtoMobilerMonteurAuftragInfo>>("MON", s => s.LoadAuftragInfosAsync(99)));
+        // die Details zum Abgleich
+        Assert.Equal("Heizung entlüften", (await host.RunAsync<IMobilerMonteurService, DtoMobilerMonteurAuftragInfoKomplett>("MON", s => s.LoadMontageauftragForSyncAsync(1))).Betreff);
     }
 
     [Fact]

@@ -211,6 +211,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
                                                                                               cfg =>
                                                                                               {
                                                                                                 cfg.CreateMap<DtoMobilerMonteurAuftragInfo, DtoMobilerMonteurAuftragInfoKomplett>();
+                                                                                                cfg.ForAllPropertyMaps(pm => pm.DestinationName == nameof(DtoMobilerMonteurAuftragInfoKomplett.Positionen), (pm, opt) => opt.Ignore());
                                                                                               }))
                                .FirstOrDefault()
         ?? throw new AlvedorDataException($"Der Montageauftrag zu Id {montageauftragId} wurde nicht gefunden.");
