@@ -55,7 +55,7 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
             .ForMember(b => b.Dauer, opt => opt.MapFrom(a => a.Stunden == null && a.Minuten == null ? (TimeSpan?)null : TimeSpan.FromMinutes(a.Minuten ?? 0)))
             .ForMember(b => b.Start, opt => opt.MapFrom(a => (a.Von == null || string.IsNullOrEmpty(a.Von) ? (TimeSpan?)null : TimeSpan.Parse(a.Von))))
             .ForMember(b => b.Ende, opt => opt.MapFrom(a => (a.Bis == null || string.IsNullOrEmpty(a.Bis) ? (TimeSpan?)null : TimeSpan.Parse(a.Bis))))
-            .ForMember(b => b.ServerId, opt => opt.MapFrom(a => a.MontJournMonteureStundenId))
+            .ForMember(b => b.ServerId, opt => opt.MapFrom(a => (long)a.MontJournMonteureStundenId))
             .ForMember(b => b.DurchBueroGebucht, opt => opt.MapFrom(a => false))
             .ForMember(b => b.BemerkungIntern, opt => opt.MapFrom(a => a.BemerkungIntern))
             .ForMember(b => b.TaetigkeitSchluessel, opt => opt.MapFrom(a => a.TaetigkeitenId))
