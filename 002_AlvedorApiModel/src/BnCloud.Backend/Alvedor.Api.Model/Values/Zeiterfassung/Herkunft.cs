@@ -11,6 +11,6 @@ public enum ZeitAppHerkunft
     IndirektUeberMontMeldungen = Huckepack,
     MobilerMonteurV2 = MobMonteurV2,
     // Namen der Aufrufer (004, Zeiterfassung)
-    Mpa = SelbstErfasst,
-    Ausloesung = SelbstErfasst,
+    Mpa = 2, // Tagesabschluss (Zeiterfassungs-App): der freie Wert zwischen SelbstErfasst und Huckepack
+    Ausloesung = Mpa,
 }
