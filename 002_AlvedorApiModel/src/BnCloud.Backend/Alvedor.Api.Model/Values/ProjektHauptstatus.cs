@@ -17,7 +17,7 @@ public enum ProjektHauptstatus : short
     Montage = Erhalten, // Name der Aufrufer (004, Baustellenlager): laufendes Sammelprojekt der Montage
     // Namen der Aufrufer (004, Zeiterfassung)
     Beauftragt = Erhalten,
-    Gewonnen = Erhalten,
+    Gewonnen = NochNichtVergeben, // Auftrag noch nicht eingegangen, wie NochNichtEingegangen und Erfasst daneben
     AbschlussInBearbeitung = Erhalten,
     AuftragsAbgeschlossen = Abgeschlossen,
     NochNichtEingegangen = NochNichtVergeben,
