@@ -77,6 +77,18 @@ public sealed class ZeiterfassungTests
         var stunden = await host.QueryAsync(ctx => ctx.MontJournMonteureStunden.Include(s => s.MontJourn).OrderBy(s => s.MontJourn.VorgangsNr).ToListAsync());
         Assert.Equal([("P-1", null), ("W-1", "A-1")], stunden.Select(s => (s.MontJourn.VorgangsNr, string.IsNullOrEmpty(s.MontJourn.WAnlagenNr) ? null : s.MontJourn.WAnlagenNr)));
         Assert.All(stunden, s => Assert.Equal((11, 1, 2d), (s.PersNr ?? 0, s.LohnartId ?? 0, s.Stunden ?? 0)));
+        // geladen werden die Buchungen mit ihrer Id
+        var buchungen = await host.RunAsync<IZeiterfassungService, IEnumerable<Dto.Zeiterfassung.DtoZeitbuchung>>("ADMIN", s => s.LoadZeitbuchungenAsync(DateTime.Today, DateTime.Today));
+        Assert.Equal(stunden.Select(s => (long)s.MontJournMonteureStundenId).Order(), buchungen.Select(b => b.ServerId).Order());
+
+        // eigene Buchungen schließen den Tag nicht ab: eine weitere wird angenommen, kein Tag ist abgeschlossen
+        ergebnis = await host.RunAsync<IZeiterfassungService, DtoZeiterfassungResults>("ADMIN", s => s.AddZeitmeldungenAsync([Meldung(6, ArbeitszeitVorgangsart.Projekt, "P-1")]));
+        Assert.Equal((6, (DateTime?)null), (Assert.Single(ergebnis.Success).ClientId, await host.RunAsync<IZeiterfassungService, DateTime?>("ADMIN", s => s.GetLetztenAbgeschlossenenTagAsync(11))));
+
+        // Favoriten: das erhaltene Projekt und der Wartungsauftrag (ohne Termin) bleiben beim Laden erhalten
+        await host.RunAsync<IZeiterfassungFavoritenService>("ADMIN", s => s.AddFavorite(new() { Vorgangsart = SearchResultVorgangsart.Projekt, Vorgangsnummer = "P-1" }));
+        await host.RunAsync<IZeiterfassungFavoritenService>("ADMIN", s => s.AddFavorite(new() { Vorgangsart = SearchResultVorgangsart.Wartung, Vorgangsnummer = "W-1" }));
+        Assert.Equal(["P-1", "W-1"], (await host.RunAsync<IZeiterfassungFavoritenService, IEnumerable<DtoSearchResultZeiterfassungTermin>>("ADMIN", s => s.LoadFavorites())).Select(f => f.Vorgangsnummer));
     }
 
     [Fact]

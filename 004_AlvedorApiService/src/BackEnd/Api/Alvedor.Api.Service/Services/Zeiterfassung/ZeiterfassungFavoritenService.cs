@@ -163,7 +163,7 @@ internal class ZeiterfassungFavoritenService : IZeiterfassungFavoritenService
         var ergebnis = vorgangsFavoriten.Where(p =>
                 (p.Vorgangsart == SearchResultVorgangsart.Projekt && gueltigeProjekte.Contains(p.Vorgangsnummer)) ||
                 (p.Vorgangsart == SearchResultVorgangsart.Regie && gueltigeRegie.Contains(p.Vorgangsnummer)) ||
-                (p.Vorgangsart == SearchResultVorgangsart.Wartung && gueltigeWartung.Contains(p.WartTerminNr)) ||
+                (p.Vorgangsart == SearchResultVorgangsart.Wartung && gueltigeWartung.Contains(p.Vorgangsnummer)) ||
                 (p.Vorgangsart == SearchResultVorgangsart.Montageauftrag))
             .ToList();
 
