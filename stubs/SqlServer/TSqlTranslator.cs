@@ -61,7 +61,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
     {
         Token first = s[0];
         if (first.Is("SET") && s.Count > 1 && s[1].Kind != TokenKind.Parameter || first.Is("ALTER") && s[1].Is("DATABASE")
-            || first.Is("IF") && s.Any(t => t.Is("SERVERPROPERTY")) || first.Is("DROP") && s[1].Is("DATABASE")
+            || first.Is("IF") && s.Any(t => t.Is("SERVERPROPERTY") || t.Is("SCHEMA_ID")) || first.Is("DROP") && s[1].Is("DATABASE")
             || first.Is("ALTER") && s[1].Is("TABLE") && s.Any(t => t.Is("FOREIGN")) || first.Is("CHECKPOINT"))
         {
             yield break;
@@ -82,7 +82,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             yield break;
         }
 
-        if (first.Is("IF") && s.Any(t => t.Is("objects")))
+        if (first.Is("IF") && s.Any(t => t.Text.Equals("objects", StringComparison.OrdinalIgnoreCase)))
         {
             // EnsureCreated: hat die Datenbank Benutzertabellen?
             string name = Database;
@@ -93,6 +93,16 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
         if (first.Is("CREATE") && s[1].Is("TABLE"))
         {
             yield return new TranslatedStatement { Sql = CreateTable(s) };
+            yield break;
+        }
+
+        if (first.Is("CREATE") && s.Any(t => t.Is("INDEX")))
+        {
+            // Indexnamen gelten in SQLite für die ganze Datei: der Name der Tabelle davor
+            int index = s.FindIndex(t => t.Is("INDEX"));
+            string on = Emit(s.Skip(index + 2).ToList(), createIndex: true);
+            string unique = s.Take(index).Any(t => t.Is("UNIQUE")) ? "UNIQUE " : "";
+            yield return new TranslatedStatement { Sql = $"CREATE {unique}INDEX \"{_tables.Last()}.{s[index + 1].Text}\" {on}" };
             yield break;
         }
 
@@ -272,7 +282,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             index++;
         }
 
-        string table = Emit(s.GetRange(index, ChainLength(s, index)));
+        string table = Emit(s.GetRange(index - 1, ChainLength(s, index) + 1))[s[index - 1].Text.Length..];
         string tableName = _tables.Last();
         int values = s.FindIndex(t => t.Is("VALUES"));
         int asIndex = IndexAtDepth0(s, values, t => t.Is("AS"));
@@ -338,8 +348,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
     private string CreateTable(List<Token> s)
     {
         int open = 2 + ChainLength(s, 2);
-        string table = Emit(s.GetRange(2, open - 2));
-        string tableName = _tables.Last();
+        string table = Emit(s.GetRange(1, open - 1))["TABLE".Length..];
         List<List<Token>> definitions = Arguments(s, open);
         string identity = definitions.FirstOrDefault(d => d.Any(t => t.Is("IDENTITY")))?[0].Text;
         var lines = new List<string>();
@@ -521,10 +530,10 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
         _tables.Select(t => tableColumns(t)).Where(c => c != null && c.ContainsKey(column)).Select(c => c[column]).FirstOrDefault();
 
     /// <summary>Gibt die Tokens als SQLite-Text aus: Namen, Funktionen, Literale.</summary>
-    private string Emit(List<Token> s)
+    private string Emit(List<Token> s, bool createIndex = false)
     {
         var output = new StringBuilder();
-        bool expectTable = false, fromList = false, aliasAllowed = false, createIndex = s.Count > 1 && s[0].Is("CREATE") && s.Any(t => t.Is("INDEX"));
+        bool expectTable = false, fromList = false, aliasAllowed = false;
         int fromDepth = -1, depth = 0;
         for (int i = 0; i < s.Count; i++)
         {
@@ -585,21 +594,15 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
                     }
                 }
 
-                bool isTable = parts.Count == 3 || parts.Count == 2 && parts[0].Equals("dbo", StringComparison.OrdinalIgnoreCase)
+                bool isTable = parts.Count == 3 || parts.Count == 2 && (expectTable || parts[0].Equals("dbo", StringComparison.OrdinalIgnoreCase))
                                || parts.Count == 1 && expectTable && !(t.Kind == TokenKind.Word && ClauseWords.Contains(t.Text));
-                if (expectTable && isTable && !createIndex || isTable && parts.Count > 1 || createIndex && expectTable && isTable)
+                if (isTable)
                 {
                     string db = parts.Count == 3 ? parts[0] : Database;
-                    string table = $"{db}.{parts[^1]}";
+                    string schema = parts.Count > 1 && parts[^2] != "" && !parts[^2].Equals("dbo", StringComparison.OrdinalIgnoreCase) ? parts[^2] + "." : "";
+                    string table = $"{db}.{schema}{parts[^1]}";
                     _tables.Add(table);
-                    if (createIndex && output.ToString().TrimEnd().EndsWith(" ON", StringComparison.OrdinalIgnoreCase))
-                    {
-                        output.Append($"\"{table}\" ");
-                    }
-                    else
-                    {
-                        output.Append($"\"{table}\" ");
-                    }
+                    output.Append($"\"{table}\" ");
 
                     // Alias merken; ohne Alias heißt die Tabelle in der Abfrage wie in T-SQL
                     int next = j + 1;
@@ -661,11 +664,11 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
                 case TokenKind.Symbol when t.Text == "+" && (i > 0 && s[i - 1].Kind == TokenKind.String || i + 1 < s.Count && s[i + 1].Kind == TokenKind.String):
                     output.Append("|| ");
                     continue;
-                case TokenKind.Word when i + 1 < s.Count && s[i + 1].Is("("):
-                    i = Function(s, i, output);
-                    continue;
                 case TokenKind.Word when t.Is("WITH") && i + 1 < s.Count && s[i + 1].Is("("):
                     i = Close(s, i + 1); // Tabellenhinweise (TABLOCKX, NOLOCK) und OPENJSONs WITH-Spalten
+                    continue;
+                case TokenKind.Word when i + 1 < s.Count && s[i + 1].Is("("):
+                    i = Function(s, i, output);
                     continue;
                 case TokenKind.Word when t.Is("GETDATE") || t.Is("CURRENT_TIMESTAMP"):
                     output.Append("strftime('%Y-%m-%dT%H:%M:%f', 'now', 'localtime') ");
@@ -714,7 +717,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             "CONCAT" => "(" + string.Join(" || ", args.Select(a => $"ifnull({Emit(a)}, '')")) + ")",
             "FORMAT" => $"CAST({Arg(0)} AS TEXT)",
             "SERVERPROPERTY" => "NULL",
-            _ => $"{s[i].Text}({string.Join(", ", args.Select(Emit))})"
+            _ => $"{s[i].Text}({string.Join(", ", args.Select(a => Emit(a)))})"
         };
         output.Append(text).Append(' ');
         return close;

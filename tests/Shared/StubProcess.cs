@@ -7,7 +7,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 
-namespace Alvedor.Identity.Storage.Tests;
+namespace Alvedor.Tests.Shared;
 
 /// <summary>Startet einen Ersatz aus stubs/ (gebaut über die ProjectReference) und wartet, bis er auf seinem Port annimmt.</summary>
 public sealed class StubProcess : IDisposable
