@@ -53,6 +53,8 @@ public sealed class VorgangTests
         Assert.Equal(["R-7", "R-8"], (await Suche(LookupType.Regie, "R-")).Select(r => r.Vorgangsnummer).OrderBy(n => n));
         Assert.Empty(await Suche(LookupType.Regie, "Schwimmbad"));
         Assert.Equal("A-100", Assert.Single(await Suche(LookupType.Wartungsanlage, "Kesselanlage")).Vorgangsnummer);
+        // die Einrichtung nennt die Filter je Such-Bereich (alle Suchdienste, auch die Mahnungen, nennen ihre Bereiche)
+        Assert.Contains(FilterType.Bestellnummer, (await host.RunAsync<IVorgangSucheLocatorService, DtoVorgangSucheSetup>("ADMIN", s => Task.FromResult(s.GetSetup()))).FilterTypes[(int)LookupType.Bestellung]);
 
         var details = Assert.IsType<DtoDetailsRegie>(await host.RunAsync<IVorgangAnzeigeService, DtoDetailsBase>("ADMIN", s => s.LoadDetailsAsync(ErgebnisArt.Regie, "R-7")));
         Assert.Equal(("R-7", "Heizungstausch Müller", RegieHauptStatus.Erhalten), (details.Nummer, details.Betreff, details.Status));

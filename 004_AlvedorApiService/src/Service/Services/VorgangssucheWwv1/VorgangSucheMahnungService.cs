@@ -20,7 +20,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
 {
     internal class VorgangSucheMahnungService(ILogger<VorgangSucheMahnungService> logger, IAlvedorContext ctx, IMapperConfigurationFactory mapperConfigurationFactory, IRechtService rechtService) : VorgangSucheBase<Rechnung, DtoVorgangSucheErgebnisRechnungGutschriftMahnung, string>(logger, ctx, mapperConfigurationFactory, rechtService, Alvedor.Api.Shared.Dto.Recht.Recht.Rechnung_Aufruf, r => r.RechNr, r => r.RechNr, r => r.RechNr, _ => LookupType.Mahnung)
     {
-        protected override LookupType[] LookupTypes { get; }
+        protected override LookupType[] LookupTypes { get; } = new[] { LookupType.Mahnung };
 
         protected override (string, LookupType)? BaueAlternativenDtoLookupType(LookupType lookupType)
         {
@@ -28,7 +28,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
                 typeof(DtoVorgangSucheErgebnisRechnungGutschriftMahnung).GetConstructors()[0].GetParameters().First(pInfo => pInfo.ParameterType == typeof(LookupType)).Name, lookupType);
         }
 
-        protected override Dictionary<string, Expression<Func<Rechnung, string, bool>>> FilterTypes { get; }
+        protected override Dictionary<string, Expression<Func<Rechnung, string, bool>>> FilterTypes { get; } = new();
 
         protected override void CreateZusaetzlichesMapping(IMappingExpression<Rechnung, DtoVorgangSucheErgebnisRechnungGutschriftMahnung> mappingExpression, Bezugsziel bezugsziel, LookupType lookupType)
         {

@@ -44,7 +44,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
 		/// <summary>
 		/// Die dem Lookup-Typ zugeordneten Filter.
 		/// </summary>
-		protected override Dictionary<string, System.Linq.Expressions.Expression<Func<RegieWartungAnlage, string, bool>>> FilterTypes { get; }
+		protected override Dictionary<string, System.Linq.Expressions.Expression<Func<RegieWartungAnlage, string, bool>>> FilterTypes { get; } = new();
 
 		#endregion Eigenschaften
 

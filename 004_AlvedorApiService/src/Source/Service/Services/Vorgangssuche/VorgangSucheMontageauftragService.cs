@@ -17,7 +17,7 @@ internal class VorgangSucheMontageauftragService(ILogger<VorgangSucheMontageauft
 {
     protected override LookupType[] LookupTypes => [LookupType.Montageauftrag];
 
-    protected override Dictionary<string, Expression<Func<MontJourn, string, bool>>> FilterTypes => null;
+    protected override Dictionary<string, Expression<Func<MontJourn, string, bool>>> FilterTypes => new();
 
     protected override void CreateZusaetzlichesMapping(IMappingExpression<MontJourn, DtoVorgangSucheErgebnisMontageauftrag> mappingExpression, Bezugsziel bezugsziel,
         LookupType lookupType)
