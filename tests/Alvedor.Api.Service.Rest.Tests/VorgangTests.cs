@@ -40,6 +40,8 @@ public sealed class VorgangTests
                 new RegiePos { PosKey = "R-7|3", PosProj = "R-7", PosSaKZ = "P", PosTitel = "01", PosNr = "0002", PosText1 = "Montage", PosSaSZ = "A", PosZsKZ = "G", PosMenge = 8, PosEinh = "h" },
                 new RegiePos { PosKey = "R-7|4", PosProj = "R-7", PosSaKZ = "P", PosTitel = "01", PosNr = "0003", PosText1 = "gelöscht", PosSaSZ = "D" });
             ctx.ErlGrp.Add(new Model.Entities.Journal.ErlGrp { AbtNr = 1, Bezeichnung = "Kundendienst" });
+            // eine Bestellung und die Zeile des Nummernkreises (Startnummer hinter drei Leerzeichen)
+            ctx.Bestellung.AddRange(new Model.Entities.Bestelldaten.Bestellung { BestellNr = "B-1000" }, new Model.Entities.Bestelldaten.Bestellung { BestellNr = "   B-1001" });
             if (wartungV2) ctx.WartungAnlagen.Add(new WartungAnlage { AnlagenNr = "A-100", Bezeichnung = "Kesselanlage Nord", Abteilungsnummer = 1, ErfasstUser = "ADMIN" });
             else ctx.WartAnlagen.Add(new WartAnlagen { AnlagenNr = "A-100", Bezeichnung = "Kesselanlage Nord" });
         });
@@ -53,6 +55,7 @@ public sealed class VorgangTests
         Assert.Equal(["R-7", "R-8"], (await Suche(LookupType.Regie, "R-")).Select(r => r.Vorgangsnummer).OrderBy(n => n));
         Assert.Empty(await Suche(LookupType.Regie, "Schwimmbad"));
         Assert.Equal("A-100", Assert.Single(await Suche(LookupType.Wartungsanlage, "Kesselanlage")).Vorgangsnummer);
+        Assert.Equal("B-1000", Assert.Single(await Suche(LookupType.Bestellung, "B-10")).Vorgangsnummer);
         // die Einrichtung nennt die Filter je Such-Bereich (alle Suchdienste, auch die Mahnungen, nennen ihre Bereiche)
         Assert.Contains(FilterType.Bestellnummer, (await host.RunAsync<IVorgangSucheLocatorService, DtoVorgangSucheSetup>("ADMIN", s => Task.FromResult(s.GetSetup()))).FilterTypes[(int)LookupType.Bestellung]);
 

@@ -47,6 +47,8 @@ internal class VorgangSucheBestellungService(
             b.BestellNr.Contains(begriff) || b.Bezeichnung.Contains(begriff) || b.VorgangsNr.Contains(begriff) ||
             b.BestellAdr.Contains(begriff) || b.LieferAdr.Contains(begriff) || b.KomAdr.Contains(begriff) ||
             b.LieferName.Contains(begriff) || b.KomName.Contains(begriff)));
+        // ohne die Zeile des Nummernkreises (BestellNr mit drei Leerzeichen vorn)
+        query = query.Where(b => !b.BestellNr.StartsWith("   "));
 
         if (suche.SucheType == SucheType.Aktive)
             query = query.Where(b => b.BestellFortschritt < BestellFortschritt.Abgeschlossen);
@@ -76,7 +78,7 @@ internal class VorgangSucheBestellungService(
 
         var configuration = GetMappingConfiguration(LookupType.Bestellung, bezugsziel);
         return await AlvedorContext.Bestellung
-            .Where(b => keyList.Contains(b.BestellNr))
+            .Where(b => keyList.Contains(b.BestellNr) && !b.BestellNr.StartsWith("   "))
             .OrderByDescending(SortKriterium)
             .ProjectTo<DtoVorgangSucheErgebnisBestellung>(configuration)
             .ToArrayAsync();
