@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Termin.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
 using Xunit;
@@ -34,5 +36,7 @@ public sealed class TerminRechtTests
         Assert.False(await host.RunAsync<ITerminRechtService, bool>("MAX", s => s.IsTerminAendernAllowedAsync("OTTO")));
         Assert.True(await host.RunAsync<ITerminRechtService, bool>("OTTO", s => s.IsTerminAendernAllowedAsync("MAX")));
         Assert.True(await host.RunAsync<ITerminRechtService, bool>("ADMIN", s => s.IsTerminAendernAllowedAsync("MAX")));
+        // die Stufen der erfragten Rechte nach ihrer Id
+        Assert.Equal(new Dictionary<int, int> { [310] = 0, [483] = 20 }, await host.RunAsync<IRechtService, IDictionary<int, int>>("OTTO", s => s.LoadRechteAsync([Recht.Wartung_Allgemein, Recht.TerminenTerminAendernAllerNutzer])));
     }
 }

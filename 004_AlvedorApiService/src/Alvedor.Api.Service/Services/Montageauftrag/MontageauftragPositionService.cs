@@ -63,7 +63,7 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
             // #13688 Nettopreisanzeige bei mobilen Monteuren ausschalten, wenn das Recht 411 < 10 gesetzt ist. 
             if (mobMonteur)
             {
-                var recht = await _rechtService.LoadRechtByIdAsync(Recht.ReadNetPrice);
+                var recht = await _rechtService.LoadRechtByIdAsync(Recht.MobMonteurV2_AnzeigeNettopreis);
                 nettopreisAnzeigen = (int)recht.Level >= 10;
             }
 

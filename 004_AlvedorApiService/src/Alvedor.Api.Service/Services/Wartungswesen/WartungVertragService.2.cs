@@ -21,7 +21,7 @@ internal partial class WartungVertragService : IWartungVertragService
     {
         _logger.LogTrace("{Method} ({vertragId}, {betrag})", nameof(SaveVertragerhoehungBetragAsync), vertragId, betrag);
 
-        await _rechtService.EnsureZugriffAsync(Recht.AuftragswesenAbsatz310, RechtLevel.Ändern20);
+        await _rechtService.EnsureZugriffAsync(Recht.Wartung_Allgemein, RechtLevel.Ändern20);
 
         try
         {

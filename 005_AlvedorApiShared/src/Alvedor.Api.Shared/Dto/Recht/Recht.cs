@@ -46,12 +46,6 @@ public enum Recht : int
     Vorgangsanzeige_AnzeigeBestellwert = 420,
     MobMonteurV2_AuftragAenderungAblehnen = 422,
 
-    // Gleiche IDs wie oben: aus dem Code abgeleitet
-    ReadNetPrice = MobMonteurV2_AnzeigeNettopreis, // #13688: "Recht 411"
-    AktivitaetAktion = Aktivitaetenmanagement_NichtEigene, // andere Fassung von EnsureAktivitaetenNichtEigeneSchreibenAsync
-    AktivitaetWeg = Aktivitaetenmanagement_WegDelegieren, // andere Fassung von EnsureAktivitaetenWegDelegierenAsync
-    AuftragswesenAbsatz310 = Wartung_Allgemein, // ID im Namen
-
     _19000Archiv = 19000, // ID im Namen
 
     // Weitere von Aufrufern verwendete Rechte, fortlaufend ab 423

@@ -44,7 +44,7 @@ internal class AktivitaetenRechtService(ILogger<AktivitaetenRechtService> logger
 		logger.LogTrace("{Method} ({vorherigerEigentuemer})", nameof(EnsureAktivitaetenWegDelegierenAsync), vorherigerEigentuemer);
 		if (vorherigerEigentuemer != benutzerContext.Anmeldekuerzel)
 		{
-			await rechtService.EnsureZugriffAsync(Recht.AktivitaetWeg, RechtLevel.Delegiert);
+			await rechtService.EnsureZugriffAsync(Recht.Aktivitaetenmanagement_WegDelegieren, RechtLevel.Delegiert);
 		}
 	}
 
@@ -58,7 +58,7 @@ internal class AktivitaetenRechtService(ILogger<AktivitaetenRechtService> logger
 		logger.LogTrace("{Method} ({aktuellenEigentuemer})", nameof(EnsureAktivitaetenNichtEigeneSchreibenAsync), aktuellenEigentuemer);
 		if (!string.Equals(aktuellenEigentuemer, benutzerContext.Anmeldekuerzel, StringComparison.CurrentCultureIgnoreCase))
 		{
-			await rechtService.EnsureZugriffAsync(Recht.AktivitaetAktion, RechtLevel.Delegiert);
+			await rechtService.EnsureZugriffAsync(Recht.Aktivitaetenmanagement_NichtEigene, RechtLevel.Delegiert);
 		}
 	}
 
