@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Alvedor.Api.Model.Entities.Katalogssteuerdatei;
+using Alvedor.Api.Model.Values.Artikel;
 using Alvedor.Api.Models.Artikel.Entities;
 using Alvedor.Api.Service.Dto.Artikel;
 using Alvedor.Api.Service.Services.Artikel.Contracts;
@@ -37,5 +38,8 @@ public sealed class ArtikelTests
         var treffer = await host.RunAsync<IArtikelService, IEnumerable<DtoArtikel>>("ADMIN", s => s.SearchArtikelAsync("Kupferrohr 18", "DATA"));
         Assert.Equal(["DATA0002"], treffer.Select(a => a.Schluessel));
         Assert.Empty(await host.RunAsync<IArtikelService, IEnumerable<DtoArtikel>>("ADMIN", s => s.SearchArtikelAsync("Kupferrohr", "SANI")));
+        // ein Verzeichnis mit dem Bereich "0001" bis "0002" des Katalogs SANI
+        var verzeichnis = new DtoArtikelVerzeichnis { VerzeichnisDetails = [new DtoArtikelVerzeichnisDetails { Bezugsart = Bezugart.VonBis, Bezugkatalog = "SANI", Bezugsnummer = "0001|0002" }] };
+        Assert.Equal(["SANI0001"], (await host.RunAsync<IArtikelVerzeichnisService, IEnumerable<DtoArtikel>>("ADMIN", s => s.LoadArtikelInVerzeichnisAsync(verzeichnis))).Select(a => a.Schluessel));
     }
 }

@@ -148,7 +148,7 @@ namespace Alvedor.Api.Service.Services.Artikel
             var von = x[0];
             var bis = x[1];
             using var scope = _artikelDbContextFactory.GetDbContext(verzeichnisVerzeichnisDetail.Bezugkatalog.ShortenString(4), out var artikelDbContext);
-            return artikelDbContext.ArtSatzA.WhereVezeichnisVonBis(von, bis, bezugart);
+            return artikelDbContext.ArtSatzA.Where(a => a.Bereich == verzeichnisVerzeichnisDetail.Bezugkatalog.ShortenString(4)).WhereVezeichnisVonBis(von, bis, bezugart);
         }
 
         private void PatchArtikeldetails(List<DtoArtikelVerzeichnis> artikelVerzeichnisse, List<DtoArtikelVerzeichnisDetails> verzeichnisDetailsZuVerzeichnissen, string katalogkuerzel)
