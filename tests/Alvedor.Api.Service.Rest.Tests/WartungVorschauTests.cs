@@ -14,8 +14,8 @@ using Xunit;
 namespace Alvedor.Api.Service.Rest.Tests;
 
 /// <summary>
-/// Wartungsvorschau der nächsten zwölf Monate: der Vertrag (Rechnung quartalsweise ab dem laufenden Monat) bringt seinen Betrag in jedem
-/// dritten Monat, das Intervall (alle sechs Monate ab dem laufenden) einen geplanten Termin mit Planstunden. Die Wartungsaufträge liest die
+/// Wartungsvorschau der nächsten zwölf Monate: der Vertrag (Rechnung quartalsweise ab dem laufenden Monat, Ende im siebten Monat) bringt seinen
+/// Betrag in jedem dritten Monat bis zu seinem Ende, das Intervall (alle sechs Monate ab dem laufenden) einen geplanten Termin mit Planstunden. Die Wartungsaufträge liest die
 /// Vorschau aus RegieWartung: im neuen Wartungswesen (V2) zählt der erledigte Auftrag des Monats mit seinem Positionsbetrag.
 /// </summary>
 public sealed class WartungVorschauTests
@@ -37,7 +37,7 @@ public sealed class WartungVorschauTests
             ctx.WartungVertraege.Add(new WartungVertraegeAnlage
             {
                 VertragsNr = "V-1", AnlagenNummer = "A-1", Anlagenart = Anlagenart.Anlage, VertragZurueck = true, AbrechnungNachErbrachterLeistung = false,
-                Beginn = monat.AddYears(-1), Rechnungsmonat = heute.Month, Rechnungszyklus = 3, Betrag = 300m
+                Beginn = monat.AddYears(-1), Ende = monat.AddMonths(7).AddDays(-1), Rechnungsmonat = heute.Month, Rechnungszyklus = 3, Betrag = 300m
             });
             ctx.WartungIntervalle.Add(new WartungIntervalle
             {
@@ -65,7 +65,7 @@ public sealed class WartungVorschauTests
         Assert.Equal(Enumerable.Range(0, 12).Select(i => (monat.AddMonths(i).Month, monat.AddMonths(i).Year)), monate.Select(m => (m.Monat, m.Jahr)));
 
         var erwartet = Enumerable.Range(0, 12).Select(i => (
-            Betrag: (i % 3 == 0 ? 300m : 0m) + (wartungV2 && i == 0 ? 100m : 0m),
+            Betrag: (i % 3 == 0 && i <= 6 ? 300m : 0m) + (wartungV2 && i == 0 ? 100m : 0m),
             Geplant: i % 6 == 0 ? 1 : 0,
             Planstunden: i % 6 == 0 ? 2m : 0m,
             Erledigt: wartungV2 && i == 0 ? 1 : 0));

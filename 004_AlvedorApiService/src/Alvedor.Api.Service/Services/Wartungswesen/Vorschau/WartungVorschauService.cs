@@ -268,7 +268,7 @@ internal class WartungVorschauService(ILogger<WartungVorschauService> logger, IR
         var betrag = anlage.Vertraege
                          .Where(v => v.VertragZurueck == true)
                          .Where(v => v.AbrechnungNachErbrachterLeistung == false)
-                         .Where(v => v.Beginn <= monatDatum && (v.Ende == null || v.Ende < monatDatum.AddMonths(1)))
+                         .Where(v => v.Beginn <= monatDatum && (v.Ende == null || v.Ende >= monatDatum))
                          .Where(v => v.Rechnungsmonat != 0 &&
                                      (v.Rechnungsmonat == monatDatum.Month ||
                                       v.Rechnungszyklus == Wartungsvertragsrechnungsturnus.Monatlich ||
