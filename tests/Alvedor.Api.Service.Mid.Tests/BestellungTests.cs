@@ -27,11 +27,12 @@ public sealed class BestellungTests
         await host.SeedAsync(ctx =>
         {
             ctx.AdrAdressen.Add(new AdrAdressen { AdrNrGes = "LIEF1", Name = "Großhandel" });
-            ctx.Projekt.AddRange(new Model.Entities.Projekt.Projekt { ProjNr = "P-1" }, new Model.Entities.Projekt.Projekt { ProjNr = "P-2" });
+            ctx.Projekt.AddRange(new Model.Entities.Projekt.Projekt { ProjNr = "P-1", Version = 0 }, new Model.Entities.Projekt.Projekt { ProjNr = "P-2" });
             ctx.Bestellung.AddRange(
                 new BestellungProjekt { BestellNr = "B-1000", VorgangsNr = "P-1", BestellAdr = "LIEF1", BestellFortschritt = BestellFortschritt.Gedruckt, SachBearb = "ADMIN" },
                 new BestellungProjekt { BestellNr = "B-1001", VorgangsNr = "P-1", BestellFortschritt = BestellFortschritt.Abgeschlossen },
-                new BestellungProjekt { BestellNr = "B-1002", VorgangsNr = "P-2", BestellFortschritt = BestellFortschritt.Erfasst });
+                new BestellungProjekt { BestellNr = "B-1002", VorgangsNr = "P-2", BestellFortschritt = BestellFortschritt.Erfasst },
+                new BestellungProjekt { BestellNr = "   B-1003" }); // die Zeile des Nummernkreises (Startnummer)
         });
         await host.AddBenutzerAsync(7, "MAX");
 
@@ -46,5 +47,8 @@ public sealed class BestellungTests
         var neu = new DtoBestellungAnlegen { Vorgang = new DtoVorgang { VorgangsNr = "P-1", Vorgangsart = VorgangsArt.Projekt }, Beschreibung = "Material" };
         await Assert.ThrowsAsync<AlvedorInvalidOperationException>(() => host.RunAsync<IBestellungService, DtoBestellung>("MAX", s => s.AddVorgangBestellung(neu)));
         await Assert.ThrowsAsync<AlvedorInvalidOperationException>(() => host.RunAsync<IBestellungService, DtoBestellung>("ADMIN", s => s.AddVorgangBestellung(neu)));
+        neu.Lieferant = "LIEF1";
+        // mit Lieferant legt ADMIN sie an (liest dabei die eigene Firma samt Logo, System.Drawing)
+        Assert.Equal("Großhandel", (await host.RunAsync<IBestellungService, DtoBestellung>("ADMIN", s => s.AddVorgangBestellung(neu))).Lieferant?.Name);
     }
 }
