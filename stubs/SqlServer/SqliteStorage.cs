@@ -107,7 +107,7 @@ internal sealed class SqliteSession : IDisposable
                     results.Add(result);
                 }
             }
-            catch (Exception e) when (e is SqliteException or InvalidOperationException or FormatException or InvalidCastException or OverflowException)
+            catch (Exception e)
             {
                 Console.WriteLine($"error: {e.Message}\n  T-SQL: {sql}\n  SQLite: {statement.Sql}");
                 results.Add(new StatementResult { Error = e.Message, ErrorNumber = e is SqliteException { SqliteErrorCode: 19 } ? 2627 : 50000 });

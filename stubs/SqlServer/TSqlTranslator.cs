@@ -146,11 +146,10 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
         var translated = new TranslatedStatement { Sql = sql };
         if (returning != null)
         {
-            string target = _tables.FirstOrDefault();
-            var list = returning.Select(t => t.Kind == TokenKind.Name || t.Kind == TokenKind.Word ? t : t).ToList();
-            translated.Sql += " RETURNING " + Emit(StripPseudoTables(list));
+            List<Token> list = StripPseudoTables(returning);
+            translated.Sql += " RETURNING " + Emit(list);
             translated.ReturnsRows = true;
-            translated.Hints = SelectListHints(StripPseudoTables(list), target);
+            translated.Hints = SelectListHints(list, _tables.FirstOrDefault());
         }
         else if (s[0].Is("SELECT") || s[0].Is("WITH"))
         {
@@ -384,7 +383,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
                 typeEnd = Close(definition, typeEnd) + 1;
             }
 
-            string typeText = string.Concat(definition.GetRange(1, typeEnd - 1).Select(t => t.Text + (t.Is(",") ? "" : "")));
+            string typeText = string.Concat(definition.GetRange(1, typeEnd - 1).Select(t => t.Text));
             SqlType type = SqlType.Parse(typeText);
             var line = new StringBuilder($"\"{column}\" ");
             if (column == identity)

@@ -30,7 +30,7 @@ internal sealed record SqlType(string Name, int Precision = 0, int Scale = 0)
             "numeric" => "decimal",
             "money" or "smallmoney" => "money",
             "real" => "real",
-            "nchar" or "varchar" or "char" or "ntext" or "text" or "xml" or "sysname" or "text" => "nvarchar",
+            "nchar" or "varchar" or "char" or "ntext" or "text" or "xml" or "sysname" => "nvarchar",
             "binary" or "image" or "rowversion" or "timestamp" => "varbinary",
             "smalldatetime" => "datetime",
             _ => parts[0]
@@ -438,17 +438,13 @@ internal sealed class TdsWriter
             object value = row[i];
             if (value == null || value is DBNull)
             {
-                switch (type.Name)
+                if (type.Name is "nvarchar" or "varbinary")
                 {
-                    case "nvarchar" or "varbinary":
-                        _writer.Write(ulong.MaxValue);
-                        break;
-                    case "date":
-                        _writer.Write((byte)0);
-                        break;
-                    default:
-                        _writer.Write((byte)0);
-                        break;
+                    _writer.Write(ulong.MaxValue); // PLP NULL
+                }
+                else
+                {
+                    _writer.Write((byte)0);
                 }
 
                 continue;
