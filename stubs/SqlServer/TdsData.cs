@@ -217,6 +217,19 @@ internal sealed class TdsReader(byte[] data, int position)
                 ushort maxLength = UInt16();
                 return new(name, SqlType.VarBinary, maxLength == 0xFFFF ? Plp() : Counted());
             }
+            case 0x63 or 0x23 or 0x22: // NTEXT, TEXT, IMAGE: Länge 4 Bytes, Kollation bei Text, Wert mit Länge 4 Bytes (-1: NULL)
+            {
+                Int32();
+                if (type != 0x22)
+                {
+                    Bytes(5);
+                }
+
+                int length = Int32();
+                byte[] value = length < 0 ? null : Bytes(length);
+                return type == 0x22 ? new(name, SqlType.VarBinary, value)
+                    : new(name, SqlType.NVarChar, value == null ? null : type == 0x63 ? Encoding.Unicode.GetString(value) : Encoding.Latin1.GetString(value));
+            }
             default:
                 throw new NotSupportedException($"Parameter type 0x{type:X2} is not supported by the stand-in.");
         }

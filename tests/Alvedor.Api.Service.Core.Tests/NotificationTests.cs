@@ -8,6 +8,7 @@ using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
 using Alvedor.Api.Model.Entities.AlvedorUser;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Personal;
+using Alvedor.Api.Model.Entities.Termindaten;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Model.Values.Push;
 using Alvedor.Api.Service.Security.Contracts;
@@ -76,6 +77,27 @@ public sealed class NotificationTests(CoreServers servers)
         Assert.Equal(new[] { "MA-1" }, entzogene);
 
     }
+
+    [Fact]
+    public async Task TermineMitWiedervorlageZumZeitpunktWerdenFuerBenutzerUndPersonalnummerGefunden()
+    {
+        using var host = PushHost("push-termin");
+        await host.SeedAsync(ctx =>
+        {
+            Registrieren(ctx, AppClientId.BnApp);
+            ctx.Personal.Add(new Personal { PersonalNr = 7, BenutzerId = "MAX" });
+            ctx.MontStrgTermine.AddRange(Termin(1, "MAX", Persart.Person), Termin(2, "7", Persart.Mitarbeiter), Termin(3, "OTTO", Persart.Person));
+        });
+
+        var termine = await host.RunAsync<ITerminNotificationService, System.Collections.Generic.IEnumerable<Dto.Push.DtoNotificationInfo<int>>>(
+            s => s.GetTerminNotificationsAsync(Jetzt));
+        Assert.Equal(new[] { 1, 2 }, termine.Select(n => n.Id).Order());
+    }
+
+    private static MontStrgTermine Termin(int id, string persNr, Persart persArt) => new()
+    {
+        TerminId = id, Kurzbezeichnung = $"Termin {id}", WV = true, WVDatum = Jetzt, MontStrgPers = { new MontStrgPers { PersNr = persNr, PersArt = persArt } }
+    };
 
     private CoreTestHost PushHost(string pushTarget) => new(servers, pushTarget: pushTarget);
 

@@ -34,7 +34,7 @@ internal class TerminNotificationService : NotificationServiceBase, ITerminNotif
     var termine = new List<DtoNotificationInfo<int>>();
     foreach (var benutzer in registierteBenutzer)
     {
-      var korrTeilnehmer = await _terminService.GetTeilnehmerKorrespondierendAsync(benutzer, Persart.Mitarbeiter);
+      var korrTeilnehmer = await _terminService.GetTeilnehmerKorrespondierendAsync(benutzer, Persart.Person);
       var benKz = benutzer;
       var neueTermine = (await LoadTermineZumZeitpunktAsync(timestamp, korrTeilnehmer, benutzer))
         .Select(id => new DtoNotificationInfo<int> { Id = id, Empfaenger = [benKz], MessageType = MessageType.NeuerTermin });
@@ -52,7 +52,7 @@ internal class TerminNotificationService : NotificationServiceBase, ITerminNotif
     return await Ctx.MontStrgTermine
               // WV-Flag ist gesetzt (Wiedervorlage)
               .Where(t => t.WV == true && t.WVDatum == timestamp)
-              .WhereIstTerminTeilnehmerUndKorrespondierend(!string.IsNullOrEmpty(korrTeilnehmer.PersNr), benutzer, Persart.Mitarbeiter, korrTeilnehmer.PersNr, korrTeilnehmer.PersArt)
+              .WhereIstTerminTeilnehmerUndKorrespondierend(!string.IsNullOrEmpty(korrTeilnehmer.PersNr), benutzer, Persart.Person, korrTeilnehmer.PersNr, korrTeilnehmer.PersArt)
               .Select(t => t.TerminId)
               .ToListAsync();
   }
