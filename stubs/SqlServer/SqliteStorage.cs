@@ -58,14 +58,12 @@ internal sealed class SqliteSession : IDisposable
 {
     private readonly SqliteStorage _storage;
     private readonly SqliteConnection _connection;
-    private readonly string _loginDatabase;
     private SqliteTransaction _transaction;
     private long _descriptor;
 
     public SqliteSession(SqliteStorage storage, string database)
     {
         _storage = storage;
-        _loginDatabase = database;
         Database = database;
         _connection = new SqliteConnection(storage.ConnectionString);
         _connection.Open();
@@ -74,7 +72,7 @@ internal sealed class SqliteSession : IDisposable
         command.ExecuteNonQuery();
     }
 
-    public string Database { get; private set; }
+    public string Database { get; }
 
     public List<StatementResult> ExecuteBatch(string sql, List<SqlParameterValue> parameters)
     {
@@ -92,7 +90,6 @@ internal sealed class SqliteSession : IDisposable
             return [new StatementResult { Error = $"The SQL Server stand-in cannot translate this statement: {e.Message}" }];
         }
 
-        Database = translator.Database;
         foreach (TranslatedStatement statement in statements)
         {
             try
@@ -175,14 +172,6 @@ internal sealed class SqliteSession : IDisposable
             : SqlType.NVarChar;
     }
 
-    public StatementResult CreateDatabase(string name) => new();
-
-    public StatementResult Use(string name)
-    {
-        Database = name;
-        return new StatementResult();
-    }
-
     public StatementResult HasTables(string database)
     {
         using SqliteCommand command = _connection.CreateCommand();
@@ -219,8 +208,6 @@ internal sealed class SqliteSession : IDisposable
         {
             RollbackTransaction();
         }
-
-        Database = _loginDatabase;
     }
 
     public void Dispose()

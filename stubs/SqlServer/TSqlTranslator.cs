@@ -42,8 +42,6 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
     private readonly Dictionary<string, string> _aliases = new(StringComparer.OrdinalIgnoreCase);
     private readonly List<string> _tables = [];
 
-    public string Database { get; set; } = database;
-
     public List<TranslatedStatement> Translate(string batch)
     {
         var result = new List<TranslatedStatement>();
@@ -60,32 +58,17 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
     private IEnumerable<TranslatedStatement> TranslateStatement(List<Token> s)
     {
         Token first = s[0];
-        if (first.Is("SET") && s.Count > 1 && s[1].Kind != TokenKind.Parameter || first.Is("ALTER") && s[1].Is("DATABASE")
-            || first.Is("IF") && s.Any(t => t.Is("SERVERPROPERTY") || t.Is("SCHEMA_ID")) || first.Is("DROP") && s[1].Is("DATABASE")
-            || first.Is("ALTER") && s[1].Is("TABLE") && s.Any(t => t.Is("FOREIGN")) || first.Is("CHECKPOINT"))
+        // SET-Optionen, Schemas (die Namen tragen sie mit) und Fremdschlüssel (SQLite prüft sie hier nicht)
+        if (first.Is("SET") && s.Count > 1 && s[1].Kind != TokenKind.Parameter || first.Is("IF") && s.Any(t => t.Is("SCHEMA_ID"))
+            || first.Is("ALTER") && s[1].Is("TABLE") && s.Any(t => t.Is("FOREIGN")))
         {
-            yield break;
-        }
-
-        if (first.Is("CREATE") && s[1].Is("DATABASE"))
-        {
-            string name = s[2].Text;
-            yield return new TranslatedStatement { Special = session => session.CreateDatabase(name) };
-            yield break;
-        }
-
-        if (first.Is("USE"))
-        {
-            string name = s[1].Text;
-            Database = name;
-            yield return new TranslatedStatement { Special = session => session.Use(name) };
             yield break;
         }
 
         if (first.Is("IF") && s.Any(t => t.Text.Equals("objects", StringComparison.OrdinalIgnoreCase)))
         {
             // EnsureCreated: hat die Datenbank Benutzertabellen?
-            string name = Database;
+            string name = database;
             yield return new TranslatedStatement { Special = session => session.HasTables(name) };
             yield break;
         }
@@ -465,7 +448,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             return null;
         }
 
-        if (e[0].Is("CAST") || e[0].Is("CONVERT") || e[0].Is("TRY_CAST"))
+        if (e[0].Is("CAST") || e[0].Is("CONVERT"))
         {
             int asIndex = e.FindLastIndex(t => t.Is("AS"));
             if (e[0].Is("CONVERT"))
@@ -493,7 +476,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             return then < 0 ? null : Hint(e.GetRange(then + 1, end - then - 1), table);
         }
 
-        if ((e[0].Is("MAX") || e[0].Is("MIN") || e[0].Is("SUM") || e[0].Is("AVG") || e[0].Is("COALESCE") || e[0].Is("ISNULL") || e[0].Is("ABS"))
+        if ((e[0].Is("MAX") || e[0].Is("MIN") || e[0].Is("SUM") || e[0].Is("AVG") || e[0].Is("COALESCE"))
             && e.Count > 1 && e[1].Is("("))
         {
             return Hint(Arguments(e, 1)[0], table);
@@ -597,7 +580,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
                                || parts.Count == 1 && expectTable && !(t.Kind == TokenKind.Word && ClauseWords.Contains(t.Text));
                 if (isTable)
                 {
-                    string db = parts.Count == 3 ? parts[0] : Database;
+                    string db = parts.Count == 3 ? parts[0] : database;
                     string schema = parts.Count > 1 && parts[^2] != "" && !parts[^2].Equals("dbo", StringComparison.OrdinalIgnoreCase) ? parts[^2] + "." : "";
                     string table = $"{db}.{schema}{parts[^1]}";
                     _tables.Add(table);
@@ -652,13 +635,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
                     output.Append('\'').Append(t.Text).Append("' ");
                     continue;
                 case TokenKind.Parameter:
-                    output.Append(t.Text.ToUpperInvariant() switch
-                    {
-                        "@@ROWCOUNT" => "changes()",
-                        "@@IDENTITY" => "last_insert_rowid()",
-                        "@@TRANCOUNT" => "0",
-                        _ => t.Text
-                    }).Append(' ');
+                    output.Append(t.Text.Equals("@@ROWCOUNT", StringComparison.OrdinalIgnoreCase) ? "changes()" : t.Text).Append(' ');
                     continue;
                 case TokenKind.Symbol when t.Text == "+" && (i > 0 && s[i - 1].Kind == TokenKind.String || i + 1 < s.Count && s[i + 1].Kind == TokenKind.String):
                     output.Append("|| ");
@@ -668,9 +645,6 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
                     continue;
                 case TokenKind.Word when i + 1 < s.Count && s[i + 1].Is("("):
                     i = Function(s, i, output);
-                    continue;
-                case TokenKind.Word when t.Is("GETDATE") || t.Is("CURRENT_TIMESTAMP"):
-                    output.Append("strftime('%Y-%m-%dT%H:%M:%f', 'now', 'localtime') ");
                     continue;
                 default:
                     output.Append(t.Text).Append(' ');
@@ -691,31 +665,16 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
         string now = "strftime('%Y-%m-%dT%H:%M:%f', 'now', 'localtime')";
         string text = name switch
         {
-            "GETDATE" or "SYSDATETIME" => now,
-            "GETUTCDATE" or "SYSUTCDATETIME" => "strftime('%Y-%m-%dT%H:%M:%f', 'now')",
-            "ISNULL" => $"ifnull({Arg(0)}, {Arg(1)})",
+            "GETDATE" => now,
+            "GETUTCDATE" => "strftime('%Y-%m-%dT%H:%M:%f', 'now')",
             "LEN" => $"length(rtrim({Arg(0)}))",
-            "DATALENGTH" => $"length({Arg(0)})",
             "SUBSTRING" => $"substr({Arg(0)}, {Arg(1)}, {Arg(2)})",
             "CHARINDEX" => args.Count == 2 ? $"instr({Arg(1)}, {Arg(0)})" : $"(instr(substr({Arg(1)}, {Arg(2)}), {Arg(0)}) + {Arg(2)} - 1)",
-            "LEFT" => $"substr({Arg(0)}, 1, {Arg(1)})",
-            "RIGHT" => $"substr({Arg(0)}, -({Arg(1)}))",
             "SCOPE_IDENTITY" => "last_insert_rowid()",
-            "NEWID" => "upper(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(6)))",
             "OPENJSON" => $"json_each({Arg(0)})",
-            "OBJECT_ID" => $"(SELECT 1 FROM sqlite_master WHERE type = 'table' AND name = '{Database}.' || replace(replace(replace({Arg(0)}, '[', ''), ']', ''), 'dbo.', ''))",
-            "YEAR" => $"CAST(strftime('%Y', {Arg(0)}) AS INTEGER)",
-            "MONTH" => $"CAST(strftime('%m', {Arg(0)}) AS INTEGER)",
-            "DAY" => $"CAST(strftime('%d', {Arg(0)}) AS INTEGER)",
             "DATEPART" => $"CAST(strftime('{DatePartFormat(args[0][0].Text)}', {Arg(1)}) AS INTEGER)",
             "DATEADD" => DateAdd(args[0][0].Text, Arg(1), Arg(2)),
-            "DATEDIFF" => DateDiff(args[0][0].Text, Arg(1), Arg(2)),
-            "DATEFROMPARTS" => $"printf('%04d-%02d-%02d', {Arg(0)}, {Arg(1)}, {Arg(2)})",
-            "EOMONTH" => $"date({Arg(0)}, 'start of month', '+1 month', '-1 day')",
-            "CAST" or "TRY_CAST" or "CONVERT" => Cast(args, name == "CONVERT"),
-            "CONCAT" => "(" + string.Join(" || ", args.Select(a => $"ifnull({Emit(a)}, '')")) + ")",
-            "FORMAT" => $"CAST({Arg(0)} AS TEXT)",
-            "SERVERPROPERTY" => "NULL",
+            "CAST" or "CONVERT" => Cast(args, name == "CONVERT"),
             _ => $"{s[i].Text}({string.Join(", ", args.Select(a => Emit(a)))})"
         };
         output.Append(text).Append(' ');
@@ -782,16 +741,6 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
         unit = unit == "weeks" ? "days" : unit;
         return $"strftime('%Y-%m-%dT%H:%M:%f', {date}, printf('%+d {unit}', {amount}))";
     }
-
-    private static string DateDiff(string part, string start, string end) => part.ToLowerInvariant() switch
-    {
-        "year" or "yy" or "yyyy" => $"(CAST(strftime('%Y', {end}) AS INTEGER) - CAST(strftime('%Y', {start}) AS INTEGER))",
-        "month" or "mm" or "m" => $"((CAST(strftime('%Y', {end}) AS INTEGER) - CAST(strftime('%Y', {start}) AS INTEGER)) * 12 + CAST(strftime('%m', {end}) AS INTEGER) - CAST(strftime('%m', {start}) AS INTEGER))",
-        "hour" or "hh" => $"CAST((julianday({end}) - julianday({start})) * 24 AS INTEGER)",
-        "minute" or "mi" or "n" => $"CAST((julianday({end}) - julianday({start})) * 1440 AS INTEGER)",
-        "second" or "ss" or "s" => $"CAST((julianday({end}) - julianday({start})) * 86400 AS INTEGER)",
-        _ => $"CAST(julianday(substr({end}, 1, 10)) - julianday(substr({start}, 1, 10)) AS INTEGER)"
-    };
 
     /// <summary>Anzahl der Tokens des Namens ab <paramref name="start"/> (a, a.b, a..b, a.b.c).</summary>
     private static int ChainLength(List<Token> s, int start)

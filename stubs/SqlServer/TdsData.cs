@@ -13,7 +13,7 @@ namespace SqlServerStandIn;
 internal sealed record SqlType(string Name, int Precision = 0, int Scale = 0)
 {
     public static readonly SqlType Int = new("int"), BigInt = new("bigint"), Bit = new("bit"), Float = new("float"),
-        NVarChar = new("nvarchar"), VarBinary = new("varbinary"), DateTime2 = new("datetime2");
+        NVarChar = new("nvarchar"), VarBinary = new("varbinary");
 
     /// <summary>Liest "decimal(18,2)", "nvarchar(max)" oder die Form "decimal_18_2", unter der die Spalten in SQLite stehen.</summary>
     public static SqlType Parse(string text)
@@ -27,11 +27,7 @@ internal sealed record SqlType(string Name, int Precision = 0, int Scale = 0)
         string name = parts[0] switch
         {
             "integer" => "int",
-            "numeric" => "decimal",
-            "money" or "smallmoney" => "money",
-            "real" => "real",
-            "nchar" or "varchar" or "char" or "ntext" or "text" or "xml" or "sysname" => "nvarchar",
-            "binary" or "image" or "rowversion" or "timestamp" => "varbinary",
+            "nchar" or "varchar" or "char" or "ntext" => "nvarchar",
             "smalldatetime" => "datetime",
             _ => parts[0]
         };

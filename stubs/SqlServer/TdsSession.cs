@@ -130,7 +130,7 @@ internal sealed class TdsSession : IDisposable
         while (!reader.End)
         {
             ushort nameLength = reader.UInt16();
-            string procedure = nameLength == 0xFFFF ? ProcedureName(reader.UInt16()) : reader.Unicode(nameLength);
+            string procedure = nameLength == 0xFFFF ? (reader.UInt16() == 10 ? "sp_executesql" : "procedure id") : reader.Unicode(nameLength);
             reader.UInt16(); // option flags
 
             var parameters = new List<SqlParameterValue>();
@@ -160,14 +160,6 @@ internal sealed class TdsSession : IDisposable
             response.DoneProc(reader.End ? (ushort)0 : (ushort)0x01);
         }
     }
-
-    private static string ProcedureName(ushort id) => id switch
-    {
-        10 => "sp_executesql",
-        11 => "sp_prepare",
-        13 => "sp_prepexec",
-        _ => $"procedure {id}"
-    };
 
     private void Execute(TdsWriter response, string sql, List<SqlParameterValue> parameters, bool inProcedure)
     {
