@@ -80,6 +80,7 @@ public sealed class ZeiterfassungTests
         // geladen werden die Buchungen mit ihrer Id
         var buchungen = await host.RunAsync<IZeiterfassungService, IEnumerable<Dto.Zeiterfassung.DtoZeitbuchung>>("ADMIN", s => s.LoadZeitbuchungenAsync(DateTime.Today, DateTime.Today));
         Assert.Equal(stunden.Select(s => (long)s.MontJournMonteureStundenId).Order(), buchungen.Select(b => b.ServerId).Order());
+        Assert.All(buchungen, b => Assert.Equal(11, b.PersonalNr));
 
         // eigene Buchungen schließen den Tag nicht ab: eine weitere wird angenommen, kein Tag ist abgeschlossen
         ergebnis = await host.RunAsync<IZeiterfassungService, DtoZeiterfassungResults>("ADMIN", s => s.AddZeitmeldungenAsync([Meldung(6, ArbeitszeitVorgangsart.Projekt, "P-1")]));

@@ -182,7 +182,7 @@ internal class DbConnectionStringHelper : IDbConnectionStringHelper
             "archivstempel" or
             "archivverzeichnis" or
             "archivverzeichnislink" or
-            "kwplizenz" => DatabaseFamily.Archivdaten,
+            "alvedorlizenz" => DatabaseFamily.Archivdaten,
 
         // diese Tabellen gehören in die Datenbank "Artikel.mdb"
         "artverzeichnisdetails" or

@@ -39,6 +39,7 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
             map
             .ForMember(b => b.Lohnart, opt => opt.MapFrom(a => a.LohnartId.GetValueOrDefault()))
             .ForMember(b => b.Herkunft, opt => opt.MapFrom(a => Zeitbuchungsart.Montageauftragsjournal))
+            .ForMember(b => b.PersonalNr, opt => opt.MapFrom(a => a.PersNr.GetValueOrDefault()))
             .ForMember(b => b.PersonalName, opt => opt.MapFrom(a => a.PersName))
             .ForMember(b => b.Stundenbuchung, opt => opt.MapFrom(a => a.ErmBetrag == null || a.ErmBetrag == 0
                 ? ArbeitszeitVerarbeitungsart.Stunden
