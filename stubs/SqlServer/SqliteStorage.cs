@@ -1,8 +1,9 @@
-// Stand-in for SQL Server (see Program.cs): the databases in one SQLite file, and one SQLite connection per client
-// connection that runs the translated statements and answers with SQL Server's column types.
+// Stand-in for SQL Server (see Program.cs): one SQLite file per database, and one SQLite connection per client connection
+// that attaches the databases its statements name, runs the translated statements and answers with SQL Server's column types.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.Data.Sqlite;
 
@@ -10,24 +11,37 @@ namespace SqlServerStandIn;
 
 internal sealed class SqliteStorage
 {
+    private readonly string _folder;
+    private readonly ConcurrentDictionary<string, string> _files = new(StringComparer.OrdinalIgnoreCase);
     private readonly ConcurrentDictionary<string, Dictionary<string, SqlType>> _columns = new(StringComparer.OrdinalIgnoreCase);
 
-    public SqliteStorage(string file)
+    public SqliteStorage(string folder)
     {
-        ConnectionString = new SqliteConnectionStringBuilder { DataSource = file, Pooling = false }.ToString();
-        using var connection = new SqliteConnection(ConnectionString);
+        _folder = folder;
+        foreach (string file in Directory.GetFiles(folder, "*.sqlite"))
+        {
+            _files[Path.GetFileNameWithoutExtension(file)] = file;
+        }
+    }
+
+    public SqliteSession Open(string database) => new(this, database);
+
+    /// <summary>Die Datei der Datenbank (eine je Datenbank, damit Schreibzugriffe in verschiedenen Datenbanken einander nicht sperren); neu im WAL-Modus.</summary>
+    public string File(string database) => _files.GetOrAdd(database, name =>
+    {
+        string file = Path.Combine(_folder, name + ".sqlite");
+        using var connection = new SqliteConnection(ConnectionString(file));
         connection.Open();
         using SqliteCommand command = connection.CreateCommand();
         command.CommandText = "PRAGMA journal_mode=WAL";
         command.ExecuteNonQuery();
-    }
+        return file;
+    });
 
-    public string ConnectionString { get; }
-
-    public SqliteSession Open(string database) => new(this, database);
+    public static string ConnectionString(string file) => new SqliteConnectionStringBuilder { DataSource = file, Pooling = false }.ToString();
 
     /// <summary>Spalten und SQL-Server-Typen einer Tabelle ("Datenbank.Tabelle"), wie CREATE TABLE sie deklariert hat.</summary>
-    public Dictionary<string, SqlType> Columns(SqliteConnection connection, string table)
+    public Dictionary<string, SqlType> Columns(SqliteSession session, string table)
     {
         if (_columns.TryGetValue(table, out Dictionary<string, SqlType> known))
         {
@@ -35,8 +49,11 @@ internal sealed class SqliteStorage
         }
 
         var columns = new Dictionary<string, SqlType>(StringComparer.OrdinalIgnoreCase);
-        using SqliteCommand command = connection.CreateCommand();
-        command.CommandText = $"SELECT name, type FROM pragma_table_info('{table.Replace("'", "''")}')";
+        int dot = table.IndexOf('.');
+        session.Attach(table[..dot]);
+        using SqliteCommand command = session.Command("SELECT name, type FROM pragma_table_info($table, $database)");
+        command.Parameters.AddWithValue("$table", table[(dot + 1)..]);
+        command.Parameters.AddWithValue("$database", table[..dot]);
         using (SqliteDataReader reader = command.ExecuteReader())
         {
             while (reader.Read())
@@ -56,8 +73,13 @@ internal sealed class SqliteStorage
 
 internal sealed class SqliteSession : IDisposable
 {
+    private const int MaxAttached = 10; // SQLites Grenze für angehängte Datenbanken
+
     private readonly SqliteStorage _storage;
     private readonly SqliteConnection _connection;
+    private readonly List<string> _attached = []; // zuletzt benutzte hinten
+    private readonly HashSet<string> _pinned = new(StringComparer.OrdinalIgnoreCase); // die Datenbanken des laufenden Stapels
+    private readonly Dictionary<string, object> _variables = new(StringComparer.OrdinalIgnoreCase);
     private SqliteTransaction _transaction;
     private long _descriptor;
 
@@ -65,24 +87,86 @@ internal sealed class SqliteSession : IDisposable
     {
         _storage = storage;
         Database = database;
-        _connection = new SqliteConnection(storage.ConnectionString);
+        _connection = new SqliteConnection("Data Source=:memory:");
         _connection.Open();
-        using SqliteCommand command = _connection.CreateCommand();
-        command.CommandText = "PRAGMA busy_timeout=30000";
+        using SqliteCommand command = Command("PRAGMA busy_timeout=30000");
         command.ExecuteNonQuery();
     }
 
     public string Database { get; }
 
+    public SqliteCommand Command(string sql)
+    {
+        SqliteCommand command = _connection.CreateCommand();
+        command.CommandText = sql;
+        command.Transaction = _transaction;
+        return command;
+    }
+
+    /// <summary>Hängt die Datei der Datenbank unter ihrem Namen an; über SQLites Grenze hinaus wird eine nicht mehr benutzte abgehängt.</summary>
+    public void Attach(string database)
+    {
+        _pinned.Add(database);
+        int index = _attached.FindIndex(a => a.Equals(database, StringComparison.OrdinalIgnoreCase));
+        if (index >= 0)
+        {
+            _attached.RemoveAt(index);
+            _attached.Add(database);
+            return;
+        }
+
+        Detach();
+        if (_attached.Count >= MaxAttached && _transaction != null)
+        {
+            // eine Transaktion über mehr Datenbanken, als SQLite anhängt (CreateTables): ihr bisheriger Teil wird festgeschrieben
+            _transaction.Commit();
+            _transaction = _connection.BeginTransaction(deferred: true);
+            Detach();
+        }
+
+        using SqliteCommand command = Command($"ATTACH DATABASE $file AS \"{database}\"");
+        command.Parameters.AddWithValue("$file", _storage.File(database));
+        command.ExecuteNonQuery();
+        _attached.Add(database);
+    }
+
+    /// <summary>Hängt zuletzt benutzte Datenbanken ab, bis eine weitere Platz hat; nicht die des Stapels und nicht die der laufenden Transaktion.</summary>
+    private void Detach()
+    {
+        for (int i = 0; _attached.Count >= MaxAttached && i < _attached.Count; i++)
+        {
+            try
+            {
+                if (!_pinned.Contains(_attached[i]))
+                {
+                    using SqliteCommand detach = Command($"DETACH DATABASE \"{_attached[i]}\"");
+                    detach.ExecuteNonQuery();
+                    _attached.RemoveAt(i--);
+                }
+            }
+            catch (SqliteException)
+            {
+                // in der laufenden Transaktion benutzt
+            }
+        }
+    }
+
     public List<StatementResult> ExecuteBatch(string sql, List<SqlParameterValue> parameters)
     {
+        _pinned.Clear();
+        _variables.Clear();
+        Attach(Database);
         var results = new List<StatementResult>();
         var types = parameters.GroupBy(p => p.Name, StringComparer.OrdinalIgnoreCase).ToDictionary(g => g.Key, g => g.First().Type, StringComparer.OrdinalIgnoreCase);
-        var translator = new TSqlTranslator(Database, table => _storage.Columns(_connection, table), name => types.GetValueOrDefault(name));
+        var translator = new TSqlTranslator(Database, table => _storage.Columns(this, table), name => types.GetValueOrDefault(name));
         List<TranslatedStatement> statements;
         try
         {
             statements = translator.Translate(sql);
+            foreach (string database in translator.Databases)
+            {
+                Attach(database);
+            }
         }
         catch (Exception e)
         {
@@ -90,10 +174,28 @@ internal sealed class SqliteSession : IDisposable
             return [new StatementResult { Error = $"The SQL Server stand-in cannot translate this statement: {e.Message}" }];
         }
 
+        Run(statements, parameters, results, sql);
+        return results;
+    }
+
+    /// <summary>Führt die Anweisungen aus (IF: Bedingung, dann einen Zweig); false nach einem Fehler, der dann das letzte Ergebnis ist.</summary>
+    private bool Run(List<TranslatedStatement> statements, List<SqlParameterValue> parameters, List<StatementResult> results, string sql)
+    {
         foreach (TranslatedStatement statement in statements)
         {
             try
             {
+                if (statement.Condition != null)
+                {
+                    bool holds = SqlValues.ToInt64(Execute(statement.Condition, parameters).Rows[0][0]) != 0;
+                    if (!Run(holds ? statement.Then : statement.Else, parameters, results, sql))
+                    {
+                        return false;
+                    }
+
+                    continue;
+                }
+
                 StatementResult result = statement.Special?.Invoke(this) ?? Execute(statement, parameters);
                 if (statement.AppendRows && results.Count > 0 && results[^1].Rows != null)
                 {
@@ -108,27 +210,39 @@ internal sealed class SqliteSession : IDisposable
             {
                 Console.WriteLine($"error: {e.Message}\n  T-SQL: {sql}\n  SQLite: {statement.Sql}");
                 results.Add(new StatementResult { Error = e.Message, ErrorNumber = e is SqliteException { SqliteErrorCode: 19 } ? 2627 : 50000 });
-                break;
+                return false;
             }
         }
 
-        return results;
+        return true;
     }
 
     private StatementResult Execute(TranslatedStatement statement, List<SqlParameterValue> parameters)
     {
-        using SqliteCommand command = _connection.CreateCommand();
-        command.CommandText = statement.Sql;
-        command.Transaction = _transaction;
-        foreach (SqlParameterValue parameter in parameters)
+        using SqliteCommand command = Command(statement.Sql);
+        foreach ((string name, object value) in _variables.Select(v => (v.Key, v.Value)).Concat(parameters.Select(p => (p.Name, p.Value))))
         {
-            if (statement.Sql.Contains(parameter.Name, StringComparison.OrdinalIgnoreCase) && !command.Parameters.Contains(parameter.Name))
+            if (statement.Sql.Contains(name, StringComparison.OrdinalIgnoreCase) && !command.Parameters.Contains(name))
             {
-                command.Parameters.AddWithValue(parameter.Name, parameter.Value ?? DBNull.Value);
+                command.Parameters.AddWithValue(name, value ?? DBNull.Value);
             }
         }
 
         using SqliteDataReader reader = command.ExecuteReader();
+        if (statement.AssignTo != null)
+        {
+            // SELECT @a = …, @b = …: jede Zeile weist zu, ohne Zeile bleiben die Werte
+            while (reader.Read())
+            {
+                for (int i = 0; i < statement.AssignTo.Count; i++)
+                {
+                    _variables[statement.AssignTo[i]] = reader.GetValue(i);
+                }
+            }
+
+            return new StatementResult();
+        }
+
         if (reader.FieldCount == 0)
         {
             return new StatementResult { RowsAffected = reader.RecordsAffected };
@@ -174,17 +288,15 @@ internal sealed class SqliteSession : IDisposable
 
     public StatementResult HasTables(string database)
     {
-        using SqliteCommand command = _connection.CreateCommand();
-        command.CommandText = "SELECT count(*) FROM sqlite_master WHERE type = 'table' AND name LIKE $prefix || '.%'";
-        command.Parameters.AddWithValue("$prefix", database);
-        command.Transaction = _transaction;
+        Attach(database);
+        using SqliteCommand command = Command($"SELECT count(*) FROM \"{database}\".sqlite_master WHERE type = 'table'");
         long count = (long)command.ExecuteScalar()!;
         return new StatementResult { Columns = [new ResultColumn("", SqlType.Int)], Rows = [[count > 0 ? 1L : 0L]] };
     }
 
     public long BeginTransaction()
     {
-        _transaction = _connection.BeginTransaction(deferred: false);
+        _transaction = _connection.BeginTransaction(deferred: true); // Schreibsperren erst für die Datenbanken, in die geschrieben wird
         return ++_descriptor;
     }
 

@@ -1,7 +1,7 @@
 // Stand-in for SQL Server (see Program.cs): turns the T-SQL that the program sends (EF Core 9's SQL Server provider for
-// this model, EnsureCreated's checks and DDL, the project's raw SQL on the jobs' paths) into SQLite's. Every database
-// lives in one SQLite file: table T of database D is the SQLite table "D.T"; [D]..[T], [D].[dbo].[T], [dbo].[T] and a
-// bare T in a table position (the current database) all name it.
+// this model, EnsureCreated's checks and DDL, the project's raw SQL on the jobs' paths) into SQLite's. Each database is
+// a SQLite file attached under its name: table T of database D is the SQLite table "D"."T"; [D]..[T], [D].[dbo].[T],
+// [dbo].[T] and a bare T in a table position (the current database) all name it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,6 +28,12 @@ internal sealed class TranslatedStatement
     public bool AppendRows { get; set; }
     /// <summary>Anweisungen, deren Antwort der Server selbst gibt (Datenbanken, Katalog).</summary>
     public Func<SqliteSession, StatementResult> Special { get; set; }
+    /// <summary>SELECT @a = …: die Variablen, denen die Spalten zugewiesen werden.</summary>
+    public List<string> AssignTo { get; set; }
+    /// <summary>IF: die Bedingung (SELECT mit 1 oder 0) und die Zweige.</summary>
+    public TranslatedStatement Condition { get; set; }
+    public List<TranslatedStatement> Then { get; set; }
+    public List<TranslatedStatement> Else { get; set; }
 }
 
 internal sealed class TSqlTranslator(string database, Func<string, Dictionary<string, SqlType>> tableColumns, Func<string, SqlType> parameterType)
@@ -41,14 +47,16 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
 
     private readonly Dictionary<string, string> _aliases = new(StringComparer.OrdinalIgnoreCase);
     private readonly List<string> _tables = [];
+    private readonly HashSet<string> _commonTables = new(StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>Die Datenbanken, die der Stapel nennt.</summary>
+    public HashSet<string> Databases { get; } = new(StringComparer.OrdinalIgnoreCase);
 
     public List<TranslatedStatement> Translate(string batch)
     {
         var result = new List<TranslatedStatement>();
         foreach (List<Token> statement in Split(Tokenize(batch)))
         {
-            _aliases.Clear();
-            _tables.Clear();
             result.AddRange(TranslateStatement(statement));
         }
 
@@ -57,6 +65,9 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
 
     private IEnumerable<TranslatedStatement> TranslateStatement(List<Token> s)
     {
+        _aliases.Clear();
+        _tables.Clear();
+        _commonTables.Clear();
         Token first = s[0];
         // SET-Optionen, Schemas (die Namen tragen sie mit) und Fremdschlüssel (SQLite prüft sie hier nicht)
         if (first.Is("SET") && s.Count > 1 && s[1].Kind != TokenKind.Parameter || first.Is("IF") && s.Any(t => t.Is("SCHEMA_ID"))
@@ -85,7 +96,8 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             int index = s.FindIndex(t => t.Is("INDEX"));
             string on = Emit(s.Skip(index + 2).ToList(), createIndex: true);
             string unique = s.Take(index).Any(t => t.Is("UNIQUE")) ? "UNIQUE " : "";
-            yield return new TranslatedStatement { Sql = $"CREATE {unique}INDEX \"{_tables.Last()}.{s[index + 1].Text}\" {on}" };
+            string table = _tables.Last();
+            yield return new TranslatedStatement { Sql = $"CREATE {unique}INDEX \"{table[..table.IndexOf('.')]}\".\"{table[(table.IndexOf('.') + 1)..]}.{s[index + 1].Text}\" {on}" };
             yield break;
         }
 
@@ -95,6 +107,36 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             string columns = Emit(s.GetRange(3, s.Count - 3));
             yield return new TranslatedStatement { Sql = $"CREATE TEMP TABLE IF NOT EXISTS \"{s[1].Text}\" {columns}" };
             yield return new TranslatedStatement { Sql = $"DELETE FROM temp.\"{s[1].Text}\"" };
+            yield break;
+        }
+
+        if (first.Is("IF"))
+        {
+            // IF Bedingung Anweisung [ELSE Anweisung]
+            int then = IndexAtDepth0(s, 1, t => t.Is("SELECT") || t.Is("INSERT") || t.Is("UPDATE") || t.Is("DELETE") || t.Is("SET") || t.Is("WITH"));
+            int cases = 0; // ELSE von CASE … END gehört zum Ausdruck
+            int otherwise = IndexAtDepth0(s, then, t => (cases += t.Is("CASE") ? 1 : t.Is("END") ? -1 : 0) == 0 && t.Is("ELSE"));
+            string condition = Emit(s.GetRange(1, then - 1));
+            yield return new TranslatedStatement
+            {
+                Condition = new TranslatedStatement { Sql = $"SELECT CASE WHEN {condition} THEN 1 ELSE 0 END" },
+                Then = TranslateStatement(s.GetRange(then, (otherwise < 0 ? s.Count : otherwise) - then)).ToList(),
+                Else = otherwise < 0 ? [] : TranslateStatement(s.Skip(otherwise + 1).ToList()).ToList()
+            };
+            yield break;
+        }
+
+        if (first.Is("DECLARE") && s[1].Kind == TokenKind.Parameter)
+        {
+            // DECLARE @v [AS] Typ [= Wert]
+            int value = s.FindIndex(t => t.Is("="));
+            yield return new TranslatedStatement { Sql = "SELECT " + (value < 0 ? "NULL" : Emit(s.Skip(value + 1).ToList())), AssignTo = [s[1].Text] };
+            yield break;
+        }
+
+        if (first.Is("SET") && s[1].Kind == TokenKind.Parameter && s[2].Is("="))
+        {
+            yield return new TranslatedStatement { Sql = "SELECT " + Emit(s.Skip(3).ToList()), AssignTo = [s[1].Text] };
             yield break;
         }
 
@@ -114,6 +156,39 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
     private TranslatedStatement Generic(List<Token> s)
     {
         s = FixAliasedDeleteAndUpdate(s);
+        for (int i = 1; s[0].Is("WITH") && i < s.Count; i = Close(s, IndexAtDepth0(s, i + 1, t => t.Is("AS")) + 1) + 2)
+        {
+            _commonTables.Add(s[i].Text); // WITH name [(Spalten)] AS (…), name …: Namen, keine Tabellen
+            if (!s[Close(s, IndexAtDepth0(s, i + 1, t => t.Is("AS")) + 1) + 1].Is(","))
+            {
+                break;
+            }
+        }
+
+        List<string> assignTo = null;
+        int main = IndexAtDepth0(s, 0, t => t.Is("SELECT"));
+        if (main >= 0 && main + 2 < s.Count && s[main + 1].Is("TOP"))
+        {
+            main = s[main + 2].Is("(") ? Close(s, main + 2) : main + 2;
+        }
+
+        if (main >= 0 && main + 2 < s.Count && s[main + 1].Kind == TokenKind.Parameter && s[main + 2].Is("="))
+        {
+            // SELECT @v = Ausdruck, …: die Ausdrücke auswählen, die Sitzung weist sie zu
+            assignTo = [];
+            int end = IndexAtDepth0(s, main + 1, t => t.Is("FROM") || t.Is("WHERE") || t.Is("ORDER") || t.Is("GROUP"));
+            end = end < 0 ? s.Count : end;
+            List<Token> list = [];
+            foreach (List<Token> item in SplitTopLevel(s.GetRange(main + 1, end - main - 1)))
+            {
+                assignTo.Add(item[0].Text);
+                list.AddRange(list.Count > 0 ? [new Token(TokenKind.Symbol, ",")] : []);
+                list.AddRange(item.Skip(2));
+            }
+
+            s = s.Take(main + 1).Concat(list).Concat(s.Skip(end)).ToList();
+        }
+
         List<Token> returning = null;
         int output = IndexAtDepth0(s, 0, t => t.Is("OUTPUT"));
         if (output >= 0)
@@ -126,7 +201,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
 
         s = Limits(s);
         string sql = Emit(s);
-        var translated = new TranslatedStatement { Sql = sql };
+        var translated = new TranslatedStatement { Sql = sql, AssignTo = assignTo };
         if (returning != null)
         {
             List<Token> list = StripPseudoTables(returning);
@@ -267,7 +342,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
         string table = Emit(s.GetRange(index - 1, ChainLength(s, index) + 1))[s[index - 1].Text.Length..];
         string tableName = _tables.Last();
         int values = s.FindIndex(t => t.Is("VALUES"));
-        int asIndex = IndexAtDepth0(s, values, t => t.Is("AS"));
+        int asIndex = IndexAtDepth0(s, s.FindIndex(t => t.Is("USING")) + 1, t => t.Is("AS"));
         List<List<Token>> rows = [];
         for (int i = values + 1; i < asIndex - 1; i++)
         {
@@ -577,14 +652,20 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
                 }
 
                 bool isTable = parts.Count == 3 || parts.Count == 2 && (expectTable || parts[0].Equals("dbo", StringComparison.OrdinalIgnoreCase))
-                               || parts.Count == 1 && expectTable && !(t.Kind == TokenKind.Word && ClauseWords.Contains(t.Text));
+                               || parts.Count == 1 && expectTable && !(t.Kind == TokenKind.Word && ClauseWords.Contains(t.Text)) && !_commonTables.Contains(t.Text);
+                if (parts.Count == 4)
+                {
+                    parts.RemoveRange(0, 2); // [D]..T.Spalte: die Spalte der Tabelle T, die in der Abfrage T heißt
+                }
+
                 if (isTable)
                 {
                     string db = parts.Count == 3 ? parts[0] : database;
                     string schema = parts.Count > 1 && parts[^2] != "" && !parts[^2].Equals("dbo", StringComparison.OrdinalIgnoreCase) ? parts[^2] + "." : "";
                     string table = $"{db}.{schema}{parts[^1]}";
                     _tables.Add(table);
-                    output.Append($"\"{table}\" ");
+                    Databases.Add(db);
+                    output.Append(createIndex ? $"\"{schema}{parts[^1]}\" " : $"\"{db}\".\"{schema}{parts[^1]}\" ");
 
                     // Alias merken; ohne Alias heißt die Tabelle in der Abfrage wie in T-SQL
                     int next = j + 1;
@@ -672,6 +753,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             "CHARINDEX" => args.Count == 2 ? $"instr({Arg(1)}, {Arg(0)})" : $"(instr(substr({Arg(1)}, {Arg(2)}), {Arg(0)}) + {Arg(2)} - 1)",
             "SCOPE_IDENTITY" => "last_insert_rowid()",
             "OPENJSON" => $"json_each({Arg(0)})",
+            "OBJECT_ID" => ObjectId(args[0][0].Text),
             "DATEPART" => $"CAST(strftime('{DatePartFormat(args[0][0].Text)}', {Arg(1)}) AS INTEGER)",
             "DATEADD" => DateAdd(args[0][0].Text, Arg(1), Arg(2)),
             "CAST" or "CONVERT" => Cast(args, name == "CONVERT"),
@@ -679,6 +761,15 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
         };
         output.Append(text).Append(' ');
         return close;
+    }
+
+    /// <summary>OBJECT_ID('[D.][dbo.]T'): die rowid der Tabelle im Katalog ihrer Datenbank, sonst NULL.</summary>
+    private string ObjectId(string name)
+    {
+        string[] parts = name.Replace("[", "").Replace("]", "").Split('.');
+        string db = parts.Length == 3 ? parts[0] : database;
+        Databases.Add(db);
+        return $"(SELECT rowid FROM \"{db}\".sqlite_master WHERE type = 'table' AND name = '{parts[^1].Replace("'", "''")}' COLLATE NOCASE)";
     }
 
     private string Cast(List<List<Token>> args, bool convert)
@@ -923,6 +1014,14 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
                 while (j < sql.Length && (char.IsDigit(sql[j]) || sql[j] == '.' && j + 1 < sql.Length && char.IsDigit(sql[j + 1])))
                 {
                     j++;
+                }
+
+                if (j + 1 < sql.Length && (sql[j] == 'E' || sql[j] == 'e') && (char.IsDigit(sql[j + 1]) || sql[j + 1] is '+' or '-'))
+                {
+                    // Gleitkommazahl mit Exponent (0.0E0)
+                    for (j += 2; j < sql.Length && char.IsDigit(sql[j]); j++)
+                    {
+                    }
                 }
 
                 tokens.Add(new Token(TokenKind.Number, sql.Substring(i, j - i)));

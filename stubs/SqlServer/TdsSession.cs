@@ -69,24 +69,35 @@ internal sealed class TdsSession : IDisposable
             }
 
             var response = new TdsWriter();
-            switch (type)
+            try
             {
-                case SqlBatch:
-                    Execute(response, Encoding.Unicode.GetString(payload, SkipAllHeaders(payload), payload.Length - SkipAllHeaders(payload)), null, false);
-                    break;
-                case Rpc:
-                    ExecuteRpc(response, payload);
-                    break;
-                case TransactionManager:
-                    ExecuteTransactionRequest(response, payload);
-                    break;
-                case Attention:
-                    response.Done(0x20, 0);
-                    break;
-                default:
-                    response.Error(50000, $"TDS message type 0x{type:X2} is not supported by the stand-in.");
-                    response.Done(0x02, 0);
-                    break;
+                switch (type)
+                {
+                    case SqlBatch:
+                        Execute(response, Encoding.Unicode.GetString(payload, SkipAllHeaders(payload), payload.Length - SkipAllHeaders(payload)), null, false);
+                        break;
+                    case Rpc:
+                        ExecuteRpc(response, payload);
+                        break;
+                    case TransactionManager:
+                        ExecuteTransactionRequest(response, payload);
+                        break;
+                    case Attention:
+                        response.Done(0x20, 0);
+                        break;
+                    default:
+                        response.Error(50000, $"TDS message type 0x{type:X2} is not supported by the stand-in.");
+                        response.Done(0x02, 0);
+                        break;
+                }
+            }
+            catch (Exception error)
+            {
+                // z. B. ein Wert, den die Antwort nicht als Typ ihrer Spalte schreiben kann: die Anfrage scheitert, die Verbindung bleibt
+                Console.WriteLine($"error: {error}");
+                response = new TdsWriter();
+                response.Error(50000, $"The SQL Server stand-in cannot answer this request: {error.Message}");
+                response.Done(0x02, 0);
             }
 
             await WriteMessageAsync(_stream, response.ToArray());

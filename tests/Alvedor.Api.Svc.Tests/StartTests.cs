@@ -19,9 +19,7 @@ using IdentityServer4.EntityFramework.DbContexts;
 using IdentityServer4.EntityFramework.Entities;
 using IdentityServer4.EntityFramework.Options;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Extensions.DependencyInjection.Extensions;
 using Xunit;
 
 namespace Alvedor.Api.Svc.Tests;
@@ -32,37 +30,26 @@ namespace Alvedor.Api.Svc.Tests;
 /// </summary>
 public sealed class StartTests : IDisposable
 {
-    private readonly string _folder = Directory.CreateTempSubdirectory("alvedor-start-").FullName;
+    private readonly SqlServerStandInHost _sql = new();
     private readonly List<IDisposable> _processes = [];
 
     [Fact]
     public async Task ProgramStartsAgainstTheSqlServerStandInSchedulesTheJobsAndServesTheIdentityServer()
     {
-        int sqlPort = StubProcess.FreePort(), relayPort = StubProcess.FreePort(), licensePort = StubProcess.FreePort(), port = StubProcess.FreePort();
-        StubProcess sqlServer = StubProcess.Start("SqlServer", $"--port {sqlPort} --data \"{Path.Combine(_folder, "sql")}\"", sqlPort);
-        _processes.Add(sqlServer);
+        int relayPort = StubProcess.FreePort(), licensePort = StubProcess.FreePort(), port = StubProcess.FreePort();
         _processes.Add(StubProcess.Start("RelayLoadBalancer", $"--port {relayPort}", relayPort));
         _processes.Add(StubProcess.Start("LicenseServer", $"--LicenseServerPort {licensePort} --LicenseDiscoveryPort {StubProcess.FreePort()}", licensePort));
 
         // das Programm mit seinen Dateien, den Einstellungen dieses Tests und den Beispiel-Einstellungen auf dem Port des Ersatzes
-        string program = Path.Combine(_folder, "program");
+        string program = Path.Combine(_sql.Folder, "program");
         CopyFolder(AppContext.BaseDirectory, program);
         JsonNode settings = JsonNode.Parse(File.ReadAllText(Path.Combine(program, "appsettings.json")))!;
         settings["Port"] = port;
         settings["LicenseServerPort"] = licensePort;
         settings["Relay"]!["LinkConfigUrl"] = $"http://127.0.0.1:{relayPort}/Relay/LinkConfig";
         File.WriteAllText(Path.Combine(program, "appsettings.json"), settings.ToJsonString());
-        foreach (string file in Directory.GetFiles(Path.Combine(program, "bnwin")))
-        {
-            File.WriteAllText(file, File.ReadAllText(file).Replace("|localhost|", $"|localhost,{sqlPort}|"));
-        }
 
-        string pathBnWin = Path.Combine(program, "bnwin");
-        SqlServerSchema.Program.CreateTables(pathBnWin);
-        IConfiguration configuration = new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string> { ["PathBnWin"] = pathBnWin }).Build();
-        IServiceCollection services = Program.GetServiceCollection(configuration);
-        services.Replace(ServiceDescriptor.Scoped(_ => configuration));
-        await using ServiceProvider provider = services.BuildServiceProvider();
+        ServiceProvider provider = _sql.BuildProvider(_sql.CreateBnWin(Path.Combine(program, "bnwin")));
         await SeedUserAsync(provider);
 
         var log = new ConcurrentQueue<string>();
@@ -85,7 +72,7 @@ public sealed class StartTests : IDisposable
         Assert.EndsWith("/connect/token", discovery.RootElement.GetProperty("token_endpoint").GetString());
         Assert.StartsWith("invalid_grant: Der Lizenzserver hat die Lizenz verweigert (403", await PasswordGrantAsync(http, "alvedor-pwa"));
         Assert.StartsWith("invalid_client", await PasswordGrantAsync(http, "unbekannt"));
-        Assert.DoesNotContain(sqlServer.Output, l => l.StartsWith("error") || l.StartsWith("cannot translate"));
+        Assert.Empty(_sql.Errors);
     }
 
     private static async Task<string> PasswordGrantAsync(HttpClient http, string clientId)
@@ -154,6 +141,6 @@ public sealed class StartTests : IDisposable
             process.Dispose();
         }
 
-        Directory.Delete(_folder, true);
+        _sql.Dispose();
     }
 }
