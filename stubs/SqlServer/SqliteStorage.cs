@@ -266,7 +266,8 @@ internal sealed class SqliteSession : IDisposable
                 : null;
             type ??= statement.Hints?.Count == declared.Count ? statement.Hints[i] : null;
             type ??= FromValues(rows, i);
-            columns.Add(new ResultColumn(reader.GetName(i), type));
+            string name = reader.GetName(i);
+            columns.Add(new ResultColumn(name.Length > 128 ? "" : name, type)); // längere Namen sind Ausdrücke ohne Namen (TDS: höchstens 255 Zeichen)
         }
 
         return new StatementResult { Columns = columns, Rows = rows };

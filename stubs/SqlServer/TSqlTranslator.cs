@@ -105,8 +105,8 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
         {
             // Tabellenvariable der Speicherbefehle (OUTPUT ... INTO @inserted0)
             string columns = Emit(s.GetRange(3, s.Count - 3));
-            yield return new TranslatedStatement { Sql = $"CREATE TEMP TABLE IF NOT EXISTS \"{s[1].Text}\" {columns}" };
-            yield return new TranslatedStatement { Sql = $"DELETE FROM temp.\"{s[1].Text}\"" };
+            yield return new TranslatedStatement { Sql = $"DROP TABLE IF EXISTS temp.\"{s[1].Text}\"" };
+            yield return new TranslatedStatement { Sql = $"CREATE TEMP TABLE \"{s[1].Text}\" {columns}" };
             yield break;
         }
 
