@@ -51,14 +51,16 @@ internal sealed class SqliteStorage
         var columns = new Dictionary<string, SqlType>(StringComparer.OrdinalIgnoreCase);
         int dot = table.IndexOf('.');
         session.Attach(table[..dot]);
-        using SqliteCommand command = session.Command("SELECT name, type FROM pragma_table_info($table, $database)");
+        // bigint-Identitätsspalten führt SQLite wie alle INTEGER PRIMARY KEY als INTEGER; CREATE TABLE schreibt sie klein ("integer")
+        using SqliteCommand command = session.Command($"SELECT p.name, p.type, instr(m.sql, '\"' || p.name || '\" integer PRIMARY KEY') > 0 "
+                                                      + $"FROM pragma_table_info($table, $database) AS p, \"{table[..dot]}\".sqlite_master AS m WHERE m.name = $table");
         command.Parameters.AddWithValue("$table", table[(dot + 1)..]);
         command.Parameters.AddWithValue("$database", table[..dot]);
         using (SqliteDataReader reader = command.ExecuteReader())
         {
             while (reader.Read())
             {
-                columns[reader.GetString(0)] = SqlType.Parse(reader.GetString(1));
+                columns[reader.GetString(0)] = reader.GetBoolean(2) ? SqlType.BigInt : SqlType.Parse(reader.GetString(1));
             }
         }
 

@@ -446,7 +446,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             var line = new StringBuilder($"\"{column}\" ");
             if (column == identity)
             {
-                line.Append("INTEGER PRIMARY KEY AUTOINCREMENT");
+                line.Append(type?.Name == "bigint" ? "integer PRIMARY KEY AUTOINCREMENT" : "INTEGER PRIMARY KEY AUTOINCREMENT");
             }
             else
             {
@@ -754,6 +754,7 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
             "SCOPE_IDENTITY" => "last_insert_rowid()",
             "OPENJSON" => $"json_each({Arg(0)})",
             "OBJECT_ID" => ObjectId(args[0][0].Text),
+            "COUNT_BIG" => $"count({string.Join(", ", args.Select(a => Emit(a)))})",
             "DATEPART" => $"CAST(strftime('{DatePartFormat(args[0][0].Text)}', {Arg(1)}) AS INTEGER)",
             "DATEADD" => DateAdd(args[0][0].Text, Arg(1), Arg(2)),
             "CAST" or "CONVERT" => Cast(args, name == "CONVERT"),

@@ -12,6 +12,7 @@ using Alvedor.Api.Model.Entities.Archivdaten;
 using Alvedor.Api.Model.Entities.Artikelverzeichnis;
 using Alvedor.Api.Model.Entities.Grunddaten;
 using Alvedor.Api.Model.Entities.Journal;
+using Alvedor.Api.Model.Entities.Katalogssteuerdatei;
 using Alvedor.Api.Model.Entities.Regie;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Model.EntityFramework;
@@ -19,6 +20,8 @@ using Alvedor.Api.Model.EntityFramework.Contracts;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Artikel;
 using Alvedor.Api.Model.Values.Wartungswesen;
+using Alvedor.Api.Models.Artikel;
+using Alvedor.Api.Models.Artikel.Entities;
 using Alvedor.Api.Service.Dto.Aktivitaeten;
 using Alvedor.Api.Service.Dto.Allgemein;
 using Alvedor.Api.Service.Dto.Archiv;
@@ -99,13 +102,7 @@ public sealed class SqlServerJobTests(SqlServerStandInHost fixture) : IClassFixt
             }
         });
 
-        // wie der Scheduler: aus der Fabrik (Mandanten aus LogFirmen), ausführen, zurückgeben
-        var factory = fixture.Provider.GetRequiredService<AlvedorJobFactory>();
-        var trigger = (IOperableTrigger)TriggerBuilder.Create().StartNow().Build();
-        var bundle = new TriggerFiredBundle(JobBuilder.Create<WartungVorschauJob>().Build(), trigger, null, false, DateTimeOffset.UtcNow, DateTimeOffset.UtcNow, null, null);
-        IJob job = factory.NewJob(bundle, null);
-        await job.Execute(new JobExecutionContextImpl(null, bundle, job));
-        factory.ReturnJob(job);
+        await RunJobAsync<WartungVorschauJob>();
 
         Assert.Empty(fixture.Errors.Skip(_fehlerVorher));
         var vorschau = await fixture.RunAsync<IAlvedorContext, List<(string, int, decimal, decimal)>>(null, async ctx =>
@@ -165,6 +162,23 @@ public sealed class SqlServerJobTests(SqlServerStandInHost fixture) : IClassFixt
 
         Assert.Equal("SANI-Sonder,favoriten,global(Rohre(Kupfer[0001|0002]))",
             Baum(baum, v => v.Bezeichnung + string.Concat(v.VerzeichnisDetails.Select(d => $"[{d.Bezugsnummer}]")), v => v.Children));
+
+        // der nächtliche Index der App: mit Strukturartikeln die Artikel des Baums (Katalog SANI in ALVEDOR_Artikel)
+        string[] pfad = fixture.Provider.GetRequiredService<IDbConnectionStringHelper>().GetDatenbankPfadForDbFamily(DatabaseFamily.Katalogssteuerdatei).Split('|');
+        pfad[2] = SqlServerSchema.Program.ArtikelDatabase;
+        await AddAsync(new Katalog { DatName = "Sanitär", KatZ1 = "SANI", Pfad1 = string.Join("|", pfad) });
+        await AddAsync(new GrdFelde
+        {
+            GrdNummer = "MOBV2KatalogSync", Typ = GrunddatenTyp.ModulUebergreifend, Mandant = "default", GrdInhalt = """{"Strukturartikel":true,"MaxArtikel":100}"""
+        });
+        using (fixture.Provider.GetRequiredService<IArtikelDbContextFactory>().GetDbContext("SANI", out IArtikelDbContext artikel))
+        {
+            artikel.ArtSatzA.AddRange(new[] { "0001", "0002", "0003" }.Select(nr => new ArtSatzA { Schluessel = "SANI" + nr, Bereich = "SANI", Artikelnummer = nr }));
+            await ((DbContext)artikel).SaveChangesAsync();
+            await RunJobAsync<MobilerMonteurArtikelsyncIndexJob>();
+            Assert.Equal(["SANI0001", "SANI0002"], await artikel.ArtikelToSyncMobilerMonteur.Select(a => a.Schluessel).OrderBy(a => a).ToListAsync());
+        }
+
         Assert.Empty(fixture.Errors.Skip(_fehlerVorher));
     }
 
@@ -291,6 +305,17 @@ public sealed class SqlServerJobTests(SqlServerStandInHost fixture) : IClassFixt
     {
         Vorgang = AktivitaetVorgangsart.Adresse, VorgangsNr = "KUNDE1", Betreff = betreff, ArtId = art, EigentuemerId = "MAX", DatumErfasst = DateTime.Today
     };
+
+    /// <summary>Wie der Scheduler: den Job aus der Fabrik (Mandanten aus LogFirmen), ausführen, zurückgeben.</summary>
+    private async Task RunJobAsync<TJob>() where TJob : IJob
+    {
+        var factory = fixture.Provider.GetRequiredService<AlvedorJobFactory>();
+        var bundle = new TriggerFiredBundle(JobBuilder.Create<TJob>().Build(), (IOperableTrigger)TriggerBuilder.Create().StartNow().Build(), null, false,
+            DateTimeOffset.UtcNow, DateTimeOffset.UtcNow, null, null);
+        IJob job = factory.NewJob(bundle, null);
+        await job.Execute(new JobExecutionContextImpl(null, bundle, job));
+        factory.ReturnJob(job);
+    }
 
     /// <summary>Speichert eine Zeile für sich und gibt sie mit ihrem erzeugten Schlüssel zurück.</summary>
     private async Task<T> AddAsync<T>(T entity) where T : class
