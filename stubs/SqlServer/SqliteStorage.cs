@@ -38,7 +38,7 @@ internal sealed class SqliteStorage
         return file;
     });
 
-    public static string ConnectionString(string file) => new SqliteConnectionStringBuilder { DataSource = file, Pooling = false }.ToString();
+    private static string ConnectionString(string file) => new SqliteConnectionStringBuilder { DataSource = file, Pooling = false }.ToString();
 
     /// <summary>Spalten und SQL-Server-Typen einer Tabelle ("Datenbank.Tabelle"), wie CREATE TABLE sie deklariert hat.</summary>
     public Dictionary<string, SqlType> Columns(SqliteSession session, string table)

@@ -156,13 +156,16 @@ internal sealed class TSqlTranslator(string database, Func<string, Dictionary<st
     private TranslatedStatement Generic(List<Token> s)
     {
         s = FixAliasedDeleteAndUpdate(s);
-        for (int i = 1; s[0].Is("WITH") && i < s.Count; i = Close(s, IndexAtDepth0(s, i + 1, t => t.Is("AS")) + 1) + 2)
+        for (int i = 1; s[0].Is("WITH") && i < s.Count;)
         {
             _commonTables.Add(s[i].Text); // WITH name [(Spalten)] AS (…), name …: Namen, keine Tabellen
-            if (!s[Close(s, IndexAtDepth0(s, i + 1, t => t.Is("AS")) + 1) + 1].Is(","))
+            int close = Close(s, IndexAtDepth0(s, i + 1, t => t.Is("AS")) + 1);
+            if (!s[close + 1].Is(","))
             {
                 break;
             }
+
+            i = close + 2;
         }
 
         List<string> assignTo = null;
