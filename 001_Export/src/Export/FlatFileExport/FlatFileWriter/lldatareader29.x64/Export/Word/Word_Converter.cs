@@ -26,10 +26,15 @@ namespace evrilix.ListLabel.Export.Word
         }
         #endregion Methods
 
+        [ThreadStatic]
         private static System.Text.StringBuilder removeInvalidXmlCharsBuffer = new System.Text.StringBuilder();
 
         public static string RemoveInvalidXmlChars(string text)
         {
+            if (removeInvalidXmlCharsBuffer == null)
+            {
+                removeInvalidXmlCharsBuffer = new System.Text.StringBuilder();
+            }
             removeInvalidXmlCharsBuffer.EnsureCapacity(text.Length);
             removeInvalidXmlCharsBuffer.Clear();
 
