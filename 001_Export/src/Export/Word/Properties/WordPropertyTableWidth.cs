@@ -38,7 +38,7 @@ namespace evrilix.ListLabel.Export.Word.Properties
             tWidth.Type = _tableWidth == 0
                 ? TableWidthUnitValues.Auto
                 : TableWidthUnitValues.Dxa;
-            tWidth.Width = StringValue.FromString(UnitConverter.MillimeterToDxa(_tableWidth).ToString().Replace(',', '.'));
+            tWidth.Width = StringValue.FromString(System.Convert.ToInt64(System.Math.Round(UnitConverter.MillimeterToDxa(_tableWidth))).ToString().Replace(',', '.'));
             return tWidth;
         }
     }
