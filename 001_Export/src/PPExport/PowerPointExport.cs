@@ -215,6 +215,7 @@ namespace evrilix.ListLabel.Export.PowerPoint
                         _configs[job].ProgressManager.SetProgress(_configs[job].ProgressManagerId, Convert.ToInt32(100), null);
                     }
                     _configs[job].ExportTraceListener.WriteLine("<< SavePresentation");
+                    res = true;
                 }
             }
             catch (Exception ex)
