@@ -133,7 +133,8 @@ namespace evrilix.ListLabel.Export.PowerPoint.Properties
             bottomBorder.Append(new D.TailEnd() { Type = D.LineEndValues.None, Width = D.LineEndWidthValues.Medium, Length = D.LineEndLengthValues.Medium });
 
 
-            element.Append(bottomBorder);
+            if (_borderBottom.Size > 0)
+                element.Append(bottomBorder);
         }
     }
 }
