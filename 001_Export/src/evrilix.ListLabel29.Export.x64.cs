@@ -82,7 +82,7 @@ namespace evrilix.ListLabel.Export.Word
 
         }
 
-        private static uint _lastPageNo = 1;
+        private static Dictionary<int, uint> _lastPageNos = new Dictionary<int, uint>();
 
         internal static void LogExceptionDetails(Exception ex, int job)
         {
@@ -200,7 +200,7 @@ namespace evrilix.ListLabel.Export.Word
                     {
                         _configs[job].ExportTraceListener.WriteLine("JobClose" + job);
                         _configs[job].Dispose();
-                        _lastPageNo = 1;
+                        _lastPageNos.Remove(job);
                         _configs.Remove(job);
                     }
                 }
@@ -417,7 +417,15 @@ namespace evrilix.ListLabel.Export.Word
 
         private static void CheckPageNumber(int job, uint pageNumber)
         {
-            if (_lastPageNo < pageNumber)
+            uint lastPageNo;
+            lock (_lockForConfigs)
+            {
+                if (!_lastPageNos.TryGetValue(job, out lastPageNo))
+                {
+                    lastPageNo = 1;
+                }
+            }
+            if (lastPageNo < pageNumber)
             {
                 if (_configs[job].CurrentWordPage != null)
                 {
@@ -425,7 +433,7 @@ namespace evrilix.ListLabel.Export.Word
                     _configs[job].Document.SaveCurrentPage(_configs[job].CurrentWordPage);
                 }
                 _configs[job].CurrentWordPage = new WordPage();
-                _lastPageNo = pageNumber;
+                lock (_lockForConfigs) { _lastPageNos[job] = pageNumber; }
             }
         }
 
@@ -452,7 +460,7 @@ namespace evrilix.ListLabel.Export.Word
                         _configs[job].Document.SaveCurrentPage(_configs[job].CurrentWordPage);
                     }
                     _configs[job].CurrentWordPage = new WordPage();
-                    _lastPageNo = nextPageNumber;
+                    lock (_lockForConfigs) { _lastPageNos[job] = nextPageNumber; }
 
                     returnValue = true;
                     _configs[job].ExportTraceListener.WriteLine("<<< SavePage");
@@ -1563,7 +1571,7 @@ namespace evrilix.ListLabel.Export.Word
                                         }
                                 }
                             }
-                            if (paragraphProperties.rotation == 90)
+                            if (paragraphProperties.rotation == 90 && _configs[job].LastTableCell.TableCellProperties.GetFirstChild<TextDirection>() == null)
                             {
                                 _configs[job].ExportTraceListener.WriteLine("Rotation -> 90");
                                 _configs[job].LastTableCell.TableCellProperties.Append(
@@ -1670,7 +1678,7 @@ namespace evrilix.ListLabel.Export.Word
                                             }
                                     }
                                 }
-                                if (paragraphProperties.rotation == 90)
+                                if (paragraphProperties.rotation == 90 && _configs[job].LastTableCell.TableCellProperties.GetFirstChild<TextDirection>() == null)
                                 {
                                     _configs[job].ExportTraceListener.WriteLine("Rotation -> 90");
                                     _configs[job].LastTableCell.TableCellProperties.Append(
