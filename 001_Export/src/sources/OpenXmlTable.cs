@@ -35,6 +35,10 @@ namespace evrilix.ListLabel.Export
         {
             if(_tableProperties != null)
             {
+                if (_tableWidth != null)
+                {
+                    _tableWidth.Serialize(_tableProperties);
+                }
                 _tableProperties.Append(new TableIndentation() { Width = 0, Type = TableWidthUnitValues.Dxa });
 
                 TableCellMarginDefault tableCellMarginDefault = new TableCellMarginDefault(
@@ -44,6 +48,7 @@ namespace evrilix.ListLabel.Export
                 _tableProperties.Append(tableCellMarginDefault);
                 _table.Append(_tableProperties);
             }
+            _table.Append(_tableGrid);
             foreach (OpenXmlRow row in _rows)
             {
                 row.Serialize(_table);
@@ -210,6 +215,18 @@ namespace evrilix.ListLabel.Export
                 _cellMargin.Serialize(_cellProperties);
             }
 
+            if (GridSpan > 1)
+            {
+                _cellProperties.GridSpan = new GridSpan() { Val = GridSpan };
+            }
+            if (RowSpan > 1)
+            {
+                _verticalMerge = new VerticalMerge() { Val = MergedCellValues.Restart };
+            }
+            else if (VerticalMerge)
+            {
+                _verticalMerge = new VerticalMerge() { Val = MergedCellValues.Continue };
+            }
             if(_verticalMerge != null)
             {
                 TableCellVerticalAlignment tableCellVerticalAlignment = new TableCellVerticalAlignment() { Val = TableVerticalAlignmentValues.Center };
