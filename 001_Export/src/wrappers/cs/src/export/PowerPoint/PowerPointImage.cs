@@ -135,7 +135,7 @@ namespace evrilix.ListLabel.Export.PowerPoint
             ImagePart imagePart1 = slidePart.AddNewPart<ImagePart>(partType, embedId);
 
             //Actual Image stream
-            System.IO.FileStream stream = new System.IO.FileStream(Properties.FileName, System.IO.FileMode.Open);
+            System.IO.FileStream stream = new System.IO.FileStream(Properties.FileName, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
             imagePart1.FeedData(stream);
             stream.Close();
         }
