@@ -10,6 +10,8 @@ namespace evrilix.ListLabel.Export.PowerPoint
 
         private bool _isTextArea;
 
+        private static int _nextShapeId = 3;
+
         public PowerPointShapeProperties Properties
         {
             get { return _propertiesRect; }
@@ -30,7 +32,7 @@ namespace evrilix.ListLabel.Export.PowerPoint
             Shape shape = new Shape();
 
             NonVisualShapeProperties nonVisualShapeProperties1 = new NonVisualShapeProperties();
-            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = (UInt32Value)4U, Name = System.DateTime.Now.ToString() };
+            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = (UInt32Value)(uint)System.Threading.Interlocked.Increment(ref _nextShapeId), Name = System.DateTime.Now.ToString() };
             NonVisualShapeDrawingProperties nonVisualShapeDrawingProperties1 = new NonVisualShapeDrawingProperties();
             if (_isTextArea)
             {
