@@ -24,7 +24,7 @@ namespace Alvedor.Api.Model.Converters
         {
             if (string.IsNullOrEmpty(dbString)) return string.Empty;
 
-            byte[] jpgImage = dbString.Split("|").Select(s => Convert.ToByte(s, 16)).ToArray();
+            byte[] jpgImage = dbString.Split("|").Select(s => Convert.ToByte(s, 10)).ToArray();
             
             return "data:image/jpg;base64," + Convert.ToBase64String(jpgImage);
         }
