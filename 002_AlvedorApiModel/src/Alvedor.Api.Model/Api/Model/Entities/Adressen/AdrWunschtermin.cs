@@ -16,6 +16,7 @@ namespace Alvedor.Api.Model.Entities.Adressen
         public short? MontagArt { get; set; }
         public short? DienstagArt { get; set; }
         public short? MittwochArt { get; set; }
+        public short? DonnerstagArt { get; set; }
         public short? FreitagArt { get; set; }
         public short? SamstagArt { get; set; }
         public short? SonntagArt { get; set; }
