@@ -9,7 +9,7 @@ namespace Alvedor.Api.Model.Configuration.Projekt
         public void Configure(EntityTypeBuilder<AufmassBlatt> builder)
         {
             builder.HasKey(e => e.AufmassBlattNrId);
-            builder.Property(e => e.AufmassBlattNrId).HasColumnName("FkAufmassNrId");
+            builder.Property(e => e.AufmassNrId).HasColumnName("FkAufmassNrId");
             builder.HasOne(d => d.Aufmass)
                 .WithMany(p => p.Blaetter)
                 .HasForeignKey(d => d.AufmassNrId);
