@@ -65,7 +65,7 @@ namespace Alvedor.Api.Model.Entities.Regie
         /// </summary>
         public string StatusKey
         {
-            get { return $"{(int)AuftragStatus}|{AAuftragStatus}|{BAuftragStatus}".ToString();  }
+            get { return $"{(int?)AuftragStatus}|{AAuftragStatus}|{BAuftragStatus}".ToString();  }
             set
             {
                 if (string.IsNullOrEmpty(value))
@@ -78,10 +78,10 @@ namespace Alvedor.Api.Model.Entities.Regie
                 {
                     if (value.Contains("|"))
                     {
-                        var values = value.Split('|').Select(v => int.Parse(v)).ToList();
+                        var values = value.Split('|').Select(v => string.IsNullOrEmpty(v) ? (int?)null : int.Parse(v)).ToList();
                         if (values != null && values.Count == 3)
                         {
-                            AuftragStatus = (RegieHauptStatus)values[0];
+                            AuftragStatus = (RegieHauptStatus?)values[0];
                             AAuftragStatus = values[1];
                             BAuftragStatus = values[2];
                         }
