@@ -235,7 +235,7 @@ namespace Alvedor.Api.Model
         {
             var transaction = new CommittableTransaction(new TransactionOptions
             {
-                IsolationLevel = IsolationLevel.ReadUncommitted
+                IsolationLevel = IsolationLevel.Serializable
             });
             Database.OpenConnection();
             if (Database.IsSqlServer())
