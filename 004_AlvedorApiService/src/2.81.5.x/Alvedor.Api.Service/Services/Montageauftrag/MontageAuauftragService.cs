@@ -93,7 +93,7 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
             return await _mandantDbContext.Montageauftraege
                 .Where(predicate: m => m.Nummer == montageauaftrageNummer)
                 .Where(predicate: m => m.Revisionsstufe == revisionsstufe)
-                .LastOrDefaultAsync()
+                .FirstOrDefaultAsync()
                 .ConfigureAwait(continueOnCapturedContext: false);
         }
     }
