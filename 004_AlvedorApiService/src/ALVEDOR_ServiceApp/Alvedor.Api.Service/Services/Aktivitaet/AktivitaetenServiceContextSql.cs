@@ -39,9 +39,10 @@ namespace Alvedor.Api.Service.Services.Aktivitaet
             var verknuepfungenTmp = new Dictionary<int, DtoVerknuepfungAktivitaet>();
 
 
+            verknuepfungen.ForEach(v => verknuepfungenTmp.Add(v.AktivitaetenId, v));
+
             verknuepfungen.ForEach(v =>
                 {
-                    verknuepfungenTmp.Add(v.AktivitaetenId, v);
                     if (v.ParentId != 0)
                     {
                         ((List<DtoVerknuepfungAktivitaet>)verknuepfungenTmp[v.ParentId].Children).Add(v);
