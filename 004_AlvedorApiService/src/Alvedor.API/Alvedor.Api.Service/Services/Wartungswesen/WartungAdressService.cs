@@ -558,6 +558,11 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
                     await DeleteAdressPrimaerZuordnungAnlageAsync(anlagenNr, adressart);
 
                     break;
+
+                case Anlagenart.Rahmenanlage:
+                    await DeleteAdressPrimaerZuordnungRahmenanlageAsync(anlagenNr, adressart);
+
+                    break;
             }
 
             await BenutzerZuordnungToPrimaerIfVorhandenAsync(anlagenart, anlagenNr, (int)adressart);
@@ -668,6 +673,8 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
                             string adressKuerzel = primaer.Adresse.AdrNrGes;
                             long? ansprechpartnerId = primaer.AnsprechpartnerId;
 
+                            await SaveAdressPrimaerZuordnungAsync(null!, anlagenart, anlagenNr, (WartungsadresseStandardrollen)primaer.Rolle.Id.Value, null);
+
                             await BenutzerZuordnungToPrimaerIfVorhandenAsync(
                                                                               anlagenart,
                                                                               anlagenNr,
@@ -684,7 +691,7 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
                                                                                                     anlagenNr,
                                                                                                     item.Parameter.Rolle.Id);
 
-                            if (primaer == null || primaer.Rolle.Id == null)
+                            if (item.Parameter.Rolle.StandardRolle && (primaer == null || primaer.Rolle.Id == null))
                             {
                                 // Benutzerzuordnung in Primaerzuordnung speichern
                                 string adressKuerzel = entity.AdrNrGes;
@@ -708,7 +715,7 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
                         break;
 
                     case AdresszuordnungChangeTyp.Primaer:
-                        if (!neueAdresszuordnung)
+                        if (!neueAdresszuordnung && Enum.IsDefined(typeof(WartungsadresseStandardrollen), entity.RolleId))
                         {
                             int rolleId = entity.RolleId;
                             string adressKuerzel = entity.AdrNrGes;
@@ -827,6 +834,31 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
             }
 
             SetEntityAdressKuerzelEmpty(adressart, entity);
+
+            await _ctx.SaveChangesAsync();
+        }
+
+        /// <summary>
+        /// Löscht die Standardzuordnung der Adresse zu einer Rahmenanlage.
+        /// </summary>
+        /// <param name="anlagenNr">Die Anlagennummer.</param>
+        /// <param name="adressart">Die Standard-Rollenzuordnung.</param>
+        /// <exception cref="AlvedorDataException">Datenbankfehler.</exception>
+        private async Task DeleteAdressPrimaerZuordnungRahmenanlageAsync(string anlagenNr, WartungsadresseStandardrollen adressart)
+        {
+            WartungRahmenanlage? entity = await _ctx.WartungRahmenanlagen
+                                                    .Where(a => a.AnlagenNr == anlagenNr)
+                                                    .FirstOrDefaultAsync();
+
+            if (entity == null)
+            {
+                throw new AlvedorDataException($"Gewählte Anlage \"{anlagenNr}\" exisitert nicht.");
+            }
+
+            if (adressart == WartungsadresseStandardrollen.Eigentuemer)
+            {
+                entity.AdresseEigentuemerKuerzel = null;
+            }
 
             await _ctx.SaveChangesAsync();
         }
