@@ -38,11 +38,19 @@ internal class PositionHelper : IPositionHelper
     {
         if (!titelMitMaxPosnummer.Any())
         {
-            titelMitMaxPosnummer.Add(new DtoTitelMaxPosNr { MaxPosNr = neuePosNr });
+            titelMitMaxPosnummer.Add(new DtoTitelMaxPosNr { Titel = titel, MaxPosNr = neuePosNr });
             return;
         }
 
-        titelMitMaxPosnummer.First(t => t.Titel == titel).MaxPosNr = neuePosNr;
+        DtoTitelMaxPosNr eintrag = titelMitMaxPosnummer.FirstOrDefault(t => t.Titel == titel);
+
+        if (eintrag == null)
+        {
+            titelMitMaxPosnummer.Add(new DtoTitelMaxPosNr { Titel = titel, MaxPosNr = neuePosNr });
+            return;
+        }
+
+        eintrag.MaxPosNr = neuePosNr;
     }
 
     public string CreateNewPoskey(string titel, string posNr, string posUnNr, string vorgangsnummer)
