@@ -45,13 +45,13 @@ internal class WartungAktuelleEintraegeService : IWartungAktuelleEintraegeServic
         _logger.LogTrace("{Method} ({anlagenNr}, {offset}, {count})", nameof(LoadAktuelleEintreageAsync), anlagenNr, offset, count);
         List<DtoAktuellerEintrag> liste = [];
 
-        liste.AddRange(await LoadAktivitaetenAsync(anlagenNr, offset, count));
-        liste.AddRange(await LoadMessdatenAsync(anlagenNr, offset, count));
-        liste.AddRange(await LoadLogbuchdatenAsync(anlagenNr, offset, count));
-        liste.AddRange(await LoadAuftraegeAsync(anlagenNr, offset, count));
-        liste.AddRange(await LoadTermineAsync(anlagenNr, offset, count));
+        liste.AddRange(await LoadAktivitaetenAsync(anlagenNr, 0, offset + count));
+        liste.AddRange(await LoadMessdatenAsync(anlagenNr, 0, offset + count));
+        liste.AddRange(await LoadLogbuchdatenAsync(anlagenNr, 0, offset + count));
+        liste.AddRange(await LoadAuftraegeAsync(anlagenNr, 0, offset + count));
+        liste.AddRange(await LoadTermineAsync(anlagenNr, 0, offset + count));
 
-        return liste.OrderByDescending(s => s.Datum).Take(count);
+        return liste.OrderByDescending(s => s.Datum).Skip(offset).Take(count);
     }
 
     /// <summary>
