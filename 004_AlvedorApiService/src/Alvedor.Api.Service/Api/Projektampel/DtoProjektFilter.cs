@@ -61,7 +61,7 @@ namespace Alvedor.Api.Service.Dto.Projektampel
 
                 if (!string.IsNullOrEmpty(_wiedervorlgaeUhrzeit))
                 {
-                    _wiedervorlgaeDatum = _wiedervorlgaeDatum?.Date ?? DateTime.Now;
+                    _wiedervorlgaeDatum = _wiedervorlgaeDatum?.Date ?? DateTime.Today;
 
                     var uhrzeit = DateTime.ParseExact(_wiedervorlgaeUhrzeit, "HH:mm", CultureInfo.CurrentCulture);
 
