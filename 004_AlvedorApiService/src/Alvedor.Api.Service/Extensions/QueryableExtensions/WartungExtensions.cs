@@ -82,6 +82,6 @@ internal static class WartungExtensions
     {
         return query.Where(v => v.VertragZurueck == true
                   && v.Beginn <= DateTime.Now
-                  && (v.Ende == null || v.Ende >= DateTime.Now));
+                  && (v.Ende == null || v.Ende >= DateTime.Today));
     }
 }
