@@ -20,7 +20,7 @@ namespace Alvedor.Api.Service.Serialization
         {
             if(reader.TokenType == JsonToken.Null)
             {
-                return -1;
+                return Convert.ChangeType(-1, Nullable.GetUnderlyingType(objectType) ?? objectType);
             }
             return serializer.Deserialize(reader, objectType);
         }
