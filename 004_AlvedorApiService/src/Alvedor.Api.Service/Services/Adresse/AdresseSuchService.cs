@@ -139,13 +139,14 @@ internal class AdresseSuchService : IAdresseSuchService
         _logger.LogTrace("{Method} ({benutzerfeld}, {searchTerms})", nameof(SearchBenutzerfeldAsync), benutzerfeld, searchTerms);
 
         var term = searchTerms?.Trim() ?? string.Empty;
+        var erlaubteAdressen = await BeschraenkteAdressenAsync();
         var werte = benutzerfeld switch
         {
-            Benutzerfeld.Benutzerfeld1 => _ctx.AdrAdressen.Select(a => a.BenutzerFeld1),
-            Benutzerfeld.Benutzerfeld2 => _ctx.AdrAdressen.Select(a => a.BenutzerFeld2),
-            Benutzerfeld.Benutzerfeld3 => _ctx.AdrAdressen.Select(a => a.BenutzerFeld3),
-            Benutzerfeld.Benutzerfeld4 => _ctx.AdrAdressen.Select(a => a.BenutzerFeld4),
-            Benutzerfeld.Benutzerfeld5 => _ctx.AdrAdressen.Select(a => a.BenutzerFeld5),
+            Benutzerfeld.Benutzerfeld1 => erlaubteAdressen.Select(a => a.BenutzerFeld1),
+            Benutzerfeld.Benutzerfeld2 => erlaubteAdressen.Select(a => a.BenutzerFeld2),
+            Benutzerfeld.Benutzerfeld3 => erlaubteAdressen.Select(a => a.BenutzerFeld3),
+            Benutzerfeld.Benutzerfeld4 => erlaubteAdressen.Select(a => a.BenutzerFeld4),
+            Benutzerfeld.Benutzerfeld5 => erlaubteAdressen.Select(a => a.BenutzerFeld5),
             _ => throw new AlvedorArgumentException($"Unbekanntes Benutzerfeld {benutzerfeld}.", nameof(benutzerfeld))
         };
 
