@@ -30,6 +30,7 @@ internal class BankService : IBankService
                 bankId = KeineBankValue;
                 return bankId;
             }
+            return bankId;
         }
 
         if (dtoBank is null || string.IsNullOrEmpty(dtoBank.Bank))
