@@ -131,7 +131,7 @@ internal class DebitKreditNummerService : IDebitKreditNummerService
                 case Adressart.Debitor:
                     if (IsNumeric(adrNrGes.Substring(0, 1)))
                     {
-                        debitNrBasis = string.Format(adrNrGes.Substring(0, 1) + 10, "00");
+                        debitNrBasis = string.Format(((int)char.GetNumericValue(adrNrGes[0]) + 10).ToString(), "00");
                     }
                     else
                     {
@@ -145,7 +145,7 @@ internal class DebitKreditNummerService : IDebitKreditNummerService
                     {
                         if (IsNumeric(adrNrGes.Substring(0, 1)))
                         {
-                            debitNrBasis = string.Format(adrNrGes.Substring(0, 1) + 70, "00");
+                            debitNrBasis = string.Format(((int)char.GetNumericValue(adrNrGes[0]) + 70).ToString(), "00");
                         }
                         else
                         {
@@ -273,7 +273,7 @@ internal class DebitKreditNummerService : IDebitKreditNummerService
         }
         else
         {
-            result = (((int)array[0]) << 16) | array[1];
+            result = (((int)array[0]) << 8) | array[1];
         }
 
         return result;
