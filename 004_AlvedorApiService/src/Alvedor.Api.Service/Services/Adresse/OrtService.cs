@@ -36,6 +36,13 @@ internal class OrtService : IOrtService
         var plz = dtoOrt.Plz?.Trim() ?? string.Empty;
         var ort = dtoOrt.Ort.Trim();
 
+        var lokal = _ctx.AdrOrte.Local
+            .FirstOrDefault(o => o.OrtTyp == typ && o.Ort == ort && (o.PLZ ?? "") == plz && (o.Land ?? "") == land);
+        if (lokal is not null)
+        {
+            return lokal.OrtId;
+        }
+
         var vorhanden = await _ctx.AdrOrte
             .Where(o => o.OrtTyp == typ && o.Ort == ort && (o.PLZ ?? "") == plz && (o.Land ?? "") == land)
             .Select(o => (int?)o.OrtId)
