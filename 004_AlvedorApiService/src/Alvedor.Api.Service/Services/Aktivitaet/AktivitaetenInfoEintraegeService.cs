@@ -251,7 +251,9 @@ namespace Alvedor.Api.Service.Services.Aktivitaet
                 .Select(i => new
                 {
                     i.AktivitaetenId,
-                    i.Aktivitaet.ArtId
+                    i.Aktivitaet.ArtId,
+                    i.Info,
+                    i.InfoUser
                 })
                 .FirstOrDefaultAsync();
 
@@ -262,6 +264,12 @@ namespace Alvedor.Api.Service.Services.Aktivitaet
 
             await EnsureZugriffAktivitaetAsync(aktivitaet.AktivitaetenId.Value);
             await _aktivitaetenRechtService.EnsureAktivitaetArtAsync(aktivitaet.ArtId ?? -1, RechtLevel.Bearbeiten);
+
+            if (aktivitaet.InfoUser != _benutzerContext.Anmeldekuerzel
+                && !InfotextBearbeitenErlaubtCharacter.Any(aktivitaet.Info.StartsWith))
+            {
+                throw new AlvedorInvalidOperationException("Fremder Infoeintrag kann nicht gelöscht werden.");
+            }
 
             var toDeleteInfoEintrag = new WflowInfos { InfoId = infoEintragId };
             await _ctx.DeleteAsync(toDeleteInfoEintrag);
