@@ -218,7 +218,7 @@ internal partial class ArchivService
             An = eml.Headers?.To is null ? null : string.Concat(eml.Headers.To.Select(t => t.Address + ";")),
             Von = eml.Headers?.From?.MailAddress?.Address,
             Betreff = eml.Headers?.Subject,
-            Text = eml.TextBody is null ? null : Encoding.UTF8.GetString(eml.TextBody.Body),
+            Text = eml.TextBody?.GetBodyAsText(),
             Versanddatum = eml.Headers?.DateSent.DateTime
         };
     }
