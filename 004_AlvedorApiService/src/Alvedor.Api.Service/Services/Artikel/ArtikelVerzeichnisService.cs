@@ -136,7 +136,9 @@ namespace Alvedor.Api.Service.Services.Artikel
         {
             _logger.LogTrace("{Method} ({verzeichnisVerzeichnisDetail}, {bezugart})", nameof(GetVonBisAsync), verzeichnisVerzeichnisDetail, bezugart);
             var mapper = _mapperConfigurationFactory.Create(cfg => { cfg.CreateMap<Models.Artikel.Entities.ArtSatzA, DtoArtikel>(); });
-            return await GetVonBisQuery(verzeichnisVerzeichnisDetail, bezugart)
+            var x = verzeichnisVerzeichnisDetail.Bezugsnummer.Split("|");
+            using var scope = _artikelDbContextFactory.GetDbContext(verzeichnisVerzeichnisDetail.Bezugkatalog.ShortenString(4), out var artikelDbContext);
+            return await artikelDbContext.ArtSatzA.Where(a => a.Bereich == verzeichnisVerzeichnisDetail.Bezugkatalog.ShortenString(4)).WhereVezeichnisVonBis(x[0], x[1], bezugart)
                 .OrderBy(a => a.Schluessel)
                 .ProjectTo<DtoArtikel>(mapper)
                 .ToListAsync();
