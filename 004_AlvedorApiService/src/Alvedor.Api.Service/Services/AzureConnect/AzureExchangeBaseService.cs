@@ -63,19 +63,19 @@ internal abstract class AzureExchangeBaseService : IAzureExchangeService
             var exchangeFileUri = exchangeBlobClient.Uri;
             var dateigroesse = fileStream.Length;
 
+            if (archivHeaderId != null && revisionId != null)
+            {
+                dateiname = _archivFilenameHelper.BuildDownloadFilename(dateiname, archivHeaderId.Value, revisionId.Value);
+                Logger.LogInformation("Rename Exportfile \"{dateiname}\"", dateiname);
+            }
+            var dateinameOld = dateiname;
+            // Ersetzen von Zeichen zur Sicherstellung der ISO-8859-1-Konformität
+            dateiname = ReplaceNonIso88591Characters(dateiname);
+            Logger.LogInformation("Filename \"{dateinameOld}\" converted to ISO-8859-1-Conformant filename \"{dateiname}\"", dateinameOld, dateiname);
+
             // Starte den Dateiuploaod zum Azure Account im Hintergrund
             Task.Factory.StartNew(() =>
             {
-                if (archivHeaderId != null && revisionId != null)
-                {
-                    dateiname = _archivFilenameHelper.BuildDownloadFilename(dateiname, archivHeaderId.Value, revisionId.Value);
-                    Logger.LogInformation("Rename Exportfile \"{dateiname}\"", dateiname);
-                }
-                var dateinameOld = dateiname;
-                // Ersetzen von Zeichen zur Sicherstellung der ISO-8859-1-Konformität
-                dateiname = ReplaceNonIso88591Characters(dateiname);
-                Logger.LogInformation("Filename \"{dateinameOld}\" converted to ISO-8859-1-Conformant filename \"{dateiname}\"", dateinameOld, dateiname);
-
                 Logger.LogTrace("Upload File \"{dateiname}\" to Azure Storage", dateiname);
                 try
                 {
@@ -97,6 +97,10 @@ internal abstract class AzureExchangeBaseService : IAzureExchangeService
                     Logger.LogTrace("Aktualisere Austauschdatei \"{exchangeFileName}\".", exchangeFileName);
                     using var writeStream = exchangeBlobClient.OpenWrite(true, blobOpenWriteOptions);
                     writeStream.Write(textData);
+                }
+                catch (Exception ex)
+                {
+                    Logger.LogError(ex, "Upload File \"{dateiname}\" to Azure Storage failed", dateiname);
                 }
                 finally
                 {
