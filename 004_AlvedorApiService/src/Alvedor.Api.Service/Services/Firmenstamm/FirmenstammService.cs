@@ -62,8 +62,8 @@ internal class FirmenstammService : IFirmenstammService
 
         DtoEigeneFirma eigeneFirma = new() {
             Firmenadresse = new Dto.Adressen.DtoAdresseDetails(),
-            UmsatzsteuerNummer = grunddaten.GrdInhalt.Split(';')[2],
-            UmsatzsteuerIdNummer = grunddaten.GrdInhalt.Split(';')[3]
+            UmsatzsteuerNummer = grunddaten.GrdInhalt.Split(';').ElementAtOrDefault(2) ?? string.Empty,
+            UmsatzsteuerIdNummer = grunddaten.GrdInhalt.Split(';').ElementAtOrDefault(3) ?? string.Empty
         };
         
         // Firmenadresse
