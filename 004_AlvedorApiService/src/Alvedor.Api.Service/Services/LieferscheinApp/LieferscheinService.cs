@@ -136,8 +136,8 @@ internal class LieferscheinService : ILieferscheinService
 			Status = -2,
 			ArchivFilesRevisionId = -1,
 			WaehrungCode = "EUR",
-			Nettobetrag = (double?)(bestellpositionen.Sum(b => b.Nettopreis)),
-			Betrag = (double?)bestellpositionen.Sum(b => b.Nettopreis) * 1.19,
+			Nettobetrag = (double?)(lieferscheinDaten.LieferPositionen.Sum(l => bestellpositionen.FirstOrDefault(b => b.BestellKey == l.BestellKey)?.Nettopreis * l.LieferMenge)),
+			Betrag = (double?)lieferscheinDaten.LieferPositionen.Sum(l => bestellpositionen.FirstOrDefault(b => b.BestellKey == l.BestellKey)?.Nettopreis * l.LieferMenge) * 1.19,
 		};
 
 		await _ctx.ExtRechBelegeingang.AddAsync(lieferung);
