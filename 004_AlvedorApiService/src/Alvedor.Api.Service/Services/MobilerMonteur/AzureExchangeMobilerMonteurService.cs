@@ -133,6 +133,8 @@ internal class AzureExchangeMobilerMonteurService : AzureExchangeBaseService, IA
             if (importInfo.AnhangArt != AnhangArt.Kundenunterschrift &&
                 importInfo.AnhangArt != AnhangArt.Monteurunterschrift)
             {
+                transaction.Commit();
+
                 return anhangId;
             }
 
