@@ -63,7 +63,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
                 && !syncEinstellungen.Lager // Wenn nur verwendete Artikel an den MObilen Monteur gesendet werden sollen dann muss der Filter angewendet werden
                 && !syncEinstellungen.Strukturartikel // Wenn nur verwendete Artikel an den MObilen Monteur gesendet werden sollen dann muss der Filter angewendet werden
                 && syncEinstellungen.VerwendeteArtikelSeitDays == 0 // Wenn nur verwendete Artikel an den MObilen Monteur gesendet werden sollen dann muss der Filter angewendet werden
-                && (await artikelDbContext.ArtSatzA.Where(a => a.Bereich == katalog.Kuerzel).CountAsync() > syncEinstellungen.MaxArtikel)) // Überprüfen ob der Katalog kleiner als die MAximale Anzahl von Artikeln ist
+                && (await artikelDbContext.ArtSatzA.Where(a => a.Bereich == katalog.Kuerzel).CountAsync() <= syncEinstellungen.MaxArtikel)) // Überprüfen ob der Katalog kleiner als die MAximale Anzahl von Artikeln ist
             {
                 return katalog.Anzahl;
             }
@@ -80,7 +80,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             var artSatzAs = await dbContext.ArtSatzA
                                            .Where(a => a.Bereich == katalog)
-                                           .Join(dbContext.ArtikelToSyncMobilerMonteur, artsatzA => artsatzA.Schluessel, artikelToSync => artikelToSync.Schluessel, (artsatzA, artikelToSync) => new { artsatzA, artikelToSync })
+                                           .Join(dbContext.ArtikelToSyncMobilerMonteur.Where(s => s.Bereich == katalog), artsatzA => artsatzA.Schluessel, artikelToSync => artikelToSync.Schluessel, (artsatzA, artikelToSync) => new { artsatzA, artikelToSync })
                                            .Select(j => j.artsatzA)
                                            .AsNoTracking()
                                            .OrderBy(a => a.Schluessel)
