@@ -116,9 +116,10 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             await EnsureNotYetIndexingAsync();
             EnsureKatalogeNotEmtpy(kataloge);
-            await _artikelToSyncMobilerMonteurStateService.WriteLoadingStateAsync();
             var syncEinstellungen = await _syncSettingService.LoadKatalogSyncEinstellungenAsync();
             kataloge = await GetAllowedKatalogeAsync(syncEinstellungen, _ctx, kataloge);
+            EnsureKatalogeNotEmtpy(kataloge);
+            await _artikelToSyncMobilerMonteurStateService.WriteLoadingStateAsync();
             await ClearIndexTablesAsync(kataloge);
 
             BuildIndexTablesInternalWithInternalContextAsync(syncEinstellungen, kataloge, _benutzerContext.Mandant);
