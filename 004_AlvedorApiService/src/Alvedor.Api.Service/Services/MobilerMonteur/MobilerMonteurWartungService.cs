@@ -181,7 +181,7 @@ internal class MobilerMonteurWartungService : IMobilerMonteurWartungService
                 query = searchTerms.Split(" ").Aggregate(query, (current, term) => current.Where(a => a.Bezeichnung.Contains(term)));
                 break;
             case MobMonGeraetedatenSearchTyp.Gruppe:
-                var eintrag = await _ctx.WartungGeraeteEbenen.FirstOrDefaultAsync(e => e.Bezeichnung == bezeichnungEbene);
+                var eintrag = await _ctx.WartungGeraeteEbenen.FirstOrDefaultAsync(e => e.AnlagenNummer == anlagenNr && e.Bezeichnung == bezeichnungEbene);
                 if (eintrag == null)
                 {
                     return Array.Empty<string>();
