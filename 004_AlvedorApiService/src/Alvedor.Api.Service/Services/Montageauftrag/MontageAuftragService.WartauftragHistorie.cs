@@ -47,7 +47,7 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
                                                           + $"{termin.WartTerminNr}" + "\r\n";
             }
 
-            if (termine.Any() && montageauftragDruckInfos.MontStrgTermin == null && terminId >= 0)
+            if (montageauftragDruckInfos.MontStrgTermin == null && terminId >= 0)
             {
                 montageauftragDruckInfos.MontStrgTermin = await _terminService.LoadTerminByIdAsync(terminId);
                 montageauftragDruckInfos.TerminVon = montageauftragDruckInfos.MontStrgTermin.TerminVon;
