@@ -414,7 +414,7 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
                     );
             }
 
-            if (entity.PosTitel != position.PosTitel)
+            if ((entity.PosTitel ?? "") != (position.PosTitel ?? ""))
             {
                 throw new AlvedorInvalidOperationException("Ändern des Positiontitels nicht erlaubt.");
             }
