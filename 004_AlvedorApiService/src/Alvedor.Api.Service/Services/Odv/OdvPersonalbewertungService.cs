@@ -24,12 +24,12 @@ internal class OdvPersonalbewertungService : IOdvPersonalbewertungService
   {
     _logger.LogTrace("{Method} ()", nameof(LoadPersonalbewertungenAsync));
 
-    return await _ctx.PersonalBewertung.Select(p =>
+    return await _ctx.PersonalBewertung.Select(p => p.PersNr).Distinct().Select(persNr =>
       new DtoPersonalbewertung
       {
-        PersNr = p.PersNr,
+        PersNr = persNr,
         RegelAz = _ctx.PersonalBewertung
-            .Where(r => r.PersNr == p.PersNr)
+            .Where(r => r.PersNr == persNr)
             .OrderByDescending(r => r.GueltigAb)
             .Select(r => new DtoRegelarbeitszeit
             {
