@@ -93,7 +93,7 @@ internal class OdvProjektService : IOdvProjektService
 
         var auftragStatus = projektStatus?.ToList();
         var result = await query
-            .Where(projekt => string.IsNullOrEmpty(projektNr) || projekt.ProjNr == projektNr)
+            .Where(projekt => string.IsNullOrEmpty(projektNr) || projekt.ProjNr.StartsWith(projektNr) || projekt.ProjBezeichnung.StartsWith(projektNr))
             .Where(projekt =>
                 (auftragStatus == null || auftragStatus.Count == 0) ||
                 (projekt.AuftragStatus != null && auftragStatus.Contains(projekt.AuftragStatus.Value)))
