@@ -53,6 +53,8 @@ internal class ProjektService : IProjektService
     {
         _logger.LogTrace("{Method} ({projektnummer})", nameof(LoadProjektInfosAsync), projektnummer);
 
+        await _rechtService.EnsureZugriffAsync(Recht.Projekt_Aufruf, RechtLevel.Lesen);
+
         var mapper = _mapperConfigurationFactory.Create(cfg =>
         {
             cfg.MapAbteilung();
