@@ -31,7 +31,7 @@ internal class RegelarbeitzeitService(ILogger<RegelarbeitzeitService> logger,
     {
         _logger.LogTrace("{Method} ({datum})", nameof(LoadGueltigeRegelarbeitszeitIdAsync), datum);
 
-        return (await LoadRegelarbeitszeitBewertungAsync()).Where(b => b.GueltigAb <= datum).First().RegelAzId;
+        return (await LoadRegelarbeitszeitBewertungAsync()).Where(b => b.GueltigAb <= datum).FirstOrDefault().RegelAzId;
     }
 
     public async Task<DtoRegelarbeitszeit?> LoadRegelarbeitszeitZuBenutzerAsync()
@@ -67,6 +67,12 @@ internal class RegelarbeitzeitService(ILogger<RegelarbeitzeitService> logger,
             var feiertag = feiertageInZeitraum.FirstOrDefault(f => f.Datum == tag);
 
             var regelarbeitszeitId = await LoadGueltigeRegelarbeitszeitIdAsync(tag);
+            if (!regelarbeitszeiten.ContainsKey(regelarbeitszeitId))
+            {
+                tage.Add(rz);
+                tag = tag.AddDays(1);
+                continue;
+            }
             var wochentag = regelarbeitszeiten[regelarbeitszeitId].Wochentag.First(t => t.Wochentag == tag.DayOfWeek);
 
             if (feiertag == null)
