@@ -93,6 +93,8 @@ public class TextbausteinService : ITextbausteinService
     {
         _logger.LogTrace("{Method} ({textbausteinVerzeichnis})", nameof(SaveTextbausteinVerzeichnisAsync), textbausteinVerzeichnis);
         
+        await _rechtService.EnsureZugriffAsync(Recht.Textbausteinverwaltung, RechtLevel.Schreiben);
+        
         await EnsureSaveVerzeichnisValid(textbausteinVerzeichnis, parentVerzeichnisId);
         
         KategorienVerzeichnisStrukturTextbausteine? stub = await _ctx.KategorienVerzeichnisStrukturTextbausteine.FirstOrDefaultAsync(t => t.IdVz == textbausteinVerzeichnis.Id);
@@ -122,6 +124,8 @@ public class TextbausteinService : ITextbausteinService
     public async Task<string> SaveTextbausteinAsync(DtoTextbaustein textbaustein)
     {
         _logger.LogTrace("{Method} ({textbaustein})", nameof(SaveTextbausteinAsync), textbaustein);
+        
+        await _rechtService.EnsureZugriffAsync(Recht.Textbausteinverwaltung, RechtLevel.Schreiben);
         
         await EnsureSaveTextbausteinValidAsync(textbaustein);
         
