@@ -97,8 +97,8 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
                 .GroupBy(p => true)
                 .Select(p => new
                 {
-                    ZuschlagBaustelle = p.Sum(x => (decimal?)x.PosAZtB ?? 0 * lohnProStundeBaustelle / 60),
-                    ZuschlagWerkstatt = p.Sum(x => (decimal?)x.PosAZtW ?? 0 * lohnProStundeBaustelle / 60),
+                    ZuschlagBaustelle = p.Sum(x => ((decimal?)x.PosAZtB ?? 0) / 60),
+                    ZuschlagWerkstatt = p.Sum(x => ((decimal?)x.PosAZtW ?? 0) / 60),
                 })
                 .FirstOrDefaultAsync();
 
@@ -185,8 +185,8 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
                 .GroupBy(p => true)
                 .Select(p => new
                 {
-                    ZuschlagBaustelle = p.Sum(x => (decimal?)x.PosAZtB ?? 0 * lohnProStundeBaustelle / 60),
-                    ZuschlagWerkstatt = p.Sum(x => (decimal?)x.PosAZtW ?? 0 * lohnProStundeBaustelle / 60),
+                    ZuschlagBaustelle = p.Sum(x => ((decimal?)x.PosAZtB ?? 0) / 60),
+                    ZuschlagWerkstatt = p.Sum(x => ((decimal?)x.PosAZtW ?? 0) / 60),
                 })
                 .FirstOrDefaultAsync();
 
