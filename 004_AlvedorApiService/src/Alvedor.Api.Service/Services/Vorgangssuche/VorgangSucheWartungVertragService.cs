@@ -94,7 +94,7 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
             {
                 /*Vorgegeben wird, ob die Suche auf alle oder aktive
                 * Vorhaben angewendet wird.*/
-                SucheType.Aktive => query.Where(v => v.Ende < DateTime.Now),
+                SucheType.Aktive => query.Where(v => v.Ende == null || v.Ende >= DateTime.Today),
                 // Alle Wartungen. Keine Einschraenkung noetig.
                 _ => query
             };
