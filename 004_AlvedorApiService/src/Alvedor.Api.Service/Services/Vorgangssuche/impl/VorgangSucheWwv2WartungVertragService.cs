@@ -27,7 +27,7 @@ internal partial class VorgangSucheWwv2WartungVertragService(ILogger<VorgangSuch
         query = suche.Begriffe.Aggregate(query, ((final, begriff) => final.AsExpandable().Where(entity => FilterTypes["Globalsuche"].Invoke(entity, begriff))));
 
         if (suche.SucheType == SucheType.Aktive)
-            query = query.Where(v => v.Ende < DateTime.Now);
+            query = query.Where(v => v.Ende == null || v.Ende >= DateTime.Today);
 
         return Task.FromResult(query);
     }
