@@ -536,7 +536,19 @@ internal class WartungAuftragService : IWartungAuftragService
         if (obsoleteAuftraege.Any())
         {
             _ctx.RegieWartung.RemoveRange(obsoleteAuftraege);
-            await _ctx.SaveChangesAsync();
+            try
+            {
+                await _ctx.SaveChangesAsync();
+            }
+            catch
+            {
+                foreach (var obsoleterAuftrag in obsoleteAuftraege)
+                {
+                    _ctx.RegieWartung.Entry(obsoleterAuftrag).State = EntityState.Detached;
+                }
+
+                throw;
+            }
         }
     }
 
