@@ -140,7 +140,7 @@ internal class WartungsAuftragDruckService : IWartungsAuftragDruckService
         {
             AnlagenNummer = anlageMitVertrag.Anlage.AnlagenNr,
             ProjBezeichnung = anlageMitVertrag.Anlage.Bezeichnung + daten.BetreffErgaenzung,
-            Auftraggeber = $"Jahresupdate {DateTime.Now.Year}",
+            Auftraggeber = $"Jahresupdate {daten.Filter.Stichtag.Year}",
             Abteilungsnummer = anlageMitVertrag.Anlage.Abteilungsnummer,
             Anlagenart = anlageMitVertrag.Vertrag.Anlagenart,
             Herkunft = Herkunft.Softwarepflege,
