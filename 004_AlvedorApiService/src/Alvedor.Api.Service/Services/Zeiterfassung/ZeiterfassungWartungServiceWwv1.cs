@@ -278,7 +278,8 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
                         ((int)v.Typ == 0 && ((MontStrgTermineProjekt)v).Projekt!.AuftragStatus != ProjektHauptstatus.Abgeschlossen) ||
                         ((int)v.Typ == 1 && ((MontStrgTermineRegie)v).Regie!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
                         ((int)v.Typ == 2 && ((MontStrgTermineWartungsAuftrag)v).WartungsAuftrag!.Status != WartAuftragStatus.RechnungGedruckt
-                                         && ((MontStrgTermineWartungsAuftrag)v).WartungsAuftrag!.Status != WartAuftragStatus.OhneRechnungAbgeschlossen)
+                                         && ((MontStrgTermineWartungsAuftrag)v).WartungsAuftrag!.Status != WartAuftragStatus.OhneRechnungAbgeschlossen) ||
+                        ((int)v.Typ != 0 && (int)v.Typ != 1 && (int)v.Typ != 2)
                     );
             }
 
