@@ -110,7 +110,7 @@ internal class VorgangAnzeigeWartungV1Service : IVorgangAnzeigeWartungService
     {
         _logger.LogTrace("{Method} ({wartungauftragNummern})", nameof(ValidateAsync), wartungauftragNummern);
 
-        var recht = await _rechtService.LoadRechtByIdAsync(Recht.WartungsavisationAnzeige);
+        var recht = await _rechtService.LoadRechtByIdAsync(Recht.WartungsauftragAnzeige);
         if (recht.Level < RechtLevel.Darstellen)
         {
             return Array.Empty<string>();
