@@ -41,10 +41,15 @@ internal class VorgangAnzeigeRechnungService(ILogger<VorgangAnzeigeRechnungServi
 
     var rechArt = GetRechArt(art);
 
-    var anzahlGesamt = await ctx.Rechnung
-                                .Where(r => r.ProjNr == vorgangNr)
-                                .Where(r => r.RechArt == rechArt)
-                                .CountAsync();
+    var query = ctx.Rechnung
+                   .Where(r => r.ProjNr == vorgangNr)
+                   .Where(r => r.RechArt == rechArt);
+
+    var expressions = await rechtService.ErzeugeBeschraenkterRechnungAdresszugriffAsync();
+    if (expressions != null)
+      query = expressions.Aggregate(query, (current, beschraenkung) => current.Where(beschraenkung));
+
+    var anzahlGesamt = await query.CountAsync();
 
     return anzahlGesamt;
   }
