@@ -158,7 +158,7 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
 
         #region ColumnDefinitionsContainer
 
-        private static DtoColumnDefinitionsContainerRegie? _columnDefinitions;
+        private DtoColumnDefinitionsContainerRegie? _columnDefinitions;
 
         public DtoColumnDefinitionsContainerBase PositionColumnDefinitionsContainer
         {
