@@ -120,7 +120,8 @@ internal class ZeiterfassungFavoritenService : IZeiterfassungFavoritenService
         // Validierung
         favorites = await ValidateFavoriten(favorites.Where(f => f.Vorgangsart == SearchResultVorgangsart.Projekt ||
                                                             f.Vorgangsart == SearchResultVorgangsart.Regie ||
-                                                            f.Vorgangsart == SearchResultVorgangsart.Wartung));
+                                                            f.Vorgangsart == SearchResultVorgangsart.Wartung ||
+                                                            f.Vorgangsart == SearchResultVorgangsart.Montageauftrag));
 
         return favorites;
     }
