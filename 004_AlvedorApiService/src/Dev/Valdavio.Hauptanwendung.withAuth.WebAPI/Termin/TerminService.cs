@@ -240,12 +240,12 @@ namespace Alvedor.Api.Service.Services.Termin
             calString.AppendLine("UID:" + guid);
             calString.AppendLine("CREATED:" + termin.CreateDate.ToICalFormat());
             calString.AppendLine("X-ALT-DESC;FMTTYPE=text/html:" + string.Empty);
-            calString.AppendLine("DESCRIPTION:" + termin.Beschreibung);
+            calString.AppendLine("DESCRIPTION:" + EscapeICalText(termin.Beschreibung));
             calString.AppendLine("LAST-MODIFIED:" + ((DateTime?)termin.EditDate ?? termin.CreateDate).ToICalFormat());
-            calString.AppendLine("LOCATION:" + (string.IsNullOrEmpty(termin.AdresseKuerzel) ? string.Empty : termin.Adresse?.Strasse + " " + termin.Adresse?.OrtPstf.PLZ + " " + termin.Adresse?.OrtPstf.Ort).Trim());
+            calString.AppendLine("LOCATION:" + EscapeICalText((string.IsNullOrEmpty(termin.AdresseKuerzel) ? string.Empty : termin.Adresse?.Strasse + " " + termin.Adresse?.OrtPstf.PLZ + " " + termin.Adresse?.OrtPstf.Ort).Trim()));
             calString.AppendLine("SEQUENCE:0");
             calString.AppendLine("STATUS:CONFIRMED");
-            calString.AppendLine("SUMMARY:" + termin.Kurzbezeichnung);
+            calString.AppendLine("SUMMARY:" + EscapeICalText(termin.Kurzbezeichnung));
             calString.AppendLine("TRANSP:OPAQUE");
             calString.AppendLine("END:VEVENT");
 
@@ -519,6 +519,9 @@ namespace Alvedor.Api.Service.Services.Termin
             {
                 entryMontStrgTermine.Property(t => t.Private).IsModified = true;
                 entryMontStrgTermine.Property(t => t.WV).IsModified = true;
+                entryMontStrgTermine.Property(t => t.Beschreibung).IsModified = true;
+                entryMontStrgTermine.Property(t => t.AdresseKuerzel).IsModified = true;
+                entryMontStrgTermine.Property(t => t.WVDatum).IsModified = true;
             }
 
             dbTermin.Art = MontStrgTermine.MontStrgTermineArt.NichtDefiniert;
@@ -916,6 +919,17 @@ namespace Alvedor.Api.Service.Services.Termin
             }).ToList();
         }
 
+        private static string EscapeICalText(string? text)
+        {
+            return (text ?? string.Empty)
+                .Replace("\\", "\\\\")
+                .Replace(";", "\\;")
+                .Replace(",", "\\,")
+                .Replace("\r\n", "\\n")
+                .Replace("\n", "\\n")
+                .Replace("\r", "\\n");
+        }
+
         private async Task EnsureSchreibenTermin(int terminid, IEnumerable<DtoTerminTeilnehmer> neueTeilnehmer, bool teilnehmerunveraendert = false, bool ignoreCreateUserCheck = false)
         {
             var neueTeilnehmerList = neueTeilnehmer.ToList();
@@ -924,7 +938,7 @@ namespace Alvedor.Api.Service.Services.Termin
             {
                 var ersteller = await LoadTerminErstellerAsync(terminid);
 
-                if (neueTeilnehmerList.Count == 1 && neueTeilnehmerList.FirstOrDefault()?.PersArt == Persart.Mitarbeiter && _benutzerContext.Personalnummer == Convert.ToInt32(neueTeilnehmerList.FirstOrDefault()?.PersNr))
+                if (neueTeilnehmerList.Count == 1 && neueTeilnehmerList.FirstOrDefault()?.PersArt == Persart.Mitarbeiter && _benutzerContext.Personalnummer == Convert.ToInt32(neueTeilnehmerList.FirstOrDefault()?.PersNr) && await ValidateTeilnehmerImUrspruenglichenTermin(terminid, neueTeilnehmerList))
                 {
                     ignoreCreateUserCheck = true;
                 }
