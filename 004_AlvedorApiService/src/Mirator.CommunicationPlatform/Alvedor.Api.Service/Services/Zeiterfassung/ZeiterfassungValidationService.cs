@@ -190,7 +190,7 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
 						if (sortetZeitmeldungenGroupedByDate.Any(z =>z.Datum.Date <= bereitsAbgeschlosseneTageProPersNr[z.PersonalNr].Date))
 						{
 							sortetZeitmeldungenGroupedByDate.ToList().ForEach(x => ungueltigeTageProPersonalAbgeschlossen.Add(x));
-							break;
+							continue;
 						}
 					}
 				}
@@ -239,8 +239,8 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
 
 		public async Task<IList<DtoZeitmeldung>> MapSonstigeZuVorgangAsync(IList<DtoZeitmeldung> zeitmeldungen)
 		{
-			var sonstigeZeitmeldungenMitVorgangsnummer = zeitmeldungen.Where(z => (z.Vorgangsart == ArbeitszeitVorgangsart.Sonstiges && z.Vorgangsnummer != String.Empty)
-				|| (z.Vorgangsart == null && z.Vorgangsnummer != String.Empty)).ToList();
+			var sonstigeZeitmeldungenMitVorgangsnummer = zeitmeldungen.Where(z => (z.Vorgangsart == ArbeitszeitVorgangsart.Sonstiges && !string.IsNullOrEmpty(z.Vorgangsnummer))
+				|| (z.Vorgangsart == null && !string.IsNullOrEmpty(z.Vorgangsnummer))).ToList();
 			foreach (var sonstigeZeitmeldungMitVorgangsnummer in sonstigeZeitmeldungenMitVorgangsnummer)
 			{
 				sonstigeZeitmeldungMitVorgangsnummer.AdrNrGes = null;
