@@ -41,6 +41,7 @@ namespace Alvedor.Api.Service.Services.HalloPetra
         private readonly IGrunddatenService _grunddatenService;
         private readonly IAdresseService _adresseService;
         private readonly IAktivitaetenverwaltungService _aktivitaetenService;
+        private readonly IAktivitaetenService _aktivitaetenStatusService;
         public HalloPetraService(
             ILogger<HalloPetraService> logger,
             IAlvedorContext ctx,
@@ -51,7 +52,8 @@ namespace Alvedor.Api.Service.Services.HalloPetra
             Security.Contracts.IBenutzerContext benutzerContext,
             IGrunddatenService grunddatenService,
             IAdresseService adresseService,
-            IAktivitaetenverwaltungService aktivitaetenService)
+            IAktivitaetenverwaltungService aktivitaetenService,
+            IAktivitaetenService aktivitaetenStatusService)
         {
             _logger = logger;
             _ctx = ctx;
@@ -63,6 +65,7 @@ namespace Alvedor.Api.Service.Services.HalloPetra
             _grunddatenService = grunddatenService;
             _adresseService = adresseService;
             _aktivitaetenService = aktivitaetenService;
+            _aktivitaetenStatusService = aktivitaetenStatusService;
         }
 
         public async Task<DtoSetup> GetSetupAsync()
@@ -79,7 +82,7 @@ namespace Alvedor.Api.Service.Services.HalloPetra
                 KontaktartTypLookup = adresseSetup.Lookups.KontaktartTypen,
                 SperrvermerkLookup = adresseSetup.Lookups.Sperrvermerk,
                 AktivitaetVorgangsartLookup = aktivitaetenSetup.Lookups.AktivitaetVorgangsart,
-                AktivitaetStatusLookup = aktivitaetenSetup.Lookups.AktivitaetVorgangsart,
+                AktivitaetStatusLookup = _aktivitaetenStatusService.GetAktivitaetStatusLookup().AsSetupLookup(),
                 AnlagenartLookup = GetAnlagenartLookup.AsSetupLookup()
             };
         }
