@@ -292,14 +292,14 @@ namespace Alvedor.Api.Service.Services.Vorgangssuche
 			var queryGruppenanlagen = await BaueAbfrageAsync(suche, Anlagenart.Gruppe);
 
 			// Zuletzt holen wir die Ergebnisse - Anlagen und Gruppenanlagen
-			var auftraegeAnlagen = await queryAnlagen.OrderByDescending(SortKriterium).Skip(suche.Offset).Take(suche.Count)
+			var auftraegeAnlagen = await queryAnlagen.OrderByDescending(SortKriterium).Take(suche.Offset + suche.Count)
 				.ProjectTo<DtoVorgangSucheErgebnisWartungAuftrag>(configuration).ToArrayAsync();
 
-			var auftraegeGruppen = await queryGruppenanlagen.OrderByDescending(SortKriterium).Skip(suche.Offset).Take(suche.Count)
+			var auftraegeGruppen = await queryGruppenanlagen.OrderByDescending(SortKriterium).Take(suche.Offset + suche.Count)
 				.ProjectTo<DtoVorgangSucheErgebnisWartungAuftrag>(configuration).ToArrayAsync();
 
 			// Ergebniss vereinigen - Ergebnis ist DESC nach der ProjNr sortiert
-			return auftraegeAnlagen.Concat(auftraegeGruppen).OrderByDescending(d => d.Vorgangsnummer);
+			return auftraegeAnlagen.Concat(auftraegeGruppen).OrderByDescending(d => d.Vorgangsnummer).Skip(suche.Offset).Take(suche.Count);
 		}
 
 
