@@ -550,7 +550,7 @@ internal class WartungGeraeteService : IWartungGeraeteService
             .CountAsync()
             .ConfigureAwait(false);
         var letzteGruppeInEbene = await _ctx.WartungGeraeteGruppen.AsQueryable()
-            .Where(a => a.Id == id)
+            .Where(a => a.EbeneId == id)
             .WhereGruppenInEbene(id)
             .CountAsync()
             .ConfigureAwait(false);
