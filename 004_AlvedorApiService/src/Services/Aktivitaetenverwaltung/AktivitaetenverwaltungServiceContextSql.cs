@@ -81,7 +81,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaetenverwaltung
         private async Task<string> GetVerknuepfungenSqlQuery()
         {
             var aktivitaetenVerknuepfungenDbName =await Task.FromResult(_dbConnectionStringHelper.GetDbNameMitStandardSchema("wflowverknuepfungen"));
-            return @$"declare @parent as int;
+            return @$"declare @parent as int = @param1;
 
                         with v_tree_parent as (
                           select VerknuepfungsKey, Parent, Child, 1 as nr 
