@@ -128,6 +128,8 @@ namespace Alvedor.Api.Service.Services.ArtikelScanner
         {
             _logger.LogTrace("{Method} ({buchung})", nameof(SaveLagerVorgangBuchungAsync), buchung);
 
+            await _rechtService.EnsureZugriffAsync(Recht.HauptlagerArtikelScanner, RechtLevel.Bearbeiten);
+
             await EnsureGuidAsync(buchung.Guid);
 
             var lagername = await LoadLagernameAsync(buchung.LagerId);
