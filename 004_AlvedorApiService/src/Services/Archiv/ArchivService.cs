@@ -54,7 +54,7 @@ internal partial class ArchivService
         {
             var recht = await _archivRechtService.GetVerzeichnisrechtAsync(verzeichnis.Id);
             verzeichnis.Gesperrt = recht < RechtLevel.Anzeigen;
-            if (verzeichnis.Gesperrt && verzeichnis.AnzahlEintraege != 0)
+            if (verzeichnis.Gesperrt)
             {
                 _logger.LogDebug("Archiv-Verzeichnis ({id}): Eintraege wurden aufgrund von Rechten auf {defaultEintraege} gesetzt.", verzeichnis.Id, 0);
 
