@@ -53,12 +53,12 @@ internal class ArtikelService(
             .ToListAsync();
     }
 
-    public Task<int> LoadArtikelGesamtAnzahlAsync(string katalog)
+    public async Task<int> LoadArtikelGesamtAnzahlAsync(string katalog)
     {
         logger.LogTrace("{Method} ({katalog})", nameof(LoadArtikelGesamtAnzahlAsync), katalog);
         using var scope = artikelDbContextFactory.GetDbContext(katalog, out var dbContext);
         ((DbContext)dbContext).Database.SetCommandTimeout(60);
-        return dbContext.ArtSatzA.Where(a => a.Bereich == katalog).CountAsync();
+        return await dbContext.ArtSatzA.Where(a => a.Bereich == katalog).CountAsync();
     }
 
     public async Task<IEnumerable<DtoOptionItem<DtoMengenEinheit>>> LoadMengenEinheitenAsync()
