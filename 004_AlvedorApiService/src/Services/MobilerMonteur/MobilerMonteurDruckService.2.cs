@@ -95,7 +95,7 @@ internal partial class MobilerMonteurDruckService : DruckService, IMobilerMonteu
             return default;
         }
 
-        using var stream = new MemoryStream(Convert.FromBase64String(data));
+        var stream = new MemoryStream(Convert.FromBase64String(data));
         return Image.FromStream(stream);
     }
 }
