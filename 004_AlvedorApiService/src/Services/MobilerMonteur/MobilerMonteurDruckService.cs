@@ -68,7 +68,7 @@ internal class MobilerMonteurDruckService(RemoteDatabaseContext dbContext, IMapp
 		cfg.CreateMap<MontJournPos, DtoPosition>()
 		.ForMember(p => p.Artikelnummer, opt => opt.MapFrom(e => e.PosArtNr))
 		.ForMember(p => p.Einzelpreis, opt => opt.MapFrom(e => e.PosPreis))
-		.ForMember(p => p.Gesamtpreis, opt => opt.MapFrom(e => e.PosPreis))
+		.ForMember(p => p.Gesamtpreis, opt => opt.MapFrom(e => e.PosPreis * e.PosMgn))
 		.ForMember(p => p.Menge, opt => opt.MapFrom(e => e.PosMgn))
 		.ForMember(p => p.Einheit, opt => opt.MapFrom(e => e.PosEinh))
 		.ForMember(p => p.Infotext, opt => opt.MapFrom(e => e.PosInfo))
