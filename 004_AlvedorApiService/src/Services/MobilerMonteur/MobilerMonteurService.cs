@@ -651,6 +651,18 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
 		public async Task<string> ReadAuftragUnterschriftenJsonStringVomServermediaAsync(int montageauftragsjournalId)
 		{
+			var montJourn = await _dataAccessService.GetByIdOrDefaultAsync(new MontJourn.PK(montageauftragsjournalId));
+			if (montJourn == null)
+			{
+				throw new Exception("Invalid MontJourn.Id");
+			}
+
+			var loggedMonteurId = Client.CurrentUser.BenutzerInfo.FkImportSchnittstelle ?? Client.CurrentUser.BenutzerInfo.UserId;
+			if (montJourn.FkMonteur != loggedMonteurId && montJourn.FkMonteurInternerDienstleister != loggedMonteurId)
+			{
+				throw new Exception("Monteur-ID dieses Montageauftrages gehört nicht zu angemelden Monteur");
+			}
+
 			var knownFiles = _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
 				.Filter(x => x.FkMontJourn == montageauftragsjournalId && x.ServerFileId != null)
 				.Select(x => new
