@@ -212,7 +212,7 @@ internal partial class MontageAuftragService : IMontageAuftragService
 
                 if (offeneIntervalle.Any())
                 {
-                    var nachsterIntervall = offeneIntervalle.OrderByDescending(i => i.NaechsteWartungFaelligAm).First();
+                    var nachsterIntervall = offeneIntervalle.OrderBy(i => i.NaechsteWartungFaelligAm).First();
                     montageauftragDruckInfos.NaechsterTermin = nachsterIntervall.NaechsteWartungFaelligAm?.ToShortDateString();
                 }
 
