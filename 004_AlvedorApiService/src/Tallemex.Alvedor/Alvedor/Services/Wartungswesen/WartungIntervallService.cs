@@ -474,6 +474,7 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
                     case Model.Values.Wartungswesen.IntervallArt.Kalenderwochen:
                         wartungsintervall.MonatKw =
                             GetKalenderwoche(neuNachsteFaelligeWartungAm.Value);
+                        wartungsintervall.WartungsJahr = ISOWeek.GetYear(neuNachsteFaelligeWartungAm.Value);
                         break;
                 }
 
@@ -487,11 +488,7 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
 
         private static int GetKalenderwoche(DateTime datum)
         {
-            var ci = CultureInfo.CurrentCulture;
-            return ci.Calendar.GetWeekOfYear(
-                datum,
-                ci.DateTimeFormat.CalendarWeekRule,
-                ci.DateTimeFormat.FirstDayOfWeek);
+            return ISOWeek.GetWeekOfYear(datum);
         }
 
         public async Task DeleteIntervallAsync(int id)
@@ -1007,7 +1004,7 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
                 case Model.Values.Wartungswesen.IntervallArt.Kalenderwochen:
 
                     var januarFirstMonday = ISOWeek.ToDateTime(wartungsintervallWartungsJahr.Value, kalenderWoche.Value, DayOfWeek.Monday);
-                    var tempMonth = new DateTime(wartungsintervallWartungsJahr.Value, januarFirstMonday.Month, januarFirstMonday.Day);
+                    var tempMonth = januarFirstMonday;
                     int? wochentage = wartungsintervallMonatKw * TageProWoche;
 
                     return tempMonth.AddDays(wochentage.Value);
