@@ -217,7 +217,8 @@ internal class WartungsInfosAnzahlService : IWartungInfosAnzahlService
             {
                 IntervallArt = w.IntervallArt,
                 MonatKw = w.MonatKw,
-                WartungsJahr = w.WartungsJahr
+                WartungsJahr = w.WartungsJahr,
+                NaechsteWartungFaelligAm = w.NaechsteWartungFaelligAm
             })
             .ToListAsync();
 
