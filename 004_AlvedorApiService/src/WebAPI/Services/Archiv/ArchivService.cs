@@ -181,7 +181,7 @@ internal partial class ArchivService
       .WithPartnerAccessor(z => z.Partner)
       .ForPreview()
       .WithPfadAccessor(z => z.ArchiveArchiverzeichnis!.Pfad)
-      .WithFileType<DtoArchivEintrag>(file => Enum.TryParse(Path.GetExtension(file.Dateiname), out ArchivDateiTyp fileType) ? fileType : ArchivDateiTyp.Tbd));
+      .WithFileType<DtoArchivEintrag>(file => Enum.TryParse(Path.GetExtension(file.Dateiname)?.TrimStart('.'), out ArchivDateiTyp fileType) ? fileType : ArchivDateiTyp.Tbd));
   }
 
 }
