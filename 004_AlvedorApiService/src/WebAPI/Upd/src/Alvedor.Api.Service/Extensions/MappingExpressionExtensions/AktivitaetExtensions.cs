@@ -31,7 +31,7 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
         }
         public static IMappingExpression<WflowAktivitaetenProjekt, DtoProjektampelAktivitaet> MapProjektBeginn(this IMappingExpression<WflowAktivitaetenProjekt, DtoProjektampelAktivitaet> map)
         {
-            return map.ForMember(a => a.ProjektBeginn, opt => opt.MapFrom(a => a.ProjektAmpelAnzahlTage.HasValue && a.ProjektAmpelAnzahlTage != 0 || a.UnterAktivitaeten.Any()
+            return map.ForMember(a => a.ProjektBeginn, opt => opt.MapFrom(a => a.ProjektAmpelAnzahlTage.HasValue && (a.ProjektAmpelAnzahlTage != 0 || a.UnterAktivitaeten.Any())
                                                                                ? a.Projekt.Beginn.Value.AddDays((double)a.ProjektAmpelAnzahlTage)
                                                                                : default(DateTime?)));
         }
