@@ -55,7 +55,7 @@ namespace Alvedor.Api.Service.Extensions.MappingExpressionExtensions
 				.ForMember(a => a.Vk1, opt => opt.MapFrom(z =>  bruttoPreiseAnzeigen ? z.ArtSatzB.VkPreis1 : 0))
 				.ForMember(a => a.Vk2, opt => opt.MapFrom(z => bruttoPreiseAnzeigen ? z.ArtSatzB.VkPreis2 : 0))
 				.ForMember(a => a.Vk3, opt => opt.MapFrom(z => bruttoPreiseAnzeigen ? z.ArtSatzB.VkPreis3 : 0))
-				.ForMember(a => a.SonderEk, opt => opt.MapFrom(z => bruttoPreiseAnzeigen ? z.ArtSatzB.SonderPreis : 0))
+				.ForMember(a => a.SonderEk, opt => opt.MapFrom(z => nettoPreiseAnzeigen ? z.ArtSatzB.SonderPreis : 0))
 				.ForMember(a => a.Arbeitszeit, opt => opt.MapFrom(z => (decimal) z.ArtSatzB.MontageZt));
 		}
 
