@@ -17,12 +17,13 @@ namespace Alvedor.Api.Svc
         public bool Start(HostControl hostControl)
         {
             _webHost = Alvedor.Api.Host.Program.CreateWebHostBuilder([], Collection).Build();
-            _webHost.RunAsync().ConfigureAwait(true);
+            _webHost.StartAsync().GetAwaiter().GetResult();
             return true;
         }
 
         public bool Stop(HostControl hostControl)
         {
+            _webHost?.StopAsync().GetAwaiter().GetResult();
             _webHost?.Dispose();
             return true;
         }
