@@ -71,7 +71,9 @@ internal class HttpConnect : IHttpConnect
         httpClient.Timeout = Timeout.InfiniteTimeSpan;
 
         using var request = new HttpRequestMessage(HttpMethod.Get, fullUrl);
-        await using var responseStream = await (await httpClient.SendAsync(request)).Content.ReadAsStreamAsync();
+        using var response = await httpClient.SendAsync(request);
+        response.EnsureSuccessStatusCode();
+        await using var responseStream = await response.Content.ReadAsStreamAsync();
 
         await using var fileStream = new FileStream(targetFilename, FileMode.Create, FileAccess.Write, FileShare.None, Buffersize, true);
         await responseStream.CopyToAsync(fileStream);
