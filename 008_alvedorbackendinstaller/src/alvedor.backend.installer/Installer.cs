@@ -50,20 +50,20 @@ namespace Alvedor.Backend.Installer
         {
             try
             {
+                foreach (string file in Directory.GetFiles(directory))
+                {
+                    if (file.EndsWith(".ttf"))
+                    {
+                        File.Move(file, file.Replace(".ttf", ".ttf" + DateTime.Now.ToString("yyyyMMddHHmmss")));
+                    }
+                    else
+                    {
+                        File.Delete(file);
+                    }
+                }
+
                 foreach (string dir in Directory.GetDirectories(directory))
                 {
-                    foreach (string file in Directory.GetFiles(dir))
-                    {
-                        if (file.EndsWith(".ttf"))
-                        {
-                            File.Move(file, file.Replace(".ttf", ".ttf" + DateTime.Now.ToString("yyyyMMddHHmmss")));
-                        }
-                        else
-                        {
-                            File.Delete(file);
-                        }
-                    }
-
                     this.RenameFiles(dir);
                 }
             }
@@ -241,7 +241,7 @@ namespace Alvedor.Backend.Installer
             string adresskuerzel = "",
             string apiKey = "")
         {
-            await Task.Run(async () =>
+            int result = await Task.Run(async () =>
             {
                 progress.Report(0);
 
@@ -296,7 +296,7 @@ namespace Alvedor.Backend.Installer
                 return 8;
             }, ctx).ConfigureAwait(false);
             
-            return 0;
+            return result;
         }
 
         private bool HasAbilityToLoadbalance(string applicationPath)
