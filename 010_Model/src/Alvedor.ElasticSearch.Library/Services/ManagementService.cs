@@ -65,12 +65,12 @@ namespace Alvedor.ElasticSearch.Library.Services
                 if (config.Watermarks == null)
                     throw new ArgumentNullException(nameof(config.Watermarks),
                                                     "Watermarks muessen gefuellt sein, wenn ThresholdEnabled true ist.");
-                if (config.Watermarks.LowWatermark.GetValueOrDefault() >
-                    config.Watermarks.HighWatermark.GetValueOrDefault() ||
-                    config.Watermarks.LowWatermark.GetValueOrDefault() >
-                    config.Watermarks.FloodWatermark.GetValueOrDefault() ||
-                    config.Watermarks.HighWatermark.GetValueOrDefault() >
-                    config.Watermarks.FloodWatermark.GetValueOrDefault())
+                if (config.Watermarks.LowWatermark >
+                    config.Watermarks.HighWatermark ||
+                    config.Watermarks.LowWatermark >
+                    config.Watermarks.FloodWatermark ||
+                    config.Watermarks.HighWatermark >
+                    config.Watermarks.FloodWatermark)
                 {
                     throw new ArgumentException(
                         "Low-Watermark kann nicht hoeher sein, als High- oder Flood-Watermark.");
