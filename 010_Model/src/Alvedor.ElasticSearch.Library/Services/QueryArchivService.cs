@@ -7,6 +7,7 @@ using Alvedor.ElasticSearch.Library.Model.Dto.SearchParameter.Conditions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 
 namespace Alvedor.ElasticSearch.Library.Services
 {
@@ -39,6 +40,11 @@ namespace Alvedor.ElasticSearch.Library.Services
         /// Factory zum Ermitteln der Feldnamen.
         /// </summary>
         private readonly IFieldMapperFactory _fieldMapperFactory;
+
+        /// <summary>
+        /// Gibt je Thread an, ob das OCR Feld in die Combined Search Felder aufgenommen wird.
+        /// </summary>
+        private readonly ThreadLocal<bool> _ocrSearch = new();
 
         /// <summary>
         /// List of Fields which will be used to lookup value in combined approach.
@@ -78,7 +84,7 @@ namespace Alvedor.ElasticSearch.Library.Services
         protected override string DocumentIdFieldName => "archivfileid";
 
         /// <inheritdoc cref="QueryBaseService.CombinedFields"/>
-        protected override IEnumerable<string> CombinedFields => _combinedFields;
+        protected override IEnumerable<string> CombinedFields => _ocrSearch.Value ? _combinedFields.Append(OcrTextFieldName) : _combinedFields;
 
         /// <inheritdoc cref="QueryBaseService.NumberFields"/>
         protected override IEnumerable<string> NumberFields => new[]
@@ -145,6 +151,7 @@ namespace Alvedor.ElasticSearch.Library.Services
         {
             if (searchParameter.Einschraenkung is not DtoArchivCondition archivCondition)
             {
+                SetOcrSearch(false);
                 return;
             }
 
@@ -249,15 +256,7 @@ namespace Alvedor.ElasticSearch.Library.Services
         /// </summary>
         private void SetOcrSearch(bool ocrSearch)
         {
-            switch (ocrSearch)
-            {
-                case true when !CombinedFields.Contains(OcrTextFieldName):
-                    _combinedFields.Add(OcrTextFieldName);
-                    break;
-                case false when CombinedFields.Contains(OcrTextFieldName):
-                    _combinedFields.Remove(OcrTextFieldName);
-                    break;
-            }
+            _ocrSearch.Value = ocrSearch;
         }
     }
 }
