@@ -9,15 +9,15 @@ internal static class DiskWatermarkConfigExtensions
     private const string Prefix = "cluster.routing.allocation.disk.";
 
     /// <summary>
-    /// Liefert den Body für PUT /_cluster/settings (persistent). Fehlt high, gilt flood_stage - 5,
-    /// fehlt low, gilt high - 5; ein nicht ermittelbarer Wert (null) setzt den Elastic-Standard zurück.
+    /// Liefert den Body für PUT /_cluster/settings (persistent). Fehlt high, gilt flood_stage - 5 (bei mb/gb + 5),
+    /// fehlt low, gilt high - 5 (bei mb/gb + 5); ein nicht ermittelbarer Wert (null) setzt den Elastic-Standard zurück.
     /// </summary>
     internal static string GetWatermarkSettingsString(this DtoDiskWatermarkConfig config)
     {
         var w = config.Watermarks ?? new DtoWatermarks();
         var flood = w.FloodWatermark;
-        var high = w.HighWatermark ?? flood - 5;
-        var low = w.LowWatermark ?? high - 5;
+        var high = w.HighWatermark ?? flood + (w.WatermarkUnit is WatermarkUnit.Megabyte or WatermarkUnit.Gigabyte ? 5 : -5);
+        var low = w.LowWatermark ?? high + (w.WatermarkUnit is WatermarkUnit.Megabyte or WatermarkUnit.Gigabyte ? 5 : -5);
 
         var persistent = new JsonObject
         {
