@@ -68,6 +68,7 @@ public sealed class ElasticSearchServer : IAsyncDisposable
         Map(app, "/_alias/{name}", "HEAD", (s, r, _) => s.GetAlias(r["name"]));
         Map(app, "/{index}/_alias/{name}", "PUT,POST", (s, r, _) => s.PutAlias(r["index"], r["name"]));
         Map(app, "/{index}/_alias/{name}", "DELETE", (s, r, _) => s.DeleteAlias(r["index"], r["name"]));
+        Map(app, "/_aliases", "POST", (s, _, body) => s.UpdateAliases(body?.AsObject()));
         Map(app, "/{index}/_doc/{id}", "PUT,POST", (s, r, body) => s.IndexDocument(r["index"], r["id"], body?.AsObject()));
         Map(app, "/{index}/_refresh", "POST,GET", (s, r, _) => s.Refresh(r["index"]));
         Map(app, "/{index}/_settings", "GET", (s, r, _) => s.GetSettings(r["index"]));

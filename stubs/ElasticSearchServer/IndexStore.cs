@@ -82,6 +82,41 @@ internal sealed class IndexStore
         }
     }
 
+    /// <summary>Führt die Aktionen von POST /_aliases der Reihe nach aus, alle oder keine.</summary>
+    internal JsonNode UpdateAliases(JsonObject body)
+    {
+        lock (_lock)
+        {
+            var before = _indices.Values.ToDictionary(i => i, i => i.Aliases.ToList());
+            try
+            {
+                foreach (var action in body?["actions"]?.AsArray() ?? [])
+                {
+                    var (type, target) = action.AsObject().Single();
+                    string index = target?["index"]?.ToString(), alias = target?["alias"]?.ToString();
+                    _ = type switch
+                    {
+                        "add" => PutAlias(index, alias),
+                        "remove" => DeleteAlias(index, alias),
+                        _ => throw new EsException(400, "illegal_argument_exception", $"Unsupported action [{type}]")
+                    };
+                }
+            }
+            catch
+            {
+                foreach (var (index, aliases) in before)
+                {
+                    index.Aliases.Clear();
+                    index.Aliases.UnionWith(aliases);
+                }
+
+                throw;
+            }
+
+            return Acknowledged();
+        }
+    }
+
     /// <summary>Legt ein Dokument ab; über einen Alias im einzigen Index dahinter, unter einem unbekannten Namen in einem neuen Index.</summary>
     internal JsonNode IndexDocument(string target, string id, JsonObject document)
     {

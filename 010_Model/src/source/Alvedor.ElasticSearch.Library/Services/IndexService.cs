@@ -504,14 +504,22 @@ namespace Alvedor.ElasticSearch.Library.Services
 
 			// => Alias neu setzen, da der aktuellste Index aktualisiert ist.
 			// Ggf. alten Alias löschen falls vorhanden.
+			var aliasActions = new List<IndexUpdateAliasesAction>();
 			if (aliasExistsResponse.Exists)
 			{
-				await elasticClient.Indices.DeleteAliasAsync(Indices.Index(currentIndexName),
-					aliasString).ConfigureAwait(false);
+				aliasActions.Add(new IndexUpdateAliasesAction { Remove = new RemoveAction { Index = currentIndexName, Alias = aliasString } });
 			}
 
-			// Alias auf aktuellen Index setzen.
-			await elasticClient.Indices.PutAliasAsync(Indices.Index(latestIndexName), aliasString).ConfigureAwait(false);
+			// Alias auf aktuellen Index setzen (in einer gemeinsamen Anfrage mit dem Löschen).
+			aliasActions.Add(new IndexUpdateAliasesAction { Add = new AddAction { Index = latestIndexName, Alias = aliasString } });
+			var updateAliasResponse = await elasticClient.Indices.UpdateAliasesAsync(new UpdateAliasesRequest { Actions = aliasActions }).ConfigureAwait(false);
+			if (!updateAliasResponse.IsValidResponse)
+			{
+				// Fehlerfall
+				throw new Exception($"Fehler beim Setzen des Aliases: {aliasString}",
+					updateAliasResponse.ApiCallDetails.OriginalException);
+			}
+
 			return latestIndexName;
 		}
 
