@@ -158,7 +158,7 @@ namespace evrilix.ListLabel.Export
             TableWidth tableWidth = new TableWidth()
             {
                 Type = _tableWidth == 0 ? TableWidthUnitValues.Auto : TableWidthUnitValues.Dxa,
-                Width = StringValue.FromString(UnitConverter.MillimeterToDxa(_tableWidth).ToString().Replace(',', '.'))
+                Width = StringValue.FromString(UnitConverter.RoundValueAndSetCorrectDecimalDelimiter(UnitConverter.MillimeterToDxa(_tableWidth)))
             };
 
             element.Append(tableWidth);
@@ -322,7 +322,7 @@ namespace evrilix.ListLabel.Export
             {
                 Type = _cellWidth == 0 ? TableWidthUnitValues.Auto : TableWidthUnitValues.Dxa,
                 Width = StringValue.FromString(
-                UnitConverter.MillimeterToDxa(_cellWidth).ToString().Replace(',', '.'))
+                UnitConverter.RoundValueAndSetCorrectDecimalDelimiter(UnitConverter.MillimeterToDxa(_cellWidth)))
             };
             element.Append(from);
         }
@@ -376,25 +376,25 @@ namespace evrilix.ListLabel.Export
             TableCellMargin tableCellMargin = new TableCellMargin();
             TopMargin topMargin = new TopMargin()
             {
-                Width = StringValue.FromString(UnitConverter.MillimeterToDxa(_marginTop).ToString().Replace(',', '.')),
+                Width = StringValue.FromString(UnitConverter.RoundValueAndSetCorrectDecimalDelimiter(UnitConverter.MillimeterToDxa(_marginTop))),
                 Type = TableWidthUnitValues.Dxa
             };
 
             LeftMargin leftMargin = new LeftMargin()
             {
-                Width = StringValue.FromString(UnitConverter.MillimeterToDxa(_marginLeft).ToString().Replace(',', '.')),
+                Width = StringValue.FromString(UnitConverter.RoundValueAndSetCorrectDecimalDelimiter(UnitConverter.MillimeterToDxa(_marginLeft))),
                 Type = TableWidthUnitValues.Dxa
             };
 
             BottomMargin bottomMargin = new BottomMargin()
             {
-                Width = StringValue.FromString(UnitConverter.MillimeterToDxa(_marginBottom).ToString().Replace(',', '.')),
+                Width = StringValue.FromString(UnitConverter.RoundValueAndSetCorrectDecimalDelimiter(UnitConverter.MillimeterToDxa(_marginBottom))),
                 Type = TableWidthUnitValues.Dxa
             };
 
             RightMargin rightMargin = new RightMargin()
             {
-                Width = StringValue.FromString(UnitConverter.MillimeterToDxa(_marginRight).ToString().Replace(',', '.')),
+                Width = StringValue.FromString(UnitConverter.RoundValueAndSetCorrectDecimalDelimiter(UnitConverter.MillimeterToDxa(_marginRight))),
                 Type = TableWidthUnitValues.Dxa
             };
 
