@@ -43,7 +43,7 @@ namespace evrilix.ListLabel.Export.PowerPoint
             string embedId = "rId" + (slidePart.ImageParts.Count() + 915).ToString();
 
             NonVisualPictureProperties nonVisualPictureProperties1 = new NonVisualPictureProperties();
-            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = (UInt32Value)4U, Name = "Picture 5" };
+            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = PowerPointShape.NextShapeId(), Name = "Picture 5" };
             NonVisualPictureDrawingProperties nonVisualPictureDrawingProperties1 = new NonVisualPictureDrawingProperties(new PictureLocks() { NoChangeAspect = true });
             ApplicationNonVisualDrawingProperties applicationNonVisualDrawingProperties1 = new ApplicationNonVisualDrawingProperties();
 

@@ -24,7 +24,7 @@ namespace evrilix.ListLabel.Export.PowerPoint
             ConnectionShape Line = new ConnectionShape();
 
             NonVisualConnectionShapeProperties nonVisualConnectionShapeProperties1 = new NonVisualConnectionShapeProperties();
-            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = (UInt32Value)3U, Name = System.DateTime.Now.ToString() };
+            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = PowerPointShape.NextShapeId(), Name = System.DateTime.Now.ToString() };
             NonVisualConnectorShapeDrawingProperties nonVisualConnectorShapeDrawingProperties1 = new NonVisualConnectorShapeDrawingProperties();
             ApplicationNonVisualDrawingProperties applicationNonVisualDrawingProperties1 = new ApplicationNonVisualDrawingProperties();
 

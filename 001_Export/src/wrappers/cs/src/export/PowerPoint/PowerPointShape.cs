@@ -12,6 +12,11 @@ namespace evrilix.ListLabel.Export.PowerPoint
 
         private static int _nextShapeId = 3;
 
+        internal static UInt32Value NextShapeId()
+        {
+            return (uint)System.Threading.Interlocked.Increment(ref _nextShapeId);
+        }
+
         public PowerPointShapeProperties Properties
         {
             get { return _propertiesRect; }
@@ -32,7 +37,7 @@ namespace evrilix.ListLabel.Export.PowerPoint
             Shape shape = new Shape();
 
             NonVisualShapeProperties nonVisualShapeProperties1 = new NonVisualShapeProperties();
-            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = (UInt32Value)(uint)System.Threading.Interlocked.Increment(ref _nextShapeId), Name = System.DateTime.Now.ToString() };
+            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = NextShapeId(), Name = System.DateTime.Now.ToString() };
             NonVisualShapeDrawingProperties nonVisualShapeDrawingProperties1 = new NonVisualShapeDrawingProperties();
             if (_isTextArea)
             {

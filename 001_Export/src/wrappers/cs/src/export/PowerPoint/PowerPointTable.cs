@@ -114,7 +114,7 @@ namespace evrilix.ListLabel.Export.PowerPoint
         private NonVisualGraphicFrameProperties GenerateNonVisualGraphicFrameProperties()
         {
             NonVisualGraphicFrameProperties nonVisualGraphicFrameProperties1 = new NonVisualGraphicFrameProperties();
-            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = (UInt32Value)3U, Name = "Table 2" };
+            NonVisualDrawingProperties nonVisualDrawingProperties1 = new NonVisualDrawingProperties() { Id = PowerPointShape.NextShapeId(), Name = "Table 2" };
             NonVisualGraphicFrameDrawingProperties nonVisualGraphicFrameDrawingProperties1 = new NonVisualGraphicFrameDrawingProperties();
             GraphicFrameLocks graphicFrameLocks1 = new GraphicFrameLocks() { NoGrouping = true };
             nonVisualGraphicFrameDrawingProperties1.Append(graphicFrameLocks1);
