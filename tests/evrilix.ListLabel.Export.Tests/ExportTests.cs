@@ -93,6 +93,75 @@ public class ExportTests
         Assert.Equal(720000L, main.Document.Descendants<DocumentFormat.OpenXml.Drawing.Wordprocessing.Extent>().Single().Cx.Value); // 20 mm
     }
 
+    [Fact]
+    public void Word_jobs_keep_their_own_page_numbers_and_a_rotated_cell_gets_one_text_direction()
+    {
+        var jobNumber = System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int));
+        WordExport.JobOpen(false, jobNumber);
+        var job = System.Runtime.InteropServices.Marshal.ReadInt32(jobNumber);
+        WordExport.JobOpen(false, jobNumber);
+        var other = System.Runtime.InteropServices.Marshal.ReadInt32(jobNumber);
+        var path = TempFile(".docx");
+        WordExport.CreateDocument(job, path);
+        WordExport.CreateDocument(other, TempFile(".docx"));
+        WordExport.AddPageProperties(job, 1, 297000, 210000, 10000, 10000, 10000, 10000, 1);
+        WordExport.AddRect(job, Rect);
+        WordExport.SavePage(other, 3); // der andere Job ist schon auf Seite 3
+        WordExport.AddRect(job, ExportHost.Pin(new RectProperties { right = 10, bottom = 10, pageNo = 2 }));
+
+        var table = (int)WordExport.AddTable(job, 0, 1, "Tabelle", ExportHost.Pin(new RectProperties { left = 20000, top = 70000, right = 70000, bottom = 76000, pageNo = 2 }), System.Runtime.InteropServices.Marshal.AllocHGlobal(sizeof(int)));
+        WordExport.SetGrid(job, table, 2, ExportHost.Pin(new double[] { 20000, 70000 }));
+        WordExport.AddRow(job, table, false, ExportHost.Pin(new RectProperties { top = 70000, bottom = 76000 }));
+        WordExport.AddCell(job, table, ExportHost.Pin(new RectProperties { left = 20000, right = 70000, top = 70000, bottom = 76000, gridSpan = 1 }));
+        var rotated = ExportHost.Paragraph("oben\nunten");
+        rotated.rotation = 90;
+        WordExport.AddTextToCell(job, ExportHost.Pin(rotated));
+        WordExport.SaveTable(job, table);
+        WordExport.SavePage(job, 3);
+        WordExport.SaveDocument(job);
+        WordExport.JobClose(job);
+        WordExport.JobClose(other);
+
+        using var document = WordprocessingDocument.Open(path, false);
+        var body = document.MainDocumentPart.Document.Body;
+        Assert.Single(body.Descendants<W.Break>(), b => b.Type?.Value == W.BreakValues.Page);
+        Assert.Single(Assert.Single(body.Descendants<W.TableCell>()).TableCellProperties.Elements<W.TextDirection>());
+    }
+
+    [Fact]
+    public void PowerPoint_save_reports_success_with_unique_drawing_ids_and_no_border_on_borderless_cells()
+    {
+        var png = TempFile(".png");
+        File.WriteAllBytes(png, Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+        var path = TempFile(".pptx");
+        var job = (int)PowerPointExport.JobOpenPP(false);
+        PowerPointExport.CreatePresentation(job, path);
+        PowerPointExport.AddNewSlide(job, 297000, 210000, 0);
+        PowerPointExport.PPAddRect(job, Rect);
+        PowerPointExport.PPAddRect(job, Rect);
+        PowerPointExport.PPAddLine(job, Line);
+        using (File.OpenRead(png)) // vom Host noch zum Lesen geöffnet
+        {
+            Assert.True(PowerPointExport.PPAddImage(job, ExportHost.Pin(new ImageProperties { right = 10000, bottom = 10000, fileName = png })));
+        }
+        var table = (int)PowerPointExport.PPAddTable(job, ExportHost.Pin(new RectProperties { left = 20000, top = 70000, right = 70000, bottom = 76000 }));
+        PowerPointExport.PPSetGrid(job, table, 2, ExportHost.Pin(new double[] { 20000, 70000 }));
+        PowerPointExport.PPAddRow(job, table, ExportHost.Pin(new RectProperties { top = 70000, bottom = 76000 }));
+        PowerPointExport.PPAddCell(job, table, ExportHost.Pin(new RectProperties { left = 20000, right = 70000, top = 70000, bottom = 76000 }));
+        PowerPointExport.PPAddTextToCell(job, Paragraph);
+        PowerPointExport.PPSaveTable(job, table);
+        Assert.True(PowerPointExport.SavePresentation(job));
+        PowerPointExport.JobClosePP(job);
+
+        using var document = PresentationDocument.Open(path, false);
+        Assert.Empty(Validate(document));
+        var shapeTree = Assert.Single(document.PresentationPart.SlideParts).Slide.CommonSlideData.ShapeTree;
+        var ids = shapeTree.Descendants<P.NonVisualDrawingProperties>().Select(p => p.Id.Value).ToList();
+        Assert.Equal(6, ids.Count); // Gruppe, zwei Rechtecke, Linie, Bild, Tabelle
+        Assert.Equal(ids.Count, ids.Distinct().Count());
+        Assert.Empty(shapeTree.Descendants<A.BottomBorderLineProperties>());
+    }
+
     public static IEnumerable<object[]> WordCallsWithUnknownJob() => new[]
     {
         Call("JobClose", () => WordExport.JobClose(UnknownJob), true),
