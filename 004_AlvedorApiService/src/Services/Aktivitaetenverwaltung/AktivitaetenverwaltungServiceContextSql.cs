@@ -63,8 +63,9 @@ namespace Alvedor.Api.Service.Services.Aktivitaetenverwaltung
 
             var verknuepfungenTmp = new Dictionary<int, DtoVerknuepfungAktivitaet>();
 
+            resultList.ForEach(v => verknuepfungenTmp.Add(v.AktivitaetenId, v));
+
             resultList.ForEach(v => {
-                verknuepfungenTmp.Add(v.AktivitaetenId, v);
                 if (v.ParentId != 0)
                 {
                     // Erstellen einer Boomstrukture, um die Sortierung zu vereinfachen.
