@@ -101,7 +101,7 @@ internal partial class ArchivService
 
       if (emlMessage.TextBody != null)
       {
-        result.Text = Encoding.UTF8.GetString(emlMessage.TextBody.Body);
+        result.Text = emlMessage.TextBody.GetBodyAsText();
       }
 
       if (emlMessage.Headers?.DateSent != null)
