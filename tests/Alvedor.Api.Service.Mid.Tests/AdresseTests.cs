@@ -48,6 +48,28 @@ public sealed class AdresseTests
         await Assert.ThrowsAsync<AlvedorConflictException>(() => host.RunAsync<IAdresseService>("ADMIN", s => s.SaveAdresseAsync(details[1])));
     }
 
+    [Fact]
+    public async Task GespeicherteBankIdUndKontaktOhneAnsprechpartnerBleibenErhalten()
+    {
+        using var host = new MidTestHost();
+        await host.SeedAsync(ctx =>
+        {
+            ctx.GrdFelde.Add(new GrdFelde { Id = 1, GrdNummer = "ADRESS0005", GrdInhalt = "51" });
+            ctx.AdrBanken.Add(new Alvedor.Api.Model.Entities.Adressen.AdrBanken { BankId = 7, Bank = "Sparkasse", BIC = "SPKADE" });
+        });
+        var kuerzel = await host.RunAsync<IAdresseService, string>("ADMIN", s => s.AddAdresseAsync(Neu("MEIER", "Meier")));
+
+        // Eine gültige Bank-Id ohne Banknamen bleibt die Bank der Adresse
+        var details = await host.RunAsync<IAdresseService, DtoAdresseDetails>("ADMIN", s => s.LoadAdressDetailsAsync(kuerzel));
+        details.Bank = new DtoBank { BankId = 7 };
+        await host.RunAsync<IAdresseService>("ADMIN", s => s.SaveAdresseAsync(details));
+        Assert.Equal(7, await host.QueryAsync(ctx => ctx.AdrAdressen.Where(a => a.AdrNrGes == kuerzel).Select(a => a.BankId).SingleAsync()));
+        Assert.Equal(1, await host.QueryAsync(ctx => ctx.AdrBanken.CountAsync()));
+
+        // JSON null für die Ansprechpartner-Id eines Kontakts wird -1
+        Assert.Equal(-1L, Newtonsoft.Json.JsonConvert.DeserializeObject<DtoKontakt>("{\"AnsprechpartnerId\": null}").AnsprechpartnerId);
+    }
+
     [Theory]
     [InlineData("")]
     [InlineData("ME1")]
