@@ -62,10 +62,17 @@ namespace Alvedor.Api.Service.Services.Vorgangsanzeige
 
             var vorgangsart = GetVorgangsart(art);
 
-            var count = await _ctx.Angebot
+            var query = _ctx.Angebot
                 .Where(a => a.ProjektNr == vorgangNr)
-                .Where(a => (int)a.AngArt == (int)vorgangsart)
-                .CountAsync();
+                .Where(a => (int)a.AngArt == (int)vorgangsart);
+
+            var adressbeschraenkung = await _rechtService.ErzeugeBeschraenkterAngebotAdresszugriffAsync();
+            if (adressbeschraenkung != null)
+            {
+                query = adressbeschraenkung.Aggregate(query, (current, beschraenkung) => current.Where(beschraenkung));
+            }
+
+            var count = await query.CountAsync();
 
             return count;
         }
