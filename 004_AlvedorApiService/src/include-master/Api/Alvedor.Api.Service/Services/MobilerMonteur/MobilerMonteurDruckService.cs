@@ -280,7 +280,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
             if (unterschrift == null) return null;
 
             byte[] bytes = Convert.FromBase64String(unterschrift.ItemBase64);
-            using var stream = new MemoryStream(bytes);
+            var stream = new MemoryStream(bytes);
             return Image.FromStream(stream);
         }
 
