@@ -90,6 +90,9 @@ public sealed class ZeiterfassungTests
         await host.RunAsync<IZeiterfassungFavoritenService>("ADMIN", s => s.AddFavorite(new() { Vorgangsart = SearchResultVorgangsart.Projekt, Vorgangsnummer = "P-1" }));
         await host.RunAsync<IZeiterfassungFavoritenService>("ADMIN", s => s.AddFavorite(new() { Vorgangsart = SearchResultVorgangsart.Wartung, Vorgangsnummer = "W-1" }));
         Assert.Equal(["P-1", "W-1"], (await host.RunAsync<IZeiterfassungFavoritenService, IEnumerable<DtoSearchResultZeiterfassungTermin>>("ADMIN", s => s.LoadFavorites())).Select(f => f.Vorgangsnummer));
+        // ein Montageauftrag als Favorit bleibt ebenso erhalten
+        await host.RunAsync<IZeiterfassungFavoritenService>("ADMIN", s => s.AddFavorite(new() { Vorgangsart = SearchResultVorgangsart.Montageauftrag, Vorgangsnummer = "M-1" }));
+        Assert.Equal(["P-1", "W-1", "M-1"], (await host.RunAsync<IZeiterfassungFavoritenService, IEnumerable<DtoSearchResultZeiterfassungTermin>>("ADMIN", s => s.LoadFavorites())).Select(f => f.Vorgangsnummer));
     }
 
     [Fact]
