@@ -368,7 +368,8 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
                     .Where(v =>
                         ((int)v.Typ == 0 && ((MontStrgTermineProjekt)v).Projekt!.AuftragStatus != ProjektHauptstatus.Abgeschlossen) ||
                         ((int)v.Typ == 1 && ((MontStrgTermineRegie)v).Regie!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
-                        ((int)v.Typ == 2 && ((MontStrgTermineWartungsAuftragV2)v).WartungAuftragV2!.AuftragStatus != RegieHauptStatus.Abgeschlossen)
+                        ((int)v.Typ == 2 && ((MontStrgTermineWartungsAuftragV2)v).WartungAuftragV2!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
+                        ((int)v.Typ != 0 && (int)v.Typ != 1 && (int)v.Typ != 2)
                     );
             }
 
