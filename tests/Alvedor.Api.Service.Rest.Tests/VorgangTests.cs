@@ -69,4 +69,25 @@ public sealed class VorgangTests
         Assert.Equal([null, PosPositionKennzeichen.Material, PosPositionKennzeichen.Ganztag], positionen.Select(p => p.PositionKennzeichen));
         Assert.Equal(4000d, positionen[1].Gesamtpreis);
     }
+
+    [Theory]
+    [InlineData(true)]
+    [InlineData(false)]
+    public async Task AktiveWartungsvertraegeSindDieNichtAbgelaufenen(bool wartungV2)
+    {
+        using var host = new RestTestHost(wartungV2);
+        await host.SeedAsync(ctx =>
+        {
+            // abgelaufen, laufend, ohne Ende
+            foreach ((string nummer, System.DateTime? ende) in new (string, System.DateTime?)[] { ("V-1", System.DateTime.Today.AddYears(-1)), ("V-2", System.DateTime.Today.AddYears(1)), ("V-3", null) })
+            {
+                if (wartungV2) ctx.WartungVertraege.Add(new WartungVertraegeAnlage { VertragsNr = nummer, AnlagenNummer = "A-100", Anlagenart = Model.Values.Wartungswesen.Anlagenart.Anlage, Beginn = System.DateTime.Today.AddYears(-2), Ende = ende });
+                else ctx.WartVertraege.Add(new WartVertraege { Nummer = nummer, AnlagenNr = "A" + nummer, Beginn = System.DateTime.Today.AddYears(-2), Ende = ende, WartAnlage = new WartAnlagen { AnlagenNr = "A" + nummer, Bezeichnung = "Kessel" } });
+            }
+        });
+
+        var aktive = await host.RunAsync<IVorgangSucheLocatorService, IEnumerable<DtoVorgangSucheErgebnisBase>>("ADMIN",
+            s => s.SearchAsync(new DtoVorgangSuche { LookupType = LookupType.Wartungsvertrag, Suchbegriff = "V-", SucheType = SucheType.Aktive, Count = 10 }));
+        Assert.Equal(["V-2", "V-3"], aktive.Select(v => v.Vorgangsnummer).OrderBy(n => n));
+    }
 }

@@ -10,6 +10,8 @@ using Alvedor.Api.Service.Dto.Zeiterfassung;
 using Alvedor.Api.Service.Dto.Zeiterfassung.Zeitkonto;
 using Alvedor.Api.Service.Enums.Zeiterfassung;
 using Alvedor.Api.Service.Services.Zeiterfassung.Contracts;
+using Alvedor.Api.Service.Dto.Odv;
+using Alvedor.Api.Service.Services.Odv.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
@@ -130,5 +132,20 @@ public sealed class ZeiterfassungTests
         Assert.Equal((2m, 1m), (konto.Kranktage.Vorjahr, konto.Kranktage.AktuellesJahr));
         // Gleitzeit: Übertrag 10 + 1 Stunde mehr gearbeitet + 1,5 Stunden Korrektur
         Assert.Equal(12.5m, konto.Gleitzeit.VerbleibenderAnspruch);
+    }
+
+    [Fact]
+    public async Task PersonalbewertungenKommenJePersonMitAllenRegelarbeitszeiten()
+    {
+        using var host = new RestTestHost();
+        await host.SeedAsync(ctx => ctx.PersonalBewertung.AddRange(
+            new PersonalBewertung { PersNr = 11, GueltigAb = new DateTime(2000, 1, 1), RegelAzId = 1 },
+            new PersonalBewertung { PersNr = 11, GueltigAb = new DateTime(2020, 1, 1), RegelAzId = 2 },
+            new PersonalBewertung { PersNr = 12, GueltigAb = new DateTime(2010, 1, 1), RegelAzId = 1 }));
+
+        var bewertungen = (await host.RunAsync<IOdvPersonalbewertungService, IEnumerable<DtoPersonalbewertung>>("ADMIN", s => s.LoadPersonalbewertungenAsync())).OrderBy(b => b.PersNr).ToList();
+
+        Assert.Equal([11, 12], bewertungen.Select(b => b.PersNr));
+        Assert.Equal([2, 1], bewertungen[0].RegelAz.Select(r => r.RegelAzId));
     }
 }
