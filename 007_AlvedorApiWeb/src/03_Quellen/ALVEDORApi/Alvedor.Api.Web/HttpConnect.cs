@@ -46,7 +46,9 @@ namespace Alvedor.Api.Web
             using var httpClient = _httpClientFactory.CreateClient(IHttpConnect.HttpClientName);
             httpClient.Timeout = Timeout.InfiniteTimeSpan;
             using var request = new HttpRequestMessage(HttpMethod.Get, sourceUrl);
-            await using var responseStream = await (await httpClient.SendAsync(request).ConfigureAwait(false)).Content.ReadAsStreamAsync().ConfigureAwait(false);
+            using var response = await httpClient.SendAsync(request).ConfigureAwait(false);
+            response.EnsureSuccessStatusCode();
+            await using var responseStream = await response.Content.ReadAsStreamAsync().ConfigureAwait(false);
             await using var fs = new FileStream(targetFilename, FileMode.Create, FileAccess.Write, FileShare.None, Buffersize, true);
             await responseStream.CopyToAsync(fs).ConfigureAwait(false);
         }
