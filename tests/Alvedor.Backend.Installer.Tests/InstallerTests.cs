@@ -81,6 +81,22 @@ public class InstallerTests
     }
 
     [Fact]
+    public void RenameFiles_EmptiesTheFolderAtEveryLevelAndKeepsFontsRenamed()
+    {
+        using var folder = new TempFolder();
+        folder.Write("Alvedor.Api.Svc.dll", "alt");
+        folder.Write("arial.ttf", "font");
+        folder.Write(Path.Combine("wwwroot", "index.html"), "alt");
+
+        CreateInstaller(new LicenseSettings(s => { })).RenameFiles(folder.Path);
+
+        Assert.False(File.Exists(Path.Combine(folder.Path, "Alvedor.Api.Svc.dll")));
+        Assert.False(File.Exists(Path.Combine(folder.Path, "arial.ttf")));
+        Assert.Single(Directory.GetFiles(folder.Path, "arial.ttf2*"));
+        Assert.Empty(Directory.GetFiles(Path.Combine(folder.Path, "wwwroot")));
+    }
+
+    [Fact]
     public async Task StartInstallation_StopsAtTheRefusedLicence()
     {
         using var server = LicenseServerReplacement.Start();
