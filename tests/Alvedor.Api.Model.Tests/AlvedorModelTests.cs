@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Alvedor.Api.Model.Entities.Adressen;
+using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Model.EntityFramework;
@@ -84,6 +85,25 @@ public sealed class AlvedorModelTests : IDisposable
         Assert.Equal(12, await ctx.GetNextOrtIdAsync());
         Assert.Equal(2, await ctx.TruncateWartungVorschauAsync());
         Assert.Empty(await ctx.WartungVorschau.AsNoTracking().ToListAsync());
+    }
+
+    [Fact]
+    public async Task PrioritaetIconsRoundTrip()
+    {
+        string icon = "data:image/jpg;base64," + Convert.ToBase64String(new byte[] { 10, 16, 160, 255 });
+        using var provider = SqliteProvider();
+        using (var scope = provider.CreateScope())
+        {
+            var ctx = scope.ServiceProvider.GetRequiredService<IAlvedorContext>();
+            ctx.WflowPrioritaeten.Add(new WflowPrioritaeten { PrioritaetenId = 1, Icon = icon });
+            await ctx.SaveChangesAsync();
+        }
+
+        using (var scope = provider.CreateScope())
+        {
+            var ctx = scope.ServiceProvider.GetRequiredService<IAlvedorContext>();
+            Assert.Equal(icon, (await ctx.WflowPrioritaeten.SingleAsync()).Icon);
+        }
     }
 
     [Theory]
