@@ -9,6 +9,7 @@ using Alvedor.Api.Model;
 using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.ServiceConsole.Contracts;
 using Alvedor.Api.Shared;
+using Alvedor.Api.Web.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Xunit;
@@ -44,6 +45,20 @@ public sealed class ServiceTests(CoreServers servers)
         Assert.Equal((3, 1, 1, 0), (row.LogLevelLines, row.LogLevelWarnings, row.LogLevelErrors, row.LogLevelFatals));
         // die Stufe wird für die Spalte auf 10 Zeichen gekürzt
         Assert.Equal(("Informatio", logs), (row.LogLevel, row.LogDirectory));
+    }
+
+    [Fact]
+    public async Task DownloadOfAMissingFileFailsWithoutWritingTheErrorPage()
+    {
+        string target = Path.Combine(Path.GetTempPath(), "alvedor-download-" + Guid.NewGuid().ToString("N") + ".zip");
+        using var host = new CoreTestHost(servers);
+
+        await Assert.ThrowsAsync<HttpRequestException>(() => host.RunAsync<IHttpConnect, bool>(async c =>
+        {
+            await c.GetFileAsync(servers.RelayUrl, "ApplikationUpdates/BackendApi", "fehlt.zip", target);
+            return true;
+        }));
+        Assert.False(File.Exists(target));
     }
 
     [Fact]
