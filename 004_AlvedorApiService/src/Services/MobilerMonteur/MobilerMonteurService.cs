@@ -1,711 +1,520 @@
 using AutoMapper;
-using AutoMapper.QueryableExtensions;
-using Alvedor.Api.Service.Dto.Adressen;
-using Alvedor.Api.Service.Dto.Benutzer;
-using Alvedor.Api.Service.Dto.MobilerMonteur;
-using Alvedor.Api.Service.Dto.MobilerMonteur.Auftraege;
-using Alvedor.Api.Service.Dto.MobilerMonteur.Geraeteverwaltung;
-using Alvedor.Api.Service.Dto.MobilerMonteur.SchnellerfassungRapport;
-using Alvedor.Api.Service.Dto.Montageauftrag;
-using Alvedor.Api.Service.Dto.Projekte;
-using Alvedor.Api.Service.Dto.Zeiterfassung;
-using Alvedor.Api.Service.Extensions;
-using Alvedor.Api.Service.Extensions.DtAppServExtensions;
-using Alvedor.Api.Service.Extensions.QueryExtensions;
-using Alvedor.Api.Service.Services.DataAccess.Contracts;
-using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
-using Alvedor.Api.Service.Services.Security.Contracts;
-using Alvedor.Api.Model.Entities.Dbo;
+using Alvedor.Api.Model;
 using Alvedor.Api.Model.Entities.Montageauftragsjournal;
+using Alvedor.Api.Model.Entities.Wartungswesen;
+using Alvedor.Api.Model.Values.Artikel;
 using Alvedor.Api.Model.Values.Montageauftrag;
+using Alvedor.Api.Model.Values.Zeiterfassung;
+using Alvedor.Api.Service.AutoMapper;
+using Alvedor.Api.Service.AutoMapper.Contracts;
+using Alvedor.Api.Service.Dto.Allgemein;
+using Alvedor.Api.Service.Dto.Artikel;
+using Alvedor.Api.Service.Dto.MobilerMonteur;
+using Alvedor.Api.Service.Dto.Montageauftrag;
+using Alvedor.Api.Service.Dto.Mobilermonteur;
+using Alvedor.Api.Service.Dto.Termin;
+using Alvedor.Api.Service.Dto.Wartungswesen;
+using Alvedor.Api.Service.Dto.Zeiterfassung;
+using Alvedor.Api.Service.Enums.MobilerMonteur;
+using Alvedor.Api.Service.Extensions;
+using Alvedor.Api.Service.Security.Contracts;
+using Alvedor.Api.Service.Services.Artikel.Contracts;
+using Alvedor.Api.Service.Services.Contracts;
+using Alvedor.Api.Service.Services.GeoLocation.Contracts;
+using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
+using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
+using Alvedor.Api.Service.Services.Mobilermonteur.Contracts;
+using Alvedor.Api.Service.Services.Termin.Contracts;
+using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
+using Alvedor.Api.Service.Services.Zeiterfassung.Contracts;
+using Alvedor.Api.Shared.Dto.Recht;
+using Alvedor.Api.Shared.Exceptions;
+using LinqKit;
+using Microsoft.AspNetCore.StaticFiles;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Text;
-using Spire.Doc;
-using Alvedor.Api.Service.Dto.Artikel;
-using Microsoft.AspNetCore.Http;
-using Alvedor.Api.Service.Extensions.BinaryData;
-using static Alvedor.Api.Service.Dto.Artikel.DtoArtikelAnhang.DtoArtikelAnhangResult;
-using Alvedor.Api.Service.Enums.Montageauftrag;
-using Alvedor.Api.Model.Entities.KundenPortal;
+using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Alvedor.Api.Service.Models.MobilerMonteur;
-using Spire.Pdf;
-using PdfSharpCore.Pdf.IO;
-using PdfSharpCore.Pdf;
-using PdfSharpCore.Drawing;
-using PdfSharpCore.Drawing.Layout;
-using Alvedor.Api.Service.Dto.Montageauftrag.Component.Arbeitszeit;
-using Alvedor.Api.Service.Dto.Montageauftrag.Component.Texte;
-using Alvedor.Api.Service.Report.Montageauftrag;
-using Alvedor.Api.Service.Auftragsstamm.Dto.MobilerMonteur.Artikel.EkPreis;
-using Alvedor.Api.Model.Entities.Termindaten;
-using Alvedor.Api.Service.Extensions.ElasticSearch;
-using Alvedor.Api.Service.Dto.Adressen.Filter;
-using Alvedor.Api.Service.Models.Adressen;
-using Alvedor.Api.Service.Extensions.StreamExtensions;
-using Alvedor.Api.Service.Dto.MobilerMonteur.MontageauftragDruck;
-using Alvedor.Api.Service.Contracts;
-using Alvedor.Api.Model.Entities.Projektdaten;
-using System.Security.Cryptography;
-using Alvedor.Api.Service.Dto.MobilerMonteur.MontageauftragUnterschriften;
-using Alvedor.Api.Service.Services.Integrations.GarleVio.Dto.MontageauftragTerminAenderung;
-using static Alvedor.Api.Service.Dto.MobilerMonteur.DtoMobilerMonteurMontageauftragUnterschriftenResult.TestMarkerSignUpdateRequest;
-using Alvedor.Api.Service.Dto.MobilerMonteur.Statistik;
-using static Alvedor.Api.Service.Dto.MobilerMonteur.DtoMobilerMonteurAuftragShare;
-using Alvedor.Api.Model.Entities.Mde;
-using Alvedor.ElasticSearch.Library;
-using Newtonsoft.Json;
-using Alvedor.Api.Service.Exceptions;
-using Alvedor.Api.Model.CodeEntities.Dbo;
+using MmStatus = Alvedor.Api.Model.Values.Montageauftrag.Status;
+using StatusMobMonteur = Alvedor.Api.Model.Values.Montageauftrag.MobStatus;
 
 namespace Alvedor.Api.Service.Services.MobilerMonteur
 {
-	internal partial class MobilerMonteurService : IMobilerMonteurService
-	{
-		private static MapperConfiguration CreateAuftragSyncInfoMapperConfiguration()
-		{
-			return new MapperConfiguration(cfg =>
-			{
-				cfg.CreateMap<MontJourn, DtoMobilerMonteurAuftragSyncInfo>()
-					.ForMember(d => d.MontageauftragNummer, opt => opt.MapFrom(e => e.Montageauftragsnummer))
-					.ForMember(d => d.Betreff, opt => opt.MapFrom(e => e.Betreff))
-					.ForMember(d => d.MontageauftragId, opt => opt.MapFrom(e => e.MontJournId))
-					.ForMember(d => d.LetzteAenderung, opt => opt.MapFrom(e => e.EditDate ?? e.CreateDate));
-			});
-		}
-
-		private static MapperConfiguration CreateAnhangMapperConfiguration()
-		{
-			return new MapperConfiguration(cfg =>
-			{
-				cfg.CreateMap<MontJournBase64Items, DtoMobilerMonteurAnhang>()
-					.ForMember(a => a.Art, opt => opt.MapFrom(i => i.Art == null ? default(AnhangArt) : i.Art))
-					.ForMember(a => a.Beschreibung, opt => opt.MapFrom(i => i.ItemBeschreibung))
-					.ForMember(a => a.Dateiname, opt => opt.MapFrom(i => i.ItemDateiname))
-					.ForMember(a => a.Dateiendung, opt => opt.MapFrom(i => i.ItemEndung))
-					.ForMember(a => a.OneWay, opt => opt.MapFrom(i => i.UebertragungsArt == 1))
-					.ForMember(a => a.Dokumenttyp, opt => opt.MapFrom(i => i.DokumentTyp));
-			});
-		}
-
-		public IQueryable<DtoMobilerMonteurAuftragSyncInfo> ReadAuftragChangeInfo(int montageauftragId)
-		{
-			var mapperConfiguration = CreateAuftragSyncInfoMapperConfiguration();
-
-			var queryResult = _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJourn>()
-				.Where(x => x.MontJournId == montageauftragId)
-				.ProjectTo<DtoMobilerMonteurAuftragSyncInfo>(mapperConfiguration)
-				.Single();
-
-			return new[] { queryResult }.AsQueryable();
-		}
-
-		public IQueryable<DtoMobilerMonteurAuftragSyncInfo> ReadAuftragChangeInfo(string montageauftragNummerIst)
-		{
-			var mapperConfiguration = CreateAuftragSyncInfoMapperConfiguration();
-
-			var mappedResult = _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJourn>()
-				.Where(x => x.Montageauftragsnummer == montageauftragNummerIst.TrimStart('0'))
-				.ProjectTo<DtoMobilerMonteurAuftragSyncInfo>(mapperConfiguration)
-				.Single();
-
-			return new[] { mappedResult }.AsQueryable();
-		}
-
-		public async Task<DtoMobilerMonteurAuftragUnterschriftenResult.DtoReadOnUnterschriften> ReadAuftragUnterschriftenReadOnTestAsync(int montageauftragsjournalId)
-		{
-			if (!Client.Security.IsGranted("ADMIN.ALLGEMEIN.TESTCAMPUS"))
-			{
-				throw new Exception("unerlaubter Zugriff auf ReadAuftragUnterschriftenReadOnTest!");
-			}
-
-			var pk = new MontJourn.PK(montageauftragsjournalId);
-			var montJourn = await _dataAccessService.GetByIdOrDefaultAsync(pk);
-			if (montJourn == null)
-			{
-				throw new Exception("Invalid MontJourn.Id");
-			}
-
-			var loggedMonteurId = Client.CurrentUser.BenutzerInfo.FkImportSchnittstelle ?? Client.CurrentUser.BenutzerInfo.UserId;
-			if (montJourn.FkMonteur != loggedMonteurId && montJourn.FkMonteurInternerDienstleister != loggedMonteurId)
-			{
-				throw new Exception("Monteur-ID dieses Montageauftrages gehört nicht zu angemelden Monteur");
-			}
-
-			var result = from montJournBase64Items in _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
-									 join llTemplate in _dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>()
-										 on montJournBase64Items.FkTemplate equals llTemplate.LLTemplateId
-									 where
-										  montJournBase64Items.FkMontJourn == montageauftragsjournalId
-										  && (montJournBase64Items.LLProject == (
-													 llTemplate.AdFkBranch == (int)LLTemplate.Type.Montageauftrag ?
-														  "Montageauftrag" :
-														  llTemplate.AdFkBranch == (int)LLTemplate.Type.Servicemeldung || llTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungV2 || llTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungUC ?
-																  "Servicemeldung" :
-																  "NONE")
-												|| (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer.StartsWith("S") && montJournBase64Items.LLProject == "Montageauftrag")
-												|| (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer == "<NULL>" && montJournBase64Items.LLProject == "Montageauftrag"))
-									 select new DtoMobilerMonteurAuftragUnterschriftenResult.DtoReadOnUnterschriften()
-									 {
-										 Id = montJournBase64Items.MontJournBase64ItemKey.ItemKey, //just row id, never use this
-										 MontJournID = montJournBase64Items.FkMontJourn,
-										 Unterschrift = montJournBase64Items.ItemLargeObject,
-										 Zeitpunkt = montJournBase64Items.InsDateTime.HasValue
-											 ? montJournBase64Items.InsDateTime.Value
-											 : DateTime.Now, // merken
-										 Name = montJournBase64Items.ItemBeschreibung.Split("'")[3].Replace("_ ", " "),
-										 Verschickt = false, // merken
-										 LLProject = montJournBase64Items.LLProject,
-										 Vorgangsart = montJourn.Vorgangsart,
-										 Pfad = @"AlvedorMontage\"
-									 };
-			return result.FirstOrDefault();
-		}
-
-		public async Task<DtoMobilerMonteurAuftragUnterschriftenResult.DtoReadOnUnterschriftenJsonStrings> ReadAuftragUnterschriftenJsonStringReadOnTestAsync(int montageauftragsjournalId)
-		{
-			if (!Client.Security.IsGranted("ADMIN.ALLGEMEIN.TESTCAMPUS"))
-			{
-				throw new Exception("unerlaubter Zugriff auf ReadAuftragUnterschriftenReadOnTest!");
-			}
-
-			var item = await ReadAuftragUnterschriftenReadOnTestAsync(montageauftragsjournalId);
-
-			string jsonForPdfString = Encoding.Unicode.GetString(item.Unterschrift);
-			string jsonAnalyzerString = Encoding.Unicode.GetString(item.Unterschrift);
-
-			return new DtoMobilerMonteurAuftragUnterschriftenResult.DtoReadOnUnterschriftenJsonStrings
-			{
-				Unterschrift = item.Unterschrift,
-				Zeitpunkt = item.Zeitpunkt,
-				Name = item.Name,
-				JsonForPdfString = jsonForPdfString,
-				JsonAnalizerString = jsonAnalyzerString
-			};
-		}
-
-		public async Task<DtoMobilerMonteurAuftragUnterschriftenPdfResult> ReadAuftragUnterschriftenAlsPdf(int montageauftragsjournalId, bool vomMonteur)
-		{
-			var montJourn = await _dataAccessService.GetByIdOrDefaultAsync(new MontJourn.PK(montageauftragsjournalId));
-			if (montJourn == null)
-			{
-				throw new Exception("Invalid MontJourn.Id");
-			}
-
-			var loggedMonteurId = Client.CurrentUser.BenutzerInfo.FkImportSchnittstelle ?? Client.CurrentUser.BenutzerInfo.UserId;
-			if (montJourn.FkMonteur != loggedMonteurId && montJourn.FkMonteurInternerDienstleister != loggedMonteurId)
-			{
-				throw new Exception("Monteur-ID dieses Montageauftrages gehört nicht zu angemelden Monteur");
-			}
-
-			var markerAlleZusammen = new List<MarkerUnterschriftenZusammen>();
-			markerAlleZusammen = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
-				.Join(_dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>(),
-					one => one.FkTemplate,
-					two => two.LLTemplateId,
-					(one, two) => new { MontJournBase64Items = one, LLTemplate = two })
-				.Where(x =>
-					x.MontJournBase64Items.FkMontJourn == montageauftragsjournalId
-					&& (x.MontJournBase64Items.LLProject == (
-							x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.Montageauftrag ?
-								"Montageauftrag" :
-								x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.Servicemeldung || x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungV2 || x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungUC ?
-										"Servicemeldung" :
-										"NONE")
-					  || (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer.StartsWith("S") && x.MontJournBase64Items.LLProject == "Montageauftrag")
-					  || (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer == "<NULL>" && x.MontJournBase64Items.LLProject == "Montageauftrag")))
-				.ToListAsync(x => new MarkerUnterschriftenZusammen()
-				{
-					MontJournId = x.MontJournBase64Items.FkMontJourn,
-					Unterschrift = x.MontJournBase64Items.ItemLargeObject,
-					Zeitpunkt = x.MontJournBase64Items.InsDateTime.HasValue ? x.MontJournBase64Items.InsDateTime.Value : DateTime.Now,
-					Name = x.MontJournBase64Items.ItemBeschreibung.Split("'")[3].Replace("_ ", " "),
-					LLProject = x.MontJournBase64Items.LLProject,
-					Dateiname = Path.GetFileName(x.MontJournBase64Items.ItemDateiname)
-				});
-
-			Base64EncodedPdfFileWithName result = null;
-
-			// alle PDFs als BMP speichern...
-			List<string> tempFiles = new List<string>();
-			int cnt = 0;
-			foreach (var marker in markerAlleZusammen)
-			{
-				cnt += 1;
-				var jsongeschrieben = JsonConvert.SerializeObject(marker);
-				var guid = Guid.NewGuid();
-				string dateiname;
-
-				if (String.IsNullOrEmpty(marker.Dateiname))
-					dateiname = "Temp\\TempSignUbergabe" + cnt.ToString() + "_" + guid.ToString() + ".pdf";
-				else
-					dateiname = "Temp\\TempSignUbergabe" + cnt.ToString() + "_" + guid.ToString() + "_" + marker.Dateiname;
-
-				// create temporary pdf
-				_clientResolver.Client.FileRenderer.CreateBinaryFile(dateiname, marker.Unterschrift);
-
-				dateiname = dateiname.Replace(".pdf", ".bmp"); // neuer Dateiname
-				marker.BasedatenJson = jsongeschrieben;
-				marker.Dateiname = dateiname;
-
-				if (System.IO.File.Exists(dateiname))
-					System.IO.File.Delete(dateiname);
-
-				// save as BMP! NIE andere Bildformate mehr nehmen!
-				Spire.Pdf.PdfDocument pdf = new Spire.Pdf.PdfDocument();
-				pdf.LoadFromFile("Temp\\" + dateiname.Replace(".bmp", ".pdf"));
-				var image = pdf.SaveAsImage(0);
-				image.Save("Temp\\" + dateiname);
-
-				image.Dispose();
-				pdf.Dispose();
-				pdf.Close();
-				tempFiles.Add("Temp\\" + dateiname);
-				tempFiles.Add("Temp\\" + dateiname.Replace(".bmp",".pdf"));
-			}
-
-			if (markerAlleZusammen.Count > 0)
-			{
-				var templateUnterschrift = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>()
-					.Filter(x => x.Vorgaenge.SelectMany(y => y.MontJournals).Any(z => z.MontJournId == montageauftragsjournalId))
-					.Filter(LLTemplate.Filter.ForLLProject(LLTemplate.Template.Unterschriften))
-					.Select(x => new
-					{
-						items = x.LLTemplateItems.Select(y => new
-						{
-							y.StartX,
-							y.StartY
-						})
-					}).SingleOrDefaultAsync();
-
-				if (templateUnterschrift == null)
-				{
-					templateUnterschrift = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>()
-						.Filter(LLTemplate.Filter.ForLLProject(LLTemplate.Template.UnterschriftenStandard))
-						.Select(x => new
-						{
-							items = x.LLTemplateItems.Select(y => new
-							{
-								y.StartX,
-								y.StartY
-							})
-						}).SingleOrDefaultAsync();
-				}
-
-				string localPfad;
-				if (vomMonteur)
-				{
-					var montageauftrag = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<Montageauftrag>()
-						.Filter(x => x.Auftrag.HatAuftraggeberAlsSchueler)
-						.Filter(x => x.Montageauftragsjournals.Any(y => y.MontJournId == montageauftragsjournalId))
-						.Select(x => new
-						{
-							KundeJahrgang = x.Auftrag != (Auftrag)null && x.Auftrag.FkAuftraggeberNavigation != (Adresse)null && x.Auftrag.FkAuftraggeberNavigation.Schueler != (Schueler)null
-								? x.Auftrag.FkAuftraggeberNavigation.FkSchuelerNavigation.Jahrgang
-								: "-",
-							UnterAdresse = x.Auftrag != (Auftrag)null && x.Auftrag.FkAuftraggeberNavigation != (Adresse)null && x.Auftrag.FkAuftraggeberNavigation.Schueler != (Schueler)null
-								? x.Auftrag.FkAuftraggeberNavigation.Schueler.FkUnterAdresse
-								: (int?)null
-						})
-						.SingleOrDefaultAsync();
-
-					if (montageauftrag != null
-						&& !ist3Jahresabgang(montageauftrag.KundeJahrgang)
-						&& montageauftrag.UnterAdresse != null)
-					{
-						string strUnterAdresse = montageauftrag.UnterAdresse.ToString();
-						int newStrLength = 5 - strUnterAdresse.Length;
-						for (int i = 0; i < newStrLength; i++)
-						{
-							strUnterAdresse = '0' + strUnterAdresse;
-						}
-
-						localPfad = "Schulen/" + strUnterAdresse.Substring(0, 2) + "/" + strUnterAdresse;
-					}
-					else
-					{
-						localPfad = "Montageauftraege_Unterschriften";
-					}
-				}
-				else
-				{
-					localPfad = "Unterschrift/Uebergane2023_2024"; // für alle MA-Journals ist das der richtige Pfad
-					if (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA) // bei MA ist der SA einfach mal null... und wird nicht geprüft.
-					{
-						markerAlleZusammen[0].LLProject = "Montageauftrag";
-					}
-					else
-					{
-						var technik = TechnikVonFtlFreigabe(montJourn.FkTechnik);
-						// falls eine Übergabe und Technik ist vorhanden dann den Pfad anpassen
-						if (montJourn.Vorgangsart == (int)DboMontageauftragsart.SA && technik != "")
-						{
-							localPfad = "Unterschrift/Uebergabe_" + technik;
-						}
-					}
-				}
-
-				result = _clientResolver.Client.FileRenderer.MergeMarkerUnterschriften(templateUnterschrift.items, markerAlleZusammen, localPfad);
-			}
-			else
-			{
-				var knownFiles = _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
-					.Filter(x => x.FkMontJourn == montageauftragsjournalId && x.ServerFileId != null)
-					.Select(x => new
-					{
-						ServerFileId = x.ServerFileId.Value,
-						x.ServerFileName,
-					});
-
-				if (await knownFiles.AnyAsync()) // diese Unterschrift ist seit 2023 in Servermedia gepingt, für dieses MAJ das auslesen.
-				{
-					var knownFile = await knownFiles.FirstAsync();
-					var jsondigitaleUnterschrift = _clientResolver.ClientForTenant(Client.CurrentUser.Tenant).SERVERMEDIA(ServerMediaFileType.Unterschrift).DownloadToFile(knownFile.ServerFileName);
-					var unterschriftskonstruktJsonString = File.ReadAllText(jsondigitaleUnterschrift);
-
-					var localFile = $"uploads/unterschrift_{montageauftragsjournalId}.pdf";
-					if (File.Exists(localFile))
-						File.Delete(localFile);
-
-					File.Move(jsondigitaleUnterschrift.Replace(".json", ".pdf"), localFile);
-					File.Delete(jsondigitaleUnterschrift);
-
-					var pdfData = File.ReadAllBytes(localFile);
-
-					result = new Base64EncodedPdfFileWithName
-					{
-						Base64EncodedPdfFile = Convert.ToBase64String(pdfData),
-						FileName = $"unterschrift_{montageauftragsjournalId}.pdf",
-						JsonForPdfString = unterschriftskonstruktJsonString
-					};
-				}
-				else
-				{
-					// alte Unterschriften anzeigen.
-					var allUnterschriftItems = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
-						.Join(_dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>(),
-							one => one.FkTemplate,
-							two => two.LLTemplateId,
-							(one, two) => new { MontJournBase64Items = one, LLTemplate = two })
-						.Where(x =>
-							x.MontJournBase64Items.FkMontJourn == montageauftragsjournalId
-							&& (x.MontJournBase64Items.LLProject == (
-									x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.Montageauftrag ?
-										"Montageauftrag" :
-										x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.Servicemeldung || x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungV2 || x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungUC ?
-												"Servicemeldung" :
-												"NONE")
-							  || (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer.StartsWith("S") && x.MontJournBase64Items.LLProject == "Montageauftrag")
-							  || (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer == "<NULL>" && x.MontJournBase64Items.LLProject == "Montageauftrag")))
-						.GroupBy(x => x.LLTemplate.Bezeichnung)
-						.Select(x => new
-						{
-							Grouping = x.Key,
-							Items = x.OrderByDescending(y => y.MontJournBase64Items.InsDateTime)
-								.Select(y => y.MontJournBase64Items.ItemLargeObject)
-						})
-						.ToListAsync();
-
-					if (allUnterschriftItems.Count > 0)
-					{
-						var itemsToMerge = new List<byte[]>();
-						foreach (var unterschriftItems in allUnterschriftItems)
-						{
-							itemsToMerge.Add(unterschriftItems.Items.First());
-						}
-
-						var pdfStream = await _merger.MergeAsync(itemsToMerge);
-
-						result = new Base64EncodedPdfFileWithName
-						{
-							Base64EncodedPdfFile = Convert.ToBase64String(pdfStream.GetBytes()),
-							FileName = $"unterschrift_{montageauftragsjournalId}.pdf",
-						};
-					}
-				}
-			}
-
-			// am Ende alle bmp temp. Files löschen...
-			foreach (var tempFile in tempFiles)
-			{
-				if (System.IO.File.Exists(tempFile))
-					System.IO.File.Delete(tempFile);
-			}
-
-			return result == null ? null : new DtoMobilerMonteurAuftragUnterschriftenPdfResult(result.Base64EncodedPdfFile, result.FileName, result.JsonForPdfString);
-		}
-
-		public async Task<DtoMobilerMonteurAuftragUnterschriftenPdfResult> ReadAuftragUnterschriftenAlsPdf_Marker(int montageauftragsjournalId, IList<MarkerUnterschriftenZusammen> nurdieMarker, bool vomMonteur, bool keinPdf)
-		{
-			var montJourn = await _dataAccessService.GetByIdOrDefaultAsync(new MontJourn.PK(montageauftragsjournalId));
-			if (montJourn == null)
-			{
-				throw new Exception("Invalid MontJourn.Id");
-			}
-
-			var loggedMonteurId = Client.CurrentUser.BenutzerInfo.FkImportSchnittstelle ?? Client.CurrentUser.BenutzerInfo.UserId;
-			if (montJourn.FkMonteur != loggedMonteurId && montJourn.FkMonteurInternerDienstleister != loggedMonteurId)
-			{
-				throw new Exception("Monteur-ID dieses Montageauftrages gehört nicht zu angemelden Monteur");
-			}
-
-			var markerAlleZusammen = new List<MarkerUnterschriftenZusammen>();
-
-			if (nurdieMarker != null)
-			{
-				if (nurdieMarker.Count > 0)
-				{
-					markerAlleZusammen = nurdieMarker.ToList();
-				}
-				else
-				{
-					return null;
-				}
-			}
-			else
-			{
-				markerAlleZusammen = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
-					.Join(_dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>(),
-						one => one.FkTemplate,
-						two => two.LLTemplateId,
-						(one, two) => new { MontJournBase64Items = one, LLTemplate = two })
-					.Where(x =>
-						x.MontJournBase64Items.FkMontJourn == montageauftragsjournalId
-						&& (x.MontJournBase64Items.LLProject == (
-								x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.Montageauftrag ?
-									"Montageauftrag" :
-									x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.Servicemeldung || x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungV2 || x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungUC ?
-											"Servicemeldung" :
-											"NONE")
-						  || (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer.StartsWith("S") && x.MontJournBase64Items.LLProject == "Montageauftrag")
-						  || (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer == "<NULL>" && x.MontJournBase64Items.LLProject == "Montageauftrag")))
-					.ToListAsync(x => new MarkerUnterschriftenZusammen()
-					{
-						MontJournId = x.MontJournBase64Items.FkMontJourn,
-						Unterschrift = x.MontJournBase64Items.ItemLargeObject,
-						Zeitpunkt = x.MontJournBase64Items.InsDateTime.HasValue ? x.MontJournBase64Items.InsDateTime.Value : DateTime.Now,
-						Name = x.MontJournBase64Items.ItemBeschreibung.Split("'")[3].Replace("_ ", " "),
-						LLProject = x.MontJournBase64Items.LLProject,
-						Dateiname = x.MontJournBase64Items.ItemDateiname,
-					});
-			}
-
-			Base64EncodedPdfFileWithName result = null;
-
-			// alle PDFs als BMP speichern...
-			List<string> tempFiles = new List<string>();
-			int cnt = 0;
-			foreach (var marker in markerAlleZusammen)
-			{
-				cnt += 1;
-				var jsongeschrieben = JsonConvert.SerializeObject(marker);
-				var guid = Guid.NewGuid();
-				string dateiname = "Temp\\TempSignUbergabe" + cnt.ToString() + "_" + guid.ToString() + ".pdf";
-				_clientResolver.Client.FileRenderer.CreateBinaryFile(dateiname, marker.Unterschrift);
-				dateiname = dateiname.Replace(".pdf", ".bmp"); // neuer Dateiname
-				marker.BasedatenJson = jsongeschrieben;
-				marker.Dateiname = dateiname;
-
-				if (System.IO.File.Exists(dateiname))
-					System.IO.File.Delete(dateiname);
-
-				// save als BMP! NIE andere Bildformate mehr nehmen!
-				Spire.Pdf.PdfDocument pdf = new Spire.Pdf.PdfDocument();
-				pdf.LoadFromFile("Temp\\" + dateiname.Replace(".bmp", ".pdf"));
-				var image = pdf.SaveAsImage(0);
-				image.Save("Temp\\" + dateiname);
-				image.Dispose();
-				pdf.Dispose();
-				pdf.Close();
-				tempFiles.Add("Temp\\" + dateiname);
-				tempFiles.Add("Temp\\" + dateiname.Replace(".bmp", ".pdf"));
-			}
-
-			if (markerAlleZusammen.Count > 0)
-			{
-				var templateUnterschrift = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>()
-					.Filter(x => x.Vorgaenge.SelectMany(y => y.MontJournals).Any(z => z.MontJournId == montageauftragsjournalId))
-					.Filter(LLTemplate.Filter.ForLLProject(LLTemplate.Template.Unterschriften))
-					.Select(x => new
-					{
-						items = x.LLTemplateItems.Select(y => new
-						{
-							y.StartX,
-							y.StartY
-						})
-					}).SingleOrDefaultAsync();
-
-				if (templateUnterschrift == null)
-				{
-					templateUnterschrift = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>()
-						.Filter(LLTemplate.Filter.ForLLProject(LLTemplate.Template.UnterschriftenStandard))
-						.Select(x => new
-						{
-							items = x.LLTemplateItems.Select(y => new
-							{
-								y.StartX,
-								y.StartY
-							})
-						}).SingleOrDefaultAsync();
-				}
-
-				string localPfad = "Marker";
-
-				result = _clientResolver.Client.FileRenderer.MergeMarkerUnterschriften(templateUnterschrift.items, markerAlleZusammen, localPfad);
-			}
-			else
-			{
-				var knownFiles = _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
-					.Filter(x => x.FkMontJourn == montageauftragsjournalId && x.ServerFileId != null)
-					.Select(x => new
-					{
-						ServerFileId = x.ServerFileId.Value,
-						x.ServerFileName,
-					});
-
-				if (keinPdf == false)
-				{
-					if (await knownFiles.AnyAsync()) // diese Unterschrift ist seit 2023 in Servermedia gepingt, für dieses MAJ das auslesen.
-					{
-						var knownFile = await knownFiles.FirstAsync();
-						var jsondigitaleUnterschrift = _clientResolver.ClientForTenant(Client.CurrentUser.Tenant).SERVERMEDIA(ServerMediaFileType.Unterschrift).DownloadToFile(knownFile.ServerFileName);
-						var unterschriftskonstruktJsonString = File.ReadAllText(jsondigitaleUnterschrift);
-
-						var localFile = $"uploads/unterschrift_{montageauftragsjournalId}.pdf";
-						if (File.Exists(localFile))
-							File.Delete(localFile);
-
-						File.Move(jsondigitaleUnterschrift.Replace(".json", ".pdf"), localFile);
-						File.Delete(jsondigitaleUnterschrift);
-
-						var pdfData = File.ReadAllBytes(localFile);
-
-						result = new Base64EncodedPdfFileWithName
-						{
-							Base64EncodedPdfFile = Convert.ToBase64String(pdfData),
-							FileName = $"unterschrift_{montageauftragsjournalId}.pdf",
-							JsonForPdfString = unterschriftskonstruktJsonString
-						};
-					}
-					else
-					{
-						// alte Unterschriften anzeigen.
-						var allUnterschriftItems = await _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
-							.Join(_dataAccessService.CreateReadOnlyUnrestrictedQuery<LLTemplate>(),
-								one => one.FkTemplate,
-								two => two.LLTemplateId,
-								(one, two) => new { MontJournBase64Items = one, LLTemplate = two })
-							.Where(x =>
-								x.MontJournBase64Items.FkMontJourn == montageauftragsjournalId
-								&& (x.MontJournBase64Items.LLProject == (
-										x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.Montageauftrag ?
-											"Montageauftrag" :
-											x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.Servicemeldung || x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungV2 || x.LLTemplate.AdFkBranch == (int)LLTemplate.Type.ServicemeldungUC ?
-													"Servicemeldung" :
-													"NONE")
-								  || (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer.StartsWith("S") && x.MontJournBase64Items.LLProject == "Montageauftrag")
-								  || (montJourn.Vorgangsart == (int)DboMontageauftragsart.MA && montJourn.Montageauftragsnummer == "<NULL>" && x.MontJournBase64Items.LLProject == "Montageauftrag")))
-							.GroupBy(x => x.LLTemplate.Bezeichnung)
-							.Select(x => new
-							{
-								Grouping = x.Key,
-								Items = x.OrderByDescending(y => y.MontJournBase64Items.InsDateTime)
-									.Select(y => y.MontJournBase64Items.ItemLargeObject)
-							})
-							.ToListAsync();
-
-						if (allUnterschriftItems.Count > 0)
-						{
-							var itemsToMerge = new List<byte[]>();
-							foreach (var unterschriftItems in allUnterschriftItems)
-							{
-								itemsToMerge.Add(unterschriftItems.Items.First());
-							}
-
-							var pdfStream = await _merger.MergeAsync(itemsToMerge);
-
-							result = new Base64EncodedPdfFileWithName
-							{
-								Base64EncodedPdfFile = Convert.ToBase64String(pdfStream.GetBytes()),
-								FileName = $"unterschrift_{montageauftragsjournalId}.pdf",
-							};
-						}
-					}
-				}
-			}
-
-			// am Ende alle bmp temp. Files löschen...
-			foreach (var tempFile in tempFiles)
-			{
-				if (System.IO.File.Exists(tempFile))
-					System.IO.File.Delete(tempFile);
-			}
-
-			var dto = result == null ? null : new DtoMobilerMonteurAuftragUnterschriftenPdfResult(result.Base64EncodedPdfFile, result.FileName, result.JsonForPdfString);
-
-			return dto;
-		}
-
-		public async Task<string> ReadAuftragUnterschriftenJsonStringVomServermediaAsync(int montageauftragsjournalId)
-		{
-			var montJourn = await _dataAccessService.GetByIdOrDefaultAsync(new MontJourn.PK(montageauftragsjournalId));
-			if (montJourn == null)
-			{
-				throw new Exception("Invalid MontJourn.Id");
-			}
-
-			var loggedMonteurId = Client.CurrentUser.BenutzerInfo.FkImportSchnittstelle ?? Client.CurrentUser.BenutzerInfo.UserId;
-			if (montJourn.FkMonteur != loggedMonteurId && montJourn.FkMonteurInternerDienstleister != loggedMonteurId)
-			{
-				throw new Exception("Monteur-ID dieses Montageauftrages gehört nicht zu angemelden Monteur");
-			}
-
-			var knownFiles = _dataAccessService.CreateReadOnlyUnrestrictedQuery<MontJournBase64Items>()
-				.Filter(x => x.FkMontJourn == montageauftragsjournalId && x.ServerFileId != null)
-				.Select(x => new
-				{
-					ServerFileId = x.ServerFileId.Value,
-					x.ServerFileName,
-				});
-
-			if (await knownFiles.AnyAsync()) // diese Unterschrift ist seit 2023 in Servermedia gepingt, für dieses MAJ das auslesen.
-			{
-				var knownFile = await knownFiles.FirstAsync();
-				var jsondigitaleUnterschrift = _clientResolver.ClientForTenant(Client.CurrentUser.Tenant).SERVERMEDIA(ServerMediaFileType.Unterschrift).DownloadToFile(knownFile.ServerFileName);
-				var unterschriftskonstruktJsonString = File.ReadAllText(jsondigitaleUnterschrift);
-				return unterschriftskonstruktJsonString;
-			}
-			else
-			{
-				return null;
-			}
-		}
-	}
-
-	public static class ivesum
-	{
-		public static String MD5Hash(String text)
-		{
-			MD5 md5 = MD5.Create();
-
-			//compute hash from the bytes of text
-			md5.ComputeHash(ASCIIEncoding.ASCII.GetBytes(text));
-
-			//get hash result after compute it
-			byte[] result = md5.Hash;
-
-			StringBuilder strBuilder = new StringBuilder();
-			for (int i = 0; i < result.Length; i++)
-			{
-				//change it into 2 hexadecimal digits
-				//for each byte
-				strBuilder.Append(result[i].ToString("x2"));
-			}
-
-			return strBuilder.ToString();
-		}
-	}
+    internal partial class MobilerMonteurService : IMobilerMonteurService
+    {
+        private readonly ILogger<MobilerMonteurService> _logger;
+        private readonly IPersonalService _personalService;
+        private readonly IAlvedorContext _ctx;
+        private readonly IBenutzerContext _benutzerContext;
+        private readonly IMapperConfigurationFactory _mapperConfigurationFactory;
+        private readonly IPersonalHelper _personalHelper;
+        private readonly IGeoCodingService _geoCodingService;
+        private readonly IContentTypeProvider _contentTypeProvider;
+        private readonly ILohnartService _lohnartService;
+        private readonly IZeiterfassungHelperService _zeiterfassungHelperService;
+        private readonly IMobilerMonteurLogbuchService _mobilerMonteurLogbuchService;
+        private readonly ILicenseService _licenseService;
+        private readonly IRechtService _rechtService;
+        private readonly ITerminService _terminService;
+        private readonly IMobilerMonteurDruckEinstellungService _mobilerMonteurDruckEinstellungService;
+        private readonly IArtikelService _artikelService;
+        private readonly IZeiterfassungValidationService _zeiterfassungValidationService;
+        private readonly IMontageAuftragHelperService _montageAuftragHelperService;
+        private readonly IMobilerMonteurEinstellungService _mobilerMonteurEinstellungService;
+        private readonly IMontageauftragPositionService _montageauftragPositionService;
+        private readonly IZeiterfassungService _zeiterfassungService;
+        private readonly IMobilerMonteurAnhangService _mobilerMonteurAnhangService;
+        private readonly IWartungEinstellungService _wartungEinstellungService;
+        private readonly IKatalogService _katalogService;
+        private readonly IMobilerMonteuerArtikelSyncSettingService _artikelSyncSettingService;
+        private readonly IMobilerMonteurArtikelService _mobilerMonteurArtikelService;
+        private const int DefaultMontJournPosLagerBuchungId = -1;
+        private const int DefaultMontJournPosLagerBuchungUebertragen = 0;
+
+
+        public MobilerMonteurService(
+            ILogger<MobilerMonteurService> logger,
+            IPersonalService personalService,
+            IAlvedorContext ctx,
+            IBenutzerContext benutzerContext,
+            IMapperConfigurationFactory mapperConfigurationFactory,
+            IPersonalHelper personalHelper,
+            IGeoCodingService geoCodingService,
+            IContentTypeProvider contentTypeProvider,
+            ITerminService terminService,
+            ILohnartService lohnartService,
+            IZeiterfassungHelperService zeiterfassungHelperService,
+            IMobilerMonteurLogbuchService mobilerMonteurLogbuchService,
+            ILicenseService licenseService,
+            IRechtService rechtService,
+            IMobilerMonteurDruckEinstellungService mobilerMonteurDruckDruckEinstellungService,
+            IArtikelService artikelService,
+            IZeiterfassungValidationService zeiterfassungValidationService,
+            IMontageAuftragHelperService montageAuftragHelperService,
+            IMobilerMonteurEinstellungService mobilerMonteurEinstellungService,
+            IMontageauftragPositionService montageauftragPositionService,
+            IZeiterfassungService zeiterfassungService,
+            IMobilerMonteurAnhangService mobilerMonteurAnhangService,
+            IWartungEinstellungService wartungEinstellungService,
+            IKatalogService katalogService,
+            IMobilerMonteurArtikelService mobilerMonteurArtikelService,
+            IMobilerMonteuerArtikelSyncSettingService artikelSyncSettingService)
+        {
+            _logger = logger;
+            _personalService = personalService;
+            _ctx = ctx;
+            _benutzerContext = benutzerContext;
+            _mapperConfigurationFactory = mapperConfigurationFactory;
+            _personalHelper = personalHelper;
+            _geoCodingService = geoCodingService;
+            _contentTypeProvider = contentTypeProvider;
+            _lohnartService = lohnartService;
+            _zeiterfassungHelperService = zeiterfassungHelperService;
+            _mobilerMonteurLogbuchService = mobilerMonteurLogbuchService;
+            _licenseService = licenseService;
+            _rechtService = rechtService;
+            _terminService = terminService;
+            _mobilerMonteurDruckEinstellungService = mobilerMonteurDruckDruckEinstellungService;
+            _artikelService = artikelService;
+            _zeiterfassungValidationService = zeiterfassungValidationService;
+            _montageAuftragHelperService = montageAuftragHelperService;
+            _mobilerMonteurEinstellungService = mobilerMonteurEinstellungService;
+            _montageauftragPositionService = montageauftragPositionService;
+            _zeiterfassungService = zeiterfassungService;
+            _mobilerMonteurAnhangService = mobilerMonteurAnhangService;
+            _wartungEinstellungService = wartungEinstellungService;
+            _katalogService = katalogService;
+            _mobilerMonteurArtikelService = mobilerMonteurArtikelService;
+            _artikelSyncSettingService = artikelSyncSettingService;
+        }
+
+
+        //GET
+        public async Task<DtoMobilerMonteurSetup> GetSetupAsync()
+        {
+            _logger.LogTrace("{Method})", nameof(GetSetupAsync));
+
+            var aktivesPersonal = (await _personalService.LoadAktivesPersonalAsync()).ToList();
+            var allgemeineEinstellungen = await _mobilerMonteurEinstellungService.LoadEinstellungenAllgemeinAsync();
+            var wartungEinstellungen = await _wartungEinstellungService.LoadEinstellungenAsync();
+
+
+            var dtoSetup = new DtoMobilerMonteurSetup
+            {
+                Monteurgruppen = await _personalService.LoadMonteurgruppenMitPersonalNrAsync(),
+                AktivesPersonal = aktivesPersonal,
+                MobileMonteure = await LoadMobileMonteureAsync(aktivesPersonal),
+                FormulareMontagebericht = await _mobilerMonteurDruckEinstellungService.LoadMontageberichtDruckformulareAsync(),
+                MengenEinheiten = await _artikelService.LoadMengenEinheitenAsync(),
+                AllgemeineEinstellungen = allgemeineEinstellungen,
+                Lookups =
+                {
+                    StatusBezeichnungen = GetStatusBezeichnungLookup().AsSetupLookup(),
+                    AnhangArten = GetAnhangArtLookup().AsSetupLookup(),                    
+                },
+                ZugewieseArtikelnummern = await _personalService.LoadZugewieseneArtikelNummernAsync(),
+                MessdatenArten = await _wartungEinstellungService.LoadMessdatenArtenAsync(),
+                BenutzerfeldEinstellungenGeraete = wartungEinstellungen.Grunddaten.BenutzerfeldEinstellungenGeraete,
+                KatalogSyncEinstellungen = await _artikelSyncSettingService.LoadKatalogSyncEinstellungenAsync()
+            };
+
+            var nettoPreiseRechtAnzeigen = await _rechtService.LoadRechtByIdAsync(Recht.NettopreiseAnzeigenMobileMonteure);
+            dtoSetup.NettoPreiseAnzeigen = (int)nettoPreiseRechtAnzeigen.Level >= (int)RechtLevel.Lesen;
+
+            var auftragsAenderungAblehnenRecht = await _rechtService.LoadRechtByIdAsync(Recht.RueckmeldungVonAuftragsAenderungenMobMont);
+            dtoSetup.AuftragsAenderungAblehnen = (int)auftragsAenderungAblehnenRecht.Level >= (int)RechtLevel.SchreibenFertigmeldung;
+			return dtoSetup;
+        }
+
+        #region Auftragsdetails
+        public async Task<IEnumerable<DtoMobilerMonteurAuftragInfo>> LoadAuftragInfosAsync(int? montJournId = null)
+        {
+            _logger.LogTrace("{Method} ({montJournId})", nameof(LoadAuftragInfosAsync), montJournId);
+
+            var dtoMobilerMonteurAuftragInfos = await LoadAuftragInfosOhneEinsaetzeAsync(montJournId);
+            if (montJournId != null && !dtoMobilerMonteurAuftragInfos.Any())
+            {
+                throw new AlvedorDataException($"Es wurde keine Auftraginfo für {montJournId} gefunden.");
+            }
+
+            await PatchLetzterEinsatzAsync(dtoMobilerMonteurAuftragInfos);
+            await PatchGeolocationAsync(dtoMobilerMonteurAuftragInfos);
+            return dtoMobilerMonteurAuftragInfos;
+        }
+
+#if OTHER_VERSION // andere Version; gebaut wird LoadAuftragInfoForSyncAsync aus src/Services/MobilerMonteur/MobilerMonteurService.Sync.cs (passt zu DtoMobilerMonteurAuftragSyncInfo)
+        public async Task<IEnumerable<DtoMobilerMonteurAuftragSyncInfo>> LoadAuftragInfoForSyncAsync()
+        {
+            var infos = await LoadAuftragInfosAsync<DtoMobilerMonteurAuftragSyncInfo>(
+                null,
+                cfg => cfg.CreateMapRespectAttribute<MontJourn, DtoMobilerMonteurAuftragInfo>()
+                .ForConditionalMemberMapping2ToMontJourn(montageauftrag => montageauftrag.MengeMaterial.GetValueOrDefault(0) <= 0)
+                .ForMemberMapping2ToMontJourn(montageauftrag => montageauftrag.MengeMaterial, info => InfoConverter.GetVomKundeInAuftragUebernommenZugewieseneArtikel(info))
+                .ForMember(info => info.Weiterverwendet, option => option.MapFrom(ma => ma.BackupJournIds != null)));
+
+            foreach (var info in infos)
+            {
+                info.ListeFehlerMeldungen = await _mobilerMonteurLogbuchService.LoadFehlermeldungenAsync(info.MontageauftragId);
+            }
+            return infos;
+        }
+#endif
+
+        private async Task<IEnumerable<TResult>> LoadAuftragInfosAsync<TResult>(int? montJournId = null, params Action<global::AutoMapper.IMapperConfigurationExpression>[] zusaetzlicheMappings) where TResult : DtoMobilerMonteurAuftragInfo
+        {
+            _logger.LogTrace("{Method} ({montJournId})", nameof(LoadAuftragInfosAsync), montJournId);
+
+            var dtoMobilerMonteurAuftragInfos = await LoadAuftragInfosOhneEinsaetzeAsync<TResult>(montJournId, zusaetzlicheMappings);
+            if (montJournId != null && !dtoMobilerMonteurAuftragInfos.Any())
+            {
+                throw new AlvedorDataException($"Es wurde keine Auftraginfo für {montJournId} gefunden.");
+            }
+
+            await PatchLetzterEinsatzAsync(dtoMobilerMonteurAuftragInfos);
+            await PatchGeolocationAsync(dtoMobilerMonteurAuftragInfos);
+            return dtoMobilerMonteurAuftragInfos;
+        }
+
+        public async Task<IEnumerable<DtoMobilerMonteurAuftragHistorieInfo>> LoadAuftragHistorieAdresseAsync(string lieferadresse)
+        {
+            _logger.LogTrace("{Method}({lieferadresse})", nameof(LoadAuftragHistorieAdresseAsync), lieferadresse);
+
+            Expression<Func<MontJourn, bool>> filterExpr = m =>
+                            m.AdrNrGes == lieferadresse;
+            return await LoadAuftragInfoHistorienAsync(filterExpr);
+        }
+
+        public async Task<IEnumerable<DtoMobilerMonteurAuftragHistorieInfo>> LoadAuftragHistorieVorgangAsync(string vorgangsnummer, VorgangsArt vorgangsart)
+        {
+            _logger.LogTrace("{Method}({vorgangsnummer}, {vorgangsart})", nameof(LoadAuftragHistorieVorgangAsync), vorgangsnummer, vorgangsart);
+            Expression<Func<MontJourn, bool>> filterExpr = m =>
+                vorgangsart == VorgangsArt.Anlage ? m.WAnlagenNr == vorgangsnummer : m.VorgangsNr == vorgangsnummer;
+            return await LoadAuftragInfoHistorienAsync(filterExpr);
+        }
+
+        public async Task<DtoMobilerMonteurAuftragHistorieInfoAnzahl> LoadAuftragHistorieAdresseAnzahlAsync(string lieferadresse)
+        {
+            _logger.LogTrace("{Method}({lieferadresse})", nameof(LoadAuftragHistorieAdresseAnzahlAsync), lieferadresse);
+
+            Expression<Func<MontJourn, bool>> filterExpr = m => m.AdrNrGes == lieferadresse;
+            return await LoadAuftragInfoHistorienAnzahlAsync(filterExpr);
+        }
+
+        public async Task<DtoMobilerMonteurAuftragHistorieInfoAnzahl> LoadAuftragHistorieVorgangAnzahlAsync(string vorgangsnummer, VorgangsArt vorgangsart)
+        {
+            _logger.LogTrace("{Method}({vorgangsnummer}, {vorgangsart})", nameof(LoadAuftragHistorieVorgangAnzahlAsync), vorgangsnummer, vorgangsart);
+
+            Expression<Func<MontJourn, bool>> filterExpr = m => vorgangsart == VorgangsArt.Anlage ? m.WAnlagenNr == vorgangsnummer : m.VorgangsNr == vorgangsnummer;
+            return await LoadAuftragInfoHistorienAnzahlAsync(filterExpr);
+        }
+        #endregion
+
+        #region Arbeitsvorrat
+        public async Task<IEnumerable<DtoMobilerMonteurAuftragInfo>> LoadArbeitsvorratAsync(DtoMobilerMonteurArbeitsvorratFilter filter)
+        {
+            _logger.LogTrace("{Method}({filter})", nameof(LoadArbeitsvorratAsync), filter);
+
+            await _rechtService.EnsureZugriffAsync(Recht.Arbeitsvorrat, RechtLevel.Lesen);
+
+            var auftraege = await LoadAuftragInfosOhneEinsaetzeAsync(filter);
+            await PatchLetzterEinsatzAsync(auftraege);
+            await PatchGeolocationAsync(auftraege);
+
+            return auftraege;
+        }
+
+        public async Task<DtoAuftragvorratSummen> LoadSummenArbeitsvorratAsync()
+        {
+            _logger.LogTrace("{Method}()", nameof(LoadSummenArbeitsvorratAsync));
+
+            await _rechtService.EnsureZugriffAsync(Recht.Arbeitsvorrat, RechtLevel.Lesen);
+
+            var zugeordneteAuftraege = await LoadAuftragVorratSummeOhneEinsaetzeAsync(personalNummer: _benutzerContext.Personalnummer);
+            var nichtZugeordneteAuftraege = await LoadAuftragVorratSummeOhneEinsaetzeAsync();
+
+            return new DtoAuftragvorratSummen
+            {
+                ZugeordneteAuftraege = zugeordneteAuftraege,
+                NichtZugeordneteAuftraege = nichtZugeordneteAuftraege,
+            };
+        }
+
+#if OTHER_VERSION // andere Version; gebaut werden LoadListeAnhaengeAsync aus src/Services/MobilerMonteur/MobilerMonteurService.Anhaenge.cs und LoadDateiAsync aus src/Services/MobilerMonteur/MobilerMonteurService.VorratSummeDatei.cs (passen zu DtoMobilerMonteurAnhang/DtoImage)
+        public async Task<IEnumerable<DtoMobilerMonteurAnhang>> LoadListeAnhaengeAsync(string montageauftragNr)
+        {
+            _logger.LogTrace($"{nameof(LoadListeAnhaengeAsync)} Starting, auftragsnr:'{montageauftragNr}'");
+            var mapperConfig = _mapperConfigurationFactory.AddTypeConfigurationsFromProfile<MobilerMonteurDtoMappingProfile>().CreateConfiguration();
+            var mapper = mapperConfig.CreateMapper();
+
+            var auftragsjournal = await _montageAuftragHelperService.GetMontageauftragByNrOrThrowAsync(montageauftragNr, true);
+            _logger.LogTrace($"{nameof(LoadListeAnhaengeAsync)} auftragsjournal-id:'{auftragsjournal.MontJournId}'");
+
+            var anhaenge = await _ctx.MontJournAnhang
+                .Include(ma => ma.MontAnhTab)
+                .Include(ma => ma.Instance)
+                .Where(m => m.MontageAuftragsJournalId == auftragsjournal.MontJournId)
+                .ToListAsync();
+
+            //Wenn Ami-Anhang angehängt ist, std. Kundendaten immer dabeigeben
+            var montaufgaben = await _ctx.MontJournAuftrag
+                .Where(m => m.MontageAuftragsJournalId == auftragsjournal.MontJournId)
+                .ToListAsync();
+            if (montaufgaben.Any())
+            { 
+                foreach(var montaufgabe in montaufgaben)
+                {
+                    montaufgabe.AuftragErstellt = new System.Nullable<DateTime>(System.DateTime.Now);
+                }
+                var amiAnhang = await _ctx.MontAnhTab.Where(ma => 1 == ma.MontAnhTabId).FirstOrDefaultAsync();
+                if (amiAnhang != null)
+                {
+                    anhaenge.Add(new Alvedor.Api.Model.Entities.Montageauftragsjournal.MontJournAnhang
+                    {
+                        MontAnhTabId = amiAnhang.MontAnhTabId,
+                        MontAnhTab = amiAnhang,
+                        Eingetragen = System.DateTime.Now,
+
+                    });
+                }
+            }
+
+            var anhangeListe = anhaenge.OrderByDescending(m => m.Eingetragen).ToList();
+            var ergebnis = new List<DtoMobilerMonteurAnhang>();
+            foreach (var dto in anhangeListe.Select(mapper.Map<MontJournAnhang, DtoMobilerMonteurAnhang>))
+            {
+                await _mobilerMonteurAnhangService.PatchAnhangAsync(dto);
+                ergebnis.Add(dto);
+            }
+            return ergebnis;
+        }
+
+        public async Task<DtoImage> LoadDateiAsync(int anhangId)
+        {
+            _logger.LogTrace("{Method} ({anhangId})", nameof(LoadDateiAsync), anhangId);
+
+            var result = await _ctx.MontJournAnhang
+                .Include(m => m.MontAnhTab)
+                .Select(m => new
+                {
+                    AnhangId = m.MontJournAnhangId,
+                    Binaerdaten = m.MontAnhTab != null ? m.MontAnhTab.MontAnhang : null,
+                    Dateiname = m.MontAnhTab != null ? m.MontAnhTab.TifName : null
+                })
+                .FirstOrDefaultAsync(m => m.AnhangId == anhangId);
+
+            if (result == null)
+            {
+                throw new AlvedorDataException($"Anhang mit der Id: {anhangId} wurde nicht gefunden!");
+            }
+
+            if (result.Binaerdaten == null)
+            {
+                throw new AlvedorApplicationException($"Die Binaerdaten vom Anhang mit der Id: {anhangId} wurden nicht gefunden!");
+            }
+
+            if (string.IsNullOrEmpty(result.Dateiname))
+            {
+                throw new AlvedorApplicationException($"Der Anhang mit der Id: {anhangId} hat keinen Dateinamen!");
+            }
+
+            var dateiendung = Path.GetExtension(result.Dateiname);
+            if (string.IsNullOrEmpty(dateiendung))
+            {
+                throw new AlvedorApplicationException($"Der Anhang mit der Id: {anhangId} hat keine Dateiendung!");
+            }
+
+            if ((_contentTypeProvider.TryGetContentType(result.Dateiname, out var mimeType) == false) || mimeType == null)
+            {
+                throw new AlvedorApplicationException($"Der MIME Type für den Anhang {result.Dateiname} konnte nicht ermittel werden!");
+            }
+
+            var dateityp = mimeType.Split("/").ElementAt(0);
+            System.Drawing.Image image;
+            if (dateityp == "image")
+            {
+                var ms = new MemoryStream(result.Binaerdaten);
+                image = System.Drawing.Image.FromStream(ms);
+            }
+            else
+            {
+                throw new AlvedorDataException($"Der Anhang mit der Dateiendung: {dateiendung} ist nicht anzeigbar!");
+            }
+
+            return new DtoImage { Image = image };
+        }
+#endif
+        #endregion
+
+        #region Auftraege aktualisieren
+#if OTHER_VERSION // andere Version; gebaut wird TakeMontageauftragAusArbeitsvorratAsync aus src/Services/MobilerMonteur/MobilerMonteurService.ArbeitsvorratUebernehmen.cs
+        public async Task TakeMontageauftragAusArbeitsvorratAsync(int montageauftragId)
+        {
+            _logger.LogTrace("{Method} ({montageauftragId})", nameof(TakeMontageauftragAusArbeitsvorratAsync), montageauftragId);
+
+            var montageauftrag = await _ctx.MontJourn
+                               .Where(m => m.MontJournId == montageauftragId)
+                               .FirstOrDefaultAsync();
+
+            EnsureMontageauftragVorhanden(montageauftragId, montageauftrag);
+
+            EnsureMontageauftragBeimMobMonteur(montageauftragId, montageauftrag);
+
+            EnsureHauptmonteurInMontageauftragNichtVergeben(montageauftrag, _benutzerContext.Personalnummer);
+
+            //Dirty Hack to solve Problem
+            var terminId = await _montageAuftragHelperService.REMOVE_ME_GetTerminIdForMontageAuftrag(montageauftragId);
+
+            if (terminId != null)
+            {
+
+                var terminRessourceMitarbeiterId = await _montageAuftragHelperService.REMOVE_ME_GetTerminRessorceMitarbeiterIdForMontageAuftrag(_benutzerContext.Personalnummer, terminId.Value);
+
+                if (terminRessourceMitarbeiterId != null)
+                {
+                    await _montageAuftragHelperService.REMOVE_ME_UpdateMontJournTerminId(montageauftragId, terminRessourceMitarbeiterId.Value);
+
+                }
+            }
+            await _montageAuftragHelperService.AssignMontageauftragToMonteurAsync(montageauftrag, _benutzerContext.Anmeldekuerzel, _benutzerContext.Personalnummer);
+
+            await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.AuftragAngenommen);
+            await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.Reparaturtermin, montageauftrag.RepTerminNeu);
+        }
+#endif
+
+        public async Task<DateTime> SaveMontageauftragAbschlussinfosAsync(int montageauftragId, DtoMobilerMonteurAuftragAbschluss abschlussInfos)
+        {
+            _logger.LogTrace("{Method} ({montageauftragId}, {abschlussInfos})", nameof(SaveMontageauftragAbschlussinfosAsync), montageauftragId, abschlussInfos);
+
+            try
+            {
+                var montageauftrag = await _ctx.MontJourn
+                           .Where(m => m.MontJournId == montageauftragId)
+                           .FirstOrDefaultAsync();
+
+                EnsureMontageauftragVorhanden(montageauftragId, montageauftrag);
+
+                EnsureMontageauftragBeimMobMonteur(montageauftragId, montageauftrag);
+
+                EnsureHauptmonteurMontageauftrag(montageauftrag, _benutzerContext.Personalnummer);
+
+                var geaenderDatum = DateTime.Now;
+                geaenderDatum = geaenderDatum.AddTicks(-geaenderDatum.Ticks % TimeSpan.TicksPerSecond);
+
+                montageauftrag.AuftrErledigt = abschlussInfos.AbschlussArt;
+                montageauftrag.AuftrErledigtZusatz = abschlussInfos.AbschlussZusatz;
+                montageauftrag.AuftrAusgefArb = abschlussInfos.AusgefuehrteArbeiten;
+                montageauftrag.FolgeauftragBeschreibung = abschlussInfos.FolgeauftragBemerkung;
+                montageauftrag.FolgeauftragPlanstunden = abschlussInfos.FolgeauftragPlanstunden;
+                montageauftrag.EditDate = geaenderDatum;
+                montageauftrag.EditUser = _benutzerContext.Anmeldekuerzel;
+                if (abschlussInfos.InterneBemerkung != null)
+                {
+                    montageauftrag.Bemerkung = abschlussInfos.InterneBemerkung;
+                }
+                await _ctx.SaveChangesAsync();
+
+                await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.AbschlussinfosUebertragen);
+                await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.AuftragAbgeschlossen);
+
+                return geaenderDatum;
+            }
+            catch (DbUpdateException e)
+            {
+                throw new AlvedorInvalidOperationException($"Der Montageauftrag mit der Id: {montageauftragId} konnte nicht geaendert werden.", e);
+            }
+        }
+
+        public async Task ResetMontageauftragAsync(int montageauftragId)
+        {
+            _logger.LogTrace("{Method} ({montageauftragId})", nameof(ResetMontageauftragAsync), montageauftragId);
+
+            try
+            {
+                using (var dbContextTransaction = _ctx.OpenSerializableTransaction())
+                {
+                    var montageauftrag = await _ctx.MontJourn
+                           .Where(m => m.MontJournId == montageauftragId)
+                           .FirstOrDefaultAsync();
+
+                    EnsureMontageauftragVorhanden(montageauftragId, montageauftrag);
+
+                    EnsureMontageauftragBeimMobMonteur(montageauftragId, montageauftrag);
+
+                    EnsureHauptmonteurMontageauftrag(montageauftrag, _benutzerContext.Personalnummer);
+
+                    montageauftrag.MOBStatus = MobStatus.Offline;
+                    montageauftrag.AuftrErledigt = Abschlussart.NichtFestgelegt;
+                    montageauftrag.AuftrErledigtZusatz = null;
+                    montageauftrag.AuftrAusgefArb = null;
+                    montageauftrag.FolgeauftragBeschreibung = null;
+                    montageauftrag.FolgeauftragPlanstunden = null;
+                    montageauftrag.EditDate = DateTime.Now;
+                    montageauftrag.EditUser = _benutzerContext.Anmeldekuerzel;
+
+                    await _zeiterfassungService.DeleteZeitmeldungenAsync(montageauftragId);
+
+                    await _montageauftragPositionService.DeleteVomMobilenMonteurHinzugefuegtePositionenAsync(montageauftragId);
+
+                    await _mobilerMonteurAnhangService.DeleteAllMobilerMonteurAnhaengeExceptOneWayAsync(montageauftragId);
+
+                    await _ctx.SaveChangesAsync();
+
+                    await _mobilerMonteurLogbuchService.AddEintragAsync(montageauftragId, LogbuchStatus.AuftragZurueckgesetzt);
+
+                    dbContextTransaction.Commit();
+                }
+            }
+            catch (DbUpdateException e)
+            {
+                throw new AlvedorInvalidOperationException($"Der Montageauftrag mit der Id: {montageauftragId} konnte nicht geaendert werden.", e);
+            }
+        }
+        #endregion
+    }
 }
