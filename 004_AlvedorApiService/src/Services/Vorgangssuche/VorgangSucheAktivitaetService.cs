@@ -56,7 +56,7 @@ internal class VorgangSucheAktivitaetService : AktivitaetenSuchServiceBase, IVor
         return new DtoVorgangSucheErgebnisKategorie
         {
             Name = null,
-            Anzahl = anzahlErgebnisse.allCount + anzahlErgebnisse.filterdCount
+            Anzahl = anzahlErgebnisse.offen + anzahlErgebnisse.erledigt
         };
     }
 

@@ -33,7 +33,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet.Suche
             _benutzerContext = benutzerContext;
         }
 
-        public async Task<(int allCount, int filterdCount)> CountAktivitaetenAsync(Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes, DtoAktivitaetenverwaltungSuche suche)
+        public async Task<(int offen, int erledigt)> CountAktivitaetenAsync(Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes, DtoAktivitaetenverwaltungSuche suche)
         {
             _logger.LogTrace("{Method} ({filterTypes}, {@suche})", nameof(CountAktivitaetenAsync), filterTypes, suche);
 

@@ -6,7 +6,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet.Suche.Contracts
 {
     public interface IAktivitaetenSucheHelperService
     {
-        Task<(int allCount, int filterdCount)> CountAktivitaetenAsync(
+        Task<(int offen, int erledigt)> CountAktivitaetenAsync(
                 Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes,
                 DtoAktivitaetenverwaltungSuche suche);
 
