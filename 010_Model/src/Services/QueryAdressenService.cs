@@ -72,7 +72,7 @@ namespace Alvedor.ElasticSearch.Library.Services
                                  {
                                      var shoulds =
                                          new System.Collections.Generic.List<Action<QueryDescriptor<TResult>>>();
-                                     var mustNots =
+                                     var musts =
                                          new System.Collections.Generic.List<Action<QueryDescriptor<TResult>>>();
                                      var filters =
                                          new System.Collections.Generic.List<Action<QueryDescriptor<TResult>>>();
@@ -105,7 +105,7 @@ namespace Alvedor.ElasticSearch.Library.Services
                                          ? 0
                                          : 1;
 
-                                     BuildBoolQuery(b, minimumShouldMatch, shoulds, mustNots, filters);
+                                     BuildBoolQuery(b, minimumShouldMatch, shoulds, musts, filters);
                                  });
         }
 

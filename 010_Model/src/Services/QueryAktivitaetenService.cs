@@ -89,7 +89,7 @@ namespace Alvedor.ElasticSearch.Library.Services
                                                                           new System.Collections.Generic.List<
                                                                               Action<QueryDescriptor<
                                                                                   TResult>>>();
-                                                                      var mustNots =
+                                                                      var musts =
                                                                           new System.Collections.Generic.List<
                                                                               Action<QueryDescriptor<
                                                                                   TResult>>>();
@@ -133,7 +133,7 @@ namespace Alvedor.ElasticSearch.Library.Services
                                                                           if (hasPhrase)
                                                                           {
                                                                               AddMultiMatchPhrase(
-                                                                                  suchbegriffNumbersPhrase, mustNots);
+                                                                                  suchbegriffNumbersPhrase, musts);
                                                                           }
                                                                           else
                                                                           {
@@ -146,7 +146,7 @@ namespace Alvedor.ElasticSearch.Library.Services
                                                                                   shoulds);
 
                                                                               AddCombinedFields(searchParameter,
-                                                                                     mustNots);
+                                                                                     musts);
                                                                           }
                                                                       }
 
@@ -156,7 +156,7 @@ namespace Alvedor.ElasticSearch.Library.Services
                                                                       BuildBoolQuery(b,
                                                                           minimumShouldMatch,
                                                                           shoulds,
-                                                                          mustNots,
+                                                                          musts,
                                                                           filters);
                                                                   }));
                                           });
