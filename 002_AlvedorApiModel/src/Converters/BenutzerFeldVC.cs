@@ -7,7 +7,7 @@ namespace Alvedor.Api.Model.Converters
     {
         public BenutzerFeldValueConverter()
             : base(a => ConvertFromBenutzerFeldFormat(a),
-                s => ConvertToAktiveRueckmeldungArt(s))
+                s => ConvertToBenutzerFeldFormat(s))
         {
         }
 
@@ -16,7 +16,7 @@ namespace Alvedor.Api.Model.Converters
             return benutzerFeldFormat == null ? (short)-1 : (short)benutzerFeldFormat;
         }
 
-        private static BenutzerFeldFormat? ConvertToAktiveRueckmeldungArt(short value)
+        private static BenutzerFeldFormat? ConvertToBenutzerFeldFormat(short value)
         {
             return value == -1 ? null : (BenutzerFeldFormat)value;
         }

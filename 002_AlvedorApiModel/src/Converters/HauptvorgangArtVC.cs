@@ -6,12 +6,12 @@ namespace Alvedor.Api.Model.Converters
     public class HauptvorgangArtConverter : ValueConverter<HauptvorgangArt?, string>
     {
         public HauptvorgangArtConverter()
-            : base(a => ConvertFromVorgangArt(a),
-                s => ConvertToAktiveRueckmeldungArt(s))
+            : base(a => ConvertFromHauptvorgangArt(a),
+                s => ConvertToHauptvorgangArt(s))
         {
         }
 
-        private static string ConvertFromVorgangArt(HauptvorgangArt? art) =>
+        private static string ConvertFromHauptvorgangArt(HauptvorgangArt? art) =>
             art switch
             {
                 HauptvorgangArt.Regie => "K",
@@ -20,7 +20,7 @@ namespace Alvedor.Api.Model.Converters
                 _ => string.Empty
             };
 
-        private static HauptvorgangArt ConvertToAktiveRueckmeldungArt(string s) => s switch
+        private static HauptvorgangArt ConvertToHauptvorgangArt(string s) => s switch
         {
             "K" => HauptvorgangArt.Regie,
             "P" => HauptvorgangArt.Projekt,

@@ -6,10 +6,10 @@ namespace Alvedor.Api.Model.Converters
     public class TerminArtConverter : ValueConverter<TerminArt, string>
     {
         public TerminArtConverter()
-            : base(a => ConvertFromTerminTyp(a), s => ConvertToTerminTyp(s))
+            : base(a => ConvertFromTerminArt(a), s => ConvertToTerminArt(s))
         { }
 
-        private static TerminArt ConvertToTerminTyp(string art)
+        private static TerminArt ConvertToTerminArt(string art)
         {
 
             return art switch
@@ -22,7 +22,7 @@ namespace Alvedor.Api.Model.Converters
         }
 
 
-        private static string ConvertFromTerminTyp(TerminArt art)
+        private static string ConvertFromTerminArt(TerminArt art)
         {
             return art switch
             {

@@ -26,9 +26,9 @@ namespace Alvedor.Api.Model.Converters
         }
 
 
-        private static string ConvertFromTerminStatus(TerminStatus wartAuftragStatus)
+        private static string ConvertFromTerminStatus(TerminStatus terminStatus)
         {
-            return wartAuftragStatus switch
+            return terminStatus switch
             {
                 TerminStatus.Geplant => "0",
                 TerminStatus.Offen => "1",

@@ -26,8 +26,8 @@ internal class DbConnectionStringHelper : IDbConnectionStringHelper
         _logger = logger;
         _configuration = configuration;
 
-        string defaultDbFamilyPfad = _configParser.GetDbFamilySection(DefaultMandantname, DatabaseFamily.Benutzerdaten).ParsedPfad.server;
-        _logger.LogInformation("Connection to identity-server-database: {server}", defaultDbFamilyPfad);
+        string identityDbServer = _configParser.GetDbFamilySection(DefaultMandantname, DatabaseFamily.Benutzerdaten).ParsedPfad.server;
+        _logger.LogInformation("Connection to identity-server-database: {server}", identityDbServer);
     }
 
     /// <summary>
@@ -137,9 +137,7 @@ internal class DbConnectionStringHelper : IDbConnectionStringHelper
     {
         _logger.LogTrace("{Method} ({alvedorConnectionString})", nameof(BuildStandardSqlConnectionString), alvedorConnectionString);
 
-        var pfad = new DbFamilieSection { Pfad = alvedorConnectionString }.ConnectionString;
-
-        return pfad;
+        return new DbFamilieSection { Pfad = alvedorConnectionString }.ConnectionString;
     }
 
     private string GetMandantnameForSettingsFile(string mandant)
