@@ -337,7 +337,7 @@ namespace Alvedor.Api.Model
                     new SqlParameter("@startnummer", startnummer ?? (object)"")
                 };
 
-                return await DbQueryValue.FromSqlRaw(query, parameters.ToArray())
+                return await DbQueryValue.FromSqlRaw(query, parameters)
                     .Select(p => p.Value)
                     .FirstOrDefaultAsync();
             }
@@ -356,7 +356,7 @@ namespace Alvedor.Api.Model
                     new SqlParameter("@startnummer", startnummer ?? (object)"")
                 };
 
-                return await DbQueryValueLong.FromSqlRaw(query, parameters.ToArray())
+                return await DbQueryValueLong.FromSqlRaw(query, parameters)
                     .Select(p => p.Value)
                     .FirstOrDefaultAsync();
             }
@@ -371,7 +371,7 @@ namespace Alvedor.Api.Model
             if (Database.IsSqlServer())
             {
                 var parameters = new[]{new SqlParameter("@adressKuerzelAlphaTeil", adressKuerzelAlphaTeil ?? "")};
-                return await DbQueryValueShort.FromSqlRaw(query, parameters.ToArray())
+                return await DbQueryValueShort.FromSqlRaw(query, parameters)
                     .Select(p => p.Value)
                     .FirstOrDefaultAsync();
             }

@@ -65,14 +65,14 @@ namespace Alvedor.Api.Model.Entities.Regie
         /// </summary>
         public string StatusKey
         {
-            get { return $"{(int?)AuftragStatus}|{AAuftragStatus}|{BAuftragStatus}".ToString();  }
+            get { return $"{(int?)AuftragStatus}|{AAuftragStatus}|{BAuftragStatus}";  }
             set
             {
                 if (string.IsNullOrEmpty(value))
                 {
                     AuftragStatus = RegieHauptStatus.NochNichtVergeben;
-                    AAuftragStatus = 4;
-                    BAuftragStatus = 99;
+                    AAuftragStatus = (int)RegieAuftragStatusHilfsfeld.NochNichtVergben;
+                    BAuftragStatus = (int)RegieAuftragStatusEigeneHilfsfeld.Standard;
                 }
                 else
                 {
