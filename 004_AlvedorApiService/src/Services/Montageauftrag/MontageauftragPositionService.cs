@@ -60,7 +60,7 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
 
             var nettopreisAnzeigen = true;
 
-            // #13688 Nettopreisanzeige bei mobilen Monteuren ausschalten, wenn das Recht 411 < 10 gesetzt ist. 
+            // Nettopreisanzeige bei mobilen Monteuren ausschalten, wenn das Recht 411 < 10 gesetzt ist. 
             if (mobMonteur)
             {
                 var recht = await _rechtService.LoadRechtByIdAsync(Recht.MobMonteurV2_AnzeigeNettopreis);
@@ -99,7 +99,7 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
             result.AddRange(textPositionen);
             result.AddRange(zuschlaege);
 
-            // #183075 rtf zu Text konvertieren
+            // rtf zu Text konvertieren
             foreach (var dtoMobilerMonteurPositionBase in result)
             {
                 dtoMobilerMonteurPositionBase.Langtext = _rtfHelper.ConvertRtfToPlainText(dtoMobilerMonteurPositionBase.Langtext);

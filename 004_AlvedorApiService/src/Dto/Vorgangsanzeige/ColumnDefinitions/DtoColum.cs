@@ -1,7 +1,7 @@
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
 {
 
-    #region FEATURE-26927 - Vorgangsanzeige - Columns
+    #region Vorgangsanzeige - Columns
 
     public abstract class DtoColumBase
     {

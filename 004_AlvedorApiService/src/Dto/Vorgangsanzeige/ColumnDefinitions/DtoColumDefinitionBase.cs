@@ -8,7 +8,7 @@ using Alvedor.Api.Service.Extensions;
 
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
 {
-    #region FEATURE-26927 - Vorgangsanzeige - Columns
+    #region Vorgangsanzeige - Columns
     public abstract class DtoColumDefinitionBase<TEntity, TTarget> : DtoColumBase
     {
 

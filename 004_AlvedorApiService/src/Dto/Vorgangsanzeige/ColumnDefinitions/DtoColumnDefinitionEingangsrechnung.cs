@@ -7,7 +7,7 @@ using System.Linq.Expressions;
 
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
 {
-    #region FEATURE-26927 - Vorgangsanzeige - Columns
+    #region Vorgangsanzeige - Columns
     public abstract class DtoColumnDefinitionEingangsrechnungBase :
         DtoColumDefinitionBase<RebEinRechnung, DtoEingangsrechnung>
     {

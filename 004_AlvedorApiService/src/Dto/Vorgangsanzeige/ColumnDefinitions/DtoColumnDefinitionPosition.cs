@@ -2,7 +2,7 @@ using Alvedor.Api.Service.Dto.Vorgangsanzeige.Positionen;
 
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.ColumnDefinitions
 {
-    #region FEATURE-26927 - Vorgangsanzeige - Columns
+    #region Vorgangsanzeige - Columns
 
     public abstract class DtoColumnDefinitionPositionBase<TEntity, TTarget> :
         DtoColumDefinitionBase<TEntity, TTarget>

@@ -3,7 +3,7 @@ using System;
 
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Details
 {
-    #region FEATURE-26927 ALVEDOR-3 Anzeige Vorgang - Neuer Service 
+    #region Anzeige Vorgang - Neuer Service 
 
     public class DtoDetailsProjekt : DtoDetailsBase
     {

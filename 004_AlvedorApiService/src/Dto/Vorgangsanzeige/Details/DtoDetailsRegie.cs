@@ -2,7 +2,7 @@ using Alvedor.Api.Model.Values;
 
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Details
 {
-    #region FEATURE-26927 ALVEDOR-3 Anzeige Vorgang - Neuer Service 
+    #region Anzeige Vorgang - Neuer Service 
 
     public class DtoDetailsRegie : DtoDetailsBase
     {

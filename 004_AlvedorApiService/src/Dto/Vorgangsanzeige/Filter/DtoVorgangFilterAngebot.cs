@@ -2,7 +2,7 @@ using System.ComponentModel.DataAnnotations;
 
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Filter
 {
-    #region FEATURE-26927 ALVEDOR-3 Anzeige Vorgang - Neuer Service 
+    #region Anzeige Vorgang - Neuer Service 
 
     public class DtoVorgangFilterAngebot : DtoVorgangFilterBase
     {

@@ -2,7 +2,7 @@ using Alvedor.Api.Service.Enums;
 
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Filter
 {
-    #region FEATURE-26927 ALVEDOR-3 Anzeige Vorgang - Neuer Service 
+    #region Anzeige Vorgang - Neuer Service 
 
     public class DtoVorgangSortierung
     {

@@ -3,7 +3,7 @@ using Alvedor.Api.Service.Attributes;
 
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Positionen
 {
-    #region FEATURE-26927 - Vorgangsanzeige - Positionen  
+    #region Vorgangsanzeige - Positionen  
 
     public class DtoVorgangPositionBase : DtoSubHeaderBase
     {

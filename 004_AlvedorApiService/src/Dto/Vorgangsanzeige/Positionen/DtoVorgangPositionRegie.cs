@@ -1,6 +1,6 @@
 namespace Alvedor.Api.Service.Dto.Vorgangsanzeige.Positionen
 {
-    #region FEATURE-26927 - Vorgangsanzeige - Positionen
+    #region Vorgangsanzeige - Positionen
     public class DtoVorgangPositionRegie : DtoVorgangPosition
     {
     }
