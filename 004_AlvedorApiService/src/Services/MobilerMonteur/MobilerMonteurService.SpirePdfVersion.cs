@@ -685,7 +685,7 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 		}
 	}
 
-	public static class ivesum
+	public static class Md5Helper
 	{
 		public static String MD5Hash(String text)
 		{

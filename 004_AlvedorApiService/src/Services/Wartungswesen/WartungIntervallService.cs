@@ -626,19 +626,19 @@ namespace Alvedor.Api.Service.Services.Wartungswesen
 
             await rechtService.EnsureZugriffAsync(Recht.WartungIntervallWartungsintervalle, RechtLevel.AllowDelete);
 
-            var buinterextText = await ctx.WartungIntervalleInfotexte
+            var infotext = await ctx.WartungIntervalleInfotexte
                 .FirstOrDefaultAsync(a => a.Id == id);
 
             try
             {
-                if (buinterextText is null)
+                if (infotext is null)
                 {
                     logger.LogWarning("Beim Löschen von Infotexten wurde der Infotext mit der Id {id} nicht gefunden.",
                         id);
                     throw new AlvedorDataException($"Infotext mit der id {id} konnte nicht gefunden werden.");
                 }
 
-                ctx.WartungIntervalleInfotexte.Remove(buinterextText);
+                ctx.WartungIntervalleInfotexte.Remove(infotext);
 
                 await ctx.SaveChangesAsync();
             }

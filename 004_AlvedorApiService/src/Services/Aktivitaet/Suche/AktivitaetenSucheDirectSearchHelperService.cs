@@ -43,7 +43,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet.Suche
             return (offen, erledigt);
         }
 
-        public async Task<(IEnumerable<int> aktivitaetenIds, Dictionary<int, double> hilfreichDopplungAnzahl)> GetAktivitaetenIdsForSearchAsync(Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes, DtoAktivitaetenverwaltungSuche suche)
+        public async Task<(IEnumerable<int> aktivitaetenIds, Dictionary<int, double> sortingDictionary)> GetAktivitaetenIdsForSearchAsync(Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes, DtoAktivitaetenverwaltungSuche suche)
         {
             _logger.LogTrace("{Method} ({filterTypes}, {@suche})", nameof(GetAktivitaetenIdsForSearchAsync), filterTypes, suche);
 

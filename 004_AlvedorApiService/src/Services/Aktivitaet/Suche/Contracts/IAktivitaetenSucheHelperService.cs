@@ -10,7 +10,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet.Suche.Contracts
                 Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes,
                 DtoAktivitaetenverwaltungSuche suche);
 
-        Task<(IEnumerable<int> aktivitaetenIds, Dictionary<int, double> hilfreichDopplungAnzahl)> GetAktivitaetenIdsForSearchAsync(
+        Task<(IEnumerable<int> aktivitaetenIds, Dictionary<int, double> sortingDictionary)> GetAktivitaetenIdsForSearchAsync(
                 Dictionary<string, Expression<Func<WflowAktivitaeten, string, bool>>> filterTypes,
                 DtoAktivitaetenverwaltungSuche suche);
     }
