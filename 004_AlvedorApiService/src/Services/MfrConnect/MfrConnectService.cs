@@ -286,7 +286,7 @@ namespace Alvedor.Api.Service.Services.MfrConnect
                 PosLText = position.Langtext
             };
 
-            _ctx.MontJournPos.Add((MontJournPos)newMontjournPosition);
+            _ctx.MontJournPos.Add(newMontjournPosition);
             await _ctx.SaveChangesAsync();
             return newMontjournPosition.PosKey;
         }

@@ -134,7 +134,7 @@ internal class VorgangAnzeigeWartungV1Service : IVorgangAnzeigeWartungService
             return Array.Empty<string>();
         }
 
-        var query = (IQueryable<WartAnlagen>)_ctx.WartAnlagen.Where(a => anlagenNummern.Contains(a.AnlagenNr));
+        var query = _ctx.WartAnlagen.Where(a => anlagenNummern.Contains(a.AnlagenNr));
         var beschraenkungen = await _rechtService.ErzeugeBeschraenkterWartAnlageAdresszugriffAsync();
 
         if (beschraenkungen != null)
@@ -232,7 +232,7 @@ internal class VorgangAnzeigeWartungV1Service : IVorgangAnzeigeWartungService
     {
         _logger.LogTrace("{Method} ({regieNummern})", nameof(GetDefaultQueryAsync), wartungauftragNummern);
 
-        var query = (IQueryable<WartAuftraege>)_ctx.WartAuftraege.Where(a => wartungauftragNummern.Contains(a.AuftragsNr));
+        var query = _ctx.WartAuftraege.Where(a => wartungauftragNummern.Contains(a.AuftragsNr));
         var beschraenkungen = await _rechtService.ErzeugeBeschraenkterWartAuftragAdresszugriffAsync();
 
         if (beschraenkungen != null)
