@@ -27,7 +27,7 @@ class WartAuftragService : IWartAuftragService
         }
 
         var isAllowedForWartung = !(await _rechtService.LoadRechteByIdsAsync(Recht.Wartung_Menu_Anzeigen, Recht.Wartung_Stammdaten_Anzeigen))
-            .Any(r => (int)r.Level < 10);
+            .Any(r => r.Level < RechtLevel.Lesen);
 
         if (!isAllowedForWartung)
         {

@@ -59,7 +59,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet
 
         private const int KeineArchivId = 0;
 
-        private const int DefaultErfassungsArt = 0;
+        private const ErfassungsArt DefaultErfassungsArt = ErfassungsArt.Manuell;
 
         public AktivitaetenService(IAlvedorContext ctx, ILogger<AktivitaetenService> logger,
             IBenutzerContext benutzerContext, IAktivitaetenRechtService aktivitaetenRechtService,
@@ -310,7 +310,7 @@ namespace Alvedor.Api.Service.Services.Aktivitaet
             newAktivitaet.ProjektAmpelAnzahlTage = DefaultProjektAmpelAnzahlTage;
             newAktivitaet.ProjektAmpelSortierung = DefaultProjektAmpelSortierung;
             newAktivitaet.ArchivId = KeineArchivId;
-            newAktivitaet.ErfassungsArt = (ErfassungsArt)DefaultErfassungsArt;
+            newAktivitaet.ErfassungsArt = DefaultErfassungsArt;
             newAktivitaet.Privat = false;
             newAktivitaet.Anlagenart = aktivitaet.Anlagenart;
 

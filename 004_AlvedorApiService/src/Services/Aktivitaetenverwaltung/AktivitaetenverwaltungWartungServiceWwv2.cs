@@ -129,15 +129,15 @@ internal class AktivitaetenverwaltungWartungServiceWwv2 : IAktivitaetenverwaltun
         return _mapperConfigurationFactory.Create(cfg => {
             cfg.CreateMap<WflowAktivitaeten, DtoAktivitaet>()
                 .ForMember(a => a.Vorgangsbetreff, opt => opt.MapFrom(a =>
-                    (int)a.Vorgang == 0
+                    a.Vorgang == AktivitaetVorgangsart.Projekt
                         ? ((WflowAktivitaetenProjekt)a).Projekt.ProjBezeichnung
-                        : (int)a.Vorgang == 1
+                        : a.Vorgang == AktivitaetVorgangsart.Regie
                             ? ((WflowAktivitaetenRegie)a).Regie.ProjBezeichnung
-                            : (int)a.Vorgang == 3
+                            : a.Vorgang == AktivitaetVorgangsart.Adresse
                                 ? ((WflowAktivitaetenAdresse)a).Adresse.Vorname + " " + ((WflowAktivitaetenAdresse)a).Adresse.Name.Trim()
-                                : (int)a.Vorgang == 4
+                                : a.Vorgang == AktivitaetVorgangsart.Bestellung
                                     ? ((WflowAktivitaetenBestellung)a).Bestellung.Bezeichnung
-                                    : (int)a.Vorgang == 5
+                                    : a.Vorgang == AktivitaetVorgangsart.Eingangsrechnung
                                         ? ((WflowAktivitaetenEingangsrechnung)a).Eingangsrechnung.Bezeichnung
                                         : string.Empty))
                 .MapBenutzerfelder(levels)

@@ -110,8 +110,8 @@ internal class ArtikelServiceHelper : IArtikelServiceHelper
         var rechte =
             (await _rechtService.LoadRechteByIdsAsync(new[] { Recht.ShowArtSatzANettoPreis, Recht.ShowArtSatzABruttoPreis }))
             .ToList();
-        var nettoPreiseAnzeigen = (int)rechte.First(r => r.Recht == Recht.ShowArtSatzANettoPreis).Level >= 10;
-        var bruttoPreiseAnzeigen = (int)rechte.First(r => r.Recht == Recht.ShowArtSatzABruttoPreis).Level >= 10;
+        var nettoPreiseAnzeigen = rechte.First(r => r.Recht == Recht.ShowArtSatzANettoPreis).Level >= RechtLevel.Lesen;
+        var bruttoPreiseAnzeigen = rechte.First(r => r.Recht == Recht.ShowArtSatzABruttoPreis).Level >= RechtLevel.Lesen;
         
         return _mapperConfigurationFactory.Create(cfg =>
         {

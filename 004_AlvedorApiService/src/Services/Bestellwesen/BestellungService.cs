@@ -85,7 +85,7 @@ class BestellungService : IBestellungService
 	{
 		_logger.LogTrace("{Method} ({@filter})", nameof(LoadBestellungenAsync), filter);
 
-		if ((int)(await _rechtService.LoadRechtByIdAsync(Shared.Dto.Recht.Recht.Bestellungen)).Level < 10) return Array.Empty<DtoBestellung>();
+		if ((await _rechtService.LoadRechtByIdAsync(Shared.Dto.Recht.Recht.Bestellungen)).Level < RechtLevel.Lesen) return Array.Empty<DtoBestellung>();
 
 		if (!string.IsNullOrEmpty(filter?.BestellNr) && !string.IsNullOrEmpty(filter.VorgangsNr))
 			throw new AlvedorInvalidOperationException("Filter mit Vorgangsnummer und Bestellnummer wird nicht unterstuezt.");
@@ -112,7 +112,7 @@ class BestellungService : IBestellungService
 	{
 		_logger.LogTrace("{Method} ({@bestellDaten})", nameof(AddVorgangBestellung), bestellDaten);
 
-		if ((int)(await _rechtService.LoadRechtByIdAsync(Shared.Dto.Recht.Recht.Bestellungen)).Level < 20) throw new AlvedorInvalidOperationException("Bestellung Anlegen nicht erlaubt.");
+		if ((await _rechtService.LoadRechtByIdAsync(Shared.Dto.Recht.Recht.Bestellungen)).Level < RechtLevel.Schreiben) throw new AlvedorInvalidOperationException("Bestellung Anlegen nicht erlaubt.");
 		if (string.IsNullOrEmpty(bestellDaten.Lieferant)) throw new AlvedorInvalidOperationException("Kein Lieferant angegeben.");
 
 		var bestellSettings = await _bestellungEinstellungService.LoadEinstellungenAsync();
@@ -147,7 +147,7 @@ class BestellungService : IBestellungService
 	{
 		_logger.LogTrace("{Method} ({bestellnummer})", nameof(LoadBestellPostionenAsync), bestellnummer);
 
-		if ((int)(await _rechtService.LoadRechtByIdAsync(Shared.Dto.Recht.Recht.Bestellungen)).Level < 10) return Array.Empty<DtoBestellPosition>();
+		if ((await _rechtService.LoadRechtByIdAsync(Shared.Dto.Recht.Recht.Bestellungen)).Level < RechtLevel.Lesen) return Array.Empty<DtoBestellPosition>();
 
 		var mapper = _mapperConfigurationFactory.Create(cfg =>
 		{

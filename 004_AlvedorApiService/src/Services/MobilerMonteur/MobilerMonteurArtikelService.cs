@@ -98,8 +98,8 @@ namespace Alvedor.Api.Service.Services.MobilerMonteur
 
             var rechts = (await _rechtService.LoadRechteByIdsAsync(Recht.ArtikelAnsichtNetto, Recht.ArtikelAnsichtBrutto)).ToList();
 
-            var nettoPreiseAnzeigen  = (int)rechts.First(r => r.Recht == Recht.ArtikelAnsichtNetto).Level  >= 10;
-            var bruttoPreiseAnzeigen = (int)rechts.First(r => r.Recht == Recht.ArtikelAnsichtBrutto).Level >= 10;
+            var nettoPreiseAnzeigen  = rechts.First(r => r.Recht == Recht.ArtikelAnsichtNetto).Level  >= RechtLevel.Lesen;
+            var bruttoPreiseAnzeigen = rechts.First(r => r.Recht == Recht.ArtikelAnsichtBrutto).Level >= RechtLevel.Lesen;
             var mapper               = _mapperConfigurationFactory.Create(cfg => { cfg.CreateMap<ArtSatzA, DtoArtikel>().MapArtikel(bruttoPreiseAnzeigen, nettoPreiseAnzeigen); });
 
             return mapper;

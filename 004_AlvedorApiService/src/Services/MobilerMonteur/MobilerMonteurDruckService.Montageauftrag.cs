@@ -33,7 +33,7 @@ internal partial class MobilerMonteurDruckService : DruckService, IMobilerMonteu
 
         var recht = await _rechtService.LoadRechtByIdAsync(Recht.Monteurbestellungen_Einkaufspreise);
 
-        var nettopreisAnzeigen = (int)recht.Level >= 10;
+        var nettopreisAnzeigen = recht.Level >= RechtLevel.Lesen;
 
         var mapperConfig = _mapperConfigurationFactory.Create(cfg =>
         {

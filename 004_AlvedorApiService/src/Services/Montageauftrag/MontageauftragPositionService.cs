@@ -64,7 +64,7 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
             if (mobMonteur)
             {
                 var recht = await _rechtService.LoadRechtByIdAsync(Recht.MobMonteurV2_AnzeigeNettopreis);
-                nettopreisAnzeigen = (int)recht.Level >= 10;
+                nettopreisAnzeigen = recht.Level >= RechtLevel.Lesen;
             }
 
             var mapper = _mapperConfigurationFactory.Create(cfg =>

@@ -98,7 +98,7 @@ internal class VorgangAnzeigeEingangsrechnungService : IVorgangAnzeigeEingangsre
 
         //Recht prüfen
         var recht = await _rechtService.LoadRechtByIdAsync(Shared.Dto.Recht.Recht.VorgangAnzeigeArtikelpruefung);
-        if ((int)recht.Level < 10)
+        if (recht.Level < Shared.Dto.Recht.RechtLevel.Lesen)
         {
             return 0;
         }
@@ -114,7 +114,7 @@ internal class VorgangAnzeigeEingangsrechnungService : IVorgangAnzeigeEingangsre
 
         //Recht prüfen
         var recht = await _rechtService.LoadRechtByIdAsync(Shared.Dto.Recht.Recht.VorgangAnzeigeArtikelpruefung);
-        if ((int)recht.Level < 10)
+        if (recht.Level < Shared.Dto.Recht.RechtLevel.Lesen)
         {
             return Array.Empty<DtoEingangsrechnung>();
         }

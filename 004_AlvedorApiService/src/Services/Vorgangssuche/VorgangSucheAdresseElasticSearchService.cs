@@ -177,7 +177,7 @@ internal class VorgangSucheAdresseElasticSearchService : IVorgangSucheService
         }
 
         var recht = await _rechtService.LoadRechtByIdAsync(Recht.Adressverwaltung);
-        if ((Int32)recht.Level < 10)
+        if (recht.Level < RechtLevel.Lesen)
         {
             return false;
         }

@@ -146,7 +146,7 @@ internal abstract class VorgangSucheBase<TEntity, TResult, TSortKey>(
 
         var rechtU = await RechtService.LoadRechtByIdAsync(_recht);
 
-        return (int)rechtU.Level >= 10;
+        return rechtU.Level >= RechtLevel.Lesen;
     }
 
     private async Task<IQueryable<TEntity>> BaueAbfrageAsync(DtoVorgangSucheBase suche)

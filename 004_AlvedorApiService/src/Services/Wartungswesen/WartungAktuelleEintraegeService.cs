@@ -80,7 +80,7 @@ internal class WartungAktuelleEintraegeService : IWartungAktuelleEintraegeServic
         var infosGroupByAktivitaetId = _ctx.WflowInfos.GroupBy(i => i.AktivitaetenId).Select(i => new { MaxId = i.Max(x => x.InfoId) });
     
         var aktivitaetenQuery = _ctx.WflowAktivitaeten
-            .Where(a => ((int)a.Vorgang == 2 && a.VorgangsNr == anlagenNr) || a.VorgangsNr2 == anlagenNr)
+            .Where(a => (a.Vorgang == AktivitaetVorgangsart.Wartung && a.VorgangsNr == anlagenNr) || a.VorgangsNr2 == anlagenNr)
             .WhereRechtAufNichtEigeneAktivtaeten(aktivitaetDokuRecht,
                 _benutzerContext.Anmeldekuerzel) // auf Rechte filtern
             .Join(_ctx.WflowInfos,
@@ -172,7 +172,7 @@ internal class WartungAktuelleEintraegeService : IWartungAktuelleEintraegeServic
                 .ForMember(a => a.User, opt => opt.MapFrom(a => a.CreateUser));
         });
 
-        return await _ctx.MontStrgTermine.Where(w => w.TypNr == anlagenNr).Where(p => (int)p.Typ == 2)
+        return await _ctx.MontStrgTermine.Where(w => w.TypNr == anlagenNr).Where(p => p.Typ == TerminTyp.Wartung)
             .ProjectTo<DtoAktuellerEintragTermin>(mapper)
             .OrderByDescending(m => m.Datum)
             .Skip(offset).Take(count).ToListAsync();

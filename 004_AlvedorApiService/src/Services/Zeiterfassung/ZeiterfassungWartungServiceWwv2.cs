@@ -282,65 +282,65 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
         {
             mapper.CreateMap<Model.Entities.Termindaten.MontStrgTermine, DtoSearchResultZeiterfassungTermin>()
                 .ForMember(b => b.Vorgangsart, opt => opt
-                    .MapFrom(a => (int)a.Typ == 0
+                    .MapFrom(a => a.Typ == TerminTyp.Projekt
                         ? SearchResultVorgangsart.Projekt
-                        : (int)a.Typ == 1
+                        : a.Typ == TerminTyp.Regie
                         ? SearchResultVorgangsart.Regie
-                        : (int)a.Typ == 2
+                        : a.Typ == TerminTyp.Wartung
                         ? SearchResultVorgangsart.Wartung
                         : SearchResultVorgangsart.Montageauftrag))
                 .ForMember(b => b.Vorgangsnummer, opt => opt
                     .MapFrom(a =>
-                        (int)a.Typ == 0
+                        a.Typ == TerminTyp.Projekt
                         ? ((MontStrgTermineProjekt)a).Projekt!.ProjNr ?? a.TypNr
-                        : (int)a.Typ == 1
+                        : a.Typ == TerminTyp.Regie
                         ? ((MontStrgTermineRegie)a).Regie!.ProjNr ?? a.TypNr
-                        : (int)a.Typ == 2
+                        : a.Typ == TerminTyp.Wartung
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.ProjNr ?? a.TypNr
                         : a.TypNr))
                 .ForMember(b => b.Betreff, opt => opt
                     .MapFrom(a =>
-                        (int)a.Typ == 0
+                        a.Typ == TerminTyp.Projekt
                         ? ((MontStrgTermineProjekt)a).Projekt!.ProjBezeichnung ?? a.Kurzbezeichnung
-                        : (int)a.Typ == 1
+                        : a.Typ == TerminTyp.Regie
                         ? ((MontStrgTermineRegie)a).Regie!.ProjBezeichnung ?? a.Kurzbezeichnung
-                        : (int)a.Typ == 2
+                        : a.Typ == TerminTyp.Wartung
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.ProjBezeichnung ?? a.Kurzbezeichnung
                         : a.Kurzbezeichnung))
                 .ForMember(b => b.Auftraggeber, opt => opt
                     .MapFrom(a =>
-                        (int)a.Typ == 0
+                        a.Typ == TerminTyp.Projekt
                         ? ((MontStrgTermineProjekt)a).Projekt!.Auftraggeber
-                        : (int)a.Typ == 1
+                        : a.Typ == TerminTyp.Regie
                         ? ((MontStrgTermineRegie)a).Regie!.Auftraggeber
-                        : (int)a.Typ == 2
+                        : a.Typ == TerminTyp.Wartung
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.Auftraggeber
                         : string.Empty))
                 .ForMember(b => b.ExtAuftragsNummer, opt => opt
                     .MapFrom(a =>
-                        (int)a.Typ == 0
+                        a.Typ == TerminTyp.Projekt
                         ? ((MontStrgTermineProjekt)a).Projekt!.ExterneAuftragsnr
-                        : (int)a.Typ == 1
+                        : a.Typ == TerminTyp.Regie
                         ? ((MontStrgTermineRegie)a).Regie!.ExterneAuftragsnr
-                        : (int)a.Typ == 2
+                        : a.Typ == TerminTyp.Wartung
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.ExterneAuftragsnr
                         : string.Empty))
                 .ForMember(b => b.Kategorie, opt => opt
                     .MapFrom(a =>
-                        (int)a.Typ == 0
+                        a.Typ == TerminTyp.Projekt
                         ? ((MontStrgTermineProjekt)a).Projekt!.Kategorie!.KategorieBez
-                        : (int)a.Typ == 1
+                        : a.Typ == TerminTyp.Regie
                         ? ((MontStrgTermineRegie)a).Regie!.Kategorie!.KategorieBez
-                        : (int)a.Typ == 2
+                        : a.Typ == TerminTyp.Wartung
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.Kategorie!.KategorieBez
                         : null))
                 .ForMember(b => b.Anlage, opt => opt
                     .MapFrom(a =>
-                        (int)a.Typ == 0
+                        a.Typ == TerminTyp.Projekt
                         ? ((MontStrgTermineProjekt)a).Projekt!.ProjAnlage
-                        : (int)a.Typ == 1
+                        : a.Typ == TerminTyp.Regie
                         ? ((MontStrgTermineRegie)a).Regie!.ProjAnlage
-                        : (int)a.Typ == 2
+                        : a.Typ == TerminTyp.Wartung
                         ? ((MontStrgTermineWartungsAuftragV2)a).WartungAuftragV2!.ProjAnlage
                         : a.CreateDate
                     )
@@ -366,10 +366,10 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
             {
                 return query
                     .Where(v =>
-                        ((int)v.Typ == 0 && ((MontStrgTermineProjekt)v).Projekt!.AuftragStatus != ProjektHauptstatus.Abgeschlossen) ||
-                        ((int)v.Typ == 1 && ((MontStrgTermineRegie)v).Regie!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
-                        ((int)v.Typ == 2 && ((MontStrgTermineWartungsAuftragV2)v).WartungAuftragV2!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
-                        ((int)v.Typ != 0 && (int)v.Typ != 1 && (int)v.Typ != 2)
+                        (v.Typ == TerminTyp.Projekt && ((MontStrgTermineProjekt)v).Projekt!.AuftragStatus != ProjektHauptstatus.Abgeschlossen) ||
+                        (v.Typ == TerminTyp.Regie && ((MontStrgTermineRegie)v).Regie!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
+                        (v.Typ == TerminTyp.Wartung && ((MontStrgTermineWartungsAuftragV2)v).WartungAuftragV2!.AuftragStatus != RegieHauptStatus.Abgeschlossen) ||
+                        (v.Typ != TerminTyp.Projekt && v.Typ != TerminTyp.Regie && v.Typ != TerminTyp.Wartung)
                     );
             }
 
@@ -384,8 +384,8 @@ namespace Alvedor.Api.Service.Services.Zeiterfassung
                 .WhereIstTerminTeilnehmer(_benutzerContext.Anmeldekuerzel, _benutzerContext.Personalnummer)
                 .WhereVorgaengeWartungTerminStatusGesetzt()
                 .OrderByDescending(v =>
-                    (int)v.Typ == 0 ? ((MontStrgTermineProjekt)v).Projekt!.ProjAnlage
-                  : (int)v.Typ == 1 ? ((MontStrgTermineRegie)v).Regie!.ProjAnlage
+                    v.Typ == TerminTyp.Projekt ? ((MontStrgTermineProjekt)v).Projekt!.ProjAnlage
+                  : v.Typ == TerminTyp.Regie ? ((MontStrgTermineRegie)v).Regie!.ProjAnlage
                   : ((MontStrgTermineWartungsAuftragV2)v).WartungAuftragV2!.ProjAnlage
                 )
                 .Take(50)

@@ -148,7 +148,7 @@ internal abstract class WartungSpezialSucheBase<TEntity, TResult> : IWartungSpez
 		}
 
 		var level = await _rechtService.LoadRechtByIdAsync(_recht);
-		return (int)level.Level >= 10;
+		return level.Level >= RechtLevel.Lesen;
 	}
 
 	private async Task<IQueryable<TEntity>> BaueAbfrageAsync(DtoSpezialsuche suche)
