@@ -17,7 +17,7 @@ namespace Alvedor.ElasticSearch.Library.Services
     /// </summary>
     internal abstract class QueryBaseService : IQueryService
     {
-        // Alvedor-effekt-03: Min-Match
+        // Min-Match
         /// <summary>
         /// MinimumShouldMatch, bei einfache Abfrage, nur eine Suchbegriff-Query
         /// </summary>
@@ -34,7 +34,7 @@ namespace Alvedor.ElasticSearch.Library.Services
         /// MinimumShouldMatch bei Filter-Only-Query
         /// </summary>
         protected const int MinimumShouldMatchFilterOnlyQuery = 0; // "none-of-them"
-        // Alvedor-effekt-04: Time-Decay
+        // Time-Decay
         /// <summary>
         /// Wallet Skalierung, default: 1y
         /// </summary>
@@ -46,7 +46,7 @@ namespace Alvedor.ElasticSearch.Library.Services
         /// <summary>
         /// Wallet gewichtung ach dem verfall, Default: 0.95
         /// </summary>
-        // End Alvedor-effekt-04 Time-Decay
+        // End Time-Decay
         protected const double TimeDecay = 0.95;
         private const string AnalyzerStandard = "standard";
         private const string MandantenFeld = "mandanten";
@@ -107,7 +107,7 @@ namespace Alvedor.ElasticSearch.Library.Services
         /// <remarks>
         /// best_fields im Gegensatz zu combined_fields unterstützt von verschiedenen Such-Analyzern
         /// Felder:
-        /// - Nicht verwendet, da unter alvedor-51686.1_4, dieser Score eine eigene Bedeutung bekam
+        /// - Nicht verwendet, da dieser Score eine eigene Bedeutung bekam
         /// - Felder die bei einem "best_fields" Match zwar annehmbare aber schlechtere Ergenisse liefern, als die combined_fields (zB Entscheidungsart, Bundesland etc...)
         /// </remarks>
         protected virtual IEnumerable<string> BestFields => Array.Empty<string>();
@@ -155,15 +155,15 @@ namespace Alvedor.ElasticSearch.Library.Services
         /// <inheritdoc />
         public void BuildByConditionQuery<TDocument>(QueryDescriptor<TDocument> queryDescriptor, Index index, KeyValuePair<string, string?> condition, string? mandant) where TDocument : DtoDocument
         {
-            // + NEU (Ticket #52052) Mandant-Einschränkung aus Filtern nehmen und wieder in die Filter aufnehmen:
+            // + NEU Mandant-Einschränkung aus Filtern nehmen und wieder in die Filter aufnehmen:
             //   -> Es müssen nun wieder alle Dokumente aus dem Terms-Aggregat von anderen Suchen enthalten sein 
             //      ansonsten stimmen die erstellten Terms-Aggregat nicht ("Lost of Doku") durch zusätzliche Filterung auf Range (von Zeitachse)
             
-            // +/- Anpassung für AEAO-Suche (Ticket #52198)
+            // +/- Anpassung für AEAO-Suche
             // wichtig um das KBE-AEAO Terms-Aggregat-Document infolge des Abgleichs zu ermitteln,
             // allerdings darf die Einschränkung des Mandanten hier nicht verwendet werden:
             //   -> Terms-Aggregat enthalten dann nur noch Schlagworte aus KBE-AEAO, die in der KBE vorhanden
-            // +-  Anpassung für Schlagwortübersicht (ALVEDOR02444.1_01):
+            // +-  Anpassung für Schlagwortübersicht:
             // AEAO braucht keine Manadanten-Einschränkung, Schlagworte müssen mandantenabhängig sein (darf nicht vom AEAO übernommen werden)
 
             var filters = new List<Action<QueryDescriptor<TDocument>>>();
