@@ -59,9 +59,9 @@ internal class RelayConnectService : IRelayConnectService
             nameof(GetRelayConfigAsync),
             linkId);
 
-        using var httpConnect = _httpClientFactory.CreateClient(IHttpConnect.HttpClientName);
+        using var httpClient = _httpClientFactory.CreateClient(IHttpConnect.HttpClientName);
         var linkConfigUrl = _configuration.GetValue("Relay:LinkConfigUrl", "https://loadbalancer.vendor.example/Relay/LinkConfig");
-        var response = await httpConnect.GetAsync(linkConfigUrl + "?linkId=" + linkId);
+        var response = await httpClient.GetAsync(linkConfigUrl + "?linkId=" + linkId);
         if (!response.IsSuccessStatusCode)
         {
             return null;
