@@ -22,8 +22,7 @@ namespace evrilix.ListLabel.Export.Word
         /// <returns>An OpenXml element</returns>
         public OpenXmlElement Serialize()
         {
-            Run pageBreakRun = new Run(new Break { Type = BreakValues.Page });
-            return pageBreakRun;
+            return new Run(new Break { Type = BreakValues.Page });
         }
 
         public override OpenXmlElement GenerateObject()

@@ -48,8 +48,7 @@ namespace evrilix.ListLabel.Export.Word
                 }
             }
 
-            string result = removeInvalidXmlCharsBuffer.ToString();
-            return result;
+            return removeInvalidXmlCharsBuffer.ToString();
         }
     }
 }

@@ -401,7 +401,7 @@ namespace evrilix.ListLabel.Export.Word
 
                     if (_configs[job].ProgressManager != null)
                     {
-                        _configs[job].ProgressManager.SetProgress(_configs[job].ProgressManagerId, Convert.ToInt32(100), null);
+                        _configs[job].ProgressManager.SetProgress(_configs[job].ProgressManagerId, 100, null);
                     }
                     returnValue = true;
                     _configs[job].ExportTraceListener.WriteLine("<< SaveDocument");
@@ -830,7 +830,7 @@ namespace evrilix.ListLabel.Export.Word
                                 _configs[job].ExportTraceListener.WriteLine("Content (Removed invalid xml chars) -> " + newParagraphProperties.Content);
                                 if (text == String.Empty || text == " ")
                                 {
-                                    var fontInformation = new FontInformation(new Font(paragraphProperties.fontName, (float)paragraphProperties.fontSize));
+                                    var fontInformation = new FontInformation(new Font(paragraphProperties.fontName, paragraphProperties.fontSize));
                                     var differenceToLineSpaceingInPoints = paragraphProperties.fontSize - fontInformation.ExternalLeadingPoint;
                                     _configs[job].ExportTraceListener.WriteLine("FontSize -> " + paragraphProperties.fontSize);
                                     _configs[job].ExportTraceListener.WriteLine("ExternalLeading -> " + fontInformation.ExternalLeadingPoint);
