@@ -343,9 +343,7 @@ namespace Alvedor.Backend.Installer
                     throw new InvalidOperationException($"Relay Link konnte nicht erzeugt werden, ggf. existiert bereits ein Link mit dem selben Namen, oder der zu erzeugende Link {relayLinkName} enthält nicht erlaubte Zeichen. Detaillierter Fehler: " + await response.Content.ReadAsStringAsync().ConfigureAwait(false));
                 }
 
-                string responseContent = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
-
-                return responseContent;
+                return await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             }
         }
 
