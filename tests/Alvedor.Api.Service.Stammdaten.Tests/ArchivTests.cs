@@ -15,7 +15,7 @@ using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 /// <summary>
 /// Archiv: ein Eintrag, wie der Upload ihn anlegt (Header, Datei, Revisionen, weiterer Bezug). Die Datei selbst legt der Upload in der
@@ -24,9 +24,9 @@ namespace Alvedor.Api.Service.Mid.Tests;
 /// </summary>
 public sealed class ArchivTests
 {
-    private static async Task<MidTestHost> HostMitEintragAsync()
+    private static async Task<StammdatenTestHost> HostMitEintragAsync()
     {
-        var host = new MidTestHost();
+        var host = new StammdatenTestHost();
         await host.SeedAsync(ctx =>
         {
             ctx.AdrAdressen.Add(new AdrAdressen { AdrNrGes = "KUNDE1", Name = "Kunde" });

@@ -14,10 +14,10 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
 using Xunit;
 
-namespace Alvedor.Api.Service.Core.Tests;
+namespace Alvedor.Api.Service.Connect.Tests;
 
-[Collection(CoreCollection.Name)]
-public sealed class ServiceTests(CoreServers servers)
+[Collection(ConnectCollection.Name)]
+public sealed class ServiceTests(ConnectServers servers)
 {
     [Fact]
     public async Task ServiceInfoWriteServiceWritesAndUpdatesItsRowWithTheLogCounts()
@@ -32,7 +32,7 @@ public sealed class ServiceTests(CoreServers servers)
             ["Serilog:WriteTo:1:Name"] = "File",
             ["Serilog:WriteTo:1:Args:path"] = Path.Combine(logs, "Alvedor.Api.log")
         }).Build();
-        using var host = new CoreTestHost(servers);
+        using var host = new ConnectTestHost(servers);
 
         for (byte lauf = 1; lauf <= 2; lauf++)
         {
@@ -51,7 +51,7 @@ public sealed class ServiceTests(CoreServers servers)
     public async Task DownloadOfAMissingFileFailsWithoutWritingTheErrorPage()
     {
         string target = Path.Combine(Path.GetTempPath(), "alvedor-download-" + Guid.NewGuid().ToString("N") + ".zip");
-        using var host = new CoreTestHost(servers);
+        using var host = new ConnectTestHost(servers);
 
         await Assert.ThrowsAsync<HttpRequestException>(() => host.RunAsync<IHttpConnect, bool>(async c =>
         {
@@ -79,7 +79,7 @@ public sealed class ServiceTests(CoreServers servers)
                 new ByteArrayContent(zip.ToArray()));
             put.EnsureSuccessStatusCode();
         }
-        using var host = new CoreTestHost(servers);
+        using var host = new ConnectTestHost(servers);
 
         await host.RunAsync<IUpdateService, bool>(async s => { await s.StartUpdaterAsync(); return true; });
 

@@ -11,7 +11,7 @@ using Alvedor.Api.Service.Dto.Wartungswesen.Vorschau;
 using Alvedor.Api.Service.Services.Wartungswesen.Vorschau.Contracts;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Wartungsvorschau der nächsten zwölf Monate: der Vertrag (Rechnung quartalsweise ab dem laufenden Monat, Ende im siebten Monat) bringt seinen
@@ -27,7 +27,7 @@ public sealed class WartungVorschauTests
     {
         var heute = DateTime.Today;
         var monat = new DateTime(heute.Year, heute.Month, 1);
-        using var host = new RestTestHost(wartungV2);
+        using var host = new AuftragTestHost(wartungV2);
         await host.SeedAsync(ctx =>
         {
             ctx.ErlGrp.Add(new ErlGrp { AbtNr = 1, Bezeichnung = "Kundendienst" });

@@ -7,13 +7,13 @@ using Alvedor.Tests.Shared;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 
-namespace Alvedor.Api.Service.Core.Tests;
+namespace Alvedor.Api.Service.Connect.Tests;
 
 /// <summary>
 /// Der gemeinsame Testcontainer (tests/Shared/AlvedorTestHost.cs); Lizenzserver und zentrale Ziele zeigen auf die Ersatzserver,
 /// der Identity-Speicher (im Programm registriert ihn 009) hat eine eigene leere SQLite-Datenbank. Aufrufe laufen ohne HttpContext.
 /// </summary>
-public sealed class CoreTestHost(CoreServers servers, string pushTarget = "alvedor-pushsrv") : AlvedorTestHost(
+public sealed class ConnectTestHost(ConnectServers servers, string pushTarget = "alvedor-pushsrv") : AlvedorTestHost(
     settings: new Dictionary<string, string>
     {
         ["CentralTargets:AlvedorPush"] = pushTarget,

@@ -8,7 +8,7 @@ using Alvedor.Api.Service.Dto.Artikel;
 using Alvedor.Api.Service.Services.Artikel.Contracts;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 /// <summary>
 /// Kataloge und Artikelsuche (die Artikeldatenbank liegt im Testcontainer auf SQLite).
@@ -18,7 +18,7 @@ public sealed class ArtikelTests
     [Fact]
     public async Task KatalogeZaehlenIhreArtikelUndDieSucheFindetSieImKatalog()
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         await host.SeedAsync(ctx => ctx.Katalog.Add(new Katalog { LNr = 1, KatZ1 = "DATA", KatZ2 = "SANI", Pfad1 = "SQL:|localhost|ALV_Artikel||u|p" }));
         using (var artikel = host.CreateArtikelDbContext())
         {

@@ -10,7 +10,7 @@ using Alvedor.Api.Shared.Dto.Recht;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 /// <summary>Terminrechte: Lesen/Schreiben/Löschen verlangen beide Terminkalender-Rechte; ändern darf man eigene Termine, fremde nur mit eigenem Recht.</summary>
 public sealed class TerminRechtTests
@@ -21,7 +21,7 @@ public sealed class TerminRechtTests
     [InlineData(RechtLevel.Kein, RechtLevel.Loeschen, false, false, false)]
     public async Task TerminkalenderRechteGeltenNurGemeinsam(RechtLevel personal, RechtLevel benutzer, bool lesen, bool schreiben, bool loeschen)
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         await host.AddBenutzerAsync(7, "MAX", (Recht.AufrufPersonalterminkalenderHauptmenue, personal), (Recht.AufrufBenutzerterminkalenderHauptmenue, benutzer));
 
         var ergebnis = await host.RunAsync<ITerminRechtService, (bool, bool, bool)>("MAX", async s =>
@@ -33,7 +33,7 @@ public sealed class TerminRechtTests
     [Fact]
     public async Task FremdeTermineAendertNurWerDasRechtHat()
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         await host.AddBenutzerAsync(7, "MAX");
         await host.AddBenutzerAsync(8, "OTTO", (Recht.TerminenTerminAendernAllerNutzer, RechtLevel.Schreiben));
 
@@ -48,7 +48,7 @@ public sealed class TerminRechtTests
     [Fact]
     public async Task TerminSpeichernLeertFelderUndPrueftDenErstellerFremderTermine()
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         var kalender = new[] { (Recht.AufrufPersonalterminkalenderHauptmenue, RechtLevel.Schreiben), (Recht.AufrufBenutzerterminkalenderHauptmenue, RechtLevel.Schreiben) };
         await host.AddBenutzerAsync(7, "MAX", 7, kalender);
         await host.SeedAsync(ctx =>

@@ -17,13 +17,13 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
-namespace Alvedor.Api.Service.Core.Tests;
+namespace Alvedor.Api.Service.Connect.Tests;
 
 /// <summary>
 /// Wie die Benachrichtigungsjobs: der Dienst findet, was seit dem letzten Lauf neu ist; PushService sendet es nur mit Lizenz.
 /// </summary>
-[Collection(CoreCollection.Name)]
-public sealed class NotificationTests(CoreServers servers)
+[Collection(ConnectCollection.Name)]
+public sealed class NotificationTests(ConnectServers servers)
 {
     private static readonly DateTime Jetzt = new(2025, 3, 10, 9, 0, 0);
 
@@ -99,7 +99,7 @@ public sealed class NotificationTests(CoreServers servers)
         TerminId = id, Kurzbezeichnung = $"Termin {id}", WV = true, WVDatum = Jetzt, MontStrgPers = { new MontStrgPers { PersNr = persNr, PersArt = persArt } }
     };
 
-    private CoreTestHost PushHost(string pushTarget) => new(servers, pushTarget: pushTarget);
+    private ConnectTestHost PushHost(string pushTarget) => new(servers, pushTarget: pushTarget);
 
     private static void Registrieren(IAlvedorContext ctx, AppClientId app)
         => ctx.LogNotificationRegistrations.Add(new LogNotificationRegistrations
@@ -116,11 +116,11 @@ public sealed class NotificationTests(CoreServers servers)
         Users = { new WflowUsers { BenutzerId = "MAX", DatumWiederVorlage = wiedervorlage } }
     };
 
-    private static async Task<int[]> AktivitaetenAsync(CoreTestHost host, DateTime zeitpunkt)
+    private static async Task<int[]> AktivitaetenAsync(ConnectTestHost host, DateTime zeitpunkt)
         => (await host.RunAsync<IAktivitaetNotificationService, System.Collections.Generic.IEnumerable<Dto.Push.DtoNotificationInfo<int>>>(
             s => s.GetAktivitaetNotificationsAsync(zeitpunkt))).Select(n => n.Id).ToArray();
 
-    private static async Task<(string[], string[])> AuftraegeAsync(CoreTestHost host)
+    private static async Task<(string[], string[])> AuftraegeAsync(ConnectTestHost host)
     {
         var (neue, entzogene) = await host.RunAsync<IAuftragNotificationService, (System.Collections.Generic.IEnumerable<Dto.Push.DtoNotificationInfo<string>>, System.Collections.Generic.IEnumerable<Dto.Push.DtoNotificationInfo<string>>)>(
             s => s.GetAuftragNotificationsAsync(string.Empty));

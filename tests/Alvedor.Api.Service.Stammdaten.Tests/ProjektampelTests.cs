@@ -10,7 +10,7 @@ using Alvedor.Api.Service.Enums.ProjektampelEinstellungen;
 using Alvedor.Api.Service.Services.Projektampel.Contracts;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 /// <summary>
 /// Projektampel: Projekte mit ihren Aktivitäten nach dem Projektfilter der Einstellungen (ohne erledigte, solange der Filter sie nicht zeigt).
@@ -20,7 +20,7 @@ public sealed class ProjektampelTests
     [Fact]
     public async Task ProjekteNachFilterFolgenDenEinstellungen()
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         await host.SeedAsync(ctx =>
         {
             ctx.Projekt.AddRange(
@@ -62,7 +62,7 @@ public sealed class ProjektampelTests
         ProjektAmpelKennzeichen = kennzeichen
     };
 
-    private static async Task<List<(string, int)>> ProjekteAsync(MidTestHost host)
+    private static async Task<List<(string, int)>> ProjekteAsync(StammdatenTestHost host)
         => (await host.RunAsync<IProjektampelService, IEnumerable<DtoProjektNachFilter>>("ADMIN", s => s.LoadProjekteNachFilterAsync()))
             .Select(p => (p.ProjNr, p.AnzahlAktivitaeten)).ToList();
 }

@@ -12,7 +12,7 @@ using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Montageauftrag anlegen: Nummer aus dem Nummernkreis (Maske mit Jahr), die Positionen des Regieauftrags werden übernommen;
@@ -22,9 +22,9 @@ public sealed class MontageauftragTests
 {
     private static readonly string Jahr = DateTime.Today.ToString("yy");
 
-    private static async Task<RestTestHost> ErstelleHostAsync(bool neuanlageSperre)
+    private static async Task<AuftragTestHost> ErstelleHostAsync(bool neuanlageSperre)
     {
-        var host = new RestTestHost(iniZusatz: $"[Montageauftragsjournal]\r\nNeuanlageSperre={(neuanlageSperre ? "1" : "0")}\r\n");
+        var host = new AuftragTestHost(iniZusatz: $"[Montageauftragsjournal]\r\nNeuanlageSperre={(neuanlageSperre ? "1" : "0")}\r\n");
         // Nummernkreis der Montageaufträge: ab Zeichen 16 die Maske "MA", zweistelliges Jahr, vierstellige laufende Nummer
         await host.AddGrunddatenAsync(("GLOBAL0002", "MA00001".PadRight(16) + "\"MA\"JJNNNN"));
         await host.SeedAsync(ctx =>

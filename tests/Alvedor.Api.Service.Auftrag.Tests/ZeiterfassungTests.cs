@@ -15,7 +15,7 @@ using Alvedor.Api.Service.Services.Odv.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Zeiterfassung: Buchungen werden geprüft (Lohnart, abgeschlossene Vorgänge; Wartungsaufträge je nach Wartungswesen aus WartAuftraege
@@ -29,7 +29,7 @@ public sealed class ZeiterfassungTests
     [InlineData(false)]
     public async Task BuchungenWerdenGeprueftUndDieGueltigenGespeichert(bool wartungV2)
     {
-        using var host = new RestTestHost(wartungV2);
+        using var host = new AuftragTestHost(wartungV2);
         await host.SeedAsync(ctx =>
         {
             ctx.Personal.Add(new Personal { PersonalNr = 11, Name = "Monteur", BenutzerId = "ADMIN" });
@@ -100,7 +100,7 @@ public sealed class ZeiterfassungTests
     [Fact]
     public async Task ZeitkontoRechnetSollGegenIstUrlaubKrankUndGleitzeit()
     {
-        using var host = new RestTestHost();
+        using var host = new AuftragTestHost();
         var stichtag = new DateTime(2025, 1, 10);
         await host.SeedAsync(ctx =>
         {
@@ -137,7 +137,7 @@ public sealed class ZeiterfassungTests
     [Fact]
     public async Task PersonalbewertungenKommenJePersonMitAllenRegelarbeitszeiten()
     {
-        using var host = new RestTestHost();
+        using var host = new AuftragTestHost();
         await host.SeedAsync(ctx => ctx.PersonalBewertung.AddRange(
             new PersonalBewertung { PersNr = 11, GueltigAb = new DateTime(2000, 1, 1), RegelAzId = 1 },
             new PersonalBewertung { PersNr = 11, GueltigAb = new DateTime(2020, 1, 1), RegelAzId = 2 },

@@ -6,7 +6,7 @@ using Alvedor.Api.Service.Services.Nummernkreis.Contracts;
 using Alvedor.Api.Shared.Exceptions;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Nummernkreis mit Startnummer: die nächste Nummer folgt auf die größte vorhandene, die zum Muster der Startnummer passt;
@@ -17,7 +17,7 @@ public sealed class NummernkreisTests
     [Fact]
     public async Task NaechsteNummerNachMusterUndKollisionen()
     {
-        using var host = new RestTestHost();
+        using var host = new AuftragTestHost();
         await host.AddGrunddatenAsync(("GLOBALWARTNR01", "1"), ("GLOBALWARTNR02", "WA0001"));
         await host.SeedAsync(ctx =>
         {

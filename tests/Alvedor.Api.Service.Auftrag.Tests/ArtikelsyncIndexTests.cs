@@ -10,7 +10,7 @@ using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Artikelsync-Index des mob. Monteurs (der Job MobilerMonteurArtikelsyncIndexJob ruft RebuildIndexTablesAsync): der Index wird geleert und
@@ -22,7 +22,7 @@ public sealed class ArtikelsyncIndexTests
     [Fact]
     public async Task IndexWirdNachDenEinstellungenNeuAufgebaut()
     {
-        using var host = new RestTestHost();
+        using var host = new AuftragTestHost();
         await host.SeedAsync(ctx => ctx.Katalog.Add(new Katalog { LNr = 1, KatZ1 = "DATA", KatZ2 = "SANI", Pfad1 = "SQL:|localhost|ALV_Artikel||u|p" }));
         using (var artikel = host.CreateArtikelDbContext())
         {
@@ -42,7 +42,7 @@ public sealed class ArtikelsyncIndexTests
             await host.SeedAsync(ctx =>
             {
                 ctx.GrdFelde.RemoveRange(ctx.GrdFelde.Where(g => g.GrdNummer == "MOBV2KatalogSync"));
-                ctx.GrdFelde.Add(new GrdFelde { GrdNummer = "MOBV2KatalogSync", Mandant = RestTestHost.Mandant, Typ = GrunddatenTyp.ModulUebergreifend, GrdInhalt = einstellungen });
+                ctx.GrdFelde.Add(new GrdFelde { GrdNummer = "MOBV2KatalogSync", Mandant = AuftragTestHost.Mandant, Typ = GrunddatenTyp.ModulUebergreifend, GrdInhalt = einstellungen });
             });
             await host.RunAsync<IMobilerMonteurArtikelsyncIndexService>("ADMIN", s => s.RebuildIndexTablesAsync());
             using var artikel = host.CreateArtikelDbContext();

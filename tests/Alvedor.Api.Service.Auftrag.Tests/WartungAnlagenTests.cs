@@ -11,7 +11,7 @@ using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
 using Alvedor.Api.Shared.Exceptions;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Stammdaten des Wartungswesens (WartungService): neue Anlagen bekommen ihre Nummer aus dem Nummernkreis, werden zu Gruppe und Rahmen
@@ -22,7 +22,7 @@ public sealed class WartungAnlagenTests
     [Fact]
     public async Task AnlagenWerdenAngelegtZusammengefuegtGesuchtUndGeladen()
     {
-        using var host = new RestTestHost();
+        using var host = new AuftragTestHost();
         await host.AddGrunddatenAsync(("GLOBALWARTNR01", "1"), ("GLOBALWARTNR02", "WA0001"));
         await host.SeedAsync(ctx => ctx.ErlGrp.Add(new ErlGrp { AbtNr = 1, Bezeichnung = "Kundendienst" }));
 

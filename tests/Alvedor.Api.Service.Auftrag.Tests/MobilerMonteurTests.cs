@@ -10,7 +10,7 @@ using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Der mobile Monteur: seine Auftragsliste (an ihn als Hauptmonteur an den mob. Monteur ausgegeben) und der Abschluss eines Auftrags
@@ -18,9 +18,9 @@ namespace Alvedor.Api.Service.Rest.Tests;
 /// </summary>
 public sealed class MobilerMonteurTests
 {
-    private static async Task<RestTestHost> ErstelleHostAsync()
+    private static async Task<AuftragTestHost> ErstelleHostAsync()
     {
-        var host = new RestTestHost();
+        var host = new AuftragTestHost();
         await host.AddBenutzerAsync(11, "MON", 11);
         await host.AddBenutzerAsync(12, "KOLLEGE", 12);
         await host.SeedAsync(ctx => ctx.MontJourn.AddRange(

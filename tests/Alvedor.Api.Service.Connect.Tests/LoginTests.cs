@@ -9,10 +9,10 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
-namespace Alvedor.Api.Service.Core.Tests;
+namespace Alvedor.Api.Service.Connect.Tests;
 
-[Collection(CoreCollection.Name)]
-public sealed class LoginTests(CoreServers servers)
+[Collection(ConnectCollection.Name)]
+public sealed class LoginTests(ConnectServers servers)
 {
     private const string Passwort = "Sommer-2024!";
 
@@ -22,7 +22,7 @@ public sealed class LoginTests(CoreServers servers)
     [InlineData("true", PasswordServiceVersion.Rfc2898DeriveBytes)]
     public async Task PasswordServicesHashAndVerify(string sicheresPasswort, PasswordServiceVersion erwartet)
     {
-        using var host = new CoreTestHost(servers);
+        using var host = new ConnectTestHost(servers);
         if (sicheresPasswort != null)
         {
             await host.SeedAsync(ctx => ctx.LogGrunddaten.Add(new LogGrunddaten { GrdFeld = "Sicheres Passwort Pflicht", GrdInhalt = sicheresPasswort }));
@@ -51,7 +51,7 @@ public sealed class LoginTests(CoreServers servers)
     [InlineData("falsch", "Password not correct.", 1)]
     public async Task LoginEndsInInvalidGrant(string eingegeben, string grund, int fehlversuche)
     {
-        using var host = new CoreTestHost(servers);
+        using var host = new ConnectTestHost(servers);
         using (var scope = host.Provider.CreateScope())
         {
             var salt = scope.ServiceProvider.GetRequiredService<IPasswordSaltService>().CreateSalt();

@@ -11,7 +11,7 @@ using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 /// <summary>
 /// Lagerbuchung mit dem Artikelscanner: die Buchung geht als XML an den Buchungsautomaten; an einem Tag bucht ein Benutzer nur mit einer Guid (einem Gerät).
@@ -21,7 +21,7 @@ public sealed class LagerTests
     [Fact]
     public async Task EntnahmeAufVorgangWirdAlsAuftragDesBuchungsautomatenGespeichert()
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         await host.SeedAsync(ctx =>
         {
             ctx.HptlLagerorte.AddRange(new HptlLagerorte { Id = 1, Lagername = "Hauptlager", Besitzer = -1 }, new HptlLagerorte { Id = 2, Lagername = "Regal 3", Besitzer = 1 });
@@ -43,7 +43,7 @@ public sealed class LagerTests
         var auftraege = await host.QueryAsync(ctx => ctx.BuchungsAutomatXml.ToListAsync());
         Assert.Equal(2, auftraege.Count);
         // der Mandant kommt kleingeschrieben aus der Anfrage (?mandant=)
-        Assert.All(auftraege, a => Assert.Equal((BuchungsautomatHerkunft.ArtikelScanner, "ADMIN", MidTestHost.Mandant.ToLowerInvariant()), (a.Herkunft, a.ErstelltDurch, a.Mandant)));
+        Assert.All(auftraege, a => Assert.Equal((BuchungsautomatHerkunft.ArtikelScanner, "ADMIN", StammdatenTestHost.Mandant.ToLowerInvariant()), (a.Herkunft, a.ErstelltDurch, a.Mandant)));
         Assert.Contains("<BuchungHauptlagerAufVorgang>", auftraege[0].Xml);
         Assert.Contains("<BuchungsNr>4711</BuchungsNr>", auftraege[0].Xml);
         Assert.Contains("<Lager>Hauptlager</Lager>", auftraege[0].Xml);

@@ -11,7 +11,7 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Der Container der Programmregistrierungen baut mit ValidateOnBuild und ValidateScopes, in beiden Modi des Wartungswesens,
@@ -25,13 +25,13 @@ public sealed class ContainerTests
     public void ContainerBautMitValidierungUndLoestJedenRegistriertenDienstAuf(bool wartungV2)
     {
         // wie der Web-Host (006 Alvedor.Api.Host): die Programmregistrierungen und der Identity-Server mit seinen Kontexten
-        using var host = new RestTestHost(wartungV2,
+        using var host = new AuftragTestHost(wartungV2,
             replace: s => s.AddAlvedorIdentityServer(new DtoRelayConfig { AuthorityUrl = "https://localhost", AuthorityUrlComputed = "https://localhost" }),
             options: new ServiceProviderOptions { ValidateOnBuild = true, ValidateScopes = true });
 
         using var scope = host.Provider.CreateScope();
         var httpContext = new DefaultHttpContext { User = new ClaimsPrincipal(new ClaimsIdentity([new Claim("benutzername", "ADMIN")], "test")) };
-        httpContext.Request.QueryString = new QueryString("?mandant=" + RestTestHost.Mandant);
+        httpContext.Request.QueryString = new QueryString("?mandant=" + AuftragTestHost.Mandant);
         scope.ServiceProvider.GetRequiredService<IHttpContextAccessor>().HttpContext = httpContext;
 
         var fehler = new List<string>();

@@ -8,7 +8,7 @@ using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 public sealed class AdresseTests
 {
@@ -24,7 +24,7 @@ public sealed class AdresseTests
     [Fact]
     public async Task NeueAdressenBekommenKuerzelDebitnummerUndOrtUndWerdenGefunden()
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         // Debitnummern: 5-stellig, Vergabe an ("51")
         await host.SeedAsync(ctx => ctx.GrdFelde.Add(new GrdFelde { Id = 1, GrdNummer = "ADRESS0005", GrdInhalt = "51" }));
 
@@ -51,7 +51,7 @@ public sealed class AdresseTests
     [Fact]
     public async Task GespeicherteBankIdUndKontaktOhneAnsprechpartnerBleibenErhalten()
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         await host.SeedAsync(ctx =>
         {
             ctx.GrdFelde.Add(new GrdFelde { Id = 1, GrdNummer = "ADRESS0005", GrdInhalt = "51" });
@@ -76,7 +76,7 @@ public sealed class AdresseTests
     [InlineData("ME-ER")]
     public async Task UngueltigesAdresskuerzelWirdAbgelehnt(string alphaTeil)
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         await Assert.ThrowsAsync<AlvedorDataException>(() => host.RunAsync<IAdresseService, string>("ADMIN", s => s.AddAdresseAsync(Neu(alphaTeil, "X"))));
         Assert.Equal(0, await host.QueryAsync(ctx => ctx.AdrAdressen.CountAsync()));
     }

@@ -12,7 +12,7 @@ using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 /// <summary>
 /// Bestellungen der Lieferschein-App: nach Nummer oder Vorgang, nur offene, mit aufgelösten Adressen; anlegen nur mit Recht und Lieferant.
@@ -23,7 +23,7 @@ public sealed class BestellungTests
     [Fact]
     public async Task BestellungenWerdenNachNummerUndVorgangGeladen()
     {
-        using var host = new MidTestHost();
+        using var host = new StammdatenTestHost();
         await host.SeedAsync(ctx =>
         {
             ctx.AdrAdressen.Add(new AdrAdressen { AdrNrGes = "LIEF1", Name = "Großhandel" });

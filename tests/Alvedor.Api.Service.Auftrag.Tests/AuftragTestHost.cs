@@ -7,15 +7,15 @@ using Alvedor.Api.Model.Entities.Grunddaten;
 using Alvedor.Tests.Shared;
 using Microsoft.Extensions.DependencyInjection;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Der gemeinsame Testcontainer (tests/Shared/AlvedorTestHost.cs). SQLite bekommt ein LIKE mit den Zeichenklassen von SQL Server ("[0-9]"),
 /// die der Nummernkreis in seinen Mustern benutzt.
 /// </summary>
-public sealed class RestTestHost : AlvedorTestHost
+public sealed class AuftragTestHost : AlvedorTestHost
 {
-    public RestTestHost(bool wartungV2 = true, string iniZusatz = "", Action<IServiceCollection> replace = null, ServiceProviderOptions options = null)
+    public AuftragTestHost(bool wartungV2 = true, string iniZusatz = "", Action<IServiceCollection> replace = null, ServiceProviderOptions options = null)
         : base(wartungV2, iniZusatz, replace: replace, options: options)
         => Connection.CreateFunction("like", (string muster, string wert) => SqlServerLike(muster, wert), isDeterministic: true);
 

@@ -15,7 +15,7 @@ using Alvedor.Api.Service.Services.Vorgangsanzeige.Contracts;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
 using Xunit;
 
-namespace Alvedor.Api.Service.Rest.Tests;
+namespace Alvedor.Api.Service.Auftrag.Tests;
 
 /// <summary>
 /// Vorgangssuche und Vorgangsanzeige finden einen gespeicherten Regieauftrag (Suchbegriff, Details, Positionen mit ihrem Kennzeichen);
@@ -28,7 +28,7 @@ public sealed class VorgangTests
     [InlineData(false)]
     public async Task SucheUndAnzeigeFindenDenGespeichertenVorgang(bool wartungV2)
     {
-        using var host = new RestTestHost(wartungV2);
+        using var host = new AuftragTestHost(wartungV2);
         await host.SeedAsync(ctx =>
         {
             ctx.Regie.AddRange(
@@ -75,7 +75,7 @@ public sealed class VorgangTests
     [InlineData(false)]
     public async Task AktiveWartungsvertraegeSindDieNichtAbgelaufenen(bool wartungV2)
     {
-        using var host = new RestTestHost(wartungV2);
+        using var host = new AuftragTestHost(wartungV2);
         await host.SeedAsync(ctx =>
         {
             // abgelaufen, laufend, ohne Ende

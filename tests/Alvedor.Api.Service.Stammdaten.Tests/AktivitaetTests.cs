@@ -16,7 +16,7 @@ using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 public sealed class AktivitaetTests
 {
@@ -31,9 +31,9 @@ public sealed class AktivitaetTests
         Status = AktivitaetStatus.Offen
     };
 
-    private static async Task<MidTestHost> HostMitStammdatenAsync()
+    private static async Task<StammdatenTestHost> HostMitStammdatenAsync()
     {
-        var host = new MidTestHost();
+        var host = new StammdatenTestHost();
         await host.SeedAsync(ctx =>
         {
             ctx.WflowArten.Add(new WflowArten { ArtId = 1, Art = "Rückruf", TerminAktivitaet = ArtTerminAktivitaet.Keine });

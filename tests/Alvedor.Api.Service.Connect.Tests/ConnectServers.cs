@@ -10,24 +10,24 @@ using Microsoft.AspNetCore.Builder;
 using RelayTargets;
 using Xunit;
 
-namespace Alvedor.Api.Service.Core.Tests;
+namespace Alvedor.Api.Service.Connect.Tests;
 
 [CollectionDefinition(Name)]
-public sealed class CoreCollection : ICollectionFixture<CoreServers>
+public sealed class ConnectCollection : ICollectionFixture<ConnectServers>
 {
-    public const string Name = "core";
+    public const string Name = "connect";
 }
 
 /// <summary>
 /// Die Server, die der Dienst ruft, als Ersatz auf diesem Rechner: stubs/LicenseServer (eigener Prozess, verweigert jede Lizenz)
 /// und stubs/RelayTargets (Push-, Mail-, Azure-Relay-Ziele, Token-Endpunkt, Update-Server) im Prozess.
 /// </summary>
-public sealed class CoreServers : IDisposable
+public sealed class ConnectServers : IDisposable
 {
     private readonly Process _licenseServer;
     private readonly WebApplication _relayTargets;
 
-    public CoreServers()
+    public ConnectServers()
     {
         LicenseServerPort = FreePort();
         DiscoveryPort = FreePort();

@@ -9,7 +9,7 @@ using Alvedor.Api.Service.Services.Favoriten.Contracts;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
-namespace Alvedor.Api.Service.Mid.Tests;
+namespace Alvedor.Api.Service.Stammdaten.Tests;
 
 /// <summary>
 /// Favoriten des Benutzers: gespeichert in seinen Grunddaten (AppVFav); beim Laden werden sie geprüft, und Vorgänge, die es nicht gibt, fallen heraus.
@@ -22,7 +22,7 @@ public sealed class FavoritenTests
     [InlineData(true, "P-9", false)]
     public async Task FavoritWirdGespeichertUndBeimLadenGeprueft(bool wartungV2, string projektNr, bool vorhanden)
     {
-        using var host = new MidTestHost(wartungV2);
+        using var host = new StammdatenTestHost(wartungV2);
         await host.SeedAsync(ctx => ctx.Projekt.Add(new Projekt { ProjNr = "P-1", ProjBezeichnung = "Neubau Halle" }));
 
         await host.RunAsync<IFavoritenService>("ADMIN", s => s.AddFavoritAsync(new DtoVorgangFavorit { Art = ErgebnisArt.Projekt, VorgangNr = projektNr }));
