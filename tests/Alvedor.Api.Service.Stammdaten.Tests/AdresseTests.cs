@@ -1,9 +1,13 @@
 using System.Linq;
 using System.Threading.Tasks;
+using Alvedor.Api.Model.Entities.Adressen;
+using Alvedor.Api.Model.Entities.AlvedorUser;
 using Alvedor.Api.Model.Entities.Grunddaten;
 using Alvedor.Api.Model.Values.Adresse;
 using Alvedor.Api.Service.Dto.Adressen;
+using Alvedor.Api.Service.Enums.Adressen;
 using Alvedor.Api.Service.Services.Adresse.Contracts;
+using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
@@ -68,6 +72,49 @@ public sealed class AdresseTests
 
         // JSON null für die Ansprechpartner-Id eines Kontakts wird -1
         Assert.Equal(-1L, Newtonsoft.Json.JsonConvert.DeserializeObject<DtoKontakt>("{\"AnsprechpartnerId\": null}").AnsprechpartnerId);
+    }
+
+    [Fact]
+    public async Task DatevNummernWerdenAusDemErstenZeichenDesKuerzelsGebildet()
+    {
+        using var host = new StammdatenTestHost();
+        // DATEV-Vergabe ("D1") für Debitoren und Kreditoren
+        await host.SeedAsync(ctx => ctx.GrdFelde.AddRange(
+            new GrdFelde { Id = 1, GrdNummer = "ADRESS0005", GrdInhalt = "D1" }, new GrdFelde { Id = 2, GrdNummer = "ADRESS0009", GrdInhalt = "D1" }));
+        async Task<long?> Nummer(string alphaTeil, Adressart art)
+        {
+            var neu = Neu(alphaTeil, "X");
+            neu.Adressart = art;
+            var kuerzel = await host.RunAsync<IAdresseService, string>("ADMIN", s => s.AddAdresseAsync(neu));
+            return (await host.RunAsync<IAdresseService, DtoAdresseDetails>("ADMIN", s => s.LoadAdressDetailsAsync(kuerzel))).DebitKreditNr;
+        }
+
+        // Ziffer 3 → Debitor 3 + 10, Kreditor 3 + 70, dann die laufende Nummer dreistellig
+        Assert.Equal(13001L, await Nummer("3DRUCK", Adressart.Debitor));
+        Assert.Equal(73001L, await Nummer("3DRUCK", Adressart.Kreditor));
+        // Umlaut: Zeichencode aus zwei Bytes (Leitbyte << 8 | Folgebyte) gibt eine Nummer statt eines Überlaufs
+        Assert.NotNull(await Nummer("ÖKOBAU", Adressart.Debitor));
+    }
+
+    [Fact]
+    public async Task BenutzerfeldwerteKommenNurAusErlaubtenAdressen()
+    {
+        using var host = new StammdatenTestHost();
+        await host.AddBenutzerAsync(7, "MAX");
+        await host.SeedAsync(ctx =>
+        {
+            ctx.AdrSelekts.AddRange(new AdrSelekts { SelektId = 1, Selekt = "NORD" }, new AdrSelekts { SelektId = 2, Selekt = "SÜD" });
+            ctx.AdrAdressen.AddRange(
+                new AdrAdressen { AdrNrGes = "NORD1", Name = "Nord", Selekt1Id = 1, BenutzerFeld1 = "Wartungsvertrag Nord" },
+                new AdrAdressen { AdrNrGes = "SÜD1", Name = "Süd", Selekt1Id = 2, BenutzerFeld1 = "Wartungsvertrag Süd" });
+            // MAX sieht nur Adressen mit Selekt NORD
+            ctx.LogZugriffe.Add(new LogZugriffe { Id = 1, BenutzerId = 7, Typ = (int)BeschraenkungsTyp.Adressnr, Zugriff = "NORD*" });
+        });
+
+        Assert.Equal(["Wartungsvertrag Nord", "Wartungsvertrag Süd"],
+            await host.RunAsync<IAdresseSuchService, System.Collections.Generic.IEnumerable<string>>("ADMIN", s => s.SearchBenutzerfeldAsync(Benutzerfeld.Benutzerfeld1, "Wartung")));
+        Assert.Equal(["Wartungsvertrag Nord"],
+            await host.RunAsync<IAdresseSuchService, System.Collections.Generic.IEnumerable<string>>("MAX", s => s.SearchBenutzerfeldAsync(Benutzerfeld.Benutzerfeld1, "Wartung")));
     }
 
     [Theory]
