@@ -1,12 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Alvedor.Api.Model.Entities.Adressen;
 using Alvedor.Api.Model.Entities.Journal;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Model.Values.Wartungswesen;
 using Alvedor.Api.Service.Dto.Adressen;
 using Alvedor.Api.Service.Dto.Wartungswesen;
 using Alvedor.Api.Service.Dto.Wartungswesen.Struktur;
+using Alvedor.Api.Service.Enums.Wartungswesen;
 using Alvedor.Api.Service.Services.Wartungswesen.Contracts;
 using Alvedor.Api.Shared.Exceptions;
 using Xunit;
@@ -16,6 +18,7 @@ namespace Alvedor.Api.Service.Auftrag.Tests;
 /// <summary>
 /// Stammdaten des Wartungswesens (WartungService): neue Anlagen bekommen ihre Nummer aus dem Nummernkreis, werden zu Gruppe und Rahmen
 /// zusammengefügt (Strukturverzeichnis), gesucht und geladen; Sonderpreise werden ersetzt; eine Anlage mit Vertrag wird nicht gelöscht.
+/// Adresszuordnungen (WartungAdressService) wechseln Rolle und Standard, ohne verloren zu gehen oder doppelt zu bleiben.
 /// </summary>
 public sealed class WartungAnlagenTests
 {
@@ -67,5 +70,43 @@ public sealed class WartungAnlagenTests
         await Assert.ThrowsAsync<AlvedorDataException>(() => host.RunAsync<IWartungService>("ADMIN", s => s.DeleteAnlageAsync(anlageNr)));
         await host.RunAsync<IWartungService>("ADMIN", s => s.DeleteGruppenanlageAsync(gruppeNr));
         Assert.Null((await Wartung(s => s.LoadAnlageAsync(anlageNr))).KeyGruppenanlage);
+    }
+
+    [Fact]
+    public async Task AdresszuordnungenWechselnRolleUndStandardOhneVerlust()
+    {
+        using var host = new AuftragTestHost();
+        await host.SeedAsync(ctx =>
+        {
+            ctx.AdrAdressen.AddRange(new AdrAdressen { AdrNrGes = "KUNDE1", Name = "Kunde" }, new AdrAdressen { AdrNrGes = "KUNDE2", Name = "Nachbar" });
+            ctx.WartungAdresszuordnungArten.AddRange(
+                new WartungAdresszuordnungArten { Id = (int)WartungsadresseStandardrollen.Hausmeister, Rolle = "Hausmeister", StandardRolle = true },
+                new WartungAdresszuordnungArten { Id = 100, Rolle = "Schornsteinfeger", StandardRolle = false });
+            // gesperrt durch den Bearbeiter: Hausmeister KUNDE1 als Standard, KUNDE2 als weiterer Hausmeister
+            ctx.WartungAnlagen.Add(new WartungAnlage { AnlagenNr = "A-1", Bezeichnung = "Kessel", ErfasstUser = "ADMIN", LockUser = "ADMIN", AdresseHausmeisterKuerzel = "KUNDE1" });
+            ctx.WartungAdresszuordnungen.Add(new WartungAdresszuordnungenWartungAnlage { Id = 1, AnlagenNr = "A-1", AdrNrGes = "KUNDE2", RolleId = (int)WartungsadresseStandardrollen.Hausmeister });
+            ctx.WartungRahmenanlagen.Add(new WartungRahmenanlage { AnlagenNr = "R-1", Bezeichnung = "Liegenschaft", ErfasstUser = "ADMIN", LockUser = "ADMIN", AdresseEigentuemerKuerzel = "KUNDE1" });
+        });
+        var hausmeister = new DtoAdresszuordnungArt { Id = (int)WartungsadresseStandardrollen.Hausmeister, Rolle = "Hausmeister", StandardRolle = true };
+        var mieter = new DtoAdresszuordnungArt { Id = (int)WartungsadresseStandardrollen.Mieter, Rolle = "Mieter", StandardRolle = true };
+        var schornsteinfeger = new DtoAdresszuordnungArt { Id = 100, Rolle = "Schornsteinfeger", StandardRolle = false };
+        Task Aendern(int id, AdresszuordnungChangeTyp typ, DtoAdresszuordnungChangeParameter parameter) => host.RunAsync<IWartungAdressService>("ADMIN",
+            s => s.ChangeAdresszuordnungAsync(Anlagenart.Anlage, "A-1", id, [new DtoAdresszuordnungChangeAction { Typ = typ, Parameter = parameter }]));
+        Task<List<(string, string, bool)>> Zuordnungen(Anlagenart art, string anlagenNr) => host.RunAsync<IWartungAdressService, List<(string, string, bool)>>("ADMIN",
+            async s => (await s.LoadAdresszuordnungAsync(art, anlagenNr)).Select(z => (z.Adresse.AdrNrGes, z.Rolle.Rolle, z.Primaer)).ToList());
+
+        // die Benutzerzuordnung bekommt eine eigene Rolle und bleibt als solche erhalten, auch als Standard markiert
+        await Aendern(1, AdresszuordnungChangeTyp.Rolle, new DtoAdresszuordnungChangeParameter { Rolle = schornsteinfeger, RollePrevious = hausmeister });
+        Assert.Equal([("KUNDE1", "Hausmeister", true), ("KUNDE2", "Schornsteinfeger", false)], await Zuordnungen(Anlagenart.Anlage, "A-1"));
+        await Aendern(1, AdresszuordnungChangeTyp.Primaer, new DtoAdresszuordnungChangeParameter());
+        Assert.Equal([("KUNDE1", "Hausmeister", true), ("KUNDE2", "Schornsteinfeger", false)], await Zuordnungen(Anlagenart.Anlage, "A-1"));
+
+        // der Standard-Hausmeister wird Mieter; ohne weiteren Hausmeister bleibt die Rolle leer
+        await Aendern(0, AdresszuordnungChangeTyp.Rolle, new DtoAdresszuordnungChangeParameter { Rolle = mieter, RollePrevious = hausmeister });
+        Assert.Equal([("KUNDE1", "Mieter", true), ("KUNDE2", "Schornsteinfeger", false)], await Zuordnungen(Anlagenart.Anlage, "A-1"));
+
+        // der Eigentümer einer Rahmenanlage wird gelöscht
+        await host.RunAsync<IWartungAdressService>("ADMIN", s => s.DeleteAdressPrimaerZuordnungAsync(Anlagenart.Rahmenanlage, "R-1", WartungsadresseStandardrollen.Eigentuemer));
+        Assert.Empty(await Zuordnungen(Anlagenart.Rahmenanlage, "R-1"));
     }
 }
