@@ -135,6 +135,24 @@ public sealed class ZeiterfassungTests
     }
 
     [Fact]
+    public async Task ZeitkontoRechnetSollErstAbDerErstenRegelarbeitszeit()
+    {
+        using var host = new AuftragTestHost();
+        await host.SeedAsync(ctx =>
+        {
+            // im Jahr eingestellt: Regelarbeitszeit erst ab Mittwoch, dem 8. Januar
+            ctx.Personal.Add(new Personal { PersonalNr = 11, Name = "Monteur", BenutzerId = "ADMIN" });
+            ctx.PersonalBewertung.Add(new PersonalBewertung { PersNr = 11, GueltigAb = new DateTime(2025, 1, 8), RegelAzId = 1 });
+            ctx.RegelArbeitszeit.Add(new RegelArbeitszeit { Id = 1, Bezeichnung = "Vollzeit", MonArbZt = 8, DieArbZt = 8, MitArbZt = 8, DonArbZt = 8, FreArbZt = 8, SamArbZt = 0, SonArbZt = 0 });
+        });
+
+        var konto = await host.RunAsync<IZeitkontoService, DtoZeitkonto>("ADMIN", s => s.LoadZeitKontoAsync(new DateTime(2025, 1, 10)));
+
+        // Soll: Mittwoch bis Freitag; die Tage davor ohne Regelarbeitszeit zählen nicht
+        Assert.Equal(24m, konto.SollStunden);
+    }
+
+    [Fact]
     public async Task PersonalbewertungenKommenJePersonMitAllenRegelarbeitszeiten()
     {
         using var host = new AuftragTestHost();
