@@ -7,6 +7,7 @@ using Alvedor.Api.Model.Values;
 using Alvedor.Api.Models.Artikel;
 using Alvedor.Api.Models.Artikel.Entities;
 using Alvedor.Api.Service.Services.MobilerMonteur.Contracts;
+using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
@@ -59,5 +60,29 @@ public sealed class ArtikelsyncIndexTests
             ["SANI0001"], ArtikelToSyncIndexState.ERROR);
         await NeuAufbauenAsync("""{"Lager":false,"Strukturartikel":false,"VerwendeteArtikelSeitDays":0,"MaxArtikel":10,"Kataloge":[]}""",
             ["DATA0001", "DATA0002", "DATA0003", "SANI0001"], ArtikelToSyncIndexState.LOADED);
+    }
+
+    [Fact]
+    public async Task NeuaufbauNurFuerKatalogeDerEinstellungen()
+    {
+        using var host = new AuftragTestHost();
+        await host.SeedAsync(ctx =>
+        {
+            ctx.Katalog.Add(new Katalog { LNr = 1, KatZ1 = "DATA", KatZ2 = "SANI", Pfad1 = "SQL:|localhost|ALV_Artikel||u|p" });
+            ctx.GrdFelde.Add(new GrdFelde { GrdNummer = "MOBV2KatalogSync", Mandant = AuftragTestHost.Mandant, Typ = GrunddatenTyp.ModulUebergreifend,
+                GrdInhalt = """{"Lager":false,"Strukturartikel":false,"VerwendeteArtikelSeitDays":30,"MaxArtikel":1000,"Kataloge":["DATA"]}""" });
+        });
+        using (var artikel = host.CreateArtikelDbContext())
+        {
+            artikel.ArtikelToSyncMobilerMonteur.AddRange(
+                new ArtikelToSyncMobilerMonteur { Schluessel = "DATA0001", Bereich = "DATA" },
+                new ArtikelToSyncMobilerMonteur { Schluessel = "SANI0001", Bereich = "SANI" });
+            await artikel.SaveChangesAsync();
+        }
+
+        // SANI wird nicht synchronisiert: kein Neuaufbau, der Index aller Kataloge bleibt
+        await Assert.ThrowsAsync<AlvedorArgumentException>(() => host.RunAsync<IMobilerMonteurArtikelsyncIndexService>("ADMIN", s => s.FireRebuildOfIndexTablesAsync(["SANI"])));
+        using var nachher = host.CreateArtikelDbContext();
+        Assert.Equal(["DATA0001", "SANI0001"], await nachher.ArtikelToSyncMobilerMonteur.Select(a => a.Schluessel).OrderBy(s => s).ToArrayAsync());
     }
 }

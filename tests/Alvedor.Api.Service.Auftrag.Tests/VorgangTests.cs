@@ -1,10 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Alvedor.Api.Model.Entities.Adressen;
+using Alvedor.Api.Model.Entities.AlvedorUser;
+using Alvedor.Api.Model.Entities.Journal;
 using Alvedor.Api.Model.Entities.Regie;
 using Alvedor.Api.Model.Entities.Wartung;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Model.Values;
+using Alvedor.Api.Service.Dto.Vorgangsanzeige;
 using Alvedor.Api.Service.Dto.Vorgangsanzeige.Details;
 using Alvedor.Api.Service.Dto.Vorgangsanzeige.Filter;
 using Alvedor.Api.Service.Dto.Vorgangsanzeige.Positionen;
@@ -13,6 +17,7 @@ using Alvedor.Api.Service.Enums.Vorgangsanzeige;
 using Alvedor.Api.Service.Enums.Vorgangssuche;
 using Alvedor.Api.Service.Services.Vorgangsanzeige.Contracts;
 using Alvedor.Api.Service.Services.Vorgangssuche.Contracts;
+using Alvedor.Api.Shared.Dto.Recht;
 using Xunit;
 
 namespace Alvedor.Api.Service.Auftrag.Tests;
@@ -68,6 +73,29 @@ public sealed class VorgangTests
         Assert.Equal(["Heizraum", "Kessel", "Montage"], positionen.Select(p => p.Text?.Trim()));
         Assert.Equal([null, PosPositionKennzeichen.Material, PosPositionKennzeichen.Ganztag], positionen.Select(p => p.PositionKennzeichen));
         Assert.Equal(4000d, positionen[1].Gesamtpreis);
+    }
+
+    [Fact]
+    public async Task RechnungenZumVorgangNurInDerAdressbeschraenkung()
+    {
+        using var host = new AuftragTestHost();
+        await host.AddBenutzerAsync(7, "MAX", (Recht.Rechnung_Abfragen, RechtLevel.Lesen));
+        await host.SeedAsync(ctx =>
+        {
+            // MAX sieht nur Adressen mit dem Selekt NORD...
+            ctx.LogZugriffe.Add(new LogZugriffe { Id = 1, BenutzerId = 7, Typ = (int)BeschraenkungsTyp.Adressnr, Gruppenzugang = false, Zugriff = "NORD*" });
+            ctx.AdrSelekts.AddRange(new AdrSelekts { SelektId = 1, Selekt = "NORD" }, new AdrSelekts { SelektId = 2, Selekt = "SUED" });
+            ctx.AdrAdressen.AddRange(new AdrAdressen { AdrNrGes = "KUNDE1", Name = "Nord", Selekt1Id = 1 }, new AdrAdressen { AdrNrGes = "KUNDE2", Name = "Süd", Selekt1Id = 2 });
+            ctx.Regie.Add(new Regie { ProjNr = "R-7", ProjBezeichnung = "Heizungstausch Müller", AuftragStatus = RegieHauptStatus.Erhalten });
+            ctx.Rechnung.AddRange(
+                new Rechnung { RechNr = "RE-1", ProjNr = "R-7", RechArt = "K", AdrKuerz = "KUNDE1", ErstDat = System.DateTime.Today, Bruttowert = 119 },
+                new Rechnung { RechNr = "RE-2", ProjNr = "R-7", RechArt = "K", AdrKuerz = "KUNDE2", ErstDat = System.DateTime.Today, Bruttowert = 238 });
+        });
+
+        // ...die Anzahl der Rechnungen passt zur Liste
+        var rechnungen = await host.RunAsync<IVorgangAnzeigeService, IEnumerable<DtoRechnung>>("MAX", s => s.LoadRechnungenAsync(new DtoVorgangFilterRechnung { Art = ErgebnisArt.Regie, VorgangNr = "R-7", Count = 10 }));
+        Assert.Equal(["RE-1"], rechnungen.Select(r => r.RechnungNr));
+        Assert.Equal(1, (await host.RunAsync<IVorgangAnzeigeService, DtoVorgangAnzahlen>("MAX", s => s.LoadAnzahlenAsync(ErgebnisArt.Regie, "R-7"))).Rechnungen);
     }
 
     [Theory]

@@ -7,6 +7,7 @@ using Alvedor.Api.Model.Values.Buchungsautomat;
 using Alvedor.Api.Service.Dto.ArtikelScanner;
 using Alvedor.Api.Service.Dto.ArtikelScanner.Buchungen;
 using Alvedor.Api.Service.Services.ArtikelScanner.Contracts;
+using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
@@ -48,5 +49,22 @@ public sealed class LagerTests
         Assert.Contains("<BuchungsNr>4711</BuchungsNr>", auftraege[0].Xml);
         Assert.Contains("<Lager>Hauptlager</Lager>", auftraege[0].Xml);
         Assert.Contains("<VorgangsNr>P-1</VorgangsNr>", auftraege[0].Xml);
+    }
+
+    [Fact]
+    public async Task EntnahmeAufVorgangVerlangtDasScannerRecht()
+    {
+        using var host = new StammdatenTestHost();
+        await host.AddBenutzerAsync(7, "MAX", (Recht.HauptlagerArtikelScanner, RechtLevel.Lesen));
+        await host.SeedAsync(ctx =>
+        {
+            ctx.HptlLagerorte.Add(new HptlLagerorte { Id = 1, Lagername = "Hauptlager", Besitzer = -1 });
+            ctx.Projekt.Add(new Projekt { ProjNr = "P-1", ProjBezeichnung = "Neubau Halle" });
+        });
+
+        // wer das Scanner-Recht nur lesend hat, bucht nicht auf den Vorgang
+        var buchung = new DtoLagerVorgangBuchung { Guid = Guid.NewGuid(), LagerId = 1, VorgangNr = "P-1", Lagerbuchungen = [new DtoLagerbuchung { LagerNr = "4711", Menge = 1m }] };
+        await Assert.ThrowsAsync<AlvedorMissingRightsException>(() => host.RunAsync<IArtikelScannerService>("MAX", s => s.SaveLagerVorgangBuchungAsync(buchung)));
+        Assert.Empty(await host.QueryAsync(ctx => ctx.BuchungsAutomatXml.ToListAsync()));
     }
 }

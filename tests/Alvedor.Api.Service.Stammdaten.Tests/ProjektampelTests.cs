@@ -6,8 +6,12 @@ using Alvedor.Api.Model.Entities.Aktivitaetenmanagement;
 using Alvedor.Api.Model.Entities.Projekt;
 using Alvedor.Api.Model.Values;
 using Alvedor.Api.Service.Dto.Projektampel;
+using Alvedor.Api.Service.Dto.Projekte;
 using Alvedor.Api.Service.Enums.ProjektampelEinstellungen;
+using Alvedor.Api.Service.Services.Contracts;
 using Alvedor.Api.Service.Services.Projektampel.Contracts;
+using Alvedor.Api.Shared.Dto.Recht;
+using Alvedor.Api.Shared.Exceptions;
 using Xunit;
 
 namespace Alvedor.Api.Service.Stammdaten.Tests;
@@ -50,6 +54,18 @@ public sealed class ProjektampelTests
         var suche = await host.RunAsync<IProjektampelService, IEnumerable<DtoSearchResultProjektampel>>("ADMIN", s => s.SearchAsync("Halle"));
         Assert.Equal([("P-1", 2)], suche.Select(p => (p.ProjNr, p.AnzahlAktivitaeten)));
         Assert.Empty(await host.RunAsync<IProjektampelService, IEnumerable<DtoSearchResultProjektampel>>("ADMIN", s => s.SearchAsync("Büro")));
+    }
+
+    [Fact]
+    public async Task ProjektInfosVerlangenDasProjektrecht()
+    {
+        using var host = new StammdatenTestHost();
+        await host.AddBenutzerAsync(7, "MAX");
+        await host.SeedAsync(ctx => ctx.Projekt.Add(new Projekt { ProjNr = "P-1", ProjBezeichnung = "Neubau Halle" }));
+
+        Assert.Equal("Neubau Halle", (await host.RunAsync<IProjektService, DtoProjektInfo>("ADMIN", s => s.LoadProjektInfosAsync("P-1"))).Bezeichnung);
+        // ohne Leserecht auf Projekte keine Projektdetails
+        await Assert.ThrowsAsync<AlvedorMissingRightsException>(() => host.RunAsync<IProjektService, DtoProjektInfo>("MAX", s => s.LoadProjektInfosAsync("P-1")));
     }
 
     private static WflowAktivitaetenProjekt Aktivitaet(string projNr, AktivitaetStatus status, string kennzeichen) => new()
