@@ -125,11 +125,6 @@ namespace Alvedor.Api.Service.Services.Montageauftrag
 
             montJourn.Montageauftragsnummer = montageauftrag.Auftragsnr;
             montJourn.AbtNr = montageauftrag.Abteilungsnummer;
-            if (id == 0)
-            {
-                montJourn.CreateUser = _benutzerContext.Anmeldekuerzel;
-                montJourn.CreateDate = DateTime.Now;
-            }
             montJourn.KategorieId = montageauftrag.KategorieId;
             montJourn.MontageauftragsArt = montageauftrag.Art;
             montJourn.PlanStunden = montageauftrag.Planstunden;
