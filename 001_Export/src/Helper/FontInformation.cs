@@ -47,13 +47,13 @@ namespace evrilix.ListLabel.Export.Helper
 			switch (from_unit)
 			{
 				case GraphicsUnit.Document: // 300 dpi
-					value *= 300;
+					value /= 300;
 					goto case GraphicsUnit.Pixel;
 				case GraphicsUnit.Millimeter:
-					value *= (float)25.4;
+					value /= (float)25.4;
 					goto case GraphicsUnit.Pixel;
 				case GraphicsUnit.Point:
-					value *= 72;
+					value /= 72;
 					goto case GraphicsUnit.Pixel;
 				case GraphicsUnit.Pixel:
 					break;
@@ -63,13 +63,13 @@ namespace evrilix.ListLabel.Export.Helper
 			switch (to_unit)
 			{
 				case GraphicsUnit.Document:
-					value /= 300;
+					value *= 300;
 					goto case GraphicsUnit.Pixel;
 				case GraphicsUnit.Millimeter:
-					value /= (float)25.4;
+					value *= (float)25.4;
 					goto case GraphicsUnit.Pixel;
 				case GraphicsUnit.Point:
-					value /= 72;
+					value *= 72;
 					goto case GraphicsUnit.Pixel;
 				case GraphicsUnit.Pixel:
 					break;
