@@ -7,6 +7,7 @@ using Alvedor.Api.Model.Values;
 using Alvedor.Api.Model.Values.Montageauftrag;
 using Alvedor.Api.Service.Dto.Montageauftrag;
 using Alvedor.Api.Service.Enums.Montageauftrag;
+using Alvedor.Api.Service.Services.MfrConnect.Contracts;
 using Alvedor.Api.Service.Services.Montageauftrag.Contracts;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
@@ -17,6 +18,7 @@ namespace Alvedor.Api.Service.Auftrag.Tests;
 /// <summary>
 /// Montageauftrag anlegen: Nummer aus dem Nummernkreis (Maske mit Jahr), die Positionen des Regieauftrags werden übernommen;
 /// mit der Neuanlagesperre (bnContrl.ini [Montageauftragsjournal] NeuanlageSperre=1) nicht zu einem abgeschlossenen Auftrag.
+/// Storniert (MFR) wird er mit dem Status Erledigt/Storniert.
 /// </summary>
 public sealed class MontageauftragTests
 {
@@ -87,5 +89,16 @@ public sealed class MontageauftragTests
             var id = await anlegen();
             Assert.Equal("R-2", await host.QueryAsync(ctx => ctx.MontJourn.Where(m => m.MontJournId == id).Select(m => m.VorgangsNr).SingleAsync()));
         }
+    }
+
+    [Fact]
+    public async Task StornierterAuftragIstErledigtStorniert()
+    {
+        using var host = await ErstelleHostAsync(neuanlageSperre: false);
+        var id = await host.QueryAsync(ctx => ctx.MontJourn.Select(m => m.MontJournId).SingleAsync());
+
+        await host.RunAsync<IMfrConnectService>("ADMIN", s => s.CancelMontageauftragAsync(id));
+
+        Assert.Equal(Status.ErledigtStorniert, await host.QueryAsync(ctx => ctx.MontJourn.Select(m => m.Status).SingleAsync()));
     }
 }

@@ -44,5 +44,4 @@ public enum Status : short
     Rückgemeldet = Rueckgemeldet,
     // Namen der Aufrufer (004, MfrConnect)
     AUF_10_Im_trieb = InArbeit,
-    ABG_02_Tags_Erfasst = Rueckgemeldet,
 }

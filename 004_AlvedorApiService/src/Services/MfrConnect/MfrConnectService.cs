@@ -73,7 +73,7 @@ namespace Alvedor.Api.Service.Services.MfrConnect
                 throw new AlvedorDataException($"Der angegebene Montageauftrag mit der Id {montageauftragId} konnte nicht gefunden werden.");
             }
 
-            montageauftrag.Status = Model.Values.Montageauftrag.Status.ABG_02_Tags_Erfasst;
+            montageauftrag.Status = Model.Values.Montageauftrag.Status.ErledigtStorniert;
             montageauftrag.EditDate = DateTime.Now;
             montageauftrag.EditUser = _benutzerContext.Anmeldekuerzel;
             await _ctx.SaveChangesAsync();
