@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Alvedor.Api.Model.Entities.Journal;
+using Alvedor.Api.Model.Entities.Wartung;
 using Alvedor.Api.Model.Entities.Wartungswesen;
 using Alvedor.Api.Service.Enums.Nummernkreis;
 using Alvedor.Api.Service.Services.Nummernkreis.Contracts;
@@ -11,6 +12,7 @@ namespace Alvedor.Api.Service.Auftrag.Tests;
 /// <summary>
 /// Nummernkreis mit Startnummer: die nächste Nummer folgt auf die größte vorhandene, die zum Muster der Startnummer passt;
 /// ist sie schon vergeben (hier an eine Wartungsrechnung), wird weitergezählt. Ohne Grunddaten gibt es keine Nummer.
+/// Eine Vertragsnummer des alten Wartungswesens ist vergeben, wenn es den Vertrag in dessen Tabelle gibt.
 /// </summary>
 public sealed class NummernkreisTests
 {
@@ -35,5 +37,10 @@ public sealed class NummernkreisTests
 
         // ohne Startnummer in den Grunddaten
         await Assert.ThrowsAsync<AlvedorInvalidOperationException>(() => host.RunAsync<INummernkreisService, string>("ADMIN", s => s.GetNextVorgangsNummerAsync(VorgangsArt.Wartungsvertrag)));
+
+        // die Nummer eines Vertrags des alten Wartungswesens ist vergeben
+        await host.SeedAsync(ctx => ctx.WartVertraege.Add(new WartVertraege { AnlagenNr = "A-1", Nummer = "V0001" }));
+        Assert.False(await host.RunAsync<INummernkreisValidatorService, bool>("ADMIN", s => s.ValidateVorgangsNummerAsync(VorgangsArt.Wartungsvertrag, "V0001")));
+        Assert.True(await host.RunAsync<INummernkreisValidatorService, bool>("ADMIN", s => s.ValidateVorgangsNummerAsync(VorgangsArt.Wartungsvertrag, "V0002")));
     }
 }

@@ -36,7 +36,7 @@ internal class NummernkreisValidatorService : INummernkreisValidatorService
                 {
                     goto default;
                 }
-                var hasWartungsvertrag = await _ctx.WartungVertraege.Where(a => a.VertragsNr == vorgangsNummer).Select(a => a.VertragsNr).FirstOrDefaultAsync();
+                var hasWartungsvertrag = await _ctx.WartVertraege.Where(a => a.Nummer == vorgangsNummer).Select(a => a.Nummer).FirstOrDefaultAsync();
                 if (hasWartungsvertrag != null)
                 {
                     return false;
