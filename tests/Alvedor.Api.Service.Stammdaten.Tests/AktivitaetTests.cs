@@ -8,9 +8,11 @@ using Alvedor.Api.Model.Values;
 using Alvedor.Api.Service.Dto;
 using Alvedor.Api.Service.Dto.Aktivitaeten;
 using Alvedor.Api.Service.Dto.Aktivitaetenverwaltung;
+using Alvedor.Api.Service.Dto.HalloPetra;
 using Alvedor.Api.Service.Enums.Aktivitaeten;
 using Alvedor.Api.Service.Services.Aktivitaet.Contracts;
 using Alvedor.Api.Service.Services.Aktivitaetenverwaltung.Contracts;
+using Alvedor.Api.Service.Services.HalloPetra.Contracts;
 using Alvedor.Api.Shared.Dto.Recht;
 using Alvedor.Api.Shared.Exceptions;
 using Microsoft.EntityFrameworkCore;
@@ -93,5 +95,20 @@ public sealed class AktivitaetTests
         var admin = await host.RunAsync<IAktivitaetenverwaltungSucheService, IEnumerable<DtoAktivitaetSearchResult>>("ADMIN",
             s => s.SearchAsync(new DtoAktivitaetenverwaltungSuche { Suchbegriff = "Heizung" }));
         Assert.Equal(2, admin.Count());
+    }
+
+    [Fact]
+    public async Task AnruferSiehtAuchDieAktivitaetenSeinerAdresseAlsVorgang()
+    {
+        using var host = await HostMitStammdatenAsync();
+        await host.SeedAsync(ctx => ctx.AdrKontakte.Add(new AdrKontakte { AdrNrGes = "KUNDE1", TelNrN = "0301234" }));
+        var eigene = await host.RunAsync<IAktivitaetenService, int>("ADMIN", s => s.AddAktivitaetAsync(Aktivitaet("Heizung prüfen", "ADMIN")));
+        // mit der Adresse KUNDE1 nur als Vorgang verknüpft, die Adresse der Aktivität ist eine andere
+        var alsVorgang = Aktivitaet("Rechnung klären", "ADMIN");
+        alsVorgang.AdrNrGes = "MIETER1";
+        var verknuepft = await host.RunAsync<IAktivitaetenService, int>("ADMIN", s => s.AddAktivitaetAsync(alsVorgang));
+
+        var anrufer = await host.RunAsync<IHalloPetraService, IEnumerable<DtoAnruferInformationen>>("ADMIN", s => s.LoadAnruferInformationAsync("0301234"));
+        Assert.Equal([eigene, verknuepft], anrufer.Single().Aktivitaeten.Select(a => a.AktivitaetenId).Order());
     }
 }
