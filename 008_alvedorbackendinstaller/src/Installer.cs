@@ -122,6 +122,7 @@ namespace Alvedor.Backend.Installer
                 "  },\r\n" +
                 "  \"LicenseServerHostname\": \"" + licenseServerHostname + "\",\r\n" +
                 "  \"PathBnWin\": \"" + pathToBnwin.Replace("\\", "\\\\") + "\",\r\n" +
+                "  \"DatabaseLoginSuffix\": \"bnwin2000_user|alvedor|\",\r\n" +
                 "  \r\n" +
                 "  \"Relay\": {\r\n" +
                 "    \"Url\": \"" + Init.RelayUrl + "\",\r\n" +

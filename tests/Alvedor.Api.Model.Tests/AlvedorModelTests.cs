@@ -125,6 +125,7 @@ public sealed class AlvedorModelTests : IDisposable
     [Fact]
     public void ValidatorDropsTenantWithoutSqlPathsAndTakesUserDbFromIni()
     {
+        // der Pfad der Benutzerdatenbank in der bnContrl.ini hat keinen Anmeldeteil: er kommt aus der Einstellung DatabaseLoginSuffix
         using var provider = _settings.Services(false).BuildServiceProvider();
         using var scope = ScopeForMandant(provider, "access");
         var helper = scope.ServiceProvider.GetRequiredService<IDbConnectionStringHelper>();

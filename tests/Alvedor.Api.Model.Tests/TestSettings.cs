@@ -40,7 +40,7 @@ public sealed class TestSettings : IDisposable
 
     public const string Ini = """
         [SQLConnect]
-        ALVEDORUser=SQL:|srvUser|ALV_Benutzer||dbadmin|geheim
+        ALVEDORUser=SQL:|srvUser|ALV_Benutzer|
         DATACVER=SQL:|srvKat|ALV_Katalog||u1|p1
         """;
 
@@ -55,7 +55,7 @@ public sealed class TestSettings : IDisposable
     public IServiceCollection Services(bool wartungV2) => new ServiceCollection()
         .AddLogging()
         .AddSingleton<IConfiguration>(new ConfigurationBuilder()
-            .AddInMemoryCollection(new Dictionary<string, string> { ["PathBnWin"] = PathBnWin }).Build())
+            .AddInMemoryCollection(new Dictionary<string, string> { ["PathBnWin"] = PathBnWin, ["DatabaseLoginSuffix"] = "|dbadmin|geheim" }).Build())
         .AddAlvedorSharedComponents()
         .AddAlvedorModel(config => config.WartungV2 = wartungV2);
 

@@ -13,4 +13,9 @@ internal class BnSettingsConfiguration(IConfiguration configuration) : IBnSettin
     public string BnSettingsFilePath => Path.Combine(PathBnWin, "BnSettings.xml");
 
     public string BnContrlIniFilePath => Path.Combine(PathBnWin, "bnContrl.ini");
+
+    /// <summary>
+    /// Anmeldeteil ("Benutzer|Passwort|"), der an Datenbankpfade ohne eigenen Anmeldeteil angehängt wird (Einstellung "DatabaseLoginSuffix").
+    /// </summary>
+    public string DatabaseLoginSuffix => configuration.GetValue<string>("DatabaseLoginSuffix") ?? string.Empty;
 }

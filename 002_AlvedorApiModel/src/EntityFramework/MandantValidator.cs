@@ -10,7 +10,6 @@ internal class MandantValidator : IMandantValidator
     private const string SqlConnect = "SQLConnect";
     private const string AlvedorUser = "ALVEDORUser";
     private const string Datacver = "DATACVER";
-    private const string DatabaseLoginSuffix = "bnwin2000_user|alvedor|";
     private const string SqlDatbasePrefix = "SQL:";
 
     private readonly IBnSettingsConfiguration _configuration;
@@ -51,7 +50,7 @@ internal class MandantValidator : IMandantValidator
                 }
 
                 // Anhängen des Authentifizierungsteils, falls die INI-Datei den Authentifizierungsteil in der Zeichenfolge nicht bereitstellt
-                databaseSection.Pfad = benutzerdatenpfad.Split('|')!.Length < 5 ? benutzerdatenpfad + DatabaseLoginSuffix : benutzerdatenpfad;
+                databaseSection.Pfad = benutzerdatenpfad.Split('|')!.Length < 5 ? benutzerdatenpfad + _configuration.DatabaseLoginSuffix : benutzerdatenpfad;
             }
             else // Prüfen, ob der Pfad zur Katalogssteuerdatei existiert
             if (family == DatabaseFamily.Katalogssteuerdatei)
@@ -71,7 +70,7 @@ internal class MandantValidator : IMandantValidator
                     return;
                 }
 
-                databaseSection.Pfad = pfad.Split('|')!.Length < 5 ? pfad + DatabaseLoginSuffix : pfad;
+                databaseSection.Pfad = pfad.Split('|')!.Length < 5 ? pfad + _configuration.DatabaseLoginSuffix : pfad;
             }
             // Pfade, welche nicht mit 'SQL:' beginnen sind zu entfernen - Konfig-Fehler des Client!
             // Der Bautagebuch-Pfad ist davon ausgenommen

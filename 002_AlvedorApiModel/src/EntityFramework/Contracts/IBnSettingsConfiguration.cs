@@ -4,5 +4,6 @@ namespace Alvedor.Api.Model.EntityFramework.Contracts
     {
         string BnSettingsFilePath { get; }
         string BnContrlIniFilePath { get; }
+        string DatabaseLoginSuffix { get; }
     }
 }
