@@ -110,7 +110,10 @@ namespace Alvedor.Api.Service.Services.HalloPetra
             return adressen.Select(adresse => new DtoAnruferInformationen
             {
                 Adresse = adresse,
-                Aktivitaeten = aktivitaeten.SelectMany(group => group).Where(a => a.AdrNrGes == adresse.AdrNrGes || (a.Vorgang == AktivitaetVorgangsart.Adresse && a.VorgangsNr == adresse.AdrNrGes)).ToList(),
+                Aktivitaeten = aktivitaeten.SelectMany(group => group)
+                    .Where(a => a.AdrNrGes == adresse.AdrNrGes ||
+                                (a.Vorgang == AktivitaetVorgangsart.Adresse && a.VorgangsNr == adresse.AdrNrGes))
+                    .ToList(),
                 OffeneAuftraege = auftraege
                     .Where(a => a.Projektadresse?.AdrNrGes == adresse.AdrNrGes ||
                                 a.Rechnungsadresse?.AdrNrGes == adresse.AdrNrGes)
